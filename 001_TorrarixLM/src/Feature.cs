@@ -1,0 +1,17 @@
+namespace Torrarix.LM
+{
+    /// <summary>
+    /// Distinct powers of two, so features combine as bit masks; ID_1 | ID_4 gives 5.
+    /// </summary>
+    public enum Feature
+    {
+        ID_1 = 1,
+        ID_2 = 2,
+        ID_4 = 4,
+        ID_8 = 8,
+        ID_16 = 16,
+        ID_32 = 32,
+        ID_64 = 64,
+        ID_128 = 128
+    }
+}

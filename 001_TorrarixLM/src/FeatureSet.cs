@@ -1,0 +1,13 @@
+namespace Torrarix.LM
+{
+    /// <summary>
+    /// Implicit values 0 to 3 in declared order; default(FeatureSet) is Set_0.
+    /// </summary>
+    public enum FeatureSet
+    {
+        Set_0,
+        Set_1,
+        Set_2,
+        Set_3
+    }
+}

@@ -1,0 +1,15 @@
+using EVLENO.Adaptor;
+using EVLENO.Utility;
+
+namespace SmartOffice.TFSLibrary
+{
+    /// <summary>
+    /// Direction followed when walking links between work items.
+    /// </summary>
+    public enum LinkDirection
+    {
+        ForwardLink,
+        ReverseLink,
+        BiDirectionLink
+    }
+}

@@ -1,0 +1,9 @@
+namespace SmartOffice.Word.TemplateLibrary.FieldTemplates
+{
+    /// <summary>
+    /// Declares no members.
+    /// </summary>
+    class BaseFieldTemplate
+    {
+    }
+}

@@ -1,0 +1,11 @@
+namespace EVLENO.Adaptor
+{
+    /// <summary>
+    /// Only two states are defined.
+    /// </summary>
+    public enum ConnectionState
+    {
+        Open,
+        Closed
+    }
+}

@@ -1,0 +1,18 @@
+using System;
+using System.ComponentModel;
+
+namespace Microsoft.Office.Tools.Ribbon
+{
+    public interface RibbonComponent: IComponent, IDisposable
+    {
+        string Name { get; set; }
+    }
+
+    /// <summary>
+    /// Its Label serves as a lookup key when no state matches by Name.
+    /// </summary>
+    public interface RibbonSplitButton: RibbonControl
+    {
+        string Label { get; set; }
+    }
+}
