@@ -43,7 +43,7 @@ namespace EVLENO.XSD
                 _maxOccur = this._maxOccur,
                 _minOccur = this._minOccur,
                 _name = this._name,
-                ak = this.ak,
+                _ownerSchema = this._ownerSchema,
             };
         }
     }

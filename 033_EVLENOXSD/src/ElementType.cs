@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Schema;
 using System.Xml.XPath;
-using EVLENO.XSD.DataTypes;
-using EVLENO.XSD.Extensions;
 
 namespace EVLENO.XSD
 {

@@ -45,7 +45,7 @@ namespace EVLENO.XSD
 
 		public override object Clone()
 		{
-			return new EnumValue(_schema, _complexType)
+			return new EnumValue(_ownerSchema, _complexType)
 			{
 				_xpathNavigator = _xpathNavigator,
 				_type = _type,
@@ -59,7 +59,7 @@ namespace EVLENO.XSD
 				_maxOccur = _maxOccur,
 				_minOccur = _minOccur,
 				_name = _name,
-				_schema = _schema
+				_ownerSchema = _ownerSchema
 			};
 		}
 	}

@@ -1,7 +1,5 @@
 #pragma warning disable 1591
 
-namespace Custom
-{
     using System;
     using System.Xml.Serialization;
     using System.Collections.Generic;
@@ -182,5 +180,4 @@ namespace Custom
         }
     }
 
-}
 #pragma warning restore 1591

@@ -1,0 +1,18 @@
+using System.Collections.Generic;
+
+namespace NTemplate
+{
+    /// <summary>
+    /// Lets a loaded template collection be filtered in place, as <see cref="Engine"/> does.
+    /// </summary>
+    public static class TemplateExtensions
+    {
+        /// <summary>
+        /// The templates applicable to the datacontext, the others as null entries in their place.
+        /// </summary>
+        public static IEnumerable<ITemplate<T, TT>> GetApplicableTemplates<T, TT>(this IEnumerable<ITemplate<T, TT>> templates, T datacontext)
+        {
+            return Engine.GetApplicableTemplates(templates, datacontext);
+        }
+    }
+}
