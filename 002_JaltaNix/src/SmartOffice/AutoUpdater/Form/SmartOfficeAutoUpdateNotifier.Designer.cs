@@ -1,6 +1,6 @@
-namespace SmartOffice.AutoUpdater.Form
+namespace JaltaNix.AutoUpdater.Form
 {
-    partial class SmartOfficeAutoUpdateNotifier
+    partial class JaltaNixAutoUpdateNotifier
     {
         /// <summary>
         /// Required designer variable.

@@ -14,15 +14,14 @@ using System.Windows.Forms;
 using System.Xml;
 using System.Xml.Linq;
 using System.Xml.Serialization;
-using SmartOffice.AutoUpdater.AutoUpdateService;
+using JaltaNix.AutoUpdater.AutoUpdateService;
 using SmartOffice.AutoUpdater.Properties;
-using SmartOffice.AutoUpdater.Uc;
-using TalleFen;
+using JaltaNix.AutoUpdater.Uc;
 
 
-namespace SmartOffice.AutoUpdater.Form
+namespace JaltaNix.AutoUpdater.Form
 {
-    public partial class SmartOfficeAutoUpdateNotifier : System.Windows.Forms.Form
+    public partial class JaltaNixAutoUpdateNotifier : System.Windows.Forms.Form
     {
      
         #region members & Properties
@@ -95,7 +94,7 @@ namespace SmartOffice.AutoUpdater.Form
         #endregion
 
         #region Constructor 
-        public SmartOfficeAutoUpdateNotifier(string[] args)
+        public JaltaNixAutoUpdateNotifier(string[] args)
         {
             _args = args;
             InitializeComponent();
@@ -1005,7 +1004,7 @@ namespace SmartOffice.AutoUpdater.Form
                 var webPageContent = new StringBuilder();
                 var fileNames = new StringCollection();
                 string baseDirectory = basePath;
-                string serverUrl = "http://libraryserver.example/TFSLib/" + libraryToDownload + "/";
+                string serverUrl = Settings.Default.LibraryServerUrl + libraryToDownload + "/";
                 knownToken += libraryToDownload + "/";
                 var appFolderPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), SmartOffice4Tfs, libraryToDownload);
 
