@@ -12,6 +12,11 @@ namespace Torrarix.LM
         ID_16 = 16,
         ID_32 = 32,
         ID_64 = 64,
-        ID_128 = 128
+        ID_128 = 128,
+        SmartWord4TFS = 256,
+        Siso4Tfs = 512,
+        SmartExcel4TFS = 1024,
+        SMARTOUTLOOK4TFS = 2048,
+        VisioPresenter = 4096
     }
 }

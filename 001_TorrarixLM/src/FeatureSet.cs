@@ -1,13 +1,14 @@
 namespace Torrarix.LM
 {
     /// <summary>
-    /// Implicit values 0 to 3 in declared order; default(FeatureSet) is Set_0.
+    /// Implicit values 0 to 4 in declared order; default(FeatureSet) is Set_0.
     /// </summary>
     public enum FeatureSet
     {
         Set_0,
         Set_1,
         Set_2,
-        Set_3
+        Set_3,
+        CollaborationStandout
     }
 }

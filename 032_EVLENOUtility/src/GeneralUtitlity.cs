@@ -12,7 +12,6 @@ using System.Xml.Serialization;
 using System.Xml.XPath;
 using log4net;
 using log4net.Appender;
-using WindowsApplication1;
 using Timer = System.Timers.Timer;
 
 namespace EVLENO.Utility

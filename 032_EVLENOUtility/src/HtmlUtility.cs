@@ -15,7 +15,7 @@ using System.Web;
 using System.Xml;
 using System.Xml.Linq;
 using HtmlAgilityPack;
-using EVLENO;
+using Torrarix.LM;
 
 namespace EVLENO.Utility
 {

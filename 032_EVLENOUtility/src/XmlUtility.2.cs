@@ -718,7 +718,7 @@ namespace EVLENO.Utility
                     using (WordprocessingDocument doc =WordprocessingDocument.Open(memory, true))
                     {
                         var converter = new HtmlConverter(doc.MainDocumentPart);
-                        flatOpc = converter.OpcToFlatOpc(doc.Package);
+                        flatOpc = converter.OpcToFlatOpc(doc);
                     }
                     return flatOpc.ToString();
                 }

@@ -124,7 +124,7 @@ namespace EVLENO.Utility
                             wDoc.MainDocumentPart.StyleDefinitionsPart.Styles.Save();
                         }
 
-                        var convertedValue = htmlConverter.OpcToFlatOpc(wDoc.Package).ToString();
+                        var convertedValue = htmlConverter.OpcToFlatOpc(wDoc).ToString();
 
                         return convertedValue;
                     }

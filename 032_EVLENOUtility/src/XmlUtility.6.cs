@@ -31,7 +31,7 @@ namespace EVLENO.Utility
                 var converter = new HtmlConverter(document.MainDocumentPart);
                 // The converter's OpcToFlatOpc is applied to the whole package, so styles,
                 // numbering and theme parts travel with the body.
-                var flatProcessingXml = converter.OpcToFlatOpc(document.Package);
+                var flatProcessingXml = converter.OpcToFlatOpc(document);
                 return flatProcessingXml.ToString();
             }
             catch (Exception ex)

@@ -9,7 +9,6 @@ using DocumentFormat.OpenXml;
 using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Wordprocessing;
 using NotesFor.HtmlToOpenXml;
-using Telerik.WinControls.RichTextBox.Model;
 using Text = DocumentFormat.OpenXml.Wordprocessing.Text;
 using Microsoft.Office.Core;
 using System.Web;

@@ -34,14 +34,9 @@ namespace EVLENO.Utility
     using Telerik.WinControls.RichTextBox.Model;
 
     using BreakType = Telerik.WinControls.RichTextBox.Model.BreakType;
-    using DefaultValue = Telerik.WinControls.RichTextBox.Model.DefaultValue;
-    using FontFamily = Telerik.WinControls.RichTextBox.Model.FontFamily;
-    using Size = DocumentFormat.OpenXml.Wordprocessing.Size;
-    using Style = Telerik.WinControls.RichTextBox.Model.Style;
     using Table = Telerik.WinControls.RichTextBox.Model.Table;
     using TableCell = Telerik.WinControls.RichTextBox.Model.TableCell;
     using TableRow = Telerik.WinControls.RichTextBox.Model.TableRow;
-    using Text = Telerik.WinControls.RichTextBox.Model.Text;
 
     public static partial class XmlUtility
     {

@@ -14,7 +14,7 @@ namespace Torrarix.LM.Qlm
     /// <summary>
     /// License manager class for Qlmlicense.
     /// </summary>
-    internal class FlxLmLicense : ILicense
+    internal class FlxLmLicense : Torrarix.LM.ILicense
     {
         private ILicensing mFlxLicense;
         private RequestType requestType;
@@ -3162,7 +3162,7 @@ namespace Torrarix.LM.Qlm
             {
                 //// Document path in non-English systems.
                 documentPath = Environment.ExpandEnvironmentVariables(myPath);
-                string curdrive = System.IO.Path.GetPathRoot(Environment.SystemDirectory);
+                string curdrive = System.IO.Path.GetPathRoot(string.IsNullOrEmpty(Environment.SystemDirectory) ? System.IO.Path.DirectorySeparatorChar.ToString() : Environment.SystemDirectory);
                 curdrive = curdrive.Replace("\\", string.Empty);
                 if (documentPath.IndexOf(System.IO.Path.VolumeSeparatorChar) == -1)
                 {

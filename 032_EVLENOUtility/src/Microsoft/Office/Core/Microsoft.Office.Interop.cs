@@ -6,10 +6,10 @@ namespace Microsoft.Office.Core
     /// Embedded COM type definitions. The GUIDs and DispIds must match the Office type library
     /// exactly, or the calls bind to the wrong members.
     /// </summary>
-    [System.Runtime.InteropServices.TypeIdentifierAttribute()]
+    [TypeIdentifierAttribute()]
     [System.Runtime.InteropServices.GuidAttribute("000CDB04-0000-0000-C000-000000000046")]
     [System.Runtime.InteropServices.ComImportAttribute()]
-    public interface CustomXMLNode : Microsoft.Office.Core._IMsoDispObj
+    public partial interface CustomXMLNode : Microsoft.Office.Core._IMsoDispObj
     {
         
         /// <summary>
@@ -38,11 +38,11 @@ namespace Microsoft.Office.Core
         }
     }
     
-    [System.Runtime.InteropServices.TypeIdentifierAttribute()]
+    [TypeIdentifierAttribute()]
     [System.Reflection.DefaultMemberAttribute("Item")]
     [System.Runtime.InteropServices.GuidAttribute("000CDB09-0000-0000-C000-000000000046")]
     [System.Runtime.InteropServices.ComImportAttribute()]
-    public interface _CustomXMLParts : Microsoft.Office.Core._IMsoDispObj, System.Collections.IEnumerable
+    public partial interface _CustomXMLParts : Microsoft.Office.Core._IMsoDispObj, System.Collections.IEnumerable
     {
         
         [System.Runtime.InteropServices.DispIdAttribute(1610809347)]
@@ -62,7 +62,7 @@ namespace Microsoft.Office.Core
 
 namespace Microsoft.Office.Interop.Outlook
 {
-    [System.Runtime.InteropServices.TypeIdentifierAttribute()]
+    [TypeIdentifierAttribute()]
     [System.Runtime.InteropServices.GuidAttribute("0006303C-0000-0000-C000-000000000046")]
     [System.Runtime.InteropServices.ComImportAttribute()]
     [System.Reflection.DefaultMemberAttribute("Item")]
@@ -78,7 +78,7 @@ namespace Microsoft.Office.Interop.Outlook
     /// The values must match the Outlook type library constants. They are passed to COM as plain
     /// integers.
     /// </summary>
-    [System.Runtime.InteropServices.TypeIdentifierAttribute(@"00062fff-0000-0000-c000-000000000046", @"Microsoft.Office.Interop.Outlook.OlImportance")]
+    [TypeIdentifierAttribute(@"00062fff-0000-0000-c000-000000000046", @"Microsoft.Office.Interop.Outlook.OlImportance")]
     public enum OlImportance
     {
         olImportanceLow = 0,
@@ -86,7 +86,7 @@ namespace Microsoft.Office.Interop.Outlook
         olImportanceHigh = 2,
     }
 
-    [System.Runtime.InteropServices.TypeIdentifierAttribute(@"00062fff-0000-0000-c000-000000000046", @"Microsoft.Office.Interop.Outlook.OlItemType")]
+    [TypeIdentifierAttribute(@"00062fff-0000-0000-c000-000000000046", @"Microsoft.Office.Interop.Outlook.OlItemType")]
     public enum OlItemType
     {
         olMailItem = 0,
@@ -104,7 +104,7 @@ namespace Microsoft.Office.Interop.Outlook
         olMobileItemMMS = 12,
     }
 
-    [System.Runtime.InteropServices.TypeIdentifierAttribute()]
+    [TypeIdentifierAttribute()]
     [System.Runtime.InteropServices.GuidAttribute("00063001-0000-0000-C000-000000000046")]
     [System.Runtime.InteropServices.ComImportAttribute()]
     public interface _Application

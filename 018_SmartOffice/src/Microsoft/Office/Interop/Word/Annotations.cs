@@ -7,17 +7,10 @@ namespace Microsoft.Office.Interop.Word
     /// A partial COM view of Word's ContentControl. DispIds must match Word's type library, and
     /// only the members declared here can be called.
     /// </summary>
-    [Guid("EE95AFE3-3026-4172-B078-0E79DAB5CC3D"), ComImport, TypeIdentifier]
-    public interface ContentControl
+    public partial interface ContentControl
     {
-        [DispId(1)]
-        Range Range { [DispId(1)][return: MarshalAs(UnmanagedType.Interface)] [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] get; }
-        [DispId(12)]
-        string Title { [DispId(12)][return: MarshalAs(UnmanagedType.BStr)] [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] get; [DispId(12)][param: In, MarshalAs(UnmanagedType.BStr)][MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] set; }
         [DispId(0x10)]
         ContentControl ParentContentControl { [DispId(0x10)][return: MarshalAs(UnmanagedType.Interface)] [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] get; }
-        [DispId(0x12)]
-        string ID { [DispId(0x12)][return: MarshalAs(UnmanagedType.BStr)] [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] get; }
     }
 
     /// <summary>
@@ -25,7 +18,7 @@ namespace Microsoft.Office.Interop.Word
     /// either a position or an id.
     /// </summary>
     [TypeIdentifier, Guid("804CD967-F83B-432D-9446-C61A45CFEFF0"), ComImport]
-    public interface ContentControls : System.Collections.IEnumerable
+    public partial interface ContentControls : System.Collections.IEnumerable
     {
         [DispId(0x67)]
         int Count { [DispId(0x67)][MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] get; }

@@ -8,7 +8,7 @@ namespace Microsoft.Office.Interop.Word
     /// Only the list members the library calls are declared, each bound to Word by its dispatch ID.
     /// </summary>
     [ComImport, Guid("000209C0-0000-0000-C000-000000000046"), TypeIdentifier]
-    public interface ListFormat
+    public partial interface ListFormat
     {
         /// <summary>
         /// The list level can be read and written, so callers can move a paragraph deeper or

@@ -10,7 +10,7 @@ namespace Microsoft.Office.Interop.Word
     /// yields its range.
     /// </summary>
     [ComImport, Guid("00020957-0000-0000-C000-000000000046"), TypeIdentifier, DefaultMember("Range")]
-    public interface Paragraph
+    public partial interface Paragraph
     {
         [DispId(0)]
         Microsoft.Office.Interop.Word.Range Range { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), DispId(0)] [return: MarshalAs(UnmanagedType.Interface)] get; }

@@ -11,7 +11,7 @@ namespace Microsoft.Office.Interop.Word
     /// Word's own dispatch IDs.
     /// </summary>
     [ComImport, Guid("00020958-0000-0000-C000-000000000046"), TypeIdentifier]
-    public interface Paragraphs : IEnumerable
+    public partial interface Paragraphs : IEnumerable
     {
         /// <summary>
         /// Range is an optional variant; passing Type.Missing leaves the insertion point to Word.

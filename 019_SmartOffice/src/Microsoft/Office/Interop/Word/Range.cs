@@ -9,7 +9,7 @@ namespace Microsoft.Office.Interop.Word
     /// Text is the default member, so a range used without a member name reads or writes its text.
     /// </summary>
     [ComImport, Guid("0002095E-0000-0000-C000-000000000046"), TypeIdentifier, DefaultMember("Text")]
-    public interface Range
+    public partial interface Range
     {
         /// <summary>
         /// Text is marshalled as a BSTR in both directions; setting it replaces the range's

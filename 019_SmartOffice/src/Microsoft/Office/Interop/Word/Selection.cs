@@ -9,7 +9,7 @@ namespace Microsoft.Office.Interop.Word
     /// Text is the default member, as on Range, and both bind the same dispatch ID 0.
     /// </summary>
     [ComImport, Guid("00020975-0000-0000-C000-000000000046"), TypeIdentifier, DefaultMember("Text")]
-    public interface Selection
+    public partial interface Selection
     {
         [DispId(0000000000)]
         string Text { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), DispId(0)] [return: MarshalAs(UnmanagedType.BStr)] get; [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), DispId(0)] [param: In, MarshalAs(UnmanagedType.BStr)] set; }

@@ -11,7 +11,7 @@ namespace Microsoft.Office.Interop.Word
     /// interface.
     /// </summary>
     [ComImport, Guid("0002094D-0000-0000-C000-000000000046"), TypeIdentifier, DefaultMember("Item")]
-    public interface Tables : IEnumerable
+    public partial interface Tables : IEnumerable
     {
         [DispId(2)]
         int Count { [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), DispId(2)] get; }

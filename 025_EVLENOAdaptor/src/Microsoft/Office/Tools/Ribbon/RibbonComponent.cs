@@ -3,7 +3,7 @@ using System.ComponentModel;
 
 namespace Microsoft.Office.Tools.Ribbon
 {
-    public interface RibbonComponent: IComponent, IDisposable
+    public partial interface RibbonComponent: IComponent, IDisposable
     {
         string Name { get; set; }
     }
@@ -11,7 +11,7 @@ namespace Microsoft.Office.Tools.Ribbon
     /// <summary>
     /// Its Label serves as a lookup key when no state matches by Name.
     /// </summary>
-    public interface RibbonSplitButton: RibbonControl
+    public partial interface RibbonSplitButton: RibbonControl
     {
         string Label { get; set; }
     }

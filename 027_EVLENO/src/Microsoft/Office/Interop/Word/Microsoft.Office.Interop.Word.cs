@@ -52,7 +52,7 @@ namespace Microsoft.Office.Interop.Word
     /// </summary>
     [TypeIdentifier, Guid("EE95AFE3-3026-4172-B078-0E79DAB5CC3D")]
     [ComImport()]
-    public interface ContentControl
+    public partial interface ContentControl
     {
         [DispId(1)]
         Microsoft.Office.Interop.Word.Range Range

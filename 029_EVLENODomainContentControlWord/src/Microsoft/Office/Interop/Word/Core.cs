@@ -66,7 +66,7 @@ namespace Microsoft.Office.Interop.Word
     [DefaultMember("IsMapped")]
     [Guid("0C1FABE7-F737-406F-9CA3-B07661F9D1A2")]
     [TypeIdentifier]
-    public interface XMLMapping
+    public partial interface XMLMapping
     {
         /// <summary>
         /// DispId(0) is the default member, so late-bound access to the object itself reads
@@ -104,7 +104,7 @@ namespace Microsoft.Office.Interop.Word
     [DefaultMember("Name")]
     [Guid("0002096B-0000-0000-C000-000000000046")]
     [TypeIdentifier]
-    public interface _Document
+    public partial interface _Document
     {
         /// <summary>
         /// DispId(0) makes Name the default member of the document.

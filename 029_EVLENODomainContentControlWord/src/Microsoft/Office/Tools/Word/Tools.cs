@@ -44,7 +44,7 @@ namespace Microsoft.Office.Tools.Word
     [ComImport]
     [Guid("6E36F826-A7DA-441D-87E3-2D7BE852867E")]
     [TypeIdentifier]
-    public interface ContentControlBase : IBindableComponent, IComponent, IDisposable, ISupportInitialize
+    public partial interface ContentControlBase : IBindableComponent, IComponent, IDisposable, ISupportInitialize
     {
         string ID { get; }
     }

@@ -1,0 +1,50 @@
+using System;
+using System.Diagnostics;
+using log4net;
+
+namespace EVLENO.Utility
+{
+    /// <summary>
+    /// Writes the add-in's log through log4net, one logger per calling type. An operation's start
+    /// returns a tick count that its end turns into the elapsed time.
+    /// </summary>
+    public static class LoggingHelper
+    {
+        public static void Log(Type type, string message)
+        {
+            LogManager.GetLogger(type).Info(message);
+        }
+
+        public static void LogDebug(Type type, string message)
+        {
+            LogManager.GetLogger(type).Debug(message);
+        }
+
+        public static void LogWarning(Type type, string message)
+        {
+            LogManager.GetLogger(type).Warn(message);
+        }
+
+        public static void LogError(Type type, string message)
+        {
+            LogManager.GetLogger(type).Error(message);
+        }
+
+        public static void LogException(Type type, Exception exception)
+        {
+            LogManager.GetLogger(type).Error(exception == null ? string.Empty : exception.Message, exception);
+        }
+
+        public static long LogOperationStart(Type type, string operationName)
+        {
+            LogManager.GetLogger(type).Debug("Start: " + operationName);
+            return Stopwatch.GetTimestamp();
+        }
+
+        public static void LogOperationEnd(Type type, long operationStart, string operationName)
+        {
+            var elapsed = TimeSpan.FromSeconds((Stopwatch.GetTimestamp() - operationStart) / (double)Stopwatch.Frequency);
+            LogManager.GetLogger(type).Debug(string.Format("End: {0} ({1} ms)", operationName, (long)elapsed.TotalMilliseconds));
+        }
+    }
+}

@@ -1,0 +1,62 @@
+using System;
+using System.Globalization;
+using System.Linq;
+using System.Xml.Linq;
+using EVLENO.Utility;
+using Torrarix.LM;
+using Xunit;
+
+namespace EVLENOUtility.Tests
+{
+    public class UtilityRulesTests
+    {
+        private static readonly XNamespace W = "http://schemas.openxmlformats.org/wordprocessingml/2006/main";
+
+        [Fact]
+        public void CleanUpRsidDropsRevisionIdsAndKeepsContent()
+        {
+            var doc = new XDocument(new XElement(W + "p", new XAttribute(W + "rsidR", "00A1"), new XAttribute(W + "rsidRDefault", "00A1"),
+                new XElement(W + "r", new XAttribute(W + "rsidRPr", "00B2"), new XElement(W + "t", "text"))));
+
+            XmlUtility.CleanUpRsid(doc);
+
+            Assert.DoesNotContain(doc.Descendants().SelectMany(e => e.Attributes()), a => a.Name.LocalName.StartsWith("rsid"));
+            Assert.Equal("text", doc.Descendants(W + "t").Single().Value);
+        }
+
+        [Theory]
+        [InlineData("<p>a</p><table border=\"1\"><tr><td>x</td></tr></table>", true)]
+        [InlineData("<tables>not a table</tables>", false)]
+        public void IsTableExistInHtmlFindsOnlyTableTags(string html, bool expected)
+        {
+            Assert.Equal(expected, XmlUtility.IsTableExistInHtml(html));
+        }
+
+        [Fact]
+        public void UniversalDateFormatKeepsMilliseconds()
+        {
+            var date = new DateTime(2024, 1, 2, 3, 4, 5, 678);
+
+            Assert.Equal("2024-01-02T03:04:05.678", date.ToString(FormatUtility.UniversalDateFormat, CultureInfo.InvariantCulture));
+        }
+
+        [Theory]
+        [InlineData("<html><body><p>x</p></body></html>", OperationStatusTypes.Success)]
+        [InlineData("<p>unclosed<br></p>", OperationStatusTypes.Failed)]
+        public void GetStringAsXmlFailsOnHtmlThatIsNotXml(string html, OperationStatusTypes expected)
+        {
+            Assert.Equal(expected, HtmlUtility.GetStringAsXml(html).OperationStatus);
+        }
+
+        [Fact]
+        public void Html2TextGivesTheSpanTextOfEachParagraph()
+        {
+            var cell = XElement.Parse("<td><p><span>first</span></p><p><span>second</span></p></td>");
+
+            var text = HtmlToTextHelper.Html2Text(cell);
+
+            Assert.True(text.IndexOf("first", StringComparison.Ordinal) < text.IndexOf("second", StringComparison.Ordinal));
+            Assert.DoesNotContain("<", text);
+        }
+    }
+}
