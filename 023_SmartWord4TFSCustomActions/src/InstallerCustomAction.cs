@@ -967,7 +967,7 @@ namespace SmartWord4TFSCustomActions
                 // CreateFromSignedFile throws for an unsigned file, which ends as false.
                 var signature = X509Certificate.CreateFromSignedFile(filePath);
 
-                var signature2 = new X509Certificate2(signature.Handle);
+                var signature2 = new X509Certificate2(signature);
 
                 // Verify checks the signer's certificate chain under the default policy; when it
                 // fails, the trust check below decides.
