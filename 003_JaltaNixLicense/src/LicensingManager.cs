@@ -79,7 +79,7 @@ namespace JaltaNix.License
                         // holder, in both branches.
                         string intUser = user.ToLower();
                         // Product is derived from the "/p:" code, and an unknown code yields
-                        // JaltaNixTFSNotDefine, so the feature can be computed even without "/p:".
+                        // SmartOffice4TFS, so the feature can be computed even without "/p:".
                         string feature = LicenseUtility.GetFlexFeatureIdentifier(licensingArguments.Product);     
                         // Only successful releases are traced; a failed release is silent and the
                         // loop moves on to the next user.
@@ -124,10 +124,10 @@ namespace JaltaNix.License
                     Trace.WriteLine("user name: " + intUser);
                     // Built per user with the UAT flag, so "/uat" switches every activation in
                     // this run.
-                    var smartProduct = LicenseUtility.GetJaltaNixProduct(0, intUser, null, null, IsUat);
+                    var smartProduct = LicenseUtility.GetSmartOfficeProduct(0, intUser, null, null, IsUat);
                     // Without "/k:" the loop only traces user names and activates nothing.
                     if (!string.IsNullOrEmpty(licensingArguments.ProductKey))
-                        LicenseUtility.GetLicenseInvoker(smartProduct).OfficeProductValidationActivateKey(licensingArguments.ProductKey, intUser, default(JaltaNixLicenseType), true, null, false);
+                        LicenseUtility.GetLicenseInvoker(smartProduct).OfficeProductValidationActivateKey(licensingArguments.ProductKey, intUser, default(SmartOfficeLicenseType), true, null, false);
                 }
             }
             catch (Exception ex)
@@ -208,10 +208,10 @@ namespace JaltaNix.License
         /// Gets the list of supported products
         /// </summary>
         /// <returns></returns>
-        private List<JaltaNixProductDefination> GetSupportedProducts()
+        private List<SmartOfficeProductDefination> GetSupportedProducts()
         {
             Trace.WriteLine("GetSupportedProducts starts");
-            List<JaltaNixProductDefination> products = new List<JaltaNixProductDefination>();
+            List<SmartOfficeProductDefination> products = new List<SmartOfficeProductDefination>();
             try
             {
                 Trace.WriteLine("Major Version:" + licensingArguments.Version);
@@ -219,7 +219,7 @@ namespace JaltaNix.License
                 // always at least one entry because Version is never below 1.
                 for (int i = licensingArguments.Version; i > 0; i--)
                 {
-                    JaltaNixProductDefination jaltaNixProduct = LicenseUtility.GetJaltaNixProduct(licensingArguments.ProductName, i);
+                    SmartOfficeProductDefination jaltaNixProduct = LicenseUtility.GetSmartOfficeProduct(licensingArguments.ProductName, i);
                     products.Add(jaltaNixProduct);
                 }
 
@@ -329,7 +329,7 @@ namespace JaltaNix.License
             /// <summary>
             /// Never assigned, so Product without a "/p:" code returns the enum default.
             /// </summary>
-            private LMLib.Helpers.LicenseUtility.JaltaNixProducts _product;
+            private LMLib.Helpers.LicenseUtility.SmartOfficeProducts _product;
 
             private bool _isOffline;
 
@@ -384,7 +384,7 @@ namespace JaltaNix.License
             /// <summary>
             /// Gets the Product
             /// </summary>
-            public LMLib.Helpers.LicenseUtility.JaltaNixProducts Product
+            public LMLib.Helpers.LicenseUtility.SmartOfficeProducts Product
             {
                 get
                 {
@@ -637,47 +637,47 @@ namespace JaltaNix.License
 
                 if (tempProductName == ProductNames.Sw4TFS)
                 {
-                    return LMLib.Helpers.LicenseUtility.JaltaNixProducts.ServerProduct.ToString();
+                    return LMLib.Helpers.LicenseUtility.SmartOfficeProducts.SmartWord4TFS.ToString();
                 }
                 if (tempProductName == ProductNames.Se4TFS)
                 {
-                    return LMLib.Helpers.LicenseUtility.JaltaNixProducts.ExpenseProduct.ToString();
+                    return LMLib.Helpers.LicenseUtility.SmartOfficeProducts.SmartExcel4TFS.ToString();
                 }
                 else if (tempProductName == ProductNames.So4TFS)
                 {
-                    return LMLib.Helpers.LicenseUtility.JaltaNixProducts.OCRProduct.ToString();
+                    return LMLib.Helpers.LicenseUtility.SmartOfficeProducts.SmartOutlook4TFS.ToString();
                 }
                 else if (tempProductName == ProductNames.Sv4TFS)
                 {
-                    return LMLib.Helpers.LicenseUtility.JaltaNixProducts.UserClient.ToString();
+                    return LMLib.Helpers.LicenseUtility.SmartOfficeProducts.SmartViso4TFS.ToString();
                 }
 
                 // Unknown codes still produce a product name instead of failing.
-                return LMLib.Helpers.LicenseUtility.JaltaNixProducts.JaltaNixTFSNotDefine.ToString();
+                return LMLib.Helpers.LicenseUtility.SmartOfficeProducts.SmartOffice4TFS.ToString();
             }
 
-            private LMLib.Helpers.LicenseUtility.JaltaNixProducts GetJaltaNixProducts(string productName)
+            private LMLib.Helpers.LicenseUtility.SmartOfficeProducts GetJaltaNixProducts(string productName)
             {
                 string tempProductName = productName.ToLower();
 
                 if (tempProductName == ProductNames.Sw4TFS)
                 {
-                    return LMLib.Helpers.LicenseUtility.JaltaNixProducts.ServerProduct;
+                    return LMLib.Helpers.LicenseUtility.SmartOfficeProducts.SmartWord4TFS;
                 }
                 if (tempProductName == ProductNames.Se4TFS)
                 {
-                    return LMLib.Helpers.LicenseUtility.JaltaNixProducts.ExpenseProduct;
+                    return LMLib.Helpers.LicenseUtility.SmartOfficeProducts.SmartExcel4TFS;
                 }
                 else if (tempProductName == ProductNames.So4TFS)
                 {
-                    return LMLib.Helpers.LicenseUtility.JaltaNixProducts.OCRProduct;
+                    return LMLib.Helpers.LicenseUtility.SmartOfficeProducts.SmartOutlook4TFS;
                 }
                 else if (tempProductName == ProductNames.Sv4TFS)
                 {
-                    return LMLib.Helpers.LicenseUtility.JaltaNixProducts.UserClient;
+                    return LMLib.Helpers.LicenseUtility.SmartOfficeProducts.SmartViso4TFS;
                 }
 
-                return LMLib.Helpers.LicenseUtility.JaltaNixProducts.JaltaNixTFSNotDefine;
+                return LMLib.Helpers.LicenseUtility.SmartOfficeProducts.SmartOffice4TFS;
             }
 
 

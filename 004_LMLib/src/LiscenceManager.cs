@@ -375,7 +375,7 @@ namespace LMLib
                      lock (Instance)
                      {
                          string featureIdentifier = LicenseUtility.GetFlexFeatureIdentifier(product);
-                         LicenseUtility.SyncLicense(userName, featureIdentifier, showResult: false);
+                         LicenseUtility.SyncLicense(userName, featureIdentifier, showMessage: false);
                      }
                  });
                 task.Start();

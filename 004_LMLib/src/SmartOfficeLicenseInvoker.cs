@@ -149,13 +149,13 @@ namespace LMLib
         {
             try
             {
-                var operationResult = new OperationResult(OperationStatusTypes.Validation, "Please select the type.");
+                var operationResult = new OperationResult(OperationStatusTypes.Aborted, "Please select the type.");
 
                 // A trial is only requested when the license is not already registered; for a
                 // registered license this returns false, which looks the same as a failed trial.
                 if (_license != null && !_license.IsAlreadyRegistered)
                 {
-                    operationResult = _license.ValidateLicense(LicenseTypes.TrailLicenseActivation, string.Empty, string.Empty,
+                    operationResult = _license.ValidateLicense(LicenseTypes.TrialLicense, string.Empty, string.Empty,
                         string.Empty);
                     Trace.Write("Trial License Activation: OperationStatus == " + operationResult.OperationStatus +
                                         " Message == " + operationResult.Message);
@@ -165,12 +165,12 @@ namespace LMLib
                         return true;
                     }
 
-                    if (operationResult.OperationStatus == OperationStatusTypes.Validation)
+                    if (operationResult.OperationStatus == OperationStatusTypes.Aborted)
                     {
                         return false;
                     }
 
-                    if (operationResult.OperationStatus == OperationStatusTypes.Error)
+                    if (operationResult.OperationStatus == OperationStatusTypes.Failed)
                     {
                         return false;
                     }
@@ -193,7 +193,7 @@ namespace LMLib
             Trace.WriteLine("OfficeProductValidationActivateKey starts");
             try
             {
-                var operationResult = new OperationResult(OperationStatusTypes.Validation, "Please select the type.");
+                var operationResult = new OperationResult(OperationStatusTypes.Aborted, "Please select the type.");
 
                 if (_license != null)
                 {
@@ -201,12 +201,12 @@ namespace LMLib
                     {
                         // A null machineId is passed as an empty string, and the online and
                         // floating calls below do the same.
-                        operationResult = _license.ValidateLicense(LicenseTypes.Offline, key, computerId, machineId?? string.Empty);
+                        operationResult = _license.ValidateLicense(LicenseTypes.OfflineLicense, key, computerId, machineId?? string.Empty);
                         Trace.WriteLine("Offline Activation: OperationStatus == " + operationResult.OperationStatus + " Message == " + operationResult.Message);
                     }
-                    else if (licenseType == SmartOfficeLicenseType.NormalLicense)
+                    else if (licenseType == SmartOfficeLicenseType.OnlineLicense)
                     {
-                        operationResult = _license.ValidateLicense(LicenseTypes.Online, key, computerId, machineId ?? string.Empty);
+                        operationResult = _license.ValidateLicense(LicenseTypes.OnLineLicense, key, computerId, machineId ?? string.Empty);
                         Trace.WriteLine("Online Activation: OperationStatus == " + operationResult.OperationStatus + " Message == " + operationResult.Message);
                     }
                     else if (licenseType == SmartOfficeLicenseType.FloatingLicense)
@@ -215,7 +215,7 @@ namespace LMLib
                         // earlier; if no product was defined, this throws, and the exception is
                         // traced and false is returned.
                         _license.FloatingWebServiceUrl = _smartOfficeProduct.FloatingServerUrl;
-                        operationResult = _license.ValidateLicense(LicenseTypes.Floating, key, computerId, machineId ?? string.Empty);
+                        operationResult = _license.ValidateLicense(LicenseTypes.FloatingLicense, key, computerId, machineId ?? string.Empty);
                         Trace.WriteLine("Floating Activation: OperationStatus == " + operationResult.OperationStatus + " Message == " + operationResult.Message);
                     }
                     Trace.WriteLine(operationResult.Message);
@@ -231,12 +231,12 @@ namespace LMLib
 
                     // A Validation result, which includes the default when no branch matched,
                     // returns false without telling the user.
-                    if (operationResult.OperationStatus == OperationStatusTypes.Validation)
+                    if (operationResult.OperationStatus == OperationStatusTypes.Aborted)
                     {
                         return false;
                     }
 
-                    if (operationResult.OperationStatus == OperationStatusTypes.Error)
+                    if (operationResult.OperationStatus == OperationStatusTypes.Failed)
                     {
                         // The library's connection error is recognised by this message prefix and
                         // replaced by the longer errorMessage that mentions proxy authentication;
@@ -277,7 +277,7 @@ namespace LMLib
 
             try
             {
-                var operationResult = new OperationResult(OperationStatusTypes.Validation, "Please select the type.");
+                var operationResult = new OperationResult(OperationStatusTypes.Aborted, "Please select the type.");
                 if (_license != null)
                 {
                     if (activateOffline)
@@ -295,13 +295,13 @@ namespace LMLib
                         return true;
                     }
 
-                    if (operationResult.OperationStatus == OperationStatusTypes.Validation)
+                    if (operationResult.OperationStatus == OperationStatusTypes.Aborted)
                     {
                         MessageBox.Show(operationResult.Message, ProductName, MessageBoxButtons.OK, MessageBoxIcon.Error);
                         return false;
                     }
 
-                    if (operationResult.OperationStatus == OperationStatusTypes.Error)
+                    if (operationResult.OperationStatus == OperationStatusTypes.Failed)
                     {
                         // Uses the same prefix match as key activation to swap in the fuller
                         // connection error text.
@@ -410,9 +410,9 @@ namespace LMLib
 
                 if (_license != null && appLicenseStatus != null && appLicenseStatus.OperationStatus == OperationStatusTypes.Success)
                 {
-                    if (_license.LicenseType == LicenseTypes.Online
-                        || _license.LicenseType == LicenseTypes.Offline
-                        || _license.LicenseType == LicenseTypes.Floating)
+                    if (_license.LicenseType == LicenseTypes.OnLineLicense
+                        || _license.LicenseType == LicenseTypes.OfflineLicense
+                        || _license.LicenseType == LicenseTypes.FloatingLicense)
                     {
                         operationResult = _license.GetEnabledFeatures();
                         if (operationResult != null && operationResult.OperationStatus == OperationStatusTypes.Success)
@@ -460,7 +460,7 @@ namespace LMLib
                 Trace.WriteLine("IsLicenseTrial end");
                 // Returns true only for the trial activation type; an activated key and a missing
                 // license both give false.
-                return _license.LicenseType == LicenseTypes.TrailLicenseActivation;
+                return _license.LicenseType == LicenseTypes.TrialLicense;
             }
             Trace.WriteLine("IsLicenseTrial end");
             return false;
@@ -609,7 +609,7 @@ namespace LMLib
 
             // Only online licenses are synced; every other type returns null, as a missing license
             // does.
-            if (_license.LicenseType != LicenseTypes.Online)
+            if (_license.LicenseType != LicenseTypes.OnLineLicense)
                 return null;
 
             // Read only for the side effect of the getter before syncing; the value is unused.

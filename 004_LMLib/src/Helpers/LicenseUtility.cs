@@ -321,7 +321,7 @@ namespace LMLib.Helpers
                 var result = invoker.SyncLicense();
                 if (result != null)
                 {
-                    if (result.OperationStatus == OperationStatusTypes.OperationSucceeded)
+                    if (result.OperationStatus == OperationStatusTypes.Success)
                     {
                         if (showMessage) MessageBox.Show("Licensing information successfully retrieved." + Environment.NewLine + "Please restart the application for the changes to take effect.", officeProduct.Name, MessageBoxButtons.OK, MessageBoxIcon.Information);
                         System.Diagnostics.Trace.WriteLine("Licensing information successfully retrieved.");

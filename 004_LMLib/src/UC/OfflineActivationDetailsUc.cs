@@ -150,7 +150,7 @@ namespace LMLib.UC
                     // are read.
                     LicenseInvoker.IsLicenseAlreadyRegistered();
                     var flexFeatures = LicenseInvoker.GetFlexFeatures();
-                    if (LicenseInvoker.LicenseType == LicenseTypes.NamedUser.ToString() && flexFeatures != null && flexFeatures.Count() > 0)
+                    if (LicenseInvoker.LicenseType == LicenseTypes.OfflineLicense.ToString() && flexFeatures != null && flexFeatures.Count() > 0)
                     {
                         bool isbranchLicense = false;
                         if (flexFeatures != null && flexFeatures.Count() > 0)
