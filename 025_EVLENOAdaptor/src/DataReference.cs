@@ -5,8 +5,14 @@ namespace EVLENO.Adaptor
 {
     public enum ReferenceType
     {
-        Readonly,
-        Writable
+        ReadOnly,
+        Writable,
+        Field,
+        PartID,
+        ContentControl,
+        CustomField,
+        StaticQuery,
+        Unknown
     }
 
     public enum EVLENODataType

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using EVLENO.Domain.ContentControl.Xml;
 using EVLENO.Utility;
+using Element = EVLENO.XSD.Element;
 
 namespace EVLENO.Domain.ContentControl.Word
 {

@@ -20,7 +20,7 @@ using Document = Microsoft.Office.Interop.Word.Document;
 
 namespace EVLENO.Domain.ContentControl.Word
 {
-    public class ContentControlRepository : GenericControlRepository
+    public partial class ContentControlRepository : GenericControlRepository
     {
         #region Fields
 

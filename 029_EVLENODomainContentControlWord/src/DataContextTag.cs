@@ -7,7 +7,6 @@ using EVLENO.XSD;
 using DocumentFormat.OpenXml;
 using System.Resources;
 using EVLENO.Utility;
-using ClassMember = EVLENO.XSD.ClassMember;
 using ComplexType = EVLENO.XSD.ComplexType;
 using Element = EVLENO.XSD.Element;
 

@@ -2,11 +2,8 @@ using System;
 using System.Globalization;
 using System.Resources;
 using Microsoft.Office.Interop.Word;
-using EVLENO.Domain.ContentControl.ContentControlHandler;
-using EVLENO.Domain.ContentControl.ContentControlProperty;
 using EVLENO.Domain.ContentControl.Xml;
 using EVLENO.Utility;
-using DateProperty = EVLENO.XSD.DateProperty;
 using Element = EVLENO.XSD.Element;
 
 namespace EVLENO.Domain.ContentControl.Word

@@ -3,11 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Resources;
 using Microsoft.Office.Interop.Word;
-using EVLENO.Domain.ContentControl.ContentControlHandler;
-using EVLENO.Domain.ContentControl.ContentControlProperty;
 using EVLENO.Domain.ContentControl.Xml;
 using EVLENO.Utility;
-using DropdownProperty = EVLENO.XSD.DropdownProperty;
 using Element = EVLENO.XSD.Element;
 using ContentControl = EVLENO.Domain.ContentControl.Xml.ContentControl;
 

@@ -47,9 +47,9 @@ namespace EVLENO.Domain.ContentControl.Word
                 // This check runs only when controls are not being recorded.
                 if (!contentControlRepository.RecordingControls)
                 {
-                    if (dataContextTag.ParentId.HasValue && dataContextTag.Range[WdInformation.wdWithInTable])
+                    if (dataContextTag.ParentId.HasValue && dataContextTag.Range.Information[WdInformation.wdWithInTable])
                     {
-                        int endRowNumber = dataContextTag.Range[WdInformation.wdEndOfRangeRowNumber];
+                        int endRowNumber = dataContextTag.Range.Information[WdInformation.wdEndOfRangeRowNumber];
 
                         if (endRowNumber > 1)
                         {
@@ -327,8 +327,8 @@ namespace EVLENO.Domain.ContentControl.Word
                     if (pc.Count > 0)
                         return pc;
                 }
-                int rowNumber = range[WdInformation.wdStartOfRangeRowNumber];
-                int colNumber = range[WdInformation.wdStartOfRangeColumnNumber];
+                int rowNumber = range.Information[WdInformation.wdStartOfRangeRowNumber];
+                int colNumber = range.Information[WdInformation.wdStartOfRangeColumnNumber];
                 var table = range.Tables[1];
 
                 var previousContentControls =
@@ -362,13 +362,13 @@ namespace EVLENO.Domain.ContentControl.Word
         {
             // The two list-type tests cover every case, so list type never filters anything here.
             return (baseCc.EndRange < range.Start && (baseCc.Control.Range.ListFormat.ListType != WdListType.wdListNoNumbering || baseCc.Control.Range.ListFormat.ListType == WdListType.wdListNoNumbering)
-                             && (bool)baseCc.Control.Range[WdInformation.wdWithInTable] && baseCc.Control.Range.Tables[1] == table && baseCc.Control.Range[WdInformation.wdEndOfRangeRowNumber] == rowNumber && baseCc.Control.Range[WdInformation.wdEndOfRangeColumnNumber] < colNumber);
+                             && (bool)baseCc.Control.Range.Information[WdInformation.wdWithInTable] && baseCc.Control.Range.Tables[1] == table && baseCc.Control.Range.Information[WdInformation.wdEndOfRangeRowNumber] == rowNumber && baseCc.Control.Range.Information[WdInformation.wdEndOfRangeColumnNumber] < colNumber);
         }
 
         private static bool FindSameColumnControls(BaseContentControl baseCc, Range range, Table table, int rowNumber, int colNumber)
         {
             return baseCc.EndRange < range.Start && baseCc.Control.Range.ListFormat.ListType != WdListType.wdListNoNumbering &&
-                    (bool)baseCc.Control.Range[WdInformation.wdWithInTable] && baseCc.Control.Range.Tables[1] == table && baseCc.Control.Range[WdInformation.wdEndOfRangeRowNumber] == rowNumber && baseCc.Control.Range[WdInformation.wdEndOfRangeColumnNumber] == colNumber;
+                    (bool)baseCc.Control.Range.Information[WdInformation.wdWithInTable] && baseCc.Control.Range.Tables[1] == table && baseCc.Control.Range.Information[WdInformation.wdEndOfRangeRowNumber] == rowNumber && baseCc.Control.Range.Information[WdInformation.wdEndOfRangeColumnNumber] == colNumber;
         }
 
         private static bool FindPrevouisNonTabledControl(BaseContentControl baseContentControl, DataContextTag dataContextTag)
@@ -387,7 +387,7 @@ namespace EVLENO.Domain.ContentControl.Word
         {
             // This is true when every control sharing the group id is inside a table. Since the
             // control itself is in the list, the list is never empty.
-            return repository.BaseContentControls.FindAll(baseCc => baseContent.GroupId == baseCc.GroupId).TrueForAll(baseCc => baseCc.Control.Range[WdInformation.wdWithInTable]);
+            return repository.BaseContentControls.FindAll(baseCc => baseContent.GroupId == baseCc.GroupId).TrueForAll(baseCc => baseCc.Control.Range.Information[WdInformation.wdWithInTable]);
         }
 
         public static void SetGroupId(DataContextTag dataContextTag)
@@ -411,7 +411,7 @@ namespace EVLENO.Domain.ContentControl.Word
 
                 if (isInTable)
                 {
-                    endRowNumber = dataContextTag.Range[WdInformation.wdEndOfRangeRowNumber];
+                    endRowNumber = dataContextTag.Range.Information[WdInformation.wdEndOfRangeRowNumber];
                     table = dataContextTag.Range.Tables[1];
                     // The row at index endRowNumber is read only while the table has more rows
                     // than that. Interop row indexes are 1-based, so this is the row after the
@@ -426,7 +426,7 @@ namespace EVLENO.Domain.ContentControl.Word
                         catch
                         {
                         }
-                        int cellNumber = dataContextTag.Range[WdInformation.wdEndOfRangeColumnNumber];
+                        int cellNumber = dataContextTag.Range.Information[WdInformation.wdEndOfRangeColumnNumber];
                         if (cellNumber > 1 && prevRow != null)
                         {
                             // The first-column flag computed here is not used by anything that
@@ -739,7 +739,7 @@ namespace EVLENO.Domain.ContentControl.Word
                 get
                 {
                     if (ExistsInsideTable)
-                        return _firstControl.Control.Range[WdInformation.wdStartOfRangeRowNumber];
+                        return _firstControl.Control.Range.Information[WdInformation.wdStartOfRangeRowNumber];
                     return -1;
                 }
             }
@@ -748,7 +748,7 @@ namespace EVLENO.Domain.ContentControl.Word
             {
                 get
                 {
-                    return _baseContentControls.GroupBy(baseCc => baseCc.Control.Range[WdInformation.wdStartOfRangeColumnNumber]).Count() == 1;
+                    return _baseContentControls.GroupBy(baseCc => baseCc.Control.Range.Information[WdInformation.wdStartOfRangeColumnNumber]).Count() == 1;
                 }
             }
 
@@ -817,7 +817,7 @@ namespace EVLENO.Domain.ContentControl.Word
                 get
                 {
                     if (ExistsInsideTable)
-                        return _firstControl.Control.Range[WdInformation.wdStartOfRangeColumnNumber];
+                        return _firstControl.Control.Range.Information[WdInformation.wdStartOfRangeColumnNumber];
                     return -1;
                 }
             }
@@ -834,7 +834,7 @@ namespace EVLENO.Domain.ContentControl.Word
                     if (!_isTabularList.HasValue)
                     {
                         var rowNumbers = _baseContentControls.GroupBy(
-                           bcc => bcc.Control.Range[WdInformation.wdStartOfRangeRowNumber]);
+                           bcc => bcc.Control.Range.Information[WdInformation.wdStartOfRangeRowNumber]);
 
                         // IsTabularList is true when every control starts in the same row. The
                         // result is cached after the first read.
@@ -864,7 +864,7 @@ namespace EVLENO.Domain.ContentControl.Word
                         }
 
                         var rowNumbers = _baseContentControls.GroupBy(
-                            bcc => bcc.Control.Range[WdInformation.wdStartOfRangeRowNumber]);
+                            bcc => bcc.Control.Range.Information[WdInformation.wdStartOfRangeRowNumber]);
 
                         if (rowNumbers.Count() > 1)
                         {
@@ -884,7 +884,7 @@ namespace EVLENO.Domain.ContentControl.Word
                     if (!_isNonTableFormStyle.HasValue)
                     {
                         var inTableControls = _baseContentControls.GroupBy(
-                            bcc => bcc.Control.Range[WdInformation.wdWithInTable]);
+                            bcc => bcc.Control.Range.Information[WdInformation.wdWithInTable]);
 
                         // Any non-empty list produces at least one grouping, so this returns false
                         // whenever the group has controls. With no group key at all, it falls back

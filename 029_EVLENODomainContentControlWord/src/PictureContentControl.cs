@@ -3,8 +3,8 @@ using System.IO;
 using EVLENO.Utility;
 using Microsoft.Office.Interop.Word;
 using EVLENO.Domain.ContentControl.Xml;
-using System;
 using EVLENO.Domain.ContentControl.Utils;
+using System;
 using XmlContentControl = EVLENO.Domain.ContentControl.Xml.ContentControl;
 
 namespace EVLENO.Domain.ContentControl.Word

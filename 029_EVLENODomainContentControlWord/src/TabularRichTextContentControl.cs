@@ -6,11 +6,8 @@ using System.Xml.Linq;
 using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Wordprocessing;
 using Microsoft.Office.Interop.Word;
-using SmartXML.Infrastructure;
 using EVLENO.Domain.ContentControl.Xml;
-using EVLENO.Domain.DataContext;
 using EVLENO.Utility;
-using EVLENO.XSD.DataContextSchema;
 using Range = Microsoft.Office.Interop.Word.Range;
 using Task = System.Threading.Tasks.Task;
 

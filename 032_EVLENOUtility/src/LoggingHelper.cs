@@ -35,13 +35,13 @@ namespace EVLENO.Utility
             LogManager.GetLogger(type).Error(exception == null ? string.Empty : exception.Message, exception);
         }
 
-        public static long LogOperationStart(Type type, string operationName)
+        public static long LogOperationStart(Type type, string operationName = null)
         {
             LogManager.GetLogger(type).Debug("Start: " + operationName);
             return Stopwatch.GetTimestamp();
         }
 
-        public static void LogOperationEnd(Type type, long operationStart, string operationName)
+        public static void LogOperationEnd(Type type, long operationStart, string operationName = null)
         {
             var elapsed = TimeSpan.FromSeconds((Stopwatch.GetTimestamp() - operationStart) / (double)Stopwatch.Frequency);
             LogManager.GetLogger(type).Debug(string.Format("End: {0} ({1} ms)", operationName, (long)elapsed.TotalMilliseconds));

@@ -54,6 +54,7 @@ namespace Microsoft.Office.Core
         int Count { get; }
         void AddNamespace(string Prefix, string NamespaceURI);
         string LookupNamespace(string Prefix);
+        string LookupPrefix(string NamespaceURI);
     }
 
     public interface DocumentProperties : IEnumerable

@@ -116,6 +116,7 @@ namespace Microsoft.Office.Model
         public sealed class CheckBox : Control, RibbonCheckBox
         {
             public string Label { get; set; }
+            public string ScreenTip { get; set; }
             public bool Checked { get; set; }
             public event RibbonControlEventHandler Click;
         }

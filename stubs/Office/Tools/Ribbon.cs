@@ -90,6 +90,7 @@ namespace Microsoft.Office.Tools.Ribbon
     public interface RibbonCheckBox : RibbonControl
     {
         string Label { get; set; }
+        string ScreenTip { get; set; }
         bool Checked { get; set; }
         event RibbonControlEventHandler Click;
     }
@@ -151,6 +152,18 @@ namespace Microsoft.Office.Tools.Ribbon
         }
 
         public RibbonFactory Factory { get; }
+
+        private int _layoutSuspended;
+
+        /// <summary>Whether the designer code is between SuspendLayout and ResumeLayout.</summary>
+        public bool LayoutSuspended => _layoutSuspended > 0;
+
+        public void SuspendLayout() => _layoutSuspended++;
+
+        public void ResumeLayout(bool performLayout)
+        {
+            if (_layoutSuspended > 0) _layoutSuspended--;
+        }
 
         public IList<RibbonTab> Tabs { get; }
 

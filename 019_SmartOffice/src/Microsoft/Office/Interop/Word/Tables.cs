@@ -10,7 +10,7 @@ namespace Microsoft.Office.Interop.Word
     /// Only Count is declared, so callers can test for tables but cannot reach them through this
     /// interface.
     /// </summary>
-    [ComImport, Guid("0002094D-0000-0000-C000-000000000046"), TypeIdentifier, DefaultMember("Item")]
+    [ComImport, Guid("0002094D-0000-0000-C000-000000000046"), TypeIdentifier]
     public partial interface Tables : IEnumerable
     {
         [DispId(2)]

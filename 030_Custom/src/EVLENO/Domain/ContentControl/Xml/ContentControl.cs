@@ -673,5 +673,8 @@ namespace EVLENO.Domain.ContentControl.Xml
         this._referenceType = value;
       }
     }
+
+    [System.Xml.Serialization.XmlAttributeAttribute("rootName", Namespace = "http://www.fenretor.com/iGSmartDoc")]
+    public string RootName { get; set; }
   }
 }

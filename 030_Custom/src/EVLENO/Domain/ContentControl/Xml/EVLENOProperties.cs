@@ -22,6 +22,7 @@ namespace EVLENO.Domain.ContentControl.Xml
       QuickParts = new List<QuickPart>();
       HiddenFieldsCollection = new List<HiddenFields>();
       SysRef = new List<SysRef>();
+      QueryBlocks = new List<QueryBlock>();
     }
 
     public EVLENOProperties(string documentGuid)
@@ -48,7 +49,7 @@ namespace EVLENO.Domain.ContentControl.Xml
 
     public string DocumentProperties { get; set; }
 
-    public string CompresedDataXml { get; set; }
+    public byte[] CompresedDataXml { get; set; }
 
     public int LastUniqueMax { get; set; }
 
@@ -63,5 +64,48 @@ namespace EVLENO.Domain.ContentControl.Xml
 
     [XmlElement("SysRef")]
     public List<SysRef> SysRef { get; set; }
+
+    [XmlElement("AutoTagMapping")]
+    public List<AutoTagMapping> AutoTagMapping { get; set; }
+
+    [XmlElement("QueryBlock")]
+    public List<QueryBlock> QueryBlocks { get; set; }
+
+    /// <summary>Never null: a reset (set to null) starts an empty collection on the next read.</summary>
+    public DefaultValueFieldsCollection DefaultValueFields
+    {
+      get { return _defaultValueFields ?? (_defaultValueFields = new DefaultValueFieldsCollection()); }
+      set { _defaultValueFields = value; }
+    }
+
+    private DefaultValueFieldsCollection _defaultValueFields;
+
+    /// <summary>The content-control record with this Word control ID, or null.</summary>
+    public ContentControl this[string id]
+    {
+      get { return ContentControls?.Find(c => c.Id == id); }
+    }
+
+    /// <summary>Flags a control's record as deleted; the record stays, so the deletion is saved.</summary>
+    public void MarkControlAsDeleted(ContentControl contentControl)
+    {
+      if (contentControl == null) return;
+      contentControl.Deleted = true;
+      var saved = this[contentControl.Id];
+      if (saved != null) saved.Deleted = true;
+    }
+  }
+
+  /// <summary>
+  /// One heading level of a reverse-engineered document mapped to the work item type it becomes
+  /// and the rich-text field that takes the text under the heading.
+  /// </summary>
+  public class AutoTagMapping
+  {
+    public int Level { get; set; }
+
+    public string WorkItemType { get; set; }
+
+    public string RichTextField { get; set; }
   }
 }

@@ -1,0 +1,131 @@
+using System;
+using System.IO;
+using System.Xml.Schema;
+using EVLENO.Adaptor;
+using EVLENO.Domain.ContentControl.Word;
+using EVLENO.XSD;
+using Microsoft.Office.Interop.Word;
+using Microsoft.Office.Model;
+using SmartWordInterface;
+using Xunit;
+
+public class ContentControlDomainTests
+{
+    private readonly WordApplication _word = new WordApplication();
+    private readonly Document _document;
+    private readonly ContentControlRepository _repository;
+    private readonly Schema _schema;
+
+    public ContentControlDomainTests()
+    {
+        _document = _word.Documents.Add();
+        _document.Content.Text = "Task: ";
+        _repository = new ContentControlRepository(_document, 16, null);
+        var schemas = new SchemaRepository();
+        var set = new XmlSchemaSet();
+        set.Add("urn:task", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Task.xsd"));
+        schemas.Load(set);
+        _schema = schemas["urn:task"];
+    }
+
+    /// <summary>Adds a Word control of the type at the end of the text and lets the factory wrap it for the element.</summary>
+    private BaseContentControl Create(WdContentControlType type, string element, bool multiLine)
+    {
+        object end = _document.Content.End - 1;
+        object at = _document.Range(ref end, ref end);
+        var word = _document.ContentControls.Add(type, ref at);
+        word.MultiLine = multiLine;
+        var tag = new DataContextTag(new WordHost(_word))
+        {
+            Element = _schema.GetElementUsingString(element),
+            Repository = _repository,
+            Range = word.Range,
+            ElementCode = "0-0-1",
+            GroupId = 1,
+            ParentId = 0
+        };
+        return ContentControlFactory.Create(word, tag);
+    }
+
+    [Theory]
+    [InlineData(WdContentControlType.wdContentControlText, "Title", false, typeof(SimpleTextContentControl))]
+    [InlineData(WdContentControlType.wdContentControlText, "Owner", false, typeof(SimpleTextContentControlReadOnly))]
+    [InlineData(WdContentControlType.wdContentControlText, "Title", true, typeof(MultilineTextContentControl))]
+    [InlineData(WdContentControlType.wdContentControlRichText, "Title", false, typeof(RichTextContentControl))]
+    [InlineData(WdContentControlType.wdContentControlRichText, "Owner", false, typeof(RichTextContentControlReadOnly))]
+    public void TextKindsAreMadeReadBackAndRemoved(WdContentControlType type, string element, bool multiLine, Type kind)
+    {
+        MakeReadBackAndRemove(type, element, multiLine, kind);
+    }
+
+    [Theory]
+    [InlineData(WdContentControlType.wdContentControlCheckBox, typeof(CheckBoxContentControl))]
+    [InlineData(WdContentControlType.wdContentControlComboBox, typeof(ComboBoxContentControl))]
+    [InlineData(WdContentControlType.wdContentControlDropdownList, typeof(DropdownContentControl))]
+    [InlineData(WdContentControlType.wdContentControlDate, typeof(DateContentControl))]
+    [InlineData(WdContentControlType.wdContentControlPicture, typeof(PictureContentControl))]
+    public void ChoiceDateAndPictureKindsAreMadeReadBackAndRemoved(WdContentControlType type, Type kind)
+    {
+        MakeReadBackAndRemove(type, "Title", false, kind);
+    }
+
+    private void MakeReadBackAndRemove(WdContentControlType type, string element, bool multiLine, Type kind)
+    {
+        var control = Create(type, element, multiLine);
+
+        Assert.IsType(kind, control);
+        Assert.Same(control, _repository[control.Id]);
+        Assert.Same(control, Assert.Single(_repository.GetBaseContentControls(_document.Content)));
+        Assert.Equal(_repository.TemplateGuid + ",0-0-1", control.Control.Tag);
+        Assert.Equal(element, control.ElementName);
+
+        var id = control.Id;
+        Assert.True(_repository.Remove(control.Control));
+        control.Control.Delete(true);
+
+        Assert.Null(_repository[id]);
+        Assert.True(_repository.EvlenoProperty[id].Deleted);
+        Assert.Equal(0, _document.ContentControls.Count);
+        Assert.Equal("Task: \r", _document.Content.Text);
+    }
+
+    [Fact]
+    public void AControlDeletedInTheDocumentIsDroppedAtItsNextLookup()
+    {
+        var control = Create(WdContentControlType.wdContentControlText, "Title", false);
+        var id = control.Id;
+
+        _document.Content.Text = string.Empty;
+
+        Assert.Null(_repository[id]);
+        Assert.Empty(_repository.BaseContentControls);
+    }
+}
+
+/// <summary>The add-in's view of Word that the controls are made in: the in-memory Word, as Office 16.</summary>
+internal sealed class WordHost : IWordApplication
+{
+    public WordHost(WordApplication word)
+    {
+        Application = word;
+    }
+
+    public Application Application { get; }
+    public Document ActiveDocument => Application.ActiveDocument;
+    public Microsoft.Office.Tools.Word.Document ActiveVstoDocument => null;
+    public int OfficeVersion => 16;
+    public string PropertyXmlNamespace => EVLENO.Domain.ContentControl.Xml.EVLENOProperties.Schema;
+    public string MessageTitle => "Word";
+    public Context CurrentContext => null;
+    public void SaveDocumentXml(Document document, bool embedPropertiesXml = true) => throw new NotSupportedException();
+    public void OnDropPatternPanelOccurred(int x, int y, object toString) => throw new NotSupportedException();
+    public void OnDropMappingPanelOccurred(int x, int y, object toString) => throw new NotSupportedException();
+    public bool IsNormalOrTemplateDocument() => false;
+    public bool IsTemplateDocument() => false;
+    public bool IsDocumentFileExists(Document document) => false;
+    public void OpenInformationStructure(Schema schema) => throw new NotSupportedException();
+    public void ConnectionEstablished() => throw new NotSupportedException();
+    public void ConnectionEstablishedWithSchema() => throw new NotSupportedException();
+    public void Publish() => throw new NotSupportedException();
+    public void BeforeConnect() => throw new NotSupportedException();
+}
