@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using SmartOffice.TFSLibrary.Domain;
 
 namespace SmartOffice.TFSLibrary
 {

@@ -10,6 +10,12 @@ namespace SmartOffice.TFSLibrary
     {
         ForwardLink,
         ReverseLink,
-        BiDirectionLink
+        BiDirectionLink,
+
+        // The same directions under the names the version libraries use.
+        Forward = ForwardLink,
+        Reverse = ReverseLink,
+        Both = BiDirectionLink,
+        None = BiDirectionLink
     }
 }

@@ -6,7 +6,6 @@ using System.Linq;
 using System.Xml;
 using System.Xml.Linq;
 using System.Xml.Schema;
-using SmartOffice.Adaptor;
 using EVLENO.Utility;
 
 namespace SmartOffice.TFSLibrary

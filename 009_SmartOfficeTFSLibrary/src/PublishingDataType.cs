@@ -15,7 +15,17 @@ namespace SmartOffice.TFSLibrary
         [Description("Publishing")]
         Publishing,
         [Description("Published")]
-        Published
+        Published,
+
+        // The same statuses under the names the version libraries' conflict controls use.
+        [Description("Not Published")]
+        Error = NotPublished,
+        [Description("Not Published")]
+        Unresolved = NotPublished,
+        [Description("Ready To Publish")]
+        Ready = ReadyToPublish,
+        [Description("Ready To Publish")]
+        Pending = ReadyToPublish
     }
 
     public enum PublishingErrorIssueType
@@ -30,6 +40,14 @@ namespace SmartOffice.TFSLibrary
         Invalid,
 
         [Description("Error")]
-        Error
+        Error,
+
+        // The same issues under the names the version libraries' conflict controls use.
+        [Description("Conflict")]
+        WriteConflict = Conflict,
+        [Description("Validation Error")]
+        ValidationError = Invalid,
+        [Description("Validation Error")]
+        InvalidFile = Invalid
     }
 }

@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using SmartOffice.TFSLibrary.Domain;
-using SmartOffice.TFSLibrary.Domain.TFS2012;
 
 namespace SmartOffice.TFSLibrary
 {

@@ -9,7 +9,6 @@ namespace SmartOffice.TFSLibrary
     using System.Xml;
     using System.Xml.Linq;
     using System.Xml.XPath;
-    using SmartOffice.TFSLibrary.SampleDataGeneration;
     using EVLENO.Utility;
     using EVLENO.XSD;
 
@@ -702,7 +701,7 @@ namespace SmartOffice.TFSLibrary
             ConnectionInfo connection = this.ConnectionInfo;
             // A closed connection is reopened here, whereas the GenerateData overloads return null
             // on a closed connection.
-            if (connection.State == System.Data.ConnectionState.Closed)
+            if (connection.State == ConnectionState.Closed)
             {
                 connection.Open(this.ConnectionInfo.ConnectionString, false, null);
             }
@@ -908,7 +907,7 @@ namespace SmartOffice.TFSLibrary
         public virtual XDocument GenerateData(List<WorkItemWrapper> workItemWrappers, Dictionary<string, List<string>> filterFields = null)
         {
             // This overload does not open a closed connection; it returns null instead.
-            if (this.ConnectionInfo == null || this.ConnectionInfo.State == System.Data.ConnectionState.Closed)
+            if (this.ConnectionInfo == null || this.ConnectionInfo.State == ConnectionState.Closed)
             {
                 return null;
             }
@@ -980,7 +979,7 @@ namespace SmartOffice.TFSLibrary
         /// <returns>Xml Document</returns>
         protected XmlDocument GenerateData(ConnectionInfo connection, List<WorkItemWrapper> list, Dictionary<string, List<string>> serverfieldsfiltered = null)
         {
-            if (connection == null || connection.State == System.Data.ConnectionState.Closed)
+            if (connection == null || connection.State == ConnectionState.Closed)
             {
                 return null;
             }
@@ -2839,7 +2838,13 @@ namespace SmartOffice.TFSLibrary
             /// <summary>
             /// Field to store the team foundation server version 2019
             /// </summary>
-            Tfs2019
+            Tfs2019,
+
+            // The same versions under the names the 2012 process template uses.
+            TFS2005 = Tfs2005,
+            TFS2008 = Tfs2008,
+            VSTS2010 = Tfs2010,
+            TFS2012 = Tfs2012
         }
     }
 }

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Xml;
 using System.Xml.Linq;
 using System.Xml.Schema;
-using SmartOffice.Common.TFSAdaptor;
 using EVLENO.Utility;
 
 namespace SmartOffice.TFSLibrary
@@ -693,7 +692,7 @@ namespace SmartOffice.TFSLibrary
         /// Opens the connection only when it is closed and has a connection string; otherwise this
         /// does nothing.
         /// </summary>
-        public static void OpenExistingConnection(Common.TFSAdaptor.ConnectionInfo connection)
+        public static void OpenExistingConnection(ConnectionInfo connection)
         {
             if (connection == null) return;
             if (connection.State != ConnectionState.Closed || string.IsNullOrEmpty(connection.ConnectionString)) return;

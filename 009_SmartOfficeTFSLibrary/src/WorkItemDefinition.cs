@@ -40,9 +40,9 @@ namespace SmartOffice.TFSLibrary
                     var fieldNodes = DefinationXml.SelectNodes("//WORKITEMTYPE/FIELDS/FIELD");
                     _fields = new List<FieldDef>();
                     if(fieldNodes != null)
-                        foreach (XmlElement field in fieldNodes)
+                        foreach (XmlElement @field in fieldNodes)
                         {
-                            _fields.Add(new FieldDef(field));
+                            _fields.Add(new FieldDef(@field));
                         }
                 }
                 return _fields;

@@ -2,8 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
-using SmartOffice.TFSLibrary.Domain;
-using SmartOffice.TFSLibrary.Domain.TFS2012;
 using EVLENO.Utility;
 
 namespace SmartOffice.TFSLibrary

@@ -198,6 +198,9 @@ namespace SmartOffice.TFSRestClient
 
     public enum RestSection
     {
-        Field
+        Field,
+
+        // The add-in names the same section Fields.
+        Fields = Field
     }
 }

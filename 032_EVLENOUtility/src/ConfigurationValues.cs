@@ -11,7 +11,7 @@ namespace EVLENO.Utility
         EnableDataXmlGeneration,
         EnableLicenseValidation,
         EnableLocalXMLImportAndIsAutoTag,
-        FixBackwardCompatibility,
+        FixBackwardCompatibility1913,
         GetLocalContextMenuPageSize,
         HasRichTextControlSupport,
         HelpLocation,

@@ -60,7 +60,7 @@ namespace EVLENO.Utility
         /// selected node and is scrolled into view. An empty tree returns an empty list; a null
         /// text throws on Trim.
         /// </summary>
-        public static List<TreeNode> Filter(string text, TreeView treeView)
+        public static List<TreeNode> Filter(this string text, TreeView treeView)
         {
             TreeNode selectedNode = null;
             var selectedNodes = new List<TreeNode>();

@@ -3584,7 +3584,7 @@ namespace EVLENO.Utility
             return html;
         }
 
-        public static string HtmlDecoding(string html)
+        public static string HtmlDecoding(this string html)
         {
             if (!string.IsNullOrEmpty(html))
             {

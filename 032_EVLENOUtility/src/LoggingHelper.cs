@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
+using System.Linq;
 using log4net;
 
 namespace EVLENO.Utility
@@ -45,6 +47,26 @@ namespace EVLENO.Utility
         {
             var elapsed = TimeSpan.FromSeconds((Stopwatch.GetTimestamp() - operationStart) / (double)Stopwatch.Frequency);
             LogManager.GetLogger(type).Debug(string.Format("End: {0} ({1} ms)", operationName, (long)elapsed.TotalMilliseconds));
+        }
+
+        /// <summary>
+        /// Starts a usage record; the returned tick count goes to TelemeteryLogOperationEnd.
+        /// </summary>
+        public static long TelemeteryLogOperationStart()
+        {
+            return Stopwatch.GetTimestamp();
+        }
+
+        /// <summary>
+        /// Logs one usage record: the operation, its elapsed time and the caller's properties and
+        /// measurements. A null operation is logged as "Unknown".
+        /// </summary>
+        public static void TelemeteryLogOperationEnd(long operationStart, object operation, Dictionary<string, string> properties, Dictionary<string, double> metrics)
+        {
+            var elapsed = (Stopwatch.GetTimestamp() - operationStart) * 1000 / Stopwatch.Frequency;
+            var values = (properties ?? new Dictionary<string, string>()).Select(p => p.Key + "=" + p.Value)
+                .Concat((metrics ?? new Dictionary<string, double>()).Select(m => m.Key + "=" + m.Value));
+            LogManager.GetLogger(typeof(LoggingHelper)).Info(string.Format("Operation: {0} ({1} ms) {2}", operation ?? "Unknown", elapsed, string.Join("; ", values)));
         }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.Runtime.InteropServices;
 
 namespace EVLENO.Utility
@@ -11,20 +12,8 @@ namespace EVLENO.Utility
         [Flags]
         public enum SetWindowPosFlags : uint
         {
-            NoSize = 0x0001,
-            NoMove = 0x0002,
-            NoZOrder = 0x0004,
-            NoActivate = 0x0010,
-            ShowWindow = 0x0040
-        }
-
-        [StructLayout(LayoutKind.Sequential)]
-        public struct RECT
-        {
-            public int Left;
-            public int Top;
-            public int Right;
-            public int Bottom;
+            SWP_NOZORDER = 0x0004,
+            SWP_NOACTIVATE = 0x0010
         }
 
         [DllImport("uxtheme.dll", CharSet = CharSet.Unicode)]
@@ -40,9 +29,13 @@ namespace EVLENO.Utility
         public static extern IntPtr SetParent(IntPtr hWndChild, IntPtr hWndNewParent);
 
         [DllImport("user32.dll")]
-        public static extern bool SetWindowPos(IntPtr hWnd, IntPtr hWndInsertAfter, int x, int y, int cx, int cy, SetWindowPosFlags uFlags);
+        public static extern bool SetWindowPos(uint hWnd, int hWndInsertAfter, int x, int y, int cx, int cy, uint uFlags);
 
+        /// <summary>
+        /// Fills the rectangle with the window's left, top, right and bottom, in that field order
+        /// (X, Y, Width, Height).
+        /// </summary>
         [DllImport("user32.dll")]
-        public static extern bool GetWindowRect(IntPtr hWnd, out RECT lpRect);
+        public static extern bool GetWindowRect(IntPtr hWnd, ref Rectangle lpRect);
     }
 }

@@ -1005,7 +1005,7 @@ namespace EVLENO.Utility
         /// </summary>
         /// <param name="value"></param>
         /// <returns></returns>
-        public static string RemoveIllegalCharacters(string value)
+        public static string RemoveIllegalCharacters(this string value)
         {
             string returnValue = value.Replace(" ", "");
             returnValue = returnValue.Replace("(", "");

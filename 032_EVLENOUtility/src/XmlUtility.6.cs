@@ -539,7 +539,7 @@ namespace EVLENO.Utility
             return returnVal;
         }
 
-        public static IEnumerable<XElement> XElementFromXdocument(XDocument xDocument)
+        public static IEnumerable<XElement> XElementFromXdocument(this XDocument xDocument)
         {
             // Selects elements exactly three levels below the document node: the root's
             // grandchildren.

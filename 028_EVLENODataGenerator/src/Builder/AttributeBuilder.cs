@@ -17,6 +17,23 @@ namespace EVLENO.DataGenerator.Builder
         {
         }
 
+        private Node _node;
+
+        /// <summary>
+        ///     Create the empty attribute node of the schema attribute
+        /// </summary>
+        /// <returns>The <see cref="AttributeNode" /> instance</returns>
+        public override Node Construct()
+        {
+            // Built once and cached; later calls return the same instance.
+            if (_node == null)
+            {
+                _node = new AttributeNode(XsdElement.Name, string.Empty);
+            }
+
+            return _node;
+        }
+
         /// <summary>
         ///     Create new node of the node data structure tree
         /// </summary>

@@ -1,5 +1,6 @@
 using System;
 using EVLENO.XSD;
+using Attribute = EVLENO.XSD.Attribute;
 
 namespace EVLENO.DataGenerator.Builder
 {

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using EVLENO.Utility;
@@ -352,7 +351,7 @@ namespace EVLENO.DataGenerator.Builder
                     groupNode.AddChild(childNode, null);
                 }
             }
-            LoggingHelper.LogOperationEnd(typeof(ComplexTypeExtension), stamp,
+            LoggingHelper.LogOperationEnd(typeof(ComplexTypeBuilder), stamp,
                                           "InsertNonUniqueLeafNodesIntoGroupNode");
         }
 

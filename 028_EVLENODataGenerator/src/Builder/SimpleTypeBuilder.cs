@@ -77,7 +77,7 @@ namespace EVLENO.DataGenerator.Builder
                                 // markup.
                                 if (cc.OfficeVersion < 15)
                                 {
-                                    mlText = mlText.InsertExtraPara();
+                                    mlText = XmlUtility.InsertExtraPara(mlText);
                                 }
                                 mlText = this.RemoveErrorImage(mlText);
                                 // Even when HTML is chosen, the cleaned WordML is still computed

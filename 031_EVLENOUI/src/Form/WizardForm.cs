@@ -4,7 +4,6 @@ using EVLENO.XSD;
 using System.Windows.Forms;
 using EVLENO.UI.UC;
 using System.Xml.Linq;
-using EVLENO.Utility.Helpers;
 
 namespace EVLENO.UI.Form
 {

@@ -1,4 +1,3 @@
-using EVLENO.Domain.ContentControl.Xml.CodeAnnotation.DAO;
 using EVLENO.UI.BAL.ControlAbstractInstances;
 
 namespace EVLENO.UI.UC
@@ -602,7 +601,7 @@ namespace EVLENO.UI.UC
             // 
             // cmbSectiontype
             // 
-            this.cmbSectiontype.DataBindings.Add(new System.Windows.Forms.Binding("SelectedValue", this.templateTypeBindingSource, "SectionStyle", true));
+            this.cmbSectiontype.DataBindings.Add(new System.Windows.Forms.Binding("SelectedItem", this.templateTypeBindingSource, "SectionStyle", true));
             this.cmbSectiontype.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.cmbSectiontype.FormattingEnabled = true;
             this.cmbSectiontype.Location = new System.Drawing.Point(106, 50);

@@ -9,7 +9,6 @@ using System.Xml;
 using System.Xml.Linq;
 using System.Xml.Serialization;
 using Telerik.WinControls.UI;
-using EVLENO.Domain.ContentControl.Xml.CodeAnnotation.DAO;
 using EVLENO.UI.BAL.ControlAbstractInstances;
 using EVLENO.Utility;
 using EVLENO.XSD;
@@ -1702,7 +1701,7 @@ namespace EVLENO.UI.UC
                 {
                     return;
                 }
-                if (selectedComplexType.Elements != null)
+                if (selectedComplexType.Elements != null && selectedComplexType.Elements.Count > 0)
                 {
                     var elementFound = FindElementFromScema(selectedComplexType);
                     var subElements = elementFound.SubElements.FindAll(elem => !(elem.Type is ComplexType));

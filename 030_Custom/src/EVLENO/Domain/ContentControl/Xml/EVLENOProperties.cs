@@ -68,6 +68,9 @@ namespace EVLENO.Domain.ContentControl.Xml
     [XmlElement("AutoTagMapping")]
     public List<AutoTagMapping> AutoTagMapping { get; set; }
 
+    [XmlElement("AutoTagTableMapping")]
+    public List<AutoTagTableMapping> AutoTagTableMapping { get; set; }
+
     [XmlElement("QueryBlock")]
     public List<QueryBlock> QueryBlocks { get; set; }
 
@@ -107,5 +110,22 @@ namespace EVLENO.Domain.ContentControl.Xml
     public string WorkItemType { get; set; }
 
     public string RichTextField { get; set; }
+
+    public bool SameAsAbove { get; set; }
+  }
+
+  /// <summary>
+  /// A table of a reverse-engineered document mapped to the work item type its rows become, the
+  /// field each column fills, and whether the header row is tagged too.
+  /// </summary>
+  public class AutoTagTableMapping
+  {
+    public int TableIndex { get; set; }
+
+    public string workitem { get; set; }
+
+    public List<string> ColumnFields { get; set; }
+
+    public bool TagHeaderRow { get; set; }
   }
 }

@@ -1,0 +1,22 @@
+using System.Windows.Forms;
+
+namespace SmartOffice.TFSLibrary
+{
+    /// <summary>
+    /// Panel showing the links of one work item; the version library fills it in LoadWorkItemLinks.
+    /// </summary>
+    public abstract class LinktoUC : UserControl
+    {
+        public virtual TeamProject Project { get; set; }
+
+        public virtual WorkItemWrapper SelectedWorkItem { get; set; }
+
+        /// <summary>
+        /// Fills the panel for the item; libraries that load links when SelectedWorkItem is set
+        /// leave this as it is.
+        /// </summary>
+        public virtual void LoadWorkItemLinks(WorkItemWrapper workItem)
+        {
+        }
+    }
+}
