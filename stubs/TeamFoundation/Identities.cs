@@ -101,9 +101,10 @@ namespace Microsoft.TeamFoundation.Framework.Client
             yield return new KeyValuePair<string, object>("Description", string.Empty);
         }
 
-        public object GetAttribute(string name, object defaultValue)
+        public string GetAttribute(string name, string defaultValue)
         {
-            return name == "Mail" ? MailAddress : defaultValue;
+            var value = GetProperties().FirstOrDefault(p => p.Key == name).Value as string;
+            return string.IsNullOrEmpty(value) ? defaultValue : value;
         }
 
         public override string ToString()

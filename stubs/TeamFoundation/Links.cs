@@ -405,6 +405,14 @@ namespace Microsoft.TeamFoundation.WorkItemTracking.Client
 
         public bool Contains(Link link) => _items.Contains(link);
 
+        /// <summary>
+        /// Reads the saved links again from the store; links not saved yet stay.
+        /// </summary>
+        public void Refresh()
+        {
+            _workItem.LinksFromStore();
+        }
+
         public IEnumerator<Link> GetEnumerator() => _items.ToList().GetEnumerator();
 
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();

@@ -382,6 +382,15 @@ namespace Microsoft.TeamFoundation.WorkItemTracking.Client
 
         public WorkItemLinkCollection WorkItemLinks => new WorkItemLinkCollection(this, _links.OfType<WorkItemLink>());
 
+        internal void LinksFromStore()
+        {
+            if (_element != null)
+            {
+                _links.RemoveAll(l => !l.IsNew);
+                _links.AddRange(LoadLinks(Rev));
+            }
+        }
+
         internal IEnumerable<WorkItemLink> WorkItemLinksFromStore()
         {
             if (_element != null)

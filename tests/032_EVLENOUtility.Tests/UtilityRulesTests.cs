@@ -58,5 +58,19 @@ namespace EVLENOUtility.Tests
             Assert.True(text.IndexOf("first", StringComparison.Ordinal) < text.IndexOf("second", StringComparison.Ordinal));
             Assert.DoesNotContain("<", text);
         }
+
+        [Theory]
+        [InlineData("Work Item Type", MyField.Type)]
+        [InlineData("WorkItemType", MyField.WorkItemType)]
+        [InlineData("ChangedDate", MyField.ChangedDate)]
+        [InlineData("ID", MyField.Id)]
+        public void LanguagePackListsTheElementNamesTheImportMatches(string elementName, MyField field)
+        {
+            var names = LanguagePack.GetList(field, MyField.Title).Select(x => x.ToLower()).ToList();
+
+            Assert.Contains(elementName.RemoveIllegalCharacters().ToLower(), names);
+            Assert.Contains("title", names);
+            Assert.Equal("Title", LanguagePack.Instance[MyLanguages.English, MyField.Title]);
+        }
     }
 }

@@ -542,4 +542,12 @@ namespace Telerik.WinControls.RichTextBox.Model
 
         public Color Background { get; set; } = Color.Transparent;
     }
+
+    /// <summary>
+    /// The address a hyperlink inserted by <see cref="RadRichTextBox.InsertHyperlink"/> points at.
+    /// </summary>
+    public class HyperlinkInfo
+    {
+        public string NavigateUri { get; set; }
+    }
 }

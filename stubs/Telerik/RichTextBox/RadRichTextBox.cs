@@ -201,6 +201,16 @@ namespace Telerik.WinControls.RichTextBox
             }
         }
 
+        /// <summary>
+        /// Inserts the text as a link to the info's address, in the current editing format.
+        /// </summary>
+        public void InsertHyperlink(HyperlinkInfo hyperlinkInfo, string hyperlinkText)
+        {
+            var span = editingFormat.CopyFormatting(hyperlinkText);
+            span.HyperlinkUri = hyperlinkInfo.NavigateUri;
+            InsertInline(span);
+        }
+
         private void InsertInline(Inline inline)
         {
             if (IsReadOnly)
