@@ -6,7 +6,6 @@ using System.Linq;
 using System.Windows.Forms;
 using Microsoft.TeamFoundation;
 using Microsoft.TeamFoundation.Client;
-using Microsoft.TeamFoundation.Common;
 using Microsoft.TeamFoundation.Server;
 using Microsoft.TeamFoundation.WorkItemTracking.Client;
 using SmartOffice.TFSLibrary;
@@ -15,6 +14,8 @@ using EVLENO.XSD;
 using UICredentialsProvider = Microsoft.TeamFoundation.Client.UICredentialsProvider;
 using System.Xml.Linq;
 using EVLENO.Adaptor;
+using ConnectionState = SmartOffice.TFSLibrary.ConnectionState;
+using ProjectInfo = SmartOffice.TFSLibrary.ProjectInfo;
 using System.Threading;
 using Microsoft.TeamFoundation.TestManagement.Client;
 using System.Linq.Expressions;
@@ -28,9 +29,8 @@ namespace SmartOffice.TFSLibrary2010
     /// picker dialog or from a saved connection string of the form collection URL, slash, project
     /// id or name.
     /// </summary>
-    public class ConnectionInfo2010 : ConnectionInfo
+    public class ConnectionInfo2010 : TFSLibrary2012.ConnectionInfo2012
     {
-        public ProjectProperty[] _projectProperties;
 
         #region Constructors
 
@@ -49,8 +49,6 @@ namespace SmartOffice.TFSLibrary2010
 
         public override TestManagementProject SelectedTestProject { get; protected set; }
         public override TeamProject SelectedTeamProject { get; protected set; }
-        internal Project SelectedProject { get; set; }
-        internal TfsTeamProjectCollection TfsTeamProjectCollection { get; set; }
         public override String ConnectionString { get; set; }
 
         /// <summary>
@@ -476,7 +474,7 @@ namespace SmartOffice.TFSLibrary2010
             long logOperationStart = LoggingHelper.LogOperationStart(this.GetType(), "Generate");
             var teamProjectCollectionName = tfs.Uri.ToString();
             // The picker runs in single project mode, so only the first selected project is used.
-            ProjectInfo pi = tfsPp.SelectedProjects[0];
+            var pi = tfsPp.SelectedProjects[0];
             String selectedProjectName = pi.Name;
 
             int start = pi.Uri.LastIndexOf("/", StringComparison.Ordinal) + 1;

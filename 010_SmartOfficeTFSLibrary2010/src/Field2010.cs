@@ -60,7 +60,7 @@ namespace SmartOffice.TFSLibrary2010
             {
                 if (_field != null)
                 {
-                    return _field.FieldDefinition.FieldType;  
+                    return (WorkItemFieldType)_field.FieldDefinition.FieldType;  
                 }
                 return _fieldType;
             }

@@ -7,7 +7,6 @@ using System.Linq;
 using System.Net;
 using System.Windows.Forms;
 using Microsoft.TeamFoundation.Client;
-using Microsoft.TeamFoundation.Common;
 using Microsoft.TeamFoundation.WorkItemTracking.Client;
 using SmartOffice.TFSLibrary;
 using EVLENO.Utility;

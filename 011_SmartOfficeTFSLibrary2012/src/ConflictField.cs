@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using Microsoft.TeamFoundation.WorkItemTracking.Client;
 using EVLENO.Utility;
+using SmartOffice.TFSLibrary;
 
 namespace SmartOffice.TFSLibrary2012
 {

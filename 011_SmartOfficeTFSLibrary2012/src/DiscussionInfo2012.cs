@@ -1,3 +1,4 @@
+using SmartOffice.TFSLibrary;
 namespace SmartOffice.TFSLibrary2012
 {
     using System;

@@ -1,3 +1,4 @@
+using SmartOffice.TFSLibrary;
 namespace SmartOffice.TFSLibrary2012
 {
     using System.Linq;
@@ -97,7 +98,7 @@ namespace SmartOffice.TFSLibrary2012
                 // setter is ignored whenever _field is present.
                 if (_field != null)
                 {
-                    return _field.FieldDefinition.FieldType;
+                    return (WorkItemFieldType)_field.FieldDefinition.FieldType;
                 }
 
                 // Reached only for synthetic fields built through the protected constructor.

@@ -20,7 +20,7 @@ namespace SmartOffice.TFSLibrary2012
     /// path, or a collection URI plus template name. Work item definitions, categories and queries
     /// are loaded lazily and cached on first request.
     /// </summary>
-    public class ProcessTemplate2012 : ProcessTemplate
+    public partial class ProcessTemplate2012 : ProcessTemplate
     {
         /// <summary>
         ///     The microsoftTestcasecategory.

@@ -8,16 +8,19 @@ using System.Xml;
 using System.Xml.Linq;
 using System.Xml.XPath;
 using EVLENO.Adaptor;
+using ConnectionState = SmartOffice.TFSLibrary.ConnectionState;
 using EVLENO.Utility;
 using System.Windows.Forms;
 using Microsoft.TeamFoundation.TestManagement.Client;
 using Microsoft.TeamFoundation.Framework.Client;
+using SmartOffice.TFSLibrary;
+using DataReference = SmartOffice.TFSLibrary.DataReference;
 
 namespace SmartOffice.TFSLibrary2012
 {
     public partial class TeamProject2012 : TeamProject
     {
-        private List<WorkItemWrapper> GetLinkedWorkItem(WorkItemWrapper workitem, List<WorkItemWrapper> commulitiveList, List<GetWorkItemParameters> listForGetWorkItem)
+        protected List<WorkItemWrapper> GetLinkedWorkItem(WorkItemWrapper workitem, List<WorkItemWrapper> commulitiveList, List<GetWorkItemParameters> listForGetWorkItem)
         {
             try
             {
@@ -274,7 +277,7 @@ namespace SmartOffice.TFSLibrary2012
             return result;
         }
 
-        private List<PublishWorkItem2012> BatchPublisingProcess(List<PublishWorkItem2012> workItems, WorkItemStore workItemStore, ConnectionInfo connection, object smartOfficeOperation = null)
+        protected List<PublishWorkItem2012> BatchPublisingProcess(List<PublishWorkItem2012> workItems, WorkItemStore workItemStore, ConnectionInfo connection, object smartOfficeOperation = null)
         {
             if (workItemStore == null || workItems.Count <= 0)
             {
@@ -354,7 +357,7 @@ namespace SmartOffice.TFSLibrary2012
             }
         }
 
-        private void SetDataReferencesOfPublishedWorkItems(ConnectionInfo tfsConnection, Project selectedProject,
+        protected void SetDataReferencesOfPublishedWorkItems(ConnectionInfo tfsConnection, Project selectedProject,
             IList<DataReference> dataReferences, ref bool isPublishSuccessful, WorkItem workItem,
             FieldCollection fieldCollection, List<WorkItem> linkedWorkItems,
             List<Field> defaultValuesList, List<IGrouping<string, XElement>> elementGroupList,

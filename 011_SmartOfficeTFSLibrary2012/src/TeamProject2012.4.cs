@@ -9,6 +9,7 @@ using Microsoft.TeamFoundation.TestManagement.Client;
 using Microsoft.TeamFoundation.WorkItemTracking.Client;
 using SmartOffice.TFSLibrary;
 using EVLENO.Adaptor;
+using ConnectionState = SmartOffice.TFSLibrary.ConnectionState;
 using EVLENO.Utility;
 using EVLENO.XSD;
 using DataReference = SmartOffice.TFSLibrary.DataReference;
@@ -22,7 +23,7 @@ namespace SmartOffice.TFSLibrary2012
         /// have sub-elements. New items, their children, data references and test steps are
         /// gathered in the ref collections, so the caller can save and link them in one batch.
         /// </summary>
-        private WorkItem BatchCreateWorkItem(ConnectionInfo tfsConnection, Project selectedProject,
+        protected WorkItem BatchCreateWorkItem(ConnectionInfo tfsConnection, Project selectedProject,
             XElement workItemDocNode,
             IList<DataReference> dataReferences, TestManagementProject2012 testManager, ref bool isPublishSuccessful,
             ref Dictionary<WorkItem, List<WorkItem>> publishingWorkItems,

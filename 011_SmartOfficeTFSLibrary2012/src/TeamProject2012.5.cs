@@ -1,3 +1,4 @@
+using SmartOffice.TFSLibrary;
 namespace SmartOffice.TFSLibrary2012
 {
     #region Imports
@@ -20,7 +21,6 @@ namespace SmartOffice.TFSLibrary2012
     using Microsoft.TeamFoundation.Build.Client;
     using Microsoft.TeamFoundation.WorkItemTracking.Client;
     using Microsoft.TeamFoundation.TestManagement.Client;
-    using Microsoft.TeamFoundation.WorkItemTracking.Common;
 
     #endregion
 
@@ -28,6 +28,7 @@ namespace SmartOffice.TFSLibrary2012
 
     using EVLENO.XSD;
     using EVLENO.Adaptor;
+    using ConnectionState = SmartOffice.TFSLibrary.ConnectionState;
     using EVLENO.Utility;
 
     #endregion
@@ -54,7 +55,7 @@ namespace SmartOffice.TFSLibrary2012
         /// created again. Child nodes are created recursively and linked to this item. Throws
         /// DataValidationFailedException when the item fails validation, and then nothing is saved.
         /// </summary>
-        private WorkItem CreateWorkItem(ConnectionInfo tfsConnection, Project selectedProject, XElement workItemDocNode, IList<DataReference> dataReferences, TestManagementProject2012 testManager, ref bool isPublishSuccessful)
+        protected WorkItem CreateWorkItem(ConnectionInfo tfsConnection, Project selectedProject, XElement workItemDocNode, IList<DataReference> dataReferences, TestManagementProject2012 testManager, ref bool isPublishSuccessful)
         {
             if (workItemDocNode == null)
             {

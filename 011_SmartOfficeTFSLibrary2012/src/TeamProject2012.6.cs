@@ -13,9 +13,7 @@ using Microsoft.TeamFoundation.WorkItemTracking.Client;
 using SmartOffice.TFSLibrary;
 using Convert = System.Convert;
 using EVLENO.XSD;
-using EVLENO.Text;
 using EVLENO.Utility;
-using File = EVLENO.Utility.File;
 
 namespace SmartOffice.TFSLibrary2012
 {
@@ -25,7 +23,7 @@ namespace SmartOffice.TFSLibrary2012
         /// Identities are equal here when their display names match, so two different accounts
         /// sharing one display name count as the same user.
         /// </summary>
-        private class UserComparer : IEqualityComparer<Identity>
+        protected class UserComparer : IEqualityComparer<Identity>
         {
             public bool Equals(Identity x, Identity y)
             {
@@ -39,7 +37,7 @@ namespace SmartOffice.TFSLibrary2012
         }
 
         // *** validate work items ***
-        private WorkItem ValidateWorkItem(ConnectionInfo tfsConnection,
+        protected WorkItem ValidateWorkItem(ConnectionInfo tfsConnection,
             Project selectedProject, XElement workItemDocNode, TestManagementProject2012 testProject, List<WorkItem> validWorkItems,
             List<WorkItem> inValidWorkItems, List<DataReference> dataReferences = null,
             List<XElement> invalidElement = null)

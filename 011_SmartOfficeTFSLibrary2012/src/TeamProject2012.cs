@@ -9,16 +9,12 @@ using System.Xml.Linq;
 using System.Xml.XPath;
 using Microsoft.TeamFoundation;
 using Microsoft.TeamFoundation.Client;
-using Microsoft.TeamFoundation.Common;
 using Microsoft.TeamFoundation.Framework.Common;
 using Microsoft.TeamFoundation.TestManagement.Client;
 using Microsoft.TeamFoundation.WorkItemTracking.Client;
 using Microsoft.TeamFoundation.WorkItemTracking.Controls;
 using SmartOffice.TFSLibrary;
 using EVLENO.Utility;
-using AttachmentReference = SmartOffice.TFSLibrary.AttachmentReference;
-using Constants = EVLENO.Utility.Constants;
-using DataReferenceType = SmartOffice.TFSLibrary.DataReferenceType;
 
 namespace SmartOffice.TFSLibrary2012
 {

@@ -1,6 +1,7 @@
 using System;
 using Microsoft.TeamFoundation.Framework.Client;
 using Microsoft.TeamFoundation.Server;
+using SmartOffice.TFSLibrary;
 
 namespace SmartOffice.TFSLibrary2012
 {

@@ -10,6 +10,7 @@ using DialogResult = System.Windows.Forms.DialogResult;
 using MessageBox = System.Windows.Forms.MessageBox;
 using VerticalAlignment = System.Windows.VerticalAlignment;
 using HorizontalAlignment = System.Windows.HorizontalAlignment;
+using SmartOffice.TFSLibrary;
 
 
 namespace SmartOffice.TFSLibrary2012

@@ -1,4 +1,5 @@
 using Microsoft.TeamFoundation.WorkItemTracking.Client;
+using SmartOffice.TFSLibrary;
 
 namespace SmartOffice.TFSLibrary2012
 {

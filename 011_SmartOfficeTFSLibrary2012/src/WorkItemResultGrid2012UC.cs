@@ -1,6 +1,7 @@
 using System.Windows.Forms;
 using Microsoft.TeamFoundation.WorkItemTracking.Client;
 using Microsoft.TeamFoundation.WorkItemTracking.Controls;
+using SmartOffice.TFSLibrary;
 
 namespace SmartOffice.TFSLibrary2012
 {

@@ -1,8 +1,6 @@
 #region Using Directives
 using Microsoft.TeamFoundation.Client;
-using Microsoft.TeamFoundation.Common;
 using Microsoft.TeamFoundation.WorkItemTracking.Client;
-using Microsoft.TeamFoundation.WorkItemTracking.Common;
 using SmartOffice.TFSLibrary;
 using System;
 using System.Collections;

@@ -6,12 +6,11 @@ using System.Linq;
 using System.Xml;
 using System.Xml.Linq;
 using Microsoft.TeamFoundation.Client;
-using Microsoft.TeamFoundation.Common;
 using Microsoft.TeamFoundation.WorkItemTracking.Client;
-using JaltaNix.TFSLibrary;
+using SmartOffice.TFSLibrary;
 using EVLENO.Utility;
 
-namespace JaltaNix.TFSLibrary2012
+namespace SmartOffice.TFSLibrary2012
 {
 	public partial class TeamProject2012 : TeamProject
 	{
@@ -63,7 +62,7 @@ namespace JaltaNix.TFSLibrary2012
 						{
 							if (name.Equals(fieldDefinition.Name) || name.Equals(fieldDefinition.ReferenceName))
 							{
-								return fieldDefinition.FieldType;
+								return (WorkItemFieldType)fieldDefinition.FieldType;
 							}
 						}
 					}
@@ -430,7 +429,7 @@ namespace JaltaNix.TFSLibrary2012
 			return workItemLinkWrapperCollection2;
 		}
 
-		private IEnumerable<XmlDocument> GetWorkItemTypeDefinitions(Project project)
+		protected IEnumerable<XmlDocument> GetWorkItemTypeDefinitions(Project project)
 		{
 			List<XmlDocument> list = new List<XmlDocument>();
 			foreach (WorkItemType item in project.WorkItemTypes.OfType<WorkItemType>())
@@ -453,7 +452,7 @@ namespace JaltaNix.TFSLibrary2012
 			return list;
 		}
 
-		private List<WorkItemWrapper> GetLinkedWorkItem(WorkItemWrapper workitem, List<WorkItemWrapper> commulitiveList, bool hierarchy)
+		protected List<WorkItemWrapper> GetLinkedWorkItem(WorkItemWrapper workitem, List<WorkItemWrapper> commulitiveList, bool hierarchy)
 		{
 			try
 			{
@@ -501,7 +500,7 @@ namespace JaltaNix.TFSLibrary2012
 			return null;
 		}
 
-		private IList<string> GetAllowedValues(Microsoft.TeamFoundation.WorkItemTracking.Client.WorkItem workItem, string sourceFieldName, string targetFieldName, object value = null)
+		protected IList<string> GetAllowedValues(Microsoft.TeamFoundation.WorkItemTracking.Client.WorkItem workItem, string sourceFieldName, string targetFieldName, object value = null)
 		{
 			try
 			{
@@ -522,7 +521,7 @@ namespace JaltaNix.TFSLibrary2012
 			return GetAllowedValues(sourceFieldDefinition, targetFieldDefinition, value);
 		}
 
-		private List<string> GetAllowedValues(FieldDefinition sourceFieldDefinition, FieldDefinition targetFieldDefinition, object value)
+		protected List<string> GetAllowedValues(FieldDefinition sourceFieldDefinition, FieldDefinition targetFieldDefinition, object value)
 		{
 			// The target field's allowed values are filtered by the source field's value, which
 			// gives dependent pick lists.
@@ -536,7 +535,7 @@ namespace JaltaNix.TFSLibrary2012
 			return source.ToList();
 		}
 
-		private void FillNodesRecursively(List<string> lstIterations, Node node, string parentName)
+		protected void FillNodesRecursively(List<string> lstIterations, Node node, string parentName)
 		{
 			// Builds the full path by joining with a backslash, so each node's entry already
 			// includes all of its ancestors.
@@ -548,7 +547,7 @@ namespace JaltaNix.TFSLibrary2012
 			}
 		}
 
-		private XDocument LoadQueries(QueryFolder queryFolder, XElement parentNode, XDocument queryDocument, QueryInfo queryParentFolder)
+		protected XDocument LoadQueries(QueryFolder queryFolder, XElement parentNode, XDocument queryDocument, QueryInfo queryParentFolder)
 		{
 			// Creates this folder's node first so that its children are attached beneath it and
 			// the document keeps the server's nesting.

@@ -3,12 +3,12 @@ using System.Collections;
 using System.Windows.Forms.Integration;
 using Microsoft.TeamFoundation.WorkItemTracking.Client;
 using Microsoft.TeamFoundation.WorkItemTracking.WpfControls;
-using JaltaNix.TFSLibrary;
+using SmartOffice.TFSLibrary;
 using EVLENO.Utility;
 using HorizontalAlignment = System.Windows.HorizontalAlignment;
 using VerticalAlignment = System.Windows.VerticalAlignment;
 
-namespace JaltaNix.TFSLibrary2013
+namespace SmartOffice.TFSLibrary2013
 {
 	/// <summary>
 	/// Hosts the WPF work item control inside a Windows Forms panel and turns the Save and Close

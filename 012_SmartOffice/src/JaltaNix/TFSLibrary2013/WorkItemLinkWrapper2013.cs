@@ -1,6 +1,6 @@
 using Microsoft.TeamFoundation.WorkItemTracking.Client;
-using JaltaNix.TFSLibrary;
-namespace JaltaNix.TFSLibrary2013
+using SmartOffice.TFSLibrary;
+namespace SmartOffice.TFSLibrary2013
 {
 	/// <summary>
 	/// Wraps one link, reading the target id and the link end name from the link, while the target

@@ -1,10 +1,10 @@
 using System.Windows.Forms;
 using Microsoft.TeamFoundation.WorkItemTracking.Controls;
-using JaltaNix.TFSLibrary;
+using SmartOffice.TFSLibrary;
 using EVLENO.Utility;
 using Query = Microsoft.TeamFoundation.WorkItemTracking.Client.Query;
 
-namespace JaltaNix.TFSLibrary2013
+namespace SmartOffice.TFSLibrary2013
 {
 	/// <summary>
 	/// Puts the query result grid in this control, forwarding its events and reporting which row

@@ -66,7 +66,7 @@ namespace SmartOffice.TFSLibrary2013
             {
                 if (_field != null)
                 {
-                    return _field.FieldDefinition.FieldType;
+                    return (WorkItemFieldType)_field.FieldDefinition.FieldType;
                 }
                 return _fieldType;
             }

@@ -4,6 +4,8 @@ using Microsoft.TeamFoundation.Framework.Common;
 using Microsoft.TeamFoundation.TestManagement.Client;
 using Microsoft.TeamFoundation.WorkItemTracking.Client;
 using SmartOffice.TFSLibrary;
+using SmartOffice.TFSLibrary2012;
+using PublishWorkItem2013 = SmartOffice.TFSLibrary2012.PublishWorkItem2012;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -17,7 +19,7 @@ using ConnectionInfo = SmartOffice.TFSLibrary.ConnectionInfo;
 
 namespace SmartOffice.TFSLibrary2013
 {
-    public partial class TeamProject2013 : TeamProject
+    public partial class TeamProject2013 : TFSLibrary2012.TeamProject2012
     {
         #region Public Methods
 

@@ -12,7 +12,6 @@ using System.Xml.XPath;
 
 using Microsoft.TeamFoundation.Build.Client;
 using Microsoft.TeamFoundation.Client;
-using Microsoft.TeamFoundation.Common;
 using Microsoft.TeamFoundation.Server;
 using Microsoft.TeamFoundation.TestManagement.Client;
 using Microsoft.TeamFoundation.WorkItemTracking.Client;
@@ -23,7 +22,7 @@ using EVLENO.Utility;
 
 namespace SmartOffice.TFSLibrary2013
 {
-    public partial class TeamProject2013 : TeamProject
+    public partial class TeamProject2013 : TFSLibrary2012.TeamProject2012
     {
         private const string Query = @"SELECT * FROM WorkItems";
         public readonly Project Project;
@@ -88,7 +87,7 @@ namespace SmartOffice.TFSLibrary2013
         }
 
         public TeamProject2013(ConnectionInfo2013 connectionInfo, Project project)
-            : base(connectionInfo)
+            : base(connectionInfo, project)
         {
             Project = project;
         }

@@ -6,12 +6,12 @@ using System.Windows.Forms;
 using System.Windows.Forms.Integration;
 using Microsoft.TeamFoundation.WorkItemTracking.Client;
 using Microsoft.TeamFoundation.WorkItemTracking.WpfControls;
-using JaltaNix.TFSLibrary;
+using SmartOffice.TFSLibrary;
 using EVLENO.Utility;
 using BatchSaveError = Microsoft.TeamFoundation.WorkItemTracking.Client.BatchSaveError;
 using SaveFlags = Microsoft.TeamFoundation.WorkItemTracking.Client.SaveFlags;
 
-namespace JaltaNix.TFSLibrary2015
+namespace SmartOffice.TFSLibrary2015
 {
     /// <summary>
     /// Summary description for WorkItemFormUC.
@@ -86,7 +86,7 @@ namespace JaltaNix.TFSLibrary2015
         /// Returns null when the connection is not a ConnectionInfo2015; callers must handle that,
         /// because no work item is created in that case.
         /// </summary>
-        public override JaltaNix.TFSLibrary.WorkItemWrapper CreateNew(ConnectionInfo connectionInfo, string workItemType)
+        public override SmartOffice.TFSLibrary.WorkItemWrapper CreateNew(ConnectionInfo connectionInfo, string workItemType)
         {
             OpenConnection(connectionInfo);
             _connectionInfo = connectionInfo as ConnectionInfo2015;
@@ -95,12 +95,12 @@ namespace JaltaNix.TFSLibrary2015
             {
                 WorkItem workItem = _connectionInfo.SelectedProject.WorkItemTypes[workItemType].NewWorkItem();
                 _control.Item = workItem;
-                return new JaltaNix.TFSLibrary2015.WorkItemWrapper2015(workItem, connectionInfo.SelectedTeamProject);
+                return new SmartOffice.TFSLibrary2015.WorkItemWrapper2015(workItem, connectionInfo.SelectedTeamProject);
             }
             return null;
         }
 
-        public override JaltaNix.TFSLibrary.WorkItemWrapper UnSavedEditWorkItem(ConnectionInfo connectionInfo, JaltaNix.TFSLibrary.WorkItemWrapper workItemWrapper)
+        public override SmartOffice.TFSLibrary.WorkItemWrapper UnSavedEditWorkItem(ConnectionInfo connectionInfo, SmartOffice.TFSLibrary.WorkItemWrapper workItemWrapper)
         {
             OpenConnection(connectionInfo);
             // Both a null wrapper and a wrapper of another type give null, and the control keeps
@@ -189,7 +189,7 @@ namespace JaltaNix.TFSLibrary2015
                         {
                             workItem.Save();
                             Text = String.Format("{0}: {1} - {2}", workItem.Type.Name, workItem.Id, workItem.Title);
-                            OnSave(new JaltaNix.TFSLibrary2015.WorkItemWrapper2015(workItem, _connectionInfo.SelectedTeamProject), validationFailedList);
+                            OnSave(new SmartOffice.TFSLibrary2015.WorkItemWrapper2015(workItem, _connectionInfo.SelectedTeamProject), validationFailedList);
                         }
                     }
                     else
@@ -229,7 +229,7 @@ namespace JaltaNix.TFSLibrary2015
             }
             else
             {
-                OnSave(new JaltaNix.TFSLibrary2015.WorkItemWrapper2015(workItem, _connectionInfo.SelectedTeamProject), null);
+                OnSave(new SmartOffice.TFSLibrary2015.WorkItemWrapper2015(workItem, _connectionInfo.SelectedTeamProject), null);
             }
         }
 

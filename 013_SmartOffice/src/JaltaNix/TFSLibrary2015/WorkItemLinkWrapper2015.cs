@@ -1,8 +1,8 @@
 using Microsoft.TeamFoundation.WorkItemTracking.Client;
-using JaltaNix.TFSLibrary;
-using JaltaNix.TFSLibrary2015;
+using SmartOffice.TFSLibrary;
+using SmartOffice.TFSLibrary2015;
 
-namespace JaltaNix.TFSLibrary2015
+namespace SmartOffice.TFSLibrary2015
 {
     public class WorkItemLinkWrapper2015 : WorkItemLinkWrapper
     {

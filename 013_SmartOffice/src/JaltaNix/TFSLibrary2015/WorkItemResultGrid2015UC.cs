@@ -2,11 +2,11 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using Microsoft.TeamFoundation.WorkItemTracking.Client;
 using Microsoft.TeamFoundation.WorkItemTracking.Controls;
-using JaltaNix.TFSLibrary;
-using JaltaNix.TFSLibrary2015;
+using SmartOffice.TFSLibrary;
+using SmartOffice.TFSLibrary2015;
 using Microsoft.TeamFoundation.Client;
 
-namespace JaltaNix.TFSLibrary2015
+namespace SmartOffice.TFSLibrary2015
 {
     public class WorkItemResultGrid2015UC : WorkItemResultGridUC
     {

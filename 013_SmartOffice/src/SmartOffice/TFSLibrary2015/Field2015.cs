@@ -31,7 +31,7 @@ namespace SmartOffice.TFSLibrary2015
         {
             // With no client field wrapped, the value stored by the setter is returned; otherwise
             // the field definition's type always wins.
-            get => _field != null ? _field.FieldDefinition.FieldType : _fieldType;
+            get => _field != null ? (WorkItemFieldType)_field.FieldDefinition.FieldType : _fieldType;
             set => _fieldType = value;
         }
 

@@ -1,7 +1,7 @@
 using System;
-using JaltaNix.TFSLibrary;
+using SmartOffice.TFSLibrary;
 
-namespace JaltaNix.TFSLibrary2017
+namespace SmartOffice.TFSLibrary2017
 {
     /// <summary>
     /// Holds one discussion comment: who wrote it, its text and when.

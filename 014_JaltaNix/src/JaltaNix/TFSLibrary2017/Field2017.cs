@@ -1,7 +1,7 @@
-using JaltaNix.TFSLibrary;
+using SmartOffice.TFSLibrary;
 using Microsoft.TeamFoundation.WorkItemTracking.Client;
 
-namespace JaltaNix.TFSLibrary2017
+namespace SmartOffice.TFSLibrary2017
 {
     /// <summary>
     /// Adapts a client Field to the version-independent FieldWrapper; reads and writes go straight
@@ -53,7 +53,7 @@ namespace JaltaNix.TFSLibrary2017
             {
                 // The stored type is used only when no field is wrapped; once a field is present
                 // its definition wins and a value set here is ignored.
-                return _field != null ? _field.FieldDefinition.FieldType : _fieldType;
+                return _field != null ? (WorkItemFieldType)_field.FieldDefinition.FieldType : _fieldType;
             }
             set
             {

@@ -1,7 +1,7 @@
 using Microsoft.TeamFoundation.WorkItemTracking.Client;
-using JaltaNix.TFSLibrary;
+using SmartOffice.TFSLibrary;
 
-namespace JaltaNix.TFSLibrary2017
+namespace SmartOffice.TFSLibrary2017
 {
     public class RevisionFieldWrapper2017 : RevisionFieldWrapper
     {

@@ -8,20 +8,18 @@ using System.Linq;
 using System.Text;
 using System.Xml.Linq;
 using Microsoft.TeamFoundation.Client;
-using Microsoft.TeamFoundation.Common;
 using Microsoft.TeamFoundation.Server;
 using Microsoft.TeamFoundation.WorkItemTracking.Client;
-using Microsoft.TeamFoundation.WorkItemTracking.Common;
-using JaltaNix.TFSLibrary;
+using SmartOffice.TFSLibrary;
 using EVLENO.Utility;
 using Project = Microsoft.TeamFoundation.WorkItemTracking.Client.Project;
 
-namespace JaltaNix.TFSLibrary2017
+namespace SmartOffice.TFSLibrary2017
 {
     /// <summary>
     /// Team project class.
     /// </summary>
-    public partial class TeamProject2017 : TeamProject
+    public partial class TeamProject2017 : TFSLibrary2012.TeamProject2012
     {
         #region Public Methods
         /// <summary>

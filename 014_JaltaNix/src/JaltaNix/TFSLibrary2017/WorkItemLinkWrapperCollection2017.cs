@@ -1,6 +1,6 @@
-using JaltaNix.TFSLibrary;
+using SmartOffice.TFSLibrary;
 
-namespace JaltaNix.TFSLibrary2017
+namespace SmartOffice.TFSLibrary2017
 {
     /// <summary>
     /// Adds nothing to the base collection; it exists so callers can create a 2017-specific link

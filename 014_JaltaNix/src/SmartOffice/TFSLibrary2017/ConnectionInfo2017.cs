@@ -24,10 +24,9 @@ namespace SmartOffice.TFSLibrary2017
     /// picker dialog or through a saved address whose last path segment is the project name or
     /// GUID.
     /// </summary>
-    public class ConnectionInfo2017 : ConnectionInfo
+    public class ConnectionInfo2017 : TFSLibrary2012.ConnectionInfo2012
     {
 
-        public ProjectProperty[] _projectProperties;
         public ConnectionInfo2017() { }
 
         public ConnectionInfo2017(string connectionString) : base(connectionString) { }
@@ -43,10 +42,6 @@ namespace SmartOffice.TFSLibrary2017
             get;
             protected set;
         }
-
-        internal Microsoft.TeamFoundation.WorkItemTracking.Client.Project SelectedProject { get; set; }
-
-        internal TfsTeamProjectCollection TfsTeamProjectCollection { get; set; }
 
         public override string ConnectionString { get; set; }
 

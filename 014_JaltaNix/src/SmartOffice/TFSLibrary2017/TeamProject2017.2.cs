@@ -1,4 +1,6 @@
 using SmartOffice.TFSLibrary;
+using SmartOffice.TFSLibrary2012;
+using PublishWorkItem2017 = SmartOffice.TFSLibrary2012.PublishWorkItem2012;
 using System.Collections.Generic;
 using Microsoft.TeamFoundation.WorkItemTracking.Client;
 using System;
@@ -18,7 +20,7 @@ namespace SmartOffice.TFSLibrary2017
     /// <summary>
     /// Class which have methods for operations like Publishing, getting Workitem info etc
     /// </summary>
-    public partial class TeamProject2017 : TeamProject
+    public partial class TeamProject2017 : TFSLibrary2012.TeamProject2012
     {
         /// <summary>
         /// This method to get the name of the given LinkType

@@ -11,7 +11,6 @@ using System.Xml.Linq;
 using System.Xml.XPath;
 using System.Windows.Forms;
 using Microsoft.TeamFoundation.Build.Client;
-using Microsoft.TeamFoundation.Common;
 using System.Collections;
 using System.Configuration;
 using System.IO;
@@ -19,14 +18,12 @@ using System.Text;
 using System.Text.RegularExpressions;
 using Microsoft.TeamFoundation.Server;
 using EVLENO.Utility;
-using Microsoft.TeamFoundation.ProjectManagement;
-using Microsoft.TeamFoundation.WorkItemTracking.Client.QueryHierarchyItems;
 using Microsoft.VisualStudio.Services.Common;
 using Microsoft.TeamFoundation.Framework.Client;
 
 namespace SmartOffice.TFSLibrary2017
 {
-    public partial class TeamProject2017 : TeamProject
+    public partial class TeamProject2017 : TFSLibrary2012.TeamProject2012
     {
         public readonly Project Project;
         private Decimal _parentLinkId;
@@ -101,7 +98,7 @@ namespace SmartOffice.TFSLibrary2017
         /// instance built here.
         /// </summary>
         public TeamProject2017(ConnectionInfo2017 connectionInfo, Project project)
-            : base(connectionInfo)
+            : base(connectionInfo, project)
         {
             this.Project = project;
         }

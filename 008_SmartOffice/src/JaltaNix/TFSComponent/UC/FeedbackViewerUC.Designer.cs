@@ -1,4 +1,4 @@
-namespace JaltaNix.TFSComponent.UC
+namespace SmartOffice.TFSComponent.UC
 {
     partial class FeedbackViewerUC
     {

@@ -13,10 +13,10 @@ using Telerik.WinControls.Themes;
 using System.Text.RegularExpressions;
 using System.Linq;
 using EVLENO.Utility;
-using JaltaNix.TFSLibrary;
+using SmartOffice.TFSLibrary;
 using System.Globalization;
 
-namespace JaltaNix.TFSComponent.UC
+namespace SmartOffice.TFSComponent.UC
 {
     public partial class FeedbackViewerUC : UserControl
     {

@@ -1,7 +1,7 @@
-using JaltaNix.TFSLibrary;
+using SmartOffice.TFSLibrary;
 using System.ComponentModel;
 
-namespace JaltaNix.TFSComponent.UC
+namespace SmartOffice.TFSComponent.UC
 {
     class WorkItem
     {

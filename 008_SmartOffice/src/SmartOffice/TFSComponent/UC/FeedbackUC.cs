@@ -548,7 +548,7 @@ namespace SmartOffice.TFSComponent.UC
                 workItemFormUc.EditWorkItem(currentConnection, id);
                 // Equal minimum and maximum sizes fix the dialog at 1000×630. ShowDialog blocks
                 // until the form's Cancel or Save handler closes it.
-                var hostForm = new Form
+                var hostForm = new System.Windows.Forms.Form
                 {
                     ShowIcon = false,
                     StartPosition = FormStartPosition.CenterScreen,

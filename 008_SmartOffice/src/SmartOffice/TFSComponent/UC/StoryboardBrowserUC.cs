@@ -255,7 +255,7 @@ namespace SmartOffice.TFSComponent.UC
                                 }
                                 catch (Exception exp)
                                 {
-                                    LoggingHelper.LogException(typeof(StoryBoardUC), exp);
+                                    LoggingHelper.LogException(typeof(StoryBoardBrowserUC), exp);
                                 }
                             }
                         }
@@ -309,10 +309,10 @@ namespace SmartOffice.TFSComponent.UC
                     }
                 }
                 catch (System.Net.WebException webexp)
-                { LoggingHelper.LogException(typeof(StoryBoardUC), webexp); }
+                { LoggingHelper.LogException(typeof(StoryBoardBrowserUC), webexp); }
                 catch (System.IO.IOException ioexp)
                 {
-                    LoggingHelper.LogException(typeof(StoryBoardUC), ioexp);
+                    LoggingHelper.LogException(typeof(StoryBoardBrowserUC), ioexp);
                 }
 
 
@@ -433,8 +433,8 @@ namespace SmartOffice.TFSComponent.UC
                         }
                         catch (Exception exp)
                         {
-                            LoggingHelper.Log(typeof(StoryBoardUC), "Unable to delete file: " + destinationfile);
-                            LoggingHelper.LogException(typeof(StoryBoardUC), exp);
+                            LoggingHelper.Log(typeof(StoryBoardBrowserUC), "Unable to delete file: " + destinationfile);
+                            LoggingHelper.LogException(typeof(StoryBoardBrowserUC), exp);
                         }
                     }
                     try
@@ -461,7 +461,7 @@ namespace SmartOffice.TFSComponent.UC
                 {
                     presentation.Application.Quit();
                 }
-                catch (Exception exp) { LoggingHelper.LogException(typeof(StoryBoardUC), exp); }
+                catch (Exception exp) { LoggingHelper.LogException(typeof(StoryBoardBrowserUC), exp); }
                 // Collecting here releases the COM wrappers so the PowerPoint process can exit
                 // after Quit.
                 CleanPowerpointComObjects();

@@ -1,0 +1,107 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using System.Xml.Linq;
+using Microsoft.TeamFoundation.Local;
+using SmartOffice.TFSComponent.UC;
+using SmartOffice.TFSLibrary;
+using SmartOffice.TFSLibrary2019;
+using Telerik.WinControls.RichTextBox;
+using Telerik.WinControls.RichTextBox.FormatProviders.Txt;
+using Xunit;
+
+/// <summary>
+/// The discussion board and the feedback panel on a copy of the sample store (with a feedback
+/// response type added to the copy), through the newest version library's connection.
+/// </summary>
+public class TfsComponentTests : IDisposable
+{
+    private readonly string _store;
+    private readonly ConnectionInfo _connection;
+
+    public TfsComponentTests()
+    {
+        _store = Path.Combine(Path.GetTempPath(), "tfs008_" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(_store);
+        var collection = XDocument.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "TfsStore", "DefaultCollection.xml"));
+        AddFeedbackResponseType(collection);
+        collection.Save(Path.Combine(_store, "DefaultCollection.xml"));
+        Environment.SetEnvironmentVariable(LocalStore.EnvironmentVariable, _store);
+        _connection = new ConnectionInfo2019();
+        _connection.ValidLicense += userName => true;
+        _connection.Open(LocalStore.ServerUrl + "/DefaultCollection/Sample Project");
+    }
+
+    public void Dispose()
+    {
+        Directory.Delete(_store, true);
+    }
+
+    private static void AddFeedbackResponseType(XDocument collection)
+    {
+        var root = collection.Root;
+        root.Element("fieldDefinitions").Add(new XElement("field", new XAttribute("ref", "Microsoft.VSTS.Common.Rating"), new XAttribute("name", "Rating"), new XAttribute("type", "String")));
+        var project = root.Element("project");
+        var task = project.Elements("workItemType").First(t => (string)t.Attribute("name") == "Task");
+        var feedback = new XElement(task);
+        feedback.SetAttributeValue("name", "Feedback Response");
+        feedback.Add(new XElement("field", new XAttribute("ref", "Microsoft.VSTS.Common.Rating"),
+            new[] { "0 - Not Rated", "1 - Poor", "3 - Good", "5 - Excellent" }.Select(v => new XElement("allowed", v))));
+        task.AddAfterSelf(feedback);
+        project.Elements("category").Last().AddAfterSelf(new XElement("category", new XAttribute("ref", "Microsoft.FeedbackResponseCategory"),
+            new XAttribute("name", "Feedback Response Category"), new XAttribute("default", "Feedback Response"), new XElement("type", "Feedback Response")));
+    }
+
+    private static T Find<T>(Control parent, string name) where T : Control
+    {
+        return (T)parent.Controls.Find(name, true).Single();
+    }
+
+    private static string Text(RadRichTextBox box)
+    {
+        return new TxtFormatProvider().Export(box.Document);
+    }
+
+    [Fact]
+    public void DiscussionEntryIsSavedAndListed()
+    {
+        var board = new DiscussionBoardUC(_connection, 2);
+        using (var form = new Form())
+        {
+            form.Controls.Add(board);
+            form.Show();
+            Find<RadRichTextBox>(board, "txtDescription").Insert("Please check the sign in timeout");
+            Find<Button>(board, "btnAdd").PerformClick();
+
+            Assert.Contains("Please check the sign in timeout", Text(Find<RadRichTextBox>(board, "rchtxtAllComments")));
+        }
+
+        var reread = new DiscussionBoardUC(_connection, 2);
+        Assert.Contains(reread.WorkItemWrapper.GetAllDicussionsInfo(u => u.AbsoluteUri), d => d.Description.Contains("Please check the sign in timeout"));
+    }
+
+    [Fact]
+    public void FeedbackEntryIsSavedAndCountedForItsRating()
+    {
+        var panel = new FeedbackUC(_connection, 1);
+        using (var form = new Form())
+        {
+            form.Controls.Add(panel);
+            form.Show();
+            var editor = Find<FeedbackEditorUC>(panel, "feedbackEditorUC1");
+            editor.SetWorkitemProperties(_connection, 1);
+            editor.Rating = "3 - Good";
+            editor.Comment = "Works as described";
+
+            Assert.Equal(new[] { 1 }, editor.Submit());
+            Assert.Equal(new[] { 0, 0, 1, 0 }, Find<RatingVotesUC>(panel, "ratingVotesUC1").DataPoints);
+        }
+
+        var response = _connection.SelectedTeamProject.GetWorkItemById(1).LinksCollection
+            .Select(l => _connection.SelectedTeamProject.GetWorkItemById(l.RelatedWorkItemId))
+            .Single(w => w.TypeName == "Feedback Response");
+        Assert.Equal("3 - Good", response.Rating);
+        Assert.Contains("Works as described", response.Description);
+    }
+}
