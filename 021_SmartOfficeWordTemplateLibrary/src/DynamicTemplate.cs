@@ -11,6 +11,7 @@ using EVLENO.Domain.ContentControl.Word;
 using EVLENO.Domain.ContentControl.Xml;
 using EVLENO.Utility;
 using EVLENO.XSD;
+using JaltaNix.Word.TemplateLibrary;
 using BuildingBlock = Microsoft.Office.Interop.Word.BuildingBlock;
 using ContentControl = EVLENO.Domain.ContentControl.Xml.ContentControl;
 using ContentControlListEntry = Microsoft.Office.Interop.Word.ContentControlListEntry;

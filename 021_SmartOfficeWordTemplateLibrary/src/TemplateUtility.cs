@@ -122,6 +122,34 @@ namespace SmartOffice.Word.TemplateLibrary
         }
 
         /// <summary>
+        /// Puts the range into a list at the given level. When asked to continue, it takes the list
+        /// template of the paragraph before, if that one is in a list; otherwise headings get the
+        /// default outline numbering and other paragraphs the default bullets.
+        /// </summary>
+        internal static void ApplyNumberTemplateSettings(Range range, int level, bool isHeading, bool continuePreviousList)
+        {
+            Paragraph previousParagraph = range.Paragraphs.First.Previous();
+            ListTemplate previousListTemplate = continuePreviousList && previousParagraph != null &&
+                                                previousParagraph.Range.ListFormat.ListType != WdListType.wdListNoNumbering
+                                                    ? previousParagraph.Range.ListFormat.ListTemplate
+                                                    : null;
+            if (previousListTemplate != null)
+            {
+                object continueList = true;
+                range.ListFormat.ApplyListTemplateWithLevel(previousListTemplate, ref continueList);
+            }
+            else if (isHeading)
+            {
+                range.ListFormat.ApplyOutlineNumberDefault();
+            }
+            else
+            {
+                range.ListFormat.ApplyBulletDefault();
+            }
+            range.ListFormat.ListLevelNumber = level;
+        }
+
+        /// <summary>
         /// Inserts the paragraph at the end of the range
         /// </summary>
         /// <param name="range">The Range</param>

@@ -1,7 +1,6 @@
 namespace SmartOffice.Word.TemplateLibrary.FieldTemplates
 {
     using System;
-    using SmartWordInterface.LibraryInterface;
     using EVLENO.Domain.ContentControl.Word;
     using EVLENO.Utility;
     using Microsoft.Office.Interop.Word;

@@ -25,7 +25,7 @@ namespace SmartOffice.Word.TemplateLibrary.GroupTemplates
         /// </summary>
         public override string ApplyTemplate(DataContextTag dataContext)
         {
-            ICollection<NTemplate.ITemplate<DataContextTag, string>> children = Children;
+            IEnumerable<NTemplate.ITemplate<DataContextTag, string>> children = Children;
             
             foreach (var child in children)
             {

@@ -29,6 +29,7 @@ namespace Microsoft.Office.Model
                 var main = package.AddMainDocumentPart();
                 main.Document = new W.Document(new W.Body(Blocks(document, start, end)));
                 AddStyles(main);
+                AddNumbering(main);
                 return package.ToFlatOpcString();
             }
         }
@@ -43,6 +44,7 @@ namespace Microsoft.Office.Model
                 var main = package.AddMainDocumentPart();
                 main.Document = new W.Document(new W.Body(Blocks(document, 0, document.Length)));
                 AddStyles(main);
+                AddNumbering(main);
                 foreach (var part in ((CustomXmlParts)document.CustomXMLParts).Items)
                 {
                     var xmlPart = main.AddCustomXmlPart(CustomXmlPartType.CustomXml);
@@ -82,7 +84,7 @@ namespace Microsoft.Office.Model
                 if (story[i] == '\r')
                 {
                     paragraph = paragraph ?? new W.Paragraph();
-                    if (document.ParagraphData.TryGetValue(i, out var info) && info.Style is object style) paragraph.PrependChild(new W.ParagraphProperties(new W.ParagraphStyleId { Val = StyleId(style) }));
+                    AddParagraphProperties(document, paragraph, i);
                     blocks.Add(paragraph);
                     paragraph = null;
                     i += i + 1 < end && story[i + 1] == '\a' ? 2 : 1;
@@ -91,8 +93,64 @@ namespace Microsoft.Office.Model
                 paragraph = paragraph ?? new W.Paragraph();
                 i = Inline(document, paragraph, i, end);
             }
-            if (paragraph != null || blocks.Count == 0) blocks.Add(paragraph ?? new W.Paragraph());
+            if (paragraph != null || blocks.Count == 0)
+            {
+                // A paragraph cut off before its mark keeps the mark's style and list, as Word writes it.
+                paragraph = paragraph ?? new W.Paragraph();
+                var mark = story.ToString().IndexOf('\r', Math.Min(end, story.Length - 1));
+                if (mark >= 0) AddParagraphProperties(document, paragraph, mark);
+                blocks.Add(paragraph);
+            }
             return blocks;
+        }
+
+        /// <summary>The paragraph's style (pStyle) and list membership (numPr; the numId is the list's kind, see AddNumbering).</summary>
+        private static void AddParagraphProperties(WordDocument document, W.Paragraph paragraph, int mark)
+        {
+            if (!document.ParagraphData.TryGetValue(mark, out var info) || info.Style == null && info.ListTemplate == null) return;
+            var properties = new W.ParagraphProperties();
+            if (info.Style != null) properties.AppendChild(new W.ParagraphStyleId { Val = StyleId(info.Style) });
+            if (info.ListTemplate != null)
+                properties.AppendChild(new W.NumberingProperties(new W.NumberingLevelReference { Val = info.ListLevel - 1 }, new W.NumberingId { Val = (int)info.ListTemplate.Type }));
+            paragraph.PrependChild(properties);
+        }
+
+        /// <summary>
+        /// A numbering part with one list per kind the body uses (numId and abstractNumId are the WdListType):
+        /// bullets, simple numbering ("1.") or outline numbering ("1.1."), nine levels each.
+        /// </summary>
+        private static void AddNumbering(MainDocumentPart main)
+        {
+            var kinds = main.Document.Descendants<W.NumberingId>().Select(n => n.Val.Value).Distinct().OrderBy(n => n).ToList();
+            if (kinds.Count == 0) return;
+            var numbering = new W.Numbering();
+            foreach (var kind in kinds)
+            {
+                var type = (WdListType)kind;
+                var bullet = type == WdListType.wdListBullet;
+                var abstractNum = new W.AbstractNum(new W.MultiLevelType { Val = type == WdListType.wdListOutlineNumbering ? W.MultiLevelValues.Multilevel : W.MultiLevelValues.HybridMultilevel }) { AbstractNumberId = kind };
+                for (var level = 0; level < 9; level++)
+                {
+                    var text = bullet ? "\u2022" : type == WdListType.wdListOutlineNumbering ? string.Concat(Enumerable.Range(1, level + 1).Select(l => "%" + l + ".")) : "%" + (level + 1) + ".";
+                    abstractNum.AppendChild(new W.Level(new W.StartNumberingValue { Val = 1 }, new W.NumberingFormat { Val = bullet ? W.NumberFormatValues.Bullet : W.NumberFormatValues.Decimal },
+                        new W.LevelText { Val = text }, new W.LevelJustification { Val = W.LevelJustificationValues.Left },
+                        new W.PreviousParagraphProperties(new W.Indentation { Left = (720 * (level + 1)).ToString(), Hanging = "360" })) { LevelIndex = level });
+                }
+                numbering.AppendChild(abstractNum);
+            }
+            foreach (var kind in kinds) numbering.AppendChild(new W.NumberingInstance(new W.AbstractNumId { Val = kind }) { NumberID = kind });
+            main.AddNewPart<NumberingDefinitionsPart>().Numbering = numbering;
+        }
+
+        /// <summary>The kind of list a numId names: bullets when its first level is a bullet, outline when it is multilevel, else simple numbering.</summary>
+        private static WdListType ListType(int numId, W.Numbering numbering)
+        {
+            var instance = numbering?.Elements<W.NumberingInstance>().FirstOrDefault(n => n.NumberID?.Value == numId);
+            var abstractNum = instance == null ? null : numbering.Elements<W.AbstractNum>().FirstOrDefault(a => a.AbstractNumberId?.Value == instance.AbstractNumId?.Val?.Value);
+            if (abstractNum == null) return Enum.IsDefined(typeof(WdListType), numId) ? (WdListType)numId : WdListType.wdListSimpleNumbering;
+            var first = abstractNum.Elements<W.Level>().FirstOrDefault(l => (l.LevelIndex?.Value ?? 0) == 0);
+            if (first?.NumberingFormat?.Val?.Value == W.NumberFormatValues.Bullet) return WdListType.wdListBullet;
+            return abstractNum.MultiLevelType?.Val?.Value == W.MultiLevelValues.Multilevel ? WdListType.wdListOutlineNumbering : WdListType.wdListSimpleNumbering;
         }
 
         /// <summary>Appends the runs and inline controls from i up to the next paragraph end; returns where it stopped.</summary>
@@ -121,8 +179,13 @@ namespace Microsoft.Office.Model
                     continue;
                 }
                 var j = i;
-                while (j < end && "\r\a\t\v\f".IndexOf(story[j]) < 0 && story[j] != WordDocument.OpenMark && story[j] != WordDocument.CloseMark) j++;
-                if (j > i) parent.AppendChild(new W.Run(new W.Text(story.ToString(i, j - i)) { Space = SpaceProcessingModeValues.Preserve }));
+                var bold = WordFont.IsBold(document, i);
+                while (j < end && "\r\a\t\v\f".IndexOf(story[j]) < 0 && story[j] != WordDocument.OpenMark && story[j] != WordDocument.CloseMark && WordFont.IsBold(document, j) == bold) j++;
+                if (j > i)
+                {
+                    var run = parent.AppendChild(new W.Run(new W.Text(story.ToString(i, j - i)) { Space = SpaceProcessingModeValues.Preserve }));
+                    if (bold) run.PrependChild(new W.RunProperties(new W.Bold()));
+                }
                 else
                 {
                     parent.AppendChild(new W.Run(story[j] == '\t' ? (OpenXmlElement)new W.TabChar() : new W.Break { Type = story[j] == '\f' ? W.BreakValues.Page : W.BreakValues.TextWrapping }));
@@ -148,13 +211,15 @@ namespace Microsoft.Office.Model
             return heading.Success ? "Heading " + heading.Groups[1].Value : styleId;
         }
 
-        /// <summary>A styles part with Normal, the nine headings (outline levels 0–8) and every other style the body names.</summary>
+        /// <summary>A styles part with Normal, the nine headings (outline levels 0–8), List Paragraph and every other style the body names.</summary>
         private static void AddStyles(MainDocumentPart main)
         {
             var styles = new W.Styles(new W.Style(new W.StyleName { Val = "Normal" }, new W.PrimaryStyle()) { Type = W.StyleValues.Paragraph, StyleId = "Normal", Default = true });
             for (var level = 1; level <= 9; level++)
                 styles.AppendChild(new W.Style(new W.StyleName { Val = "heading " + level }, new W.BasedOn { Val = "Normal" }, new W.NextParagraphStyle { Val = "Normal" }, new W.PrimaryStyle(),
                     new W.StyleParagraphProperties(new W.KeepNext(), new W.OutlineLevel { Val = level - 1 })) { Type = W.StyleValues.Paragraph, StyleId = "Heading" + level });
+            styles.AppendChild(new W.Style(new W.StyleName { Val = "List Paragraph" }, new W.BasedOn { Val = "Normal" }, new W.PrimaryStyle(),
+                new W.StyleParagraphProperties(new W.Indentation { Left = "720" }, new W.ContextualSpacing())) { Type = W.StyleValues.Paragraph, StyleId = "ListParagraph" });
             foreach (var id in main.Document.Descendants<W.ParagraphStyleId>().Select(p => p.Val.Value).Distinct().Where(id => styles.Elements<W.Style>().All(st => st.StyleId != id)).ToList())
                 styles.AppendChild(new W.Style(new W.StyleName { Val = id }, new W.BasedOn { Val = "Normal" }) { Type = W.StyleValues.Paragraph, StyleId = id });
             main.AddNewPart<StyleDefinitionsPart>().Styles = styles;
@@ -226,6 +291,9 @@ namespace Microsoft.Office.Model
             public readonly List<Tuple<W.SdtProperties, int, int>> Controls = new List<Tuple<W.SdtProperties, int, int>>();
             public readonly List<Tuple<int, int, int>> Tables = new List<Tuple<int, int, int>>();
             public readonly Dictionary<int, string> Styles = new Dictionary<int, string>();
+            public readonly List<Tuple<int, int>> Bold = new List<Tuple<int, int>>();
+            public readonly Dictionary<int, Tuple<int, int>> Lists = new Dictionary<int, Tuple<int, int>>();
+            public W.Numbering Numbering;
             public W.Styles StyleDefinitions;
         }
 
@@ -233,24 +301,26 @@ namespace Microsoft.Office.Model
         {
             W.Body body;
             W.Styles styles = null;
+            W.Numbering numbering = null;
             if (xml.Contains("pkg:package"))
             {
                 using (var package = WordprocessingDocument.FromFlatOpcString(xml))
                 {
                     body = (W.Body)package.MainDocumentPart.Document.Body.CloneNode(true);
                     styles = (W.Styles)package.MainDocumentPart.StyleDefinitionsPart?.Styles?.CloneNode(true);
+                    numbering = (W.Numbering)package.MainDocumentPart.NumberingDefinitionsPart?.Numbering?.CloneNode(true);
                 }
             }
             else if (xml.Contains("<w:document")) body = new W.Document(xml).Body;
             else if (xml.Contains("<w:body")) body = new W.Body(xml);
             else throw new COMException("XML markup cannot be inserted in the specified location.");
-            return Insert(document, start, end, body, null, styles);
+            return Insert(document, start, end, body, null, styles, numbering);
         }
 
         internal static int InsertFile(WordDocument document, int start, int end, string fileName)
         {
             using (var package = WordprocessingDocument.Open(fileName, false))
-                return Insert(document, start, end, package.MainDocumentPart.Document.Body, null, package.MainDocumentPart.StyleDefinitionsPart?.Styles);
+                return Insert(document, start, end, package.MainDocumentPart.Document.Body, null, package.MainDocumentPart.StyleDefinitionsPart?.Styles, package.MainDocumentPart.NumberingDefinitionsPart?.Numbering);
         }
 
         internal static void Open(WordDocument document, string fileName)
@@ -267,14 +337,14 @@ namespace Microsoft.Office.Model
                     part.LoadXML(text);
                     parts.Items.Add(part);
                 }
-                Insert(document, 0, 0, package.MainDocumentPart.Document.Body, parts, package.MainDocumentPart.StyleDefinitionsPart?.Styles);
+                Insert(document, 0, 0, package.MainDocumentPart.Document.Body, parts, package.MainDocumentPart.StyleDefinitionsPart?.Styles, package.MainDocumentPart.NumberingDefinitionsPart?.Numbering);
             }
             document.Saved = true;
         }
 
-        private static int Insert(WordDocument document, int start, int end, W.Body body, CustomXmlParts parts, W.Styles styles)
+        private static int Insert(WordDocument document, int start, int end, W.Body body, CustomXmlParts parts, W.Styles styles, W.Numbering numbering)
         {
-            var fragment = new Fragment { StyleDefinitions = styles };
+            var fragment = new Fragment { StyleDefinitions = styles, Numbering = numbering };
             var blocks = body.ChildElements.Where(e => !(e is W.SectionProperties)).ToList();
             for (var b = 0; b < blocks.Count; b++) Block(blocks[b], fragment, b == blocks.Count - 1);
             var host = document.Innermost(start, end);
@@ -299,7 +369,18 @@ namespace Microsoft.Office.Model
                     added.Add(control);
                 }
                 foreach (var table in fragment.Tables) document.TableList.Add(new WordTable(document, at + table.Item1, at + table.Item2, table.Item3));
-                foreach (var style in fragment.Styles) document.Info(at + style.Key).Style = style.Value;
+                // A paragraph's properties go to its mark; the last paragraph (which has no mark of its own) keeps them
+                // only where it makes up the whole paragraph it ends in.
+                var whole = at == 0 || document.Story[at - 1] == '\r' || document.Story[at - 1] == '\a';
+                bool Marks(int key) => at + key < document.Length && document.Story[at + key] == '\r' && (key < fragment.Text.Length || whole);
+                foreach (var style in fragment.Styles.Where(s => Marks(s.Key))) document.Info(at + style.Key).Style = style.Value;
+                foreach (var bold in fragment.Bold) new WordFont(new WordRange(document, at + bold.Item1, at + bold.Item2), null).Bold = -1;
+                foreach (var list in fragment.Lists.Where(l => Marks(l.Key)))
+                {
+                    var info = document.Info(at + list.Key);
+                    info.ListTemplate = document.DefaultList(ListType(list.Value.Item1, fragment.Numbering));
+                    info.ListLevel = list.Value.Item2 + 1;
+                }
             });
             foreach (var control in added.Where(c => c.Showing).ToList())
             {
@@ -317,9 +398,12 @@ namespace Microsoft.Office.Model
             {
                 case W.Paragraph paragraph:
                     Inline(paragraph, fragment);
-                    if (last) return;
                     var style = paragraph.ParagraphProperties?.ParagraphStyleId?.Val?.Value;
                     if (style != null) fragment.Styles[text.Length] = StyleName(style, fragment.StyleDefinitions);
+                    var numberingProperties = paragraph.ParagraphProperties?.NumberingProperties;
+                    var numId = numberingProperties?.NumberingId?.Val?.Value ?? 0;
+                    if (numId > 0) fragment.Lists[text.Length] = Tuple.Create(numId, numberingProperties.NumberingLevelReference?.Val?.Value ?? 0);
+                    if (last) return;
                     text.Append('\r');
                     return;
                 case W.SdtBlock block:
@@ -381,6 +465,12 @@ namespace Microsoft.Office.Model
                         break;
                     case W.SdtBlock block:
                         Block(block, fragment, true);
+                        break;
+                    case W.Run run:
+                        var from = text.Length;
+                        Inline(run, fragment);
+                        var bold = run.RunProperties?.Bold;
+                        if (bold != null && (bold.Val == null || bold.Val.Value) && text.Length > from) fragment.Bold.Add(Tuple.Create(from, text.Length));
                         break;
                     default:
                         if (element.HasChildren) Inline(element, fragment);

@@ -11,10 +11,13 @@ namespace Microsoft.Office.Model
 {
     public sealed class WordFont : Font
     {
+        /// <summary>What Word answers for a property that differs over the range.</summary>
+        internal const int Undefined = 9999999;
+
         private readonly WordRange _range;
-        private string _name = "Calibri";
-        private float _size = 11f;
-        private int _bold;
+        private string _name;
+        private float? _size;
+        private int? _bold;
 
         public WordFont(WordRange range, Font from)
         {
@@ -33,9 +36,36 @@ namespace Microsoft.Office.Model
             return this;
         }
 
-        public string Name { get => _name; set => Own()._name = value; }
-        public float Size { get => _size; set => Own()._size = value; }
-        public int Bold { get => _bold; set => Own()._bold = value; }
+        /// <summary>A property at one character: the last font set over it that sets the property, else Word's default.</summary>
+        private static T At<T>(WordDocument document, int position, Func<WordFont, T?> pick, T fallback) where T : struct
+        {
+            var font = document.Fonts.LastOrDefault(f => f.Covers(position, position + 1) && pick(f).HasValue);
+            return font == null ? fallback : pick(font).Value;
+        }
+
+        /// <summary>A property over the range: its one value, or Undefined where the characters differ.</summary>
+        private T Over<T>(Func<WordFont, T?> pick, T fallback, T undefined) where T : struct
+        {
+            var own = pick(this);
+            if (own.HasValue) return own.Value;
+            var start = _range.StartValue;
+            var end = Math.Max(start + 1, _range.EndValue);
+            var values = Enumerable.Range(start, end - start).Where(i => i < _range.Doc.Length && _range.Doc.Story[i] != WordDocument.OpenMark && _range.Doc.Story[i] != WordDocument.CloseMark)
+                .Select(i => At(_range.Doc, i, pick, fallback)).Distinct().ToList();
+            return values.Count > 1 ? undefined : values.Count == 1 ? values[0] : fallback;
+        }
+
+        /// <summary>Whether the character at the position is bold (WordOpenXML writes w:b for it).</summary>
+        internal static bool IsBold(WordDocument document, int position) => At(document, position, f => f._bold, 0) != 0;
+
+        public string Name
+        {
+            get => _name ?? _range.Doc.Fonts.LastOrDefault(f => f._name != null && f.Covers(_range.StartValue, _range.EndValue))?._name ?? "Calibri";
+            set => Own()._name = value;
+        }
+
+        public float Size { get => Over(f => f._size, 11f, Undefined); set => Own()._size = value; }
+        public int Bold { get => Over(f => f._bold, 0, Undefined); set => Own()._bold = value; }
     }
 
     public sealed class WordHyperlinks : Hyperlinks

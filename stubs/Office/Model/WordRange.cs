@@ -76,7 +76,7 @@ namespace Microsoft.Office.Model
         /// <summary>The font of the range; setting one of its members formats the range from there on.</summary>
         public Font Font
         {
-            get => new WordFont(new WordRange(Doc, StartValue, EndValue), Doc.Fonts.LastOrDefault(f => f.Covers(StartValue, EndValue)));
+            get => new WordFont(new WordRange(Doc, StartValue, EndValue), null);
             set => Doc.Fonts.Add(new WordFont(new WordRange(Doc, StartValue, EndValue), value));
         }
         public ParagraphFormat ParagraphFormat { get => new WordParagraphFormat(this); set { } }
@@ -505,15 +505,14 @@ namespace Microsoft.Office.Model
         public WdListType ListType => First?.ListTemplate?.Type ?? WdListType.wdListNoNumbering;
         public ListTemplate ListTemplate => First?.ListTemplate;
 
+        /// <summary>The list the first paragraph is in: one object per list template, so two paragraphs of a list give the same List.</summary>
         public List List
         {
             get
             {
                 var template = First?.ListTemplate;
                 if (template == null) return null;
-                var marks = _range.Doc.ParagraphData.Where(p => p.Value.ListTemplate == template).Select(p => p.Key).OrderBy(k => k).ToList();
-                var spans = WordParagraphs.Spans(_range.Doc, 0, _range.Doc.Length).Where(sp => marks.Any(m => sp.Item1 <= m && m < sp.Item2)).ToList();
-                return new WordList(new WordRange(_range.Doc, spans.First().Item1, spans.Last().Item2), spans.Count);
+                return template.List != null && template.List.Document == _range.Doc ? template.List : template.List = new WordList(_range.Doc, template);
             }
         }
 
@@ -543,14 +542,36 @@ namespace Microsoft.Office.Model
 
         public sealed class WordList : List
         {
-            public WordList(Range range, int count)
+            private readonly WordListTemplate _template;
+
+            public WordList(WordDocument document, WordListTemplate template)
             {
-                Range = range;
-                ListParagraphs = new Paragraphs(count);
+                Document = document;
+                _template = template;
             }
 
-            public Range Range { get; }
-            public ListParagraphs ListParagraphs { get; }
+            internal WordDocument Document { get; }
+
+            /// <summary>The paragraphs (first to last) whose marks are in the list.</summary>
+            private List<Tuple<int, int>> Spans
+            {
+                get
+                {
+                    var marks = Document.ParagraphData.Where(p => p.Value.ListTemplate == _template).Select(p => p.Key).ToList();
+                    return WordParagraphs.Spans(Document, 0, Document.Length).Where(sp => marks.Any(m => sp.Item1 <= m && m < sp.Item2)).ToList();
+                }
+            }
+
+            public Range Range
+            {
+                get
+                {
+                    var spans = Spans;
+                    return spans.Count == 0 ? null : new WordRange(Document, spans.First().Item1, spans.Last().Item2);
+                }
+            }
+
+            public ListParagraphs ListParagraphs => new Paragraphs(Spans.Count);
 
             private sealed class Paragraphs : ListParagraphs
             {
@@ -573,6 +594,7 @@ namespace Microsoft.Office.Model
         }
 
         internal WdListType Type { get; }
+        internal WordListFormat.WordList List;
         public ListLevels ListLevels { get; } = new Levels();
 
         public sealed class Levels : ListLevels

@@ -22,7 +22,7 @@ namespace SmartOffice.Word.OpenXml.TemplateLibrary
     /// WordDocument to null lets the next CreateDocument(ms) build a fresh package instead of
     /// returning the cached one.
     /// </summary>
-    public abstract class BaseTemplate : BaseTemplate<DataContextTag, List<OpenXmlElement>>
+    public abstract partial class BaseTemplate : BaseTemplate<DataContextTag, List<OpenXmlElement>>
     {
         /// <summary>
         /// Create a new document open xml format and return it.
@@ -139,7 +139,7 @@ namespace SmartOffice.Word.OpenXml.TemplateLibrary
                 stream.Write(output, 0, output.Length);
                 using (var openXmlDoc = WordprocessingDocument.Open(stream, true))
                 {
-                    var str = OpcToFlatOpc(openXmlDoc.Package).ToString();
+                    var str = OpcToFlatOpc(Package.Open(new MemoryStream(output), FileMode.Open, FileAccess.Read)).ToString();
                     WordDocument = null;
                     return str;
                 }
@@ -157,7 +157,7 @@ namespace SmartOffice.Word.OpenXml.TemplateLibrary
                 stream.Write(output, 0, output.Length);
                 using (var openXmlDoc = WordprocessingDocument.Open(stream, true))
                 {
-                    var str = OpcToFlatOpc(openXmlDoc.Package).ToString();
+                    var str = OpcToFlatOpc(Package.Open(new MemoryStream(output), FileMode.Open, FileAccess.Read)).ToString();
                     return str;
                 }
             }
@@ -237,7 +237,7 @@ namespace SmartOffice.Word.OpenXml.TemplateLibrary
                 stream.Write(output, 0, output.Length);
                 using (var openXmlDoc = WordprocessingDocument.Open(stream, true))
                 {
-                    var str = OpcToFlatOpc(openXmlDoc.Package).ToString();
+                    var str = OpcToFlatOpc(Package.Open(new MemoryStream(output), FileMode.Open, FileAccess.Read)).ToString();
                     Microsoft.Office.Interop.Word.Document activeDocument = wordSmartApplication.ActiveDocument;
                     object start = Type.Missing;
                     object end = Type.Missing;

@@ -146,7 +146,7 @@ namespace SmartOffice.Word.OpenXml.TemplateLibrary
         private static StyleDefinitionsPart AddStylesPartToGlossaryDocument(WordprocessingDocument document)
         {
             var stylepart = document.MainDocumentPart.GlossaryDocumentPart.AddNewPart<StyleDefinitionsPart>();
-            var root = new Styles();
+            var root = new DocumentFormat.OpenXml.Wordprocessing.Styles();
 
             // Writes the empty Styles root into the part at once, so the part holds a styles root
             // even if nothing is added later.
@@ -162,7 +162,7 @@ namespace SmartOffice.Word.OpenXml.TemplateLibrary
         private static StyleDefinitionsPart AddStylesPartToPackage(WordprocessingDocument doc)
         {
             var stylepart = doc.MainDocumentPart.AddNewPart<StyleDefinitionsPart>();
-            var root = new Styles();
+            var root = new DocumentFormat.OpenXml.Wordprocessing.Styles();
 
             root.Save(stylepart);
 

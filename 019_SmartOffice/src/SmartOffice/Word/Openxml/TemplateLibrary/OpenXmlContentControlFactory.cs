@@ -4,6 +4,14 @@ using SmartOffice.Word.Openxml.TemplateLibrary.OpenXmlContentControls;
 using SmartWordInterface;
 using EVLENO.Domain.ContentControl.Word;
 using EVLENO.XSD;
+using BaseContentControl = SmartOffice.Word.Openxml.TemplateLibrary.OpenXmlContentControls.BaseContentControl;
+using CheckBoxContentControl = SmartOffice.Word.Openxml.TemplateLibrary.OpenXmlContentControls.CheckBoxContentControl;
+using DateContentControl = SmartOffice.Word.Openxml.TemplateLibrary.OpenXmlContentControls.DateContentControl;
+using DropdownContentControl = SmartOffice.Word.Openxml.TemplateLibrary.OpenXmlContentControls.DropdownContentControl;
+using PictureContentControl = SmartOffice.Word.Openxml.TemplateLibrary.OpenXmlContentControls.PictureContentControl;
+using RichTextContentControl = SmartOffice.Word.Openxml.TemplateLibrary.OpenXmlContentControls.RichTextContentControl;
+using SimpleTextContentControl = SmartOffice.Word.Openxml.TemplateLibrary.OpenXmlContentControls.SimpleTextContentControl;
+using TabularRichTextContentControl = SmartOffice.Word.Openxml.TemplateLibrary.OpenXmlContentControls.TabularRichTextContentControl;
 
 namespace SmartOffice.Word.OpenXml.TemplateLibrary
 {

@@ -19,6 +19,9 @@ namespace SmartOffice.Word.OpenXml.TemplateLibrary.GroupTemplates
 {
     public class BulletTemplate : BaseGroupTemplate
     {
+        private bool _isFirstElement; // no field of this group written yet
+        private Paragraph _paragraph; // the one list paragraph the group's fields are written into
+
         public BulletTemplate()
         {
             _isFirstElement = true;

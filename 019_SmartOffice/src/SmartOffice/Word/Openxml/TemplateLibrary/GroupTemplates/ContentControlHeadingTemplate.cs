@@ -9,6 +9,7 @@ using SmartOffice.Word.Openxml.TemplateLibrary.OpenXmlContentControls;
 using EVLENO.Domain.ContentControl.Word;
 using EVLENO.XSD;
 using EVLENO.Utility;
+using BaseContentControl = SmartOffice.Word.Openxml.TemplateLibrary.OpenXmlContentControls.BaseContentControl;
 
 namespace SmartOffice.Word.OpenXml.TemplateLibrary.GroupTemplates
 {

@@ -10,6 +10,7 @@ using System.Linq;
 using EVLENO.Domain.ContentControl.Word;
 using EVLENO.Utility;
 using EVLENO.XSD;
+using BaseContentControl = SmartOffice.Word.Openxml.TemplateLibrary.OpenXmlContentControls.BaseContentControl;
 
 namespace SmartOffice.Word.OpenXml.TemplateLibrary.GroupTemplates
 {

@@ -11,6 +11,7 @@ namespace SmartOffice.Word.OpenXml.TemplateLibrary.GroupTemplates
     using EVLENO.Domain.ContentControl.Word;
     using EVLENO.Utility;
     using EVLENO.XSD;
+    using BaseContentControl = SmartOffice.Word.Openxml.TemplateLibrary.OpenXmlContentControls.BaseContentControl;
 
     /// <summary>
     /// Custom form template
@@ -260,6 +261,30 @@ namespace SmartOffice.Word.OpenXml.TemplateLibrary.GroupTemplates
             }
 
             return contentControl;
+        }
+
+        /// <summary>
+        /// Builds the default field filter of a form: the reference number and badge name fields
+        /// first, then the required simple or enum fields and the tabular fields, each as a custom
+        /// element.
+        /// </summary>
+        protected List<DataFilter> GetFormFilter(Element xsdElement)
+        {
+            var result = new List<DataFilter>();
+            if (xsdElement == null || xsdElement.SubElements == null)
+                return result;
+
+            List<string> fieldNames = LanguagePack.GetList(MyField.ReferenceNumberText).Concat(LanguagePack.GetList(MyField.BadgeNameText)).Select(x => x.ToLower()).Distinct().ToList();
+            xsdElement.SubElements.FindAll(elem => elem != null && (((elem.SubElements == null || elem.SubElements.Count == 0 || (elem.Type != null && elem.Type.IsEnum)) && elem.MinOccur == 1) ||
+                                                                    (elem.Type != null && elem.MaxOccur > 1 && !string.IsNullOrEmpty(elem.Type.AppInfoTabularColumns))))
+                                  .Where(elem => !fieldNames.Contains(elem.FieldName.ToLower())).ToList().ForEach(elem => fieldNames.Add(elem.FieldName.ToLower()));
+            foreach (string fieldName in fieldNames)
+            {
+                Element element = xsdElement.SubElements.Find(elem => elem != null && elem.FieldName.ToLower() == fieldName);
+                if (element != null)
+                    result.Add(new DataFilter(new CustomElement(element)));
+            }
+            return result;
         }
     }
 }

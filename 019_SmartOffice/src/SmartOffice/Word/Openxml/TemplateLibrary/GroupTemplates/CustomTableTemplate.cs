@@ -6,6 +6,7 @@ using DocumentFormat.OpenXml;
 using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Wordprocessing;
 using EVLENO.Domain.ContentControl.Word;
+using EVLENO.Utility;
 using EVLENO.XSD;
 
 namespace SmartOffice.Word.OpenXml.TemplateLibrary.GroupTemplates
@@ -284,5 +285,27 @@ namespace SmartOffice.Word.OpenXml.TemplateLibrary.GroupTemplates
         }
 
         #endregion
+
+        /// <summary>
+        /// Builds the default column filter of a table: the reference number and badge name fields
+        /// first, then the required simple or enum fields, each as a custom element.
+        /// </summary>
+        protected List<DataFilter> GetTableFilter(Element xsdElement)
+        {
+            var result = new List<DataFilter>();
+            if (xsdElement == null || xsdElement.SubElements == null)
+                return result;
+
+            List<string> fieldNames = LanguagePack.GetList(MyField.ReferenceNumberText).Concat(LanguagePack.GetList(MyField.BadgeNameText)).Select(x => x.ToLower()).Distinct().ToList();
+            xsdElement.SubElements.FindAll(elem => elem != null && (elem.SubElements == null || elem.SubElements.Count == 0 || (elem.Type != null && elem.Type.IsEnum)) && elem.MinOccur == 1)
+                                  .Where(elem => !fieldNames.Contains(elem.FieldName.ToLower())).ToList().ForEach(elem => fieldNames.Add(elem.FieldName.ToLower()));
+            foreach (string fieldName in fieldNames)
+            {
+                Element element = xsdElement.SubElements.Find(elem => elem != null && elem.FieldName.ToLower() == fieldName);
+                if (element != null)
+                    result.Add(new DataFilter(new CustomElement(element)));
+            }
+            return result;
+        }
     }
 }

@@ -9,12 +9,18 @@ using DocumentFormat.OpenXml;
 using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Wordprocessing;
 
-using SmartOffice.Word.Openxml.TemplateLibrary.Helpers;
 
 using SmartOffice.Word.Openxml.TemplateLibrary.OpenXmlContentControls;
 using EVLENO.Domain.ContentControl.Word;
 using Logger=EVLENO.Utility.LoggingHelper;
 using EVLENO.XSD;
+using BaseContentControl = SmartOffice.Word.Openxml.TemplateLibrary.OpenXmlContentControls.BaseContentControl;
+using CheckBoxContentControl = SmartOffice.Word.Openxml.TemplateLibrary.OpenXmlContentControls.CheckBoxContentControl;
+using DateContentControl = SmartOffice.Word.Openxml.TemplateLibrary.OpenXmlContentControls.DateContentControl;
+using DropdownContentControl = SmartOffice.Word.Openxml.TemplateLibrary.OpenXmlContentControls.DropdownContentControl;
+using PictureContentControl = SmartOffice.Word.Openxml.TemplateLibrary.OpenXmlContentControls.PictureContentControl;
+using RichTextContentControl = SmartOffice.Word.Openxml.TemplateLibrary.OpenXmlContentControls.RichTextContentControl;
+using SimpleTextContentControl = SmartOffice.Word.Openxml.TemplateLibrary.OpenXmlContentControls.SimpleTextContentControl;
 using EVLENO.Utility;
 
 namespace SmartOffice.Word.OpenXml.TemplateLibrary.GroupTemplates
@@ -61,7 +67,7 @@ namespace SmartOffice.Word.OpenXml.TemplateLibrary.GroupTemplates
             }
             List<OpenXmlElement> resultList = new List<OpenXmlElement>();
             CheckDesignMode(dataContext, false);
-            DataContextTag currentDataContext = dataContext.Clone();
+            DataContextTag currentDataContext = (DataContextTag)dataContext.Clone();
             List<Element> subElements = PerformFilter(dataContext);
                 
             // When a sort is given, multi-occurrence elements are dropped from the sorted list and

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using DocumentFormat.OpenXml.Wordprocessing;
-using ContentControl = EVLENO.Domain.ContentControl.Word.ContentControl;
 
 namespace SmartOffice.Word.Openxml.TemplateLibrary.OpenXmlContentControls
 {

@@ -1,0 +1,158 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
+using EVLENO.Adaptor;
+using EVLENO.Domain.ContentControl.Word;
+using EVLENO.XSD;
+using Microsoft.Office.Interop.Word;
+using Microsoft.Office.Model;
+using NTemplate;
+using SmartOffice.Word.TemplateLibrary;
+using SmartWordInterface;
+using Spring.Context.Support;
+using Xunit;
+
+public class WordTemplateTests
+{
+    // The add-in's template file names the library's templates by object name.
+    private const string TemplatesXml =
+        "<templates>" +
+        "<template objectName='Table' name='Table'/>" +
+        "<template objectName='Form' name='Form'/>" +
+        "<template objectName='Heading' name='Heading'><template objectName='Form' name='Form'/></template>" +
+        "<template objectName='Field' name='Field'><template objectName='PlainText' name='PlainText'/></template>" +
+        "</templates>";
+
+    private readonly WordApplication _word = new WordApplication();
+    private readonly Document _document;
+    private readonly WordHost _host;
+    private readonly ContentControlRepository _repository;
+    private readonly Schema _schema;
+
+    public WordTemplateTests()
+    {
+        var context = (StaticApplicationContext)ContextRegistry.GetContext();
+        context.RegisterPrototype("Table", LibraryType("GroupTemplates.TableTemplate"));
+        context.RegisterPrototype("Form", LibraryType("GroupTemplates.SimpleFormTemplate"));
+        context.RegisterPrototype("Heading", LibraryType("GroupTemplates.HeadingTemplate"));
+        context.RegisterPrototype("Field", LibraryType("GroupTemplates.FieldTemplate"));
+        context.RegisterPrototype("PlainText", LibraryType("FieldTemplates.PlainTextControlTemplate"));
+
+        _document = _word.Documents.Add();
+        _host = new WordHost(_word);
+        _repository = new ContentControlRepository(_document, 16, null);
+        var schemas = new SchemaRepository();
+        schemas.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Tasks.xsd"), "urn:tasks");
+        _schema = schemas["urn:tasks"];
+        _repository.EvlenoSchema = _schema;
+    }
+
+    private static Type LibraryType(string name)
+    {
+        return typeof(TemplateContainer).Assembly.GetType("SmartOffice.Word.TemplateLibrary." + name, true);
+    }
+
+    private ITemplate<DataContextTag, string> Template(string name)
+    {
+        return Engine.LoadTemplates<DataContextTag, string>(XDocument.Parse(TemplatesXml)).First(template => template.Name == name);
+    }
+
+    private DataContextTag Context(Element element)
+    {
+        object end = _document.Content.End - 1;
+        return new DataContextTag(_host) { Element = element, ElementCode = element.XsdTag.TagString, Range = _document.Range(ref end, ref end), Repository = _repository, GroupLevel = 1 };
+    }
+
+    private Element Task
+    {
+        get { return _schema.RootElements[0].SubElements.Single(element => element.Name == "Task"); }
+    }
+
+    /// <summary>
+    /// The schema element each content control in the document stands for, read from its tag
+    /// ("document guid,xsd tag,…").
+    /// </summary>
+    private string[] FieldsInDocument()
+    {
+        return _document.ContentControls.Cast<ContentControl>()
+            .Select(control => _schema.GetElementByXsdTag(control.Tag.Split(',')[1]).Name)
+            .ToArray();
+    }
+
+    [Theory]
+    [InlineData("Form")]
+    [InlineData("Table")]
+    [InlineData("Heading")]
+    public void AGroupTemplatePutsAFieldPerElementIntoTheDocumentAndThePatternIdentifierFindsTheGroup(string name)
+    {
+        TemplateUtility.ApplyTemplate(new TemplateContainer(Template(name), Context(Task)), _host);
+
+        Assert.Equal(new[] { "Title", "State", "Due" }, FieldsInDocument());
+        var identified = new AddInPatternIdentifier(_repository, _schema, _document).GetIdentifiedTemplates(true);
+        Assert.Equal(Task.XsdTag.TagString, Assert.Single(identified).GoupXsdTag);
+    }
+
+    [Fact]
+    public void GroupTemplatesRefuseAGroupWithoutSimpleFields()
+    {
+        var project = Context(_schema.RootElements[0]);
+
+        Assert.False(Template("Table").IsApplicable(project));
+        Assert.False(Template("Form").IsApplicable(project));
+    }
+
+    [Fact]
+    public void TheFieldTemplateAppliesItsChildToTheOneElement()
+    {
+        var title = Task.SubElements.Single(element => element.Name == "Title");
+
+        TemplateUtility.ApplyTemplate(new TemplateContainer(Template("Field"), Context(title)), _host);
+
+        Assert.Equal(new[] { "Title" }, FieldsInDocument());
+    }
+}
+
+/// <summary>
+/// The pattern identifier as the add-in builds it (017's subclass): it does not stop to ask
+/// whether values found in the new groups are kept.
+/// </summary>
+internal sealed class AddInPatternIdentifier : PatternIdentifier
+{
+    public AddInPatternIdentifier(ContentControlRepository repository, Schema schema, Document document)
+        : base(repository, schema, repository.EvlenoProperty, document)
+    {
+        AskKeepDefaultValue = false;
+    }
+}
+
+/// <summary>
+/// The add-in's view of Word the templates work in: the in-memory Word, as Office 12, which keeps
+/// no custom undo records (the in-memory ones are no COM objects to release).
+/// </summary>
+internal sealed class WordHost : IWordApplication
+{
+    public WordHost(WordApplication word)
+    {
+        Application = word;
+    }
+
+    public Application Application { get; }
+    public Document ActiveDocument => Application.ActiveDocument;
+    public Microsoft.Office.Tools.Word.Document ActiveVstoDocument => null;
+    public int OfficeVersion => 12;
+    public string PropertyXmlNamespace => EVLENO.Domain.ContentControl.Xml.EVLENOProperties.Schema;
+    public string MessageTitle => "Word";
+    public Context CurrentContext => null;
+    public void SaveDocumentXml(Document document, bool embedPropertiesXml = true) => throw new NotSupportedException();
+    public void OnDropPatternPanelOccurred(int x, int y, object toString) => throw new NotSupportedException();
+    public void OnDropMappingPanelOccurred(int x, int y, object toString) => throw new NotSupportedException();
+    public bool IsNormalOrTemplateDocument() => false;
+    public bool IsTemplateDocument() => false;
+    public bool IsDocumentFileExists(Document document) => false;
+    public void OpenInformationStructure(Schema schema) => throw new NotSupportedException();
+    public void ConnectionEstablished() => throw new NotSupportedException();
+    public void ConnectionEstablishedWithSchema() => throw new NotSupportedException();
+    public void Publish() => throw new NotSupportedException();
+    public void BeforeConnect() => throw new NotSupportedException();
+}
