@@ -20,6 +20,7 @@ namespace SmartOffice.TFSLibrary
         Disconnected = Closed,
         NotConnected = Closed,
         Failed = Closed,
+        Invalid = Closed,
         None = Closed
     }
 }

@@ -7,6 +7,17 @@ namespace SmartOffice.TFSLibrary
     /// </summary>
     public abstract class LinktoUC : UserControl
     {
+        /// <summary>
+        /// Fills the control; the version libraries add their link control to it.
+        /// </summary>
+        protected Panel pnlFill;
+
+        protected LinktoUC()
+        {
+            pnlFill = new Panel { Dock = DockStyle.Fill, Name = "pnlFill" };
+            Controls.Add(pnlFill);
+        }
+
         public virtual TeamProject Project { get; set; }
 
         public virtual WorkItemWrapper SelectedWorkItem { get; set; }

@@ -70,6 +70,11 @@ namespace SmartOffice.TFSLibrary
             this.EnableWorkflow = enableWorkflow;
         }
 
+        public ProcessTemplateSchema(ProcessTemplate processTemplate)
+            : this(processTemplate, true, true)
+        {
+        }
+
         public bool EnableHierarchy { get; private set; }
 
         public bool EnableWorkflow { get; private set; }

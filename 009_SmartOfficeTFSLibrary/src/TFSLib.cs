@@ -1,6 +1,7 @@
 using Microsoft.Win32;
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Linq;
 using EVLENO.Utility;
 
@@ -21,9 +22,13 @@ namespace SmartOffice.TFSLibrary
             get { return true; }
         }
 
+        /// <summary>
+        /// The app setting of the same name, where the add-in's config holds one, replaces the
+        /// default (the OS version reads differently off Windows).
+        /// </summary>
         public virtual Version MinimumOsVersionSupported
         {
-            get { return new Version(0, 0, 6002); }
+            get { return Version.TryParse(ConfigurationManager.AppSettings.Get("MinimumOsVersionSupported"), out var version) ? version : new Version(0, 0, 6002); }
         }
 
         /// <summary>
@@ -120,14 +125,14 @@ namespace SmartOffice.TFSLibrary
         }
 
         /// <summary>
-        /// Counts the assemblies for which LoadAssembly returns non-null. It returns true when that
-        /// count is below the total, and false when every assembly loads. An empty AssemblyNames
-        /// gives 0 == 0, so it returns false.
+        /// Counts the assemblies for which LoadAssembly returns non-null. It returns true when every
+        /// assembly loads, and false when that count is below the total. An empty AssemblyNames
+        /// gives 0 == 0, so it returns true.
         /// </summary>
         public virtual bool LoadDependencies()
         {
             return
-                !(AssemblyNames.Count(assemblyName => TFSObjectFactory.LoadAssembly(assemblyName) != null) ==
+                (AssemblyNames.Count(assemblyName => TFSObjectFactory.LoadAssembly(assemblyName) != null) ==
                   AssemblyNames.Count);
         }
     }

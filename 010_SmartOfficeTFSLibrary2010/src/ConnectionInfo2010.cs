@@ -29,8 +29,9 @@ namespace SmartOffice.TFSLibrary2010
     /// picker dialog or from a saved connection string of the form collection URL, slash, project
     /// id or name.
     /// </summary>
-    public class ConnectionInfo2010 : TFSLibrary2012.ConnectionInfo2012
+    public class ConnectionInfo2010 : ConnectionInfo, TFSLibrary2012.ITfsConnection2012
     {
+        public ProjectProperty[] _projectProperties;
 
         #region Constructors
 
@@ -49,6 +50,10 @@ namespace SmartOffice.TFSLibrary2010
 
         public override TestManagementProject SelectedTestProject { get; protected set; }
         public override TeamProject SelectedTeamProject { get; protected set; }
+        internal Project SelectedProject { get; set; }
+        internal TfsTeamProjectCollection TfsTeamProjectCollection { get; set; }
+        Project TFSLibrary2012.ITfsConnection2012.SelectedProject => SelectedProject;
+        TfsTeamProjectCollection TFSLibrary2012.ITfsConnection2012.TfsTeamProjectCollection => TfsTeamProjectCollection;
         public override String ConnectionString { get; set; }
 
         /// <summary>

@@ -28,7 +28,7 @@ namespace SmartOffice.TFSLibrary2012
     /// <summary>
     /// Encapsulates the connection information with Team Foundation Server for a particular project.
     /// </summary>
-    public class ConnectionInfo2012 : ConnectionInfo
+    public class ConnectionInfo2012 : ConnectionInfo, ITfsConnection2012
     {
         /// <summary>
         /// Store ProjectProperties
@@ -71,6 +71,9 @@ namespace SmartOffice.TFSLibrary2012
         /// or more Team Foundation Servers.
         /// </summary>
         internal TfsTeamProjectCollection TfsTeamProjectCollection { get; set; }
+
+        Project ITfsConnection2012.SelectedProject => SelectedProject;
+        TfsTeamProjectCollection ITfsConnection2012.TfsTeamProjectCollection => TfsTeamProjectCollection;
 
         /// <summary>
         /// Gets or sets the connection string.

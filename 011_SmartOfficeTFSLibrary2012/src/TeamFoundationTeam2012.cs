@@ -14,10 +14,10 @@ namespace SmartOffice.TFSLibrary2012
     public class TeamFoundationTeam2012 : TfsTeam
     {
         private readonly TeamFoundationTeam _team;
-        private readonly ConnectionInfo2012 _connectionInfo;
+        private readonly ITfsConnection2012 _connectionInfo;
         private TeamSettings _settings;
 
-        public TeamFoundationTeam2012(TeamFoundationTeam team, ConnectionInfo2012 connectionInfo, bool isDefault)
+        public TeamFoundationTeam2012(TeamFoundationTeam team, ITfsConnection2012 connectionInfo, bool isDefault)
             : base(isDefault)
         {
             _team = team;

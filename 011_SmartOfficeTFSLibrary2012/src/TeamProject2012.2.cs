@@ -42,7 +42,7 @@ namespace SmartOffice.TFSLibrary2012
 
             if (ConnectionInfo != null)
             {
-                var connectionInfo2010 = ConnectionInfo as ConnectionInfo2012;
+                var connectionInfo2010 = ConnectionInfo as ITfsConnection2012;
                 if (connectionInfo2010 != null)
                 {
                     EVLENO.Utility.LoggingHelper.LogDebug(this.GetType(), "connectionInfo2010.TfsTeamProjectCollection.GetService<IGroupSecurityService>()");
@@ -133,7 +133,7 @@ namespace SmartOffice.TFSLibrary2012
         /// <param name="connectionInfo2012"></param>
         /// <returns></returns>
         List<TeamFoundationIdentity> TeamFoundationIdentities(FilteredIdentitiesList filtered,
-                                                              ConnectionInfo2012 connectionInfo2012)
+                                                              ITfsConnection2012 connectionInfo2012)
         {
             // Default is the unfiltered list; only visualstudio.com hosts are filtered, and any
             // exception during filtering is written to the console, returning whatever list had
@@ -232,7 +232,7 @@ namespace SmartOffice.TFSLibrary2012
         }
 
         /// <summary>
-        /// Returns an empty list when the connection is not a ConnectionInfo2012, and null when any
+        /// Returns an empty list when the connection is not an ITfsConnection2012, and null when any
         /// server call fails.
         /// </summary>
         public override List<TfsTeam> GetTfsTeams()
@@ -240,7 +240,7 @@ namespace SmartOffice.TFSLibrary2012
             try
             {
                 List<TfsTeam> teams = new List<TfsTeam>();
-                var connectionInfo2010 = ConnectionInfo as ConnectionInfo2012;
+                var connectionInfo2010 = ConnectionInfo as ITfsConnection2012;
                 if (connectionInfo2010 == null) return teams;
                 var tfsService = connectionInfo2010.TfsTeamProjectCollection.GetService<TfsTeamService>();
                 var teamarr = tfsService.QueryTeams(TFSProject.Guid);
@@ -266,12 +266,12 @@ namespace SmartOffice.TFSLibrary2012
         /// <summary>
         /// Builds the server address from the collection's scheme, host and port followed by the
         /// authenticated user's display name, then lists every project in every collection. If the
-        /// connection is not a ConnectionInfo2012, uri stays empty and the Uri constructor throws.
+        /// connection is not an ITfsConnection2012, uri stays empty and the Uri constructor throws.
         /// </summary>
         public List<string> GetTeamProjects()
         {
             List<string> TeamProjects = new List<string>();
-            var connectionInfo2010 = ConnectionInfo as ConnectionInfo2012;
+            var connectionInfo2010 = ConnectionInfo as ITfsConnection2012;
             var uri = String.Empty;
             if (connectionInfo2010 != null && connectionInfo2010.TfsTeamProjectCollection.TeamFoundationServer != null)
                 uri = String.Concat(connectionInfo2010.TfsTeamProjectCollection.Uri.Scheme, "://",

@@ -89,7 +89,7 @@ namespace SmartOffice.TFSLibrary2012
             {
                 return false;
             }
-            ConnectionInfo2012 tfsConnection2012 = tfsConnection as ConnectionInfo2012;
+            ITfsConnection2012 tfsConnection2012 = tfsConnection as ITfsConnection2012;
             if (tfsConnection2012 != null)
             {
                 /////Added the code to get Test Manager for TFS 2012/2013
@@ -137,7 +137,7 @@ namespace SmartOffice.TFSLibrary2012
             {
                 return false;
             }
-            ConnectionInfo2012 tfsConnection2012 = tfsConnection as ConnectionInfo2012;
+            ITfsConnection2012 tfsConnection2012 = tfsConnection as ITfsConnection2012;
             if (tfsConnection2012 == null)
             {
                 return false;

@@ -46,7 +46,7 @@ namespace SmartOffice.TFSLibrary2012
         protected override bool SetSharedStepReference(object testCase, int id)
         {
             var test = testCase as ITestBase;
-            var connection = ConnectionInfo as ConnectionInfo2012;
+            var connection = ConnectionInfo as ITfsConnection2012;
             var testProject = connection?.SelectedTestProject as TestManagementProject2012;
             if (test == null || testProject == null)
                 return false;

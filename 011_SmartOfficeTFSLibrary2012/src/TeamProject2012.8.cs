@@ -21,7 +21,7 @@ namespace SmartOffice.TFSLibrary2012
         {
             get
             {
-                var connection = ConnectionInfo as ConnectionInfo2012;
+                var connection = ConnectionInfo as ITfsConnection2012;
                 var buildServer = connection?.TfsTeamProjectCollection?.GetService<IBuildServer>();
                 return buildServer == null ? BuildServerVersion.V3 : buildServer.BuildServerVersion;
             }

@@ -70,11 +70,11 @@ namespace SmartOffice.TFSLibrary2012
 
         #endregion
 
-        public TeamProject2012(ConnectionInfo2012 connectionInfo) : base(connectionInfo)
+        public TeamProject2012(ConnectionInfo connectionInfo) : base(connectionInfo)
         {
         }
 
-        public TeamProject2012(ConnectionInfo2012 connectionInfo, Project project) : base(connectionInfo)
+        public TeamProject2012(ConnectionInfo connectionInfo, Project project) : base(connectionInfo)
         {
             Project = project;
         }
@@ -190,7 +190,7 @@ namespace SmartOffice.TFSLibrary2012
 
             // Validation needs the 2012 connection to reach the test management service; any other
             // connection type fails validation.
-            var ic2012 = connectionInformation as ConnectionInfo2012;
+            var ic2012 = connectionInformation as ITfsConnection2012;
 
             if (ic2012 == null) return false;
             DocumentData = documentData;
@@ -253,7 +253,7 @@ namespace SmartOffice.TFSLibrary2012
         {
             try
             {
-                var twpf = ConnectionInfo as ConnectionInfo2012;
+                var twpf = ConnectionInfo as ITfsConnection2012;
 
                 if (twpf != null)
                 {
@@ -327,7 +327,7 @@ namespace SmartOffice.TFSLibrary2012
 
             try
             {
-                var twpf = ConnectionInfo as ConnectionInfo2012;
+                var twpf = ConnectionInfo as ITfsConnection2012;
 
                 if (twpf != null)
                 {

@@ -16,10 +16,10 @@ namespace SmartOffice.TFSLibrary2012
         /// Binds to the test management project that has the same name as the selected team
         /// project.
         /// </summary>
-        public TestManagementProject2012(ConnectionInfo2012 connectionInfo)
+        public TestManagementProject2012(ConnectionInfo connectionInfo)
             : base(connectionInfo)
         {
-            var testManagementService = connectionInfo.TfsTeamProjectCollection.GetService<ITestManagementService>();
+            var testManagementService = ((ITfsConnection2012)connectionInfo).TfsTeamProjectCollection.GetService<ITestManagementService>();
             _testManagementProject = testManagementService.GetTeamProject(connectionInfo.SelectedTeamProject.Name);
         }
 

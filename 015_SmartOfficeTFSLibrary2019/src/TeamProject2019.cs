@@ -8,7 +8,7 @@ namespace SmartOffice.TFSLibrary2019
     /// </summary>
     public class TeamProject2019 : TFSLibrary2017.TeamProject2017
     {
-        public TeamProject2019(ConnectionInfo2019 connectionInfo, Project project)
+        public TeamProject2019(TFSLibrary2017.ConnectionInfo2017 connectionInfo, Project project)
             : base(connectionInfo, project)
         {
         }

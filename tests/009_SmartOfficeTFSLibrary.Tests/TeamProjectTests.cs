@@ -10,8 +10,8 @@ using Xunit;
 
 /// <summary>
 /// The 009 library's jobs on a copy of the sample store. 009 holds only the abstract team-server
-/// surface, so the connection comes from the 2012 version library (the newest one that builds),
-/// as TFSObjectFactory would give it; everything below is called through 009's types. The
+/// surface, so the connection comes from a version library (2012's; TFSObjectFactoryTests covers
+/// the factory's pick); everything below is called through 009's types. The
 /// connection's licence check (ValidLicense) is the add-in's to answer: the tests start behind it.
 /// </summary>
 public class TeamProjectTests : IDisposable

@@ -222,6 +222,7 @@ namespace Microsoft.Office.Interop.Word
         void InsertParagraphAfter();
         void InsertNewPage();
         void InsertParagraph();
+        void Copy();
         void Paste();
         void TypeBackspace();
         void TypeParagraph();

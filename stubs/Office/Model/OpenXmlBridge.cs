@@ -1,7 +1,8 @@
 // Stands in for Word's WordprocessingML reading and writing (Range.WordOpenXML, Range.InsertXML, InsertFile,
 // Documents.Open, Document.SaveAs), handed on to DocumentFormat.OpenXml: a span of the in-memory story becomes
-// paragraphs, runs, tables and w:sdt content controls (with tag, alias, id, lock, type, list items, date format,
-// check state, placeholder state and data binding) in a flat-OPC or .docx package, and back.
+// paragraphs (with style and list numbering: pStyle, numPr and a numbering part), runs (bold as w:b), tables (with
+// their tblLook) and w:sdt content controls (with tag, alias, id, lock, type, list items, date format, check state,
+// placeholder state and data binding) in a flat-OPC or .docx package with a styles part, and back.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -229,6 +230,7 @@ namespace Microsoft.Office.Model
         {
             var xml = new W.Table(new W.TableProperties(new W.TableBorders(new W.TopBorder { Val = W.BorderValues.Single }, new W.BottomBorder { Val = W.BorderValues.Single },
                 new W.LeftBorder { Val = W.BorderValues.Single }, new W.RightBorder { Val = W.BorderValues.Single }, new W.InsideHorizontalBorder { Val = W.BorderValues.Single }, new W.InsideVerticalBorder { Val = W.BorderValues.Single })));
+            if (table.Look != null) xml.GetFirstChild<W.TableProperties>().AppendChild(table.Look.CloneNode(true));
             for (var row = 1; row <= table.RowCount; row++)
             {
                 var rowXml = new W.TableRow();
@@ -289,7 +291,7 @@ namespace Microsoft.Office.Model
         {
             public readonly StringBuilder Text = new StringBuilder();
             public readonly List<Tuple<W.SdtProperties, int, int>> Controls = new List<Tuple<W.SdtProperties, int, int>>();
-            public readonly List<Tuple<int, int, int>> Tables = new List<Tuple<int, int, int>>();
+            public readonly List<Tuple<int, int, int, W.TableLook>> Tables = new List<Tuple<int, int, int, W.TableLook>>();
             public readonly Dictionary<int, string> Styles = new Dictionary<int, string>();
             public readonly List<Tuple<int, int>> Bold = new List<Tuple<int, int>>();
             public readonly Dictionary<int, Tuple<int, int>> Lists = new Dictionary<int, Tuple<int, int>>();
@@ -368,7 +370,7 @@ namespace Microsoft.Office.Model
                     document.ControlList.Add(control);
                     added.Add(control);
                 }
-                foreach (var table in fragment.Tables) document.TableList.Add(new WordTable(document, at + table.Item1, at + table.Item2, table.Item3));
+                foreach (var table in fragment.Tables) document.TableList.Add(new WordTable(document, at + table.Item1, at + table.Item2, table.Item3) { Look = table.Item4 });
                 // A paragraph's properties go to its mark; the last paragraph (which has no mark of its own) keeps them
                 // only where it makes up the whole paragraph it ends in.
                 var whole = at == 0 || document.Story[at - 1] == '\r' || document.Story[at - 1] == '\a';
@@ -429,7 +431,7 @@ namespace Microsoft.Office.Model
                         }
                         text.Append(WordTable.EndMark);
                     }
-                    fragment.Tables.Add(Tuple.Create(tableStart, text.Length, columns));
+                    fragment.Tables.Add(Tuple.Create(tableStart, text.Length, columns, (W.TableLook)table.GetFirstChild<W.TableProperties>()?.TableLook?.CloneNode(true)));
                     return;
                 case W.SdtRun run:
                     Inline(element, fragment);

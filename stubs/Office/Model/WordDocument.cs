@@ -245,6 +245,9 @@ namespace Microsoft.Office.Model
         public Revisions Revisions { get; } = new WordRevisions();
         public string WordOpenXML => OpenXmlBridge.ToFlatOpc(this, 0, Length);
 
+        private WordSection _section;
+        public IEnumerable Sections => new[] { _section ?? (_section = new WordSection(this)) };
+
         private Template _attachedTemplate;
         public dynamic get_AttachedTemplate() => _attachedTemplate ?? WordApplication.NormalTemplate;
         public void set_AttachedTemplate([Optional] ref object Template) { _attachedTemplate = Template as Template ?? WordApplication.TemplateNamed(Template.ToString()); }

@@ -1,5 +1,6 @@
 // Stands in for Word's Font and Hyperlinks/Hyperlink on a range: a font is the character formatting set over a
-// live range of the story, a hyperlink an address over its anchor range; both move with the text.
+// live range of the story (per character the last one set wins; a range that mixes reads wdUndefined), a hyperlink
+// an address over its anchor range; both move with the text.
 using System;
 using System.Collections;
 using System.Linq;
@@ -50,8 +51,10 @@ namespace Microsoft.Office.Model
             if (own.HasValue) return own.Value;
             var start = _range.StartValue;
             var end = Math.Max(start + 1, _range.EndValue);
-            var values = Enumerable.Range(start, end - start).Where(i => i < _range.Doc.Length && _range.Doc.Story[i] != WordDocument.OpenMark && _range.Doc.Story[i] != WordDocument.CloseMark)
-                .Select(i => At(_range.Doc, i, pick, fallback)).Distinct().ToList();
+            // Control, paragraph and cell marks don't count where the range holds text.
+            var positions = Enumerable.Range(start, end - start).Where(i => i < _range.Doc.Length && "\r\a\uE000\uE001".IndexOf(_range.Doc.Story[i]) < 0).ToList();
+            if (positions.Count == 0) positions.Add(Math.Min(start, _range.Doc.Length - 1));
+            var values = positions.Select(i => At(_range.Doc, i, pick, fallback)).Distinct().ToList();
             return values.Count > 1 ? undefined : values.Count == 1 ? values[0] : fallback;
         }
 

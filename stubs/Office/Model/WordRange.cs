@@ -328,6 +328,9 @@ namespace Microsoft.Office.Model
             MoveTo(Doc, start + text.Length, start + text.Length);
         }
 
+        /// <summary>Puts the selected text, its controls and formatting on the application's clipboard (as flat OPC, which Paste inserts).</summary>
+        public void Copy() => _application.Clipboard = OpenXmlBridge.ToFlatOpc(Doc, StartValue, EndValue);
+
         public void Paste()
         {
             var clipboard = _application.Clipboard;

@@ -28,6 +28,9 @@ namespace Microsoft.Office.Model
         internal int Start { get; set; }
         internal int End { get; set; }
         internal int ColumnCount { get; }
+
+        /// <summary>The table's w:tblLook (which of its rows and columns its style marks out), written back in WordOpenXML.</summary>
+        internal DocumentFormat.OpenXml.Wordprocessing.TableLook Look { get; set; }
         internal int RowCount => Marks().Count / (ColumnCount + 1);
 
         /// <summary>The end (after its "\r\a") of each cell and row end in the table, in order.</summary>
@@ -120,7 +123,11 @@ namespace Microsoft.Office.Model
             WordTable table = null;
             var end = Math.Max(start, _document.KeepLastMark(range.EndValue));
             _document.Check(start, end);
-            _document.Splice(start, end, text.ToString(), at => _document.TableList.Add(table = new WordTable(_document, at, at + text.Length, NumColumns)));
+            _document.Splice(start, end, text.ToString(), at => _document.TableList.Add(table = new WordTable(_document, at, at + text.Length, NumColumns)
+            {
+                // Word's look for a new table: header row and first column marked, banded rows.
+                Look = new DocumentFormat.OpenXml.Wordprocessing.TableLook { Val = "04A0", FirstRow = true, LastRow = false, FirstColumn = true, LastColumn = false, NoHorizontalBand = false, NoVerticalBand = true }
+            }));
             return table;
         }
     }

@@ -214,7 +214,7 @@ namespace SmartOffice.TFSLibrary2012
 		{
 			try
 			{
-				if (ConnectionInfo is ConnectionInfo2012 connectionInfo2012)
+				if (ConnectionInfo is ITfsConnection2012 connectionInfo2012)
 				{
 					TswaClientHyperlinkService tswaClientHyperlinkService = connectionInfo2012.TfsTeamProjectCollection.GetService<TswaClientHyperlinkService>();
 					Uri uri = null;
@@ -237,7 +237,7 @@ namespace SmartOffice.TFSLibrary2012
 		{
 			try
 			{
-				if (ConnectionInfo is ConnectionInfo2012 connectionInfo2012)
+				if (ConnectionInfo is ITfsConnection2012 connectionInfo2012)
 				{
 					TswaClientHyperlinkService tswaClientHyperlinkService = connectionInfo2012.TfsTeamProjectCollection.GetService<TswaClientHyperlinkService>();
 					Uri uri = tswaClientHyperlinkService.GetHomeUrl(Project.Uri);

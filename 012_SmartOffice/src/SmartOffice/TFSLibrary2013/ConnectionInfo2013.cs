@@ -35,10 +35,14 @@ namespace SmartOffice.TFSLibrary2013
     /// 7. Raise Error and save events via delegates
     /// 8. Connect command (Invocation of may lead to TFS project selection)
     /// </summary>
-    public class ConnectionInfo2013 : TFSLibrary2012.ConnectionInfo2012
+    public class ConnectionInfo2013 : ConnectionInfo, TFSLibrary2012.ITfsConnection2012
     {
         #region Data Field
 
+        /// <summary>
+        /// Collection of project properities - Lazy Loading
+        /// </summary>
+        public ProjectProperty[] _projectProperties;
 
         #endregion
         #region Constructors
@@ -71,6 +75,19 @@ namespace SmartOffice.TFSLibrary2013
         /// Selected team project from collection.
         /// </summary>
         public override TeamProject SelectedTeamProject { get; protected set; }
+
+        /// <summary>
+        /// TFS Project in current object instance.
+        /// </summary>
+        internal Project SelectedProject { get; set; }
+        
+        /// <summary>
+        /// Provide Active TFS connection in current connection instance.
+        /// </summary>
+        internal TfsTeamProjectCollection TfsTeamProjectCollection { get; set; }
+
+        Project TFSLibrary2012.ITfsConnection2012.SelectedProject => SelectedProject;
+        TfsTeamProjectCollection TFSLibrary2012.ITfsConnection2012.TfsTeamProjectCollection => TfsTeamProjectCollection;
 
         /// <summary>
         /// Encoded Connection string of the current object instance.

@@ -8,7 +8,7 @@ namespace SmartOffice.TFSLibrary2015
     /// </summary>
     public class TeamProject2015 : TFSLibrary2013.TeamProject2013
     {
-        public TeamProject2015(ConnectionInfo2015 connectionInfo, Project project)
+        public TeamProject2015(TFSLibrary2013.ConnectionInfo2013 connectionInfo, Project project)
             : base(connectionInfo, project)
         {
         }

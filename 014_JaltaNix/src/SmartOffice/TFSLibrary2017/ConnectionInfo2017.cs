@@ -24,9 +24,10 @@ namespace SmartOffice.TFSLibrary2017
     /// picker dialog or through a saved address whose last path segment is the project name or
     /// GUID.
     /// </summary>
-    public class ConnectionInfo2017 : TFSLibrary2012.ConnectionInfo2012
+    public class ConnectionInfo2017 : ConnectionInfo, TFSLibrary2012.ITfsConnection2012
     {
 
+        public ProjectProperty[] _projectProperties;
         public ConnectionInfo2017() { }
 
         public ConnectionInfo2017(string connectionString) : base(connectionString) { }
@@ -42,6 +43,13 @@ namespace SmartOffice.TFSLibrary2017
             get;
             protected set;
         }
+
+        internal Microsoft.TeamFoundation.WorkItemTracking.Client.Project SelectedProject { get; set; }
+
+        internal TfsTeamProjectCollection TfsTeamProjectCollection { get; set; }
+
+        Microsoft.TeamFoundation.WorkItemTracking.Client.Project TFSLibrary2012.ITfsConnection2012.SelectedProject => SelectedProject;
+        TfsTeamProjectCollection TFSLibrary2012.ITfsConnection2012.TfsTeamProjectCollection => TfsTeamProjectCollection;
 
         public override string ConnectionString { get; set; }
 
