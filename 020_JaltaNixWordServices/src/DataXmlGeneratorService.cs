@@ -1,5 +1,6 @@
 using System.ServiceModel;
 using JaltaNix.Word.OpenXml.BusinessLogic;
+using SmartOffice.Word.OpenXml.BusinessLogic;
 using SmartWordInterface;
 
 namespace JaltaNix.Word.Services

@@ -65,7 +65,7 @@ namespace SmartOffice.Word.TemplateLibrary
             }
             return count;
         }
-        public virtual List<DynamicTemplate> GetIdentifiedTemplates(bool readDocumentStructure)
+        public virtual List<DynamicTemplate> GetIdentifiedTemplates(bool readDocumentStructure = false)
         {
             long functionStartTime = LoggingHelper.LogOperationStart(typeof(PatternIdentifier), "GetDynamicTemplate Start");
             if (_evlenoProperties == null)

@@ -673,7 +673,7 @@ namespace EVLENO.BaseBusinessLogic
             return result;
         }
 
-        public static XDocument GetDocumentProperties(Document document, out Dictionary<string, string> collection)
+        public static XDocument GetDocumentProperties(Document document, ref Dictionary<string, string> collection)
         {
             var documentProperties = document.BuiltInDocumentProperties as DocumentProperties;
             if (documentProperties == null)
@@ -741,7 +741,7 @@ namespace EVLENO.BaseBusinessLogic
             return xdoc;
         }
 
-        public static XDocument SetDocumentProperties(Document document, out Dictionary<string, string> collection)
+        public static XDocument SetDocumentProperties(Document document, ref Dictionary<string, string> collection)
         {
             DateTime? lastSaveTime = null;
             XElement reviewNumberNode = null;

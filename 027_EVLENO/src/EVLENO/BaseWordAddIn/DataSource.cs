@@ -146,10 +146,9 @@ namespace EVLENO.BaseWordAddIn
         /// </summary>
         public DataToTemplateMapping GetDataToTemplateMapping(string xPath)
         {
-            // Subtracting one drops the last character before the final slash as well, so the
-            // parent key is shorter than the parent's own XPath; a path with no slash makes the
+            // The parent key is the path up to the final slash; a path with no slash makes the
             // length negative and Substring throws.
-            string parentXpath = xPath.Substring(0, (xPath.LastIndexOf('/')) - 1);
+            string parentXpath = xPath.Substring(0, (xPath.LastIndexOf('/')));
             ContainerDataToTempalateMapping containerDataToTempalateMapping;
             DataToTemplateMapping dataToTemplateMappingDetails;
             // Container XPaths are tried first; otherwise the XPath is treated as a leaf under the

@@ -12,7 +12,7 @@ namespace EVLENO.BaseWordAddIn
     public class TfsDataSource : DataSource
     {
         public TfsDataSource(XDocument document, Schema schema,
-            ContentControlRepository contentControlRepository, string uri = null)
+            ContentControlRepository contentControlRepository = null, string uri = null)
             : base(document, schema, contentControlRepository, uri)
         {
         }

@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows.Forms;
 using JaltaNix.Word.TemplateLibrary;
+using SmartOffice.Word.TemplateLibrary;
 using EVLENO.BaseWordAddIn;
 using EVLENO.BaseWordAddIn.UC;
 using Microsoft.Office.Interop.Word;

@@ -21,6 +21,7 @@ namespace SmartOffice.Word.BusinessLogic
     using EVLENO.Domain.ContentControl.Xml;
     using EVLENO.Utility;
     using EVLENO.XSD;
+    using JaltaNix.Word.BusinessLogic;
 
     public partial class DataImportBusinessLogic : EVLENO.BaseBusinessLogic.BaseBusinessLogic
     {

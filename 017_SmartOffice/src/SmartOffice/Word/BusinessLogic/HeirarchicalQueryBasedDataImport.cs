@@ -12,6 +12,7 @@ using EVLENO.Utility;
 using EVLENO.XSD;
 using Microsoft.Office.Interop.Word;
 using NTemplate;
+using JaltaNix.Word.BusinessLogic;
 
 
 namespace SmartOffice.Word.BusinessLogic

@@ -18,11 +18,11 @@ using EVLENO.Utility;
 
 namespace SmartOffice.Word.BusinessLogic
 {
-    public class SmartOfficeBusinessLogic : BaseBusinessLogic
+    public partial class SmartOfficeBusinessLogic : BaseBusinessLogic
     {
     }
 
-    public class QueryBasedDataImport : DataImportBusinessLogic
+    public partial class QueryBasedDataImport : DataImportBusinessLogic
     {
         public QueryBasedDataImport(IWordApplication wordApplication, QueryInfo queryInfo, IEnumerable<ITemplate<DataContextTag, string>> allTemplates,
             List<DynamicTemplate> dynamicTemplates, Microsoft.Office.Interop.Word.Document activeDocument) : base(wordApplication, dynamicTemplates, activeDocument, false)

@@ -29,7 +29,7 @@ namespace SmartOffice.Word.BusinessLogic
     /// This class is the business logic composite facade.
     /// This takes care of all the Smart Doc actions by invoking the respective Services.
     /// </summary>
-    public class SmartOfficeBusinessLogic : BaseBusinessLogic
+    public partial class SmartOfficeBusinessLogic : BaseBusinessLogic
     {
 
         /// <summary>

@@ -1,7 +1,5 @@
 using Microsoft.Office.Core;
 using SmartOffice.TFSLibrary;
-using SmartOffice.Word.BusinessLogic.Cache.Core;
-using SmartOffice.Word.BusinessLogic.Cache.Pipe;
 using SmartOffice.Word.TemplateLibrary;
 using SmartWordInterface;
 using System;
@@ -25,7 +23,7 @@ namespace SmartOffice.Word.BusinessLogic
     /// <summary>
     /// This class has the business logic for the EVLENO solution 
     /// </summary>
-    public class SmartOfficeBusinessLogic : BaseBusinessLogic
+    public partial class SmartOfficeBusinessLogic : BaseBusinessLogic
     {
         public void CreateDataReferences(IEnumerable<IGrouping<IEnumerable<string>, ContentControl>> groupBy,
                                          List<DataReference> listDataReferences,
@@ -451,7 +449,7 @@ namespace SmartOffice.Word.BusinessLogic
                     // Only written back when the merge succeeded; existing element children of the
                     // part's root are removed and replaced wholesale by the merged root's
                     // children, so the part ends up matching the target document.
-                    if (_targetDataXml.Root != null && result)
+                    if (dataXml.Root != null && result)
                     {
                         var customXmlNode = dataXmlPart.DocumentElement;
 
@@ -478,7 +476,7 @@ namespace SmartOffice.Word.BusinessLogic
 
                         var opAddChildNodes = LoggingHelper.LogOperationStart(GetType(),
                             "append childnodes in dataXmlPart.");
-                        foreach (XElement element in _targetDataXml.Root.Elements())
+                        foreach (XElement element in dataXml.Root.Elements())
                         {
                             customXmlNode.AppendChildSubtree(element.ToString());
                         }
@@ -492,7 +490,7 @@ namespace SmartOffice.Word.BusinessLogic
                         // and reported new controls in the cache.
                         if (result && hsNewControlInContenCache.Count > 0)
                         {
-                            SetMappingForNewControls(baseContentControls, contentControlExs, smartWordAddin, repository, schema, _targetDataXml,
+                            SetMappingForNewControls(baseContentControls, contentControlExs, smartWordAddin, repository, schema, dataXml,
                                 hsNewControlInContenCache, smartWordAddin.PropertyXmlNamespace, ignoreRichText);
                         }
 

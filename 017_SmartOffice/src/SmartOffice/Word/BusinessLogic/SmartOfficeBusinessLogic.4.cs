@@ -18,8 +18,8 @@ using EVLENO.Domain.ContentControl.Xml;
 
 using EVLENO.Utility;
 using EVLENO.XSD;
+using ContentControl = Microsoft.Office.Interop.Word.ContentControl;
 
-using Document = EVLENO.Domain.ContentControl.Word.Document;
 using NTemplate;
 using SmartOffice.Word.TemplateLibrary;
 

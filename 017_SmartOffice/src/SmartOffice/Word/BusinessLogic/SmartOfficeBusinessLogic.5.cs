@@ -24,7 +24,7 @@ namespace SmartOffice.Word.BusinessLogic
     using DocumentUtility = EVLENO.Utility.DocumentUtility;
     #endregion
 
-    public class SmartOfficeBusinessLogic : BaseBusinessLogic
+    public partial class SmartOfficeBusinessLogic : BaseBusinessLogic
     {
 
         public static List<BaseContentControl> GetDirtyControls(ContentControlRepository repository, Range genuineSelection, bool isSelection, out List<BaseContentControl> contentControls)

@@ -21,7 +21,7 @@ using ContentControl = global::EVLENO.Domain.ContentControl.Xml.ContentControl;
 
 namespace SmartOffice.Word.BusinessLogic
 {
-    public class SmartOfficeBusinessLogic : BaseBusinessLogic
+    public partial class SmartOfficeBusinessLogic : BaseBusinessLogic
     {
         private static void InsertExtraParaInsideTableCell(BaseContentControl baseContentControl)
         {
@@ -173,7 +173,7 @@ namespace SmartOffice.Word.BusinessLogic
                 var allSysref = controls.SelectMany(_ => _.SysRef).Distinct();
                 foreach (var dataRef in listDataReferences)
                 {
-                    foreach (SysRef s in allSysref.ToList().FindAll(_ => _.Id == dataRef.CrId.ToString()))
+                    foreach (SysRef s in allSysref.ToList().FindAll(_ => _.Id == dataRef.Id))
                     {
                         if (!newOPaths.Contains(s.ObjectPath))
                             newOPaths.Add(s.ObjectPath);

@@ -24,7 +24,7 @@ namespace SmartOffice.Word.BusinessLogic
     /// fields changed since the document was last saved, refreshing the stored rich-text data and
     /// restoring compatibility mode along the way.
     /// </summary>
-    public class SmartOfficeBusinessLogic : BaseBusinessLogic
+    public partial class SmartOfficeBusinessLogic : BaseBusinessLogic
     {
         #region Private Methods
         /// <summary>

@@ -35,7 +35,7 @@ namespace SmartOffice.Word.BusinessLogic
     /// <summary>
     /// This class has methods related to BusinessLogic for SmartOffice.
     /// </summary>
-    public class SmartOfficeBusinessLogic : BaseBusinessLogic
+    public partial class SmartOfficeBusinessLogic : BaseBusinessLogic
     {
         #region Fields
 

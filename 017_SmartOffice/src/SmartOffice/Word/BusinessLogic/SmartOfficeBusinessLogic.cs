@@ -6,34 +6,18 @@ using System.Windows.Forms;
 using System.Xml.Linq;
 using System.Xml.XPath;
 using Microsoft.Office.Interop.Word;
-using SmartOffice.BuildConst;
-using SmartOffice.Common;
-using SmartOffice.DocProperties;
-using SmartOffice.ExceptionHandling;
-using SmartOffice.Project;
 using SmartOffice.TFSLibrary;
-using SmartOffice.TFSLibrary.Adaptor;
-using SmartOffice.TFSLibrary.Login;
 using SmartOffice.Word.TemplateLibrary;
-using SmartTag;
 using SmartWordInterface;
 using EVLENO.Adaptor;
 using EVLENO.BaseBusinessLogic;
-using EVLENO.BusinessEntities.Domain.ContentControl;
-using EVLENO.Constants;
 using EVLENO.Domain;
 using EVLENO.Domain.ContentControl.Word;
 using EVLENO.Domain.ContentControl.Xml;
-using EVLENO.Domain.Meta;
-using EVLENO.Domain.PropertyBagTransformation;
-using EVLENO.QueryStore;
-using EVLENO.SmartOffice.Base;
 using EVLENO.Utility;
-using EVLENO.WordInterface.Converter;
 using EVLENO.XSD;
-using ContentControl = EVLENO.Domain.ContentControl.Word.ContentControl;
-using Table = EVLENO.Domain.ContentControl.Word.Table;
 using DataReference = SmartOffice.TFSLibrary.DataReference;
+using ConnectionState = SmartOffice.TFSLibrary.ConnectionState;
 
 namespace SmartOffice.Word.BusinessLogic
 {

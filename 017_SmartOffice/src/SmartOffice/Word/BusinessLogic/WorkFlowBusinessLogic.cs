@@ -12,7 +12,6 @@ using EVLENO.Domain.ContentControl.Word;
 using EVLENO.Domain.ContentControl.Xml;
 using EVLENO.Utility;
 using EVLENO.XSD;
-using Direction = EVLENO.Domain.ContentControl.Xml.Direction;
 using Element = EVLENO.XSD.Element;
 using SmartOffice.Word.TemplateLibrary;
 using Task = System.Threading.Tasks.Task;

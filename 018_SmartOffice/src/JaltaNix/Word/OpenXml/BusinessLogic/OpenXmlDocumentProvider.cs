@@ -9,6 +9,7 @@ namespace JaltaNix.Word.OpenXml.BusinessLogic
     using DocumentFormat.OpenXml.Packaging;
     using DocumentFormat.OpenXml.Wordprocessing;
     using JaltaNix.Word.TemplateLibrary;
+    using SmartOffice.Word.TemplateLibrary;
     using SmartWordInterface;
     using EVLENO.BaseWordAddIn;
     using EVLENO.Domain.ContentControl.Word;

@@ -20,6 +20,7 @@ namespace SmartOffice.Word.OpenXml.BusinessLogic
     using EVLENO.Utility;
     using EVLENO.XSD;
     using WordApplication = Microsoft.Office.Interop.Word.Application;
+    using SectionType = global::SectionType;
 
     #endregion
 

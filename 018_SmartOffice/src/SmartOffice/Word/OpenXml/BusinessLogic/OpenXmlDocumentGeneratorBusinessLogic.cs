@@ -26,6 +26,8 @@ using System.ServiceModel;
 using System.Linq;
 using System.Threading.Tasks;
 using System.IO;
+using JaltaNix.Word.OpenXml.BusinessLogic;
+using static Microsoft.Office.Interop.Word.WordPropertyForms;
 namespace SmartOffice.Word.OpenXml.BusinessLogic
 {
     public class OpenXmlDocumentGeneratorBusinessLogic : IDocumentGenerator

@@ -21,6 +21,8 @@ using SmartOffice.Word.OpenXml.TemplateLibrary.GroupTemplates;
 using SmartOffice.Word.TemplateLibrary;
 using EVLENO.Domain.ContentControl.Xml;
 using SmartWordInterface;
+using JaltaNix.Word.BusinessLogic;
+using JaltaNix.Word.OpenXml.BusinessLogic;
 
 namespace SmartOffice.Word.OpenXml.BusinessLogic
 {
@@ -1051,7 +1053,7 @@ namespace SmartOffice.Word.OpenXml.BusinessLogic
         private bool IsSingleControlBulletEntity(Tag tag, DataToTemplateMapping currentDataNode)
         {
             var trace = LoggingHelper.LogOperationStart(GetType(), "IsSingleControlBulletEntity");
-            var parentControl = tag.Ancestors<SdtBlock>().FirstOrDefault();
+            SdtElement parentControl = tag.Ancestors<SdtBlock>().FirstOrDefault();
             if (parentControl == null)
                 parentControl = tag.Ancestors<SdtElement>().FirstOrDefault();
             var allControls = GenericControlRepository.GetOpenXmlMapping();

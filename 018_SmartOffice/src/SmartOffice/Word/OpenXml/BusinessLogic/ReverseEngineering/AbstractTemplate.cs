@@ -161,7 +161,7 @@ namespace SmartOffice.Word.OpenXml.BusinessLogic.ReverseEngineering
                                     if (paraChild.ChildElements.Count >= 2 || !paraChild.Descendants<ParagraphProperties>().Any())
                                     {
                                         if (!paraChild.ChildElements.Any(x => x.LocalName == "instrText"))
-                                            if (!paraChild.Descendants<Drawing>().Any() && !paraChild.Descendants<Table>().Any() && !paraChild.Descendants<Picture>().Any())
+                                            if (!paraChild.Descendants<Drawing>().Any() && !paraChild.Descendants<DocumentFormat.OpenXml.Wordprocessing.Table>().Any() && !paraChild.Descendants<Picture>().Any())
                                             {
                                                 Elements.Add(paraChild);
                                             }
@@ -437,7 +437,7 @@ namespace SmartOffice.Word.OpenXml.BusinessLogic.ReverseEngineering
 
                     // A bold, space-preserving empty paragraph is appended after a trailing table
                     // or picture. It gives the control a paragraph to end on after that element.
-                    if ((lastElement is Table) || lastElement.Descendants<Drawing>().LastOrDefault() != null)
+                    if ((lastElement is DocumentFormat.OpenXml.Wordprocessing.Table) || lastElement.Descendants<Drawing>().LastOrDefault() != null)
                     {
                         OpenXmlElement newElement = new Paragraph(new[] { new Run(new OpenXmlElement[] { new RunProperties(new[] { new Bold() }), new Text("") { Space = SpaceProcessingModeValues.Preserve } }) });
                         // If the control has no block content, no spacer is added.
@@ -467,7 +467,7 @@ namespace SmartOffice.Word.OpenXml.BusinessLogic.ReverseEngineering
                 var lastElement = groupDescription.FirstOrDefault();
                 if (lastElement != null)
                 {
-                    if ((lastElement is Table) || lastElement.Descendants<Drawing>().LastOrDefault() != null)
+                    if ((lastElement is DocumentFormat.OpenXml.Wordprocessing.Table) || lastElement.Descendants<Drawing>().LastOrDefault() != null)
                     {
                         OpenXmlElement newElement =
                             new Paragraph(new[]

@@ -9,7 +9,6 @@ namespace SmartOffice.Word.OpenXml.BusinessLogic.ReverseEngineering
     using DocumentFormat.OpenXml;
     using DocumentFormat.OpenXml.Wordprocessing;
 
-    using OpenXmlDocumentInterface;
 
     using EVLENO.Utility;
     using EVLENO.XSD;
