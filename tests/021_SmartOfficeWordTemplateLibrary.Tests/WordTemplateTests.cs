@@ -93,6 +93,24 @@ public class WordTemplateTests
         Assert.Equal(Task.XsdTag.TagString, Assert.Single(identified).GoupXsdTag);
     }
 
+    /// <summary>
+    /// As the ribbon inserts a smart part (022 InsertSmartPart): the template read back from the
+    /// document's quick parts is applied at the caret, on an empty paragraph after the part.
+    /// </summary>
+    [Fact]
+    public void ApplyFromTheRibbonInsertsTheSmartPartsQuickPartAtTheSelection()
+    {
+        TemplateUtility.ApplyTemplate(new TemplateContainer(Template("Form"), Context(Task)), _host);
+        new AddInPatternIdentifier(_repository, _schema, _document).GetIdentifiedTemplates(true);
+        var template = Assert.Single(new AddInPatternIdentifier(_repository, _schema, _document).GetIdentifiedTemplates());
+        _document.Content.InsertParagraphAfter();
+        _word.Selection.SetRange(_document.Content.End - 1, _document.Content.End - 1);
+
+        template.Apply(false, null);
+
+        Assert.Equal(new[] { "Title", "State", "Due", "Title", "State", "Due" }, FieldsInDocument());
+    }
+
     [Fact]
     public void GroupTemplatesRefuseAGroupWithoutSimpleFields()
     {
