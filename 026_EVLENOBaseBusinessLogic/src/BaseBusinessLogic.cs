@@ -562,7 +562,7 @@ namespace EVLENO.BaseBusinessLogic
             catch { }
         }
 
-        internal void CreateTableRowOnTabPress(Range range, ContentControlRepository repository, List<DynamicTemplate> dynamicTemplates)
+        public void CreateTableRowOnTabPress(Range range, ContentControlRepository repository, List<DynamicTemplate> dynamicTemplates)
         {
             try
             {

@@ -515,7 +515,7 @@ namespace EVLENO.Utility
         /// </summary>
         /// <param name="workItemDocNode">Element to check if it is empty.</param>
         /// <returns>True if the workItemDocNode is empty, else false.</returns>
-        public static bool IsWorkItemEmpty(XElement workItemDocNode)
+        public static bool IsWorkItemEmpty(this XElement workItemDocNode)
         {
             // Each child must be empty by the rules of AreAllFieldsEmpty. An element with no
             // children is empty.

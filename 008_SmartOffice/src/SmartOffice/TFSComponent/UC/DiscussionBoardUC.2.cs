@@ -9,6 +9,11 @@ namespace SmartOffice.TFSComponent.UC
     public partial class DiscussionBoardUC
     {
         /// <summary>
+        /// Handle of the Word window the board belongs to.
+        /// </summary>
+        public int AssociatedhWinHandle { get; set; }
+
+        /// <summary>
         /// Shows every discussion entry of the work item, newest first, each headed by its author
         /// and time.
         /// </summary>
