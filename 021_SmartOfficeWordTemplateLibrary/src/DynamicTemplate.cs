@@ -1117,16 +1117,16 @@ namespace SmartOffice.Word.TemplateLibrary
                         Range rg = _repeatableBuildingBlock.Insert(range);
 
                         SaveQuickPartWordMl(rg, RepeatableQp);
-                        Marshal.ReleaseComObject(rg);
-                        Marshal.ReleaseComObject(range);
-                        Marshal.ReleaseComObject(selection);
+                        if (Marshal.IsComObject(rg)) Marshal.ReleaseComObject(rg);
+                        if (Marshal.IsComObject(range)) Marshal.ReleaseComObject(range);
+                        if (Marshal.IsComObject(selection)) Marshal.ReleaseComObject(selection);
                     }
                     catch (Exception)
                     {
                         // Invalid Building block so re add
                         Selection errorSelection = _document.Application.Selection;
                         Range errorRange = errorSelection.Range;
-                        Marshal.ReleaseComObject(errorSelection);
+                        if (Marshal.IsComObject(errorSelection)) Marshal.ReleaseComObject(errorSelection);
                         if (!string.IsNullOrEmpty(RepeatableQp.WordMl))
                         {
                             range.InsertXML(RepeatableQp.WordMl);
@@ -2055,7 +2055,7 @@ namespace SmartOffice.Word.TemplateLibrary
             _document.Application.Selection.Range.Paragraphs.Add(ref objMissing).Range.Text = "\r";
             _document.Application.Selection.InsertParagraph();
             _document.Application.Selection.Range.Paragraphs.Add(ref objMissing).Range.Text = "\r";
-            Marshal.ReleaseComObject(_document.Application.Selection);
+            if (Marshal.IsComObject(_document.Application.Selection)) Marshal.ReleaseComObject(_document.Application.Selection);
 
         }
         #endregion

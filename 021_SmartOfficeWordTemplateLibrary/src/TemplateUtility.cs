@@ -429,7 +429,7 @@ namespace SmartOffice.Word.TemplateLibrary
             undoRecord.StartCustomRecord(recordName);
             // Released only on the path that started a record; the early return leaves the COM
             // reference to the garbage collector.
-            System.Runtime.InteropServices.Marshal.ReleaseComObject(undoRecord);
+            if (System.Runtime.InteropServices.Marshal.IsComObject(undoRecord)) System.Runtime.InteropServices.Marshal.ReleaseComObject(undoRecord);
             LoggingHelper.LogOperationEnd(typeof(TemplateUtility), startTime, "StartUndoRecord");
             return true;
         }
@@ -456,7 +456,7 @@ namespace SmartOffice.Word.TemplateLibrary
                 return false;
             }
             undoRecord.EndCustomRecord();
-            System.Runtime.InteropServices.Marshal.ReleaseComObject(undoRecord);
+            if (System.Runtime.InteropServices.Marshal.IsComObject(undoRecord)) System.Runtime.InteropServices.Marshal.ReleaseComObject(undoRecord);
             LoggingHelper.LogOperationEnd(typeof(TemplateUtility), startTime, "EndUndoRecord");
             return true;
         }

@@ -9,6 +9,7 @@ namespace TalleFen
     using EVLENO.Domain.ContentControl.Word;
     using EVLENO.Utility;
     using EVLENO.XSD;
+    using JaltaNix.Word.TemplateLibrary;
     using Word = Microsoft.Office.Interop.Word;
 
     public class DocumentHelper

@@ -9,7 +9,6 @@ using System.Net;
 using System.Reflection;
 using System.Threading;
 using EVLENO.Utility;
-using static SmartOffice.TFSLibrary.Common;
 
 namespace TalleFen
 {

@@ -24,12 +24,10 @@ using TFSLib = SmartOffice.TFSLibrary.TeamProject;
 using SmartOffice.TFSLibrary;
 using SmartOffice.TFSComponent.Form;
 using SmartOffice.Word.BusinessLogic;
-using SmartOffice.Command.SmartWord;
-using SmartOffice.Command.Infrastructure;
 
 namespace TalleFen
 {
-    public class SmartOfficeRibbon : BaseSmartRibbon
+    public partial class SmartOfficeRibbon : BaseSmartRibbon
     {
         #region publish events
 

@@ -12,19 +12,17 @@ namespace TalleFen
     using LMLib.Helpers;
     using Microsoft.Office.Interop.Word;
     using Microsoft.Office.Tools.Ribbon;
-    using SmartOffice.Command.Controller;
     using SmartOffice.TFSComponent.UC;
     using SmartOffice.TFSLibrary;
-    using SmartOffice.TFSLibrary.TeamProject;
+    using static SmartOffice.TFSLibrary.TeamProject;
     using TalleFen.Forms;
     using TalleFen.UC;
     using SmartWordInterface;
     using EVLENO.BaseWordAddIn;
+    using EVLENO.BaseWordAddIn.UC;
     using EVLENO.Domain.ContentControl.Word;
     using EVLENO.Utility;
-    using XSD;
     using Application = Microsoft.Office.Interop.Word.Application;
-    using Control = EVLENO.Domain.ContentControl.Word.ContentControl;
 
     /// <summary>
     /// SmartOffice Ribbon
@@ -115,7 +113,7 @@ namespace TalleFen
 
                         if (!string.IsNullOrEmpty(username))
                         {
-                            if (LiscenceManager.Instance.ValidateUserBasedLicense(username, LicenseUtility.SmartOfficeProducts.SmartWord, false))
+                            if (LiscenceManager.Instance.ValidateUserBasedLicense(username, LicenseUtility.SmartOfficeProducts.SmartWord4TFS, false))
                             {
                                 isUserRegistered = true;
                             }
@@ -400,7 +398,7 @@ namespace TalleFen
                 // that release.
                 range = SmartOfficeRibbonHelper.MoveCursorEndOfControl(range);
 
-                Marshal.ReleaseComObject(currentSelection);
+                if (Marshal.IsComObject(currentSelection)) Marshal.ReleaseComObject(currentSelection);
             }
 
             ThisAddIn thisAddIn = SmartWordAddin as ThisAddIn;

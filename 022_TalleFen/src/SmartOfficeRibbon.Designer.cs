@@ -2,6 +2,14 @@ namespace TalleFen
 {
     partial class SmartOfficeRibbon : EVLENO.BaseWordAddIn.BaseSmartRibbon
     {
+        private System.ComponentModel.IContainer components = null;
+
+        public SmartOfficeRibbon()
+            : base(Globals.Factory.GetRibbonFactory())
+        {
+            InitializeComponent();
+        }
+
         #region Component Designer generated code
 
         /// <summary>
@@ -872,6 +880,84 @@ namespace TalleFen
             this.grpAssistReview.PerformLayout();
             this.ResumeLayout(false);
         }
-        #endregion
+                #endregion
+
+        internal Microsoft.Office.Tools.Ribbon.RibbonSeparator separator4;
+        internal Microsoft.Office.Tools.Ribbon.RibbonTab SmartOfficeTab;
+        internal Microsoft.Office.Tools.Ribbon.RibbonGroup grpTFS;
+        internal Microsoft.Office.Tools.Ribbon.RibbonMenu menuProcessTemplate;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton btnTeamProject;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton btnTfsLibrary;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton btnLocal;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton btnChooseTeamProject;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton btnWizard;
+        internal Microsoft.Office.Tools.Ribbon.RibbonSplitButton splitBtnShowProcessTemplate;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton btnUpdateSchema;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton btnShowProcessTemplate;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton btnGetWorkItem;
+        internal Microsoft.Office.Tools.Ribbon.RibbonSplitButton btnPublish;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton btnPublishSelection;
+        internal Microsoft.Office.Tools.Ribbon.RibbonMenu menuQuery;
+        internal Microsoft.Office.Tools.Ribbon.RibbonSplitButton btnRefresh;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton btnSelectedRefresh;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton btnRemoveProjectInfo;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton btnOpenInWeb;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton btnEditWorkitem;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton btnAllLinks;
+        internal Microsoft.Office.Tools.Ribbon.RibbonGroup grpTemplateAuthoring;
+        internal Microsoft.Office.Tools.Ribbon.RibbonMenu menuAutoCreateSmartParts;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton btnAutoCreateSmartParts;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton btnSelectionBasedSmartParts;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton btnCreateSmartParts;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton btnClearSmartParts;
+        internal Microsoft.Office.Tools.Ribbon.RibbonMenu menuAvailableTemplates;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton BtnReadDocument;
+        internal Microsoft.Office.Tools.Ribbon.RibbonGroup grpDocumentAuthoring;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton btnShowAuthorProcessTemplate;
+        internal Microsoft.Office.Tools.Ribbon.RibbonMenu menuAuthoringAvailableTemplates;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton btnValidate;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton btnIndent;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton btnOutdent;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton btnAddNewRow;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton btnCreateBullet;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton btnControlProperties;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton btnDocumentData;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton btnConverttotext;
+        internal Microsoft.Office.Tools.Ribbon.RibbonGroup grpReverseEngineering;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton btnAutoTag;
+        internal Microsoft.Office.Tools.Ribbon.RibbonGroup grpFeedback;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton btnFeedback;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton btnDiscussionBoard;
+        internal Microsoft.Office.Tools.Ribbon.RibbonGroup grpAssist;
+        internal Microsoft.Office.Tools.Ribbon.RibbonToggleButton btnSmartPanel;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton btnDiscover;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton btnProjectInformation;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton btnHelp;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton btnGetStarted;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton btnSupport;
+        internal Microsoft.Office.Tools.Ribbon.RibbonMenu menuSendFeedback;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton btnSendSmile;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton btnSendFrown;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton btnQueryBuilder;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton btnSmartOfficeForTfs;
+        internal Microsoft.Office.Tools.Ribbon.RibbonTab SmartOfficeReviewTab;
+        internal Microsoft.Office.Tools.Ribbon.RibbonGroup grpTFSReview;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton btnChooseTeamProjectReview;
+        internal Microsoft.Office.Tools.Ribbon.RibbonGroup grpFeedbackReview;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton btnFeedbackReview;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton btnDiscussionBoardReview;
+        internal Microsoft.Office.Tools.Ribbon.RibbonGroup grpAssistReview;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton btnProjectInformationReview;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton btnHelpReview;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton btnSmartOfficeForTfsReview;
+        internal Microsoft.Office.Tools.Ribbon.RibbonMenu menuNewWorkItems;
+    }
+
+    partial class ThisRibbonCollection
+    {
+        internal SmartOfficeRibbon SmartOfficeRibbon
+        {
+            get { return this.GetRibbon<SmartOfficeRibbon>(); }
+        }
     }
 }

@@ -16,6 +16,7 @@ using EVLENO.Domain.ContentControl.Xml;
 using EVLENO.UI.Form;
 using EVLENO.Utility;
 using EVLENO.XSD;
+using JaltaNix.Word.BusinessLogic;
 
 namespace TalleFen
 {    

@@ -9,25 +9,23 @@ using System.Xml.Linq;
 using System.Xml.Serialization;
 using Microsoft.Office.Core;
 using Microsoft.Office.Interop.Word;
-using Microsoft.VisualStudio.Tools.Applications.Runtime;
 using SmartOffice.ControlLibrary.UCs;
 using SmartOffice.TFSComponent;
 using SmartOffice.TFSLibrary;
 using SmartOffice.Word.BusinessLogic;
 using SmartOffice.Word.OpenXml.BusinessLogic;
 using SmartOffice.Word.TemplateLibrary;
-using TalleFen.Language;
 using TalleFen.UC;
 using EVLENO.Utility;
 using Task = System.Threading.Tasks.Task;
 using SmartWordInterface;
 using SmartOffice.TFSRestClient;
 using EVLENO.Adaptor;
+using ConnectionState = SmartOffice.TFSLibrary.ConnectionState;
 using EVLENO.BaseBusinessLogic;
 using EVLENO.BaseWordAddIn;
 using EVLENO.Domain.ContentControl.Word;
 using EVLENO.Domain.ContentControl.Xml;
-using EVLENO.Domain.R1.Enums;
 using EVLENO.XSD;
 
 

@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using SmartOffice.TFSComponent;
 using SmartOffice.TFSLibrary;
 using EVLENO.Adaptor;
+using ConnectionState = SmartOffice.TFSLibrary.ConnectionState;
 using EVLENO.BaseWordAddIn;
 using EVLENO.Domain.ContentControl.Word;
 using EVLENO.Domain.ContentControl.Xml;
@@ -542,7 +543,7 @@ namespace TalleFen
             SmartPartHelper.GetSmartPartControlsUniqueElements(contentControlRepository, allElements);
 
             // Changes for wizard to check for unique artifacts and fields
-            this.GetWizardUniqueElements(smartPanelUc, sourceSchema, allElements);
+            GetWizardUniqueElements(smartPanelUc, sourceSchema, allElements);
 
             // Changes for autotag feature added in 2.3
             this.GetAutoTagUniqueElements(smartPanelUc, sourceSchema, allElements);

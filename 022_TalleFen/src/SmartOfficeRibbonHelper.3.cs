@@ -1,16 +1,10 @@
-using SmartOffice.Command;
-using SmartOffice.Forms.Logic;
 using SmartOffice.TFSComponent;
 using SmartOffice.TFSLibrary;
 using SmartOffice.Word.BusinessLogic;
-using SmartOffice.Word.OpenXml.BusinessLogic.Interface;
 using SmartOffice.Word.TemplateLibrary;
-using TalleFen.Enum;
 using TalleFen.Forms;
 using TalleFen.UC;
-using SmartWordCustomXmlPart.Interface;
 using SmartWordInterface;
-using SmartWordInterface.RowMapping;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -22,18 +16,13 @@ using System.Windows.Forms;
 using EVLENO.Adaptor;
 using EVLENO.Domain.ContentControl.Word;
 using EVLENO.Domain.ContentControl.Xml;
-using EVLENO.UI.Interface;
 using EVLENO.Utility;
 using EVLENO.XSD;
 using Microsoft.Office.Core;
 using WE = Microsoft.Office.Interop.Word;
-using E = TalleFen.Enum;
 using System.Xml.Serialization;
-using SmartOffice.TFSComponent.Model;
-using SmartOffice.Word.SmartPartLibrary;
 using EVLENO.BaseBusinessLogic;
 using Microsoft.Office.Tools.Word;
-using EVLENO.UI.LinkBox.Word;
 
 namespace TalleFen
 {

@@ -18,10 +18,13 @@ using TalleFen.Forms;
 using TalleFen.UC;
 using SmartWordInterface;
 using EVLENO.Adaptor;
+using ConnectionState = SmartOffice.TFSLibrary.ConnectionState;
 using EVLENO.Domain.ContentControl.Word;
 using EVLENO.Domain.ContentControl.Xml;
 using EVLENO.Utility;
 using EVLENO.XSD;
+using JaltaNix.Word.BusinessLogic;
+using ContentControl = Microsoft.Office.Interop.Word.ContentControl;
 
 namespace TalleFen
 {

@@ -21,7 +21,8 @@ using EVLENO.BaseWordAddIn.UC;
 using EVLENO.Domain.ContentControl.Word;
 using EVLENO.Utility;
 using EVLENO.XSD;
-using Group = Microsoft.Office.Tools.Ribbon.Group;
+using JaltaNix.Word.TemplateLibrary;
+using Utility = EVLENO.Utility;
 
 namespace TalleFen
 {

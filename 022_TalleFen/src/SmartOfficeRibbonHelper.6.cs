@@ -1,9 +1,6 @@
 using SmartOffice.TFSComponent;
 using SmartOffice.TFSLibrary;
-using SmartOffice.TFSLibrary.Configuration;
 using SmartOffice.Word.BusinessLogic;
-using SmartOffice.Word.BusinessLogic.ContentControl;
-using SmartOffice.Word.BusinessLogic.OpenXmlSDK;
 using SmartOffice.Word.OpenXml.BusinessLogic;
 using SmartOffice.Word.TemplateLibrary;
 using TalleFen.UC;
@@ -15,17 +12,11 @@ using System.Windows.Forms;
 using System.Xml;
 using System.Xml.Linq;
 using System.Xml.Serialization;
-using EVLENO.BaseWordAddIn.DataType;
-using EVLENO.BaseWordAddIn.PanelSetting;
 using EVLENO.BaseWordAddIn.UC;
 using EVLENO.Domain.ContentControl.Word;
 using EVLENO.Domain.ContentControl.Xml;
-using EVLENO.UI.ConflictResolver;
-using EVLENO.UI.ConflictResolver.DataType;
-using EVLENO.UI.ConflictResolver.TabPages;
 using EVLENO.Utility;
 using EVLENO.XSD;
-using WordIntopXml = SmartOffice.Word.OpenXml.BusinessLogic.WordIntopXml;
 
 namespace TalleFen
 {    

@@ -20,9 +20,9 @@ using SmartWordInterface;
 using EVLENO.BaseWordAddIn;
 using EVLENO.Domain.ContentControl.Word;
 using EVLENO.Domain.ContentControl.Xml;
-using EVLENO.UI;
 using EVLENO.Utility;
 using EVLENO.XSD;
+using JaltaNix.Word.OpenXml.BusinessLogic;
 using DataReference = SmartOffice.TFSLibrary.DataReference;
 
 namespace TalleFen
@@ -837,7 +837,7 @@ namespace TalleFen
                 contentControlRepository.ImportProcessInProgress = true;
                 // The literal text and the boolean flags are passed as they stand; localImport is
                 // set by the call and not read afterwards.
-                dataImportBusinessLogic.ImportAllProcess(null, currentConnection, _smartWordAddin, dataSource, contentControlRepository, "Import Data as form Template", true, true, ref localImport, true);
+                dataImportBusinessLogic.ImportAllProcess(null, currentConnection, _smartWordAddin, dataSource, contentControlRepository, "Import Data as form Template", true, true, out localImport, true);
             }
             catch (Exception ex)
             {

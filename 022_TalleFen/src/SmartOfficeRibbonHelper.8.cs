@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using SmartOffice.ControlLibrary.UCs;
-using SmartOffice.Resources;
 using SmartOffice.TFSLibrary;
 using SmartOffice.Word.BusinessLogic;
 using TalleFen.UC;
@@ -21,10 +20,10 @@ using TalleFen.Properties;
 using System.Collections;
 using System.Drawing;
 using SmartOffice.Word.TemplateLibrary;
-using EVLENO.XSD.Error;
 using Microsoft.Win32;
 using Microsoft.Office.Core;
 using Microsoft.Office.Tools.Ribbon;
+using JaltaNix.Word.BusinessLogic;
 
 namespace TalleFen
 {
@@ -813,7 +812,7 @@ namespace TalleFen
 
                 XDocument dataDocument = smartOfficeBusinessLogic.CreateDataXmlForPublish(
                     idMapping, smartPanelUc.Schema, smartPanelUc.Repository,
-                    addinBase.PropertyXmlNamespace, addinBase, null, ref baseContentControls);
+                    addinBase.PropertyXmlNamespace, addinBase, null, out baseContentControls);
 
                 smartPanelUc.Repository.TfsProcessStart = false;
 

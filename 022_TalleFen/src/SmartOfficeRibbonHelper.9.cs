@@ -5,7 +5,6 @@ using System.Text;
 using System.Windows.Forms;
 using System.Xml;
 using System.Xml.XPath;
-using SmartOffice.Word.BusinessLogic.IBusinessLogic;
 using SmartOffice.Word.BusinessLogic;
 using SmartOffice.Word.TemplateLibrary;
 using EVLENO.XSD;
@@ -14,11 +13,9 @@ using SmartOffice.TFSLibrary;
 using SmartOffice.Word.OpenXml.BusinessLogic;
 using EVLENO.Utility;
 using EVLENO.Domain.ContentControl.Word;
-using WordAddIn = EVLENO.BaseWordAddIn.WordAddIn;
-using LMLib.Helpers.LicenseUtility;
+using static LMLib.Helpers.LicenseUtility;
 using TalleFen.Forms;
 using Microsoft.Office.Interop.Word;
-using EVLENO.Domain.DataEntities;
 using TalleFen.UC;
 using SmartWordInterface;
 using SmartOffice.TFSComponent.UC;
@@ -233,13 +230,13 @@ namespace TalleFen
             var enableLicenseValidation = ResourceReaderUtility.ReadBooleanFromConfiguration(ConfigurationValues.EnableLicenseValidation);
             if (enableLicenseValidation)
             {
-                LMLib.LiscenceManager.Instance.Validate(SmartOfficeProducts.SmartWord4DevOps,
+                LMLib.LiscenceManager.Instance.Validate(SmartOfficeProducts.SmartWord4TFS,
                     MajorVersion, MinorVersion);
             }
             // The user name is reduced by ExtractUserName before the per-user licence check.
             string tfsuser = GeneralUtitlity.ExtractUserName(userName);
 
-            return LMLib.LiscenceManager.Instance.ValidateUserBasedLicense(tfsuser, SmartOfficeProducts.SmartWord4DevOps, true);
+            return LMLib.LiscenceManager.Instance.ValidateUserBasedLicense(tfsuser, SmartOfficeProducts.SmartWord4TFS, true);
         }
 
         /// <summary>

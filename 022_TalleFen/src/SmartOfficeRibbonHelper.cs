@@ -9,31 +9,21 @@ using Microsoft.Office.Interop.Word;
 using LMLib;
 using LMLib.Helpers;
 
-using Microsoft.ApplicationInsights;
-using Microsoft.ApplicationInsights.DataContracts;
-using Microsoft.ApplicationInsights.Extensibility;
 
 using SmartOffice.Word.BusinessLogic;
 using SmartOffice.Word.OpenXml.BusinessLogic;
-using SmartOffice.Word.OpenXml.BusinessLogic.Commands;
-using SmartOffice.Word.OpenXml.BusinessLogic.Command.Enums;
 using SmartOffice.TFSLibrary;
-using SmartOffice.TFSLibrary.WebLibrary;
-using SmartOffice.Utility;
 using SmartOffice.Word.TemplateLibrary;
 
 using TalleFen.Forms;
 using TalleFen.UC;
 
 using SmartWordInterface;
-using SmartWordInterface.ControlInterface;
 
 using EVLENO.Utility;
 using EVLENO.XSD;
 using EVLENO.BaseWordAddIn;
 
-using SmartOffice.TFSRestClient.DataContracts.WorkItemTrackingProcess.Models;
-using SmartOffice.TFSRestClient.Models;
 
 using Application = Microsoft.Office.Interop.Word.Application;
 using Document = Microsoft.Office.Interop.Word.Document;
@@ -42,7 +32,6 @@ using TalleFen.Properties;
 
 namespace TalleFen
 {
-    using SmartOffice.Command;
     using System.Reflection;
 
     /// <summary>
@@ -85,13 +74,13 @@ namespace TalleFen
         /// <summary>
         /// The dialog update elements and tags.
         /// </summary>
-        /// <param name="documentIdList">
-        /// The document id List.
+        /// <param name="repository">
+        /// The repository of the document's smart parts.
         /// </param>
-        /// <param name="contentControlDataList">
-        /// The content control Data List.
+        /// <param name="schema">
+        /// The schema the smart parts are updated from.
         /// </param>
-        public delegate void DlgUpdateElementsAndTags(List<string> documentIdList, IEnumerable<ContentControlData> contentControlDataList);
+        public delegate void DlgUpdateElementsAndTags(EVLENO.Domain.ContentControl.Word.ContentControlRepository repository, Schema schema);
 
         /// <summary>
         /// The DLG update elements and tags.
@@ -673,12 +662,12 @@ namespace TalleFen
                 // numbers of this assembly, for example 3 and 2 for version 3.2.0.0.
                 if (ResourceReaderUtility.ReadBooleanFromConfiguration(ConfigurationValues.DoProductUpgradeValidation))
                 {
-                    LiscenceManager.Instance.Validate(LicenseUtility.SmartOfficeProducts.Evleno, this.MajorVersion, this.MinorVersion);
+                    LiscenceManager.Instance.Validate(LicenseUtility.SmartOfficeProducts.SmartWord4TFS, this.MajorVersion, this.MinorVersion);
                 }
                 // The user name is reduced before validation; null arrives here when there is no
                 // server connection.
                 var recUserName = GeneralUtitlity.ExtractUserName(userName);
-                return LiscenceManager.Instance.ValidateUserBasedLicense(recUserName, LicenseUtility.SmartOfficeProducts.Evleno);
+                return LiscenceManager.Instance.ValidateUserBasedLicense(recUserName, LicenseUtility.SmartOfficeProducts.SmartWord4TFS);
             }
             catch (Exception ex)
             {
@@ -862,8 +851,8 @@ namespace TalleFen
 
             // Unlike connection_ValidLicense, this version check is not under configuration, has
             // no reviewer bypass and no catch, so its exceptions reach the caller.
-            LiscenceManager.Instance.Validate(LicenseUtility.SmartOfficeProducts.Evleno, this.MajorVersion, this.MinorVersion);
-            return LiscenceManager.Instance.ValidateUserBasedLicense(userName, LicenseUtility.SmartOfficeProducts.Evleno);            
+            LiscenceManager.Instance.Validate(LicenseUtility.SmartOfficeProducts.SmartWord4TFS, this.MajorVersion, this.MinorVersion);
+            return LiscenceManager.Instance.ValidateUserBasedLicense(userName, LicenseUtility.SmartOfficeProducts.SmartWord4TFS);            
         }
 
         /// <summary>
@@ -885,7 +874,7 @@ namespace TalleFen
             string fileName;
 
             // check for the local process template xml.
-            if (!this.OpenDialog(out fileName))
+            if (!OpenDialog(out fileName))
             {
                 return;
             }

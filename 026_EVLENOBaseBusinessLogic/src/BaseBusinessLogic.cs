@@ -598,7 +598,7 @@ namespace EVLENO.BaseBusinessLogic
             var application = range.Application;
             // Start and end are captured before the Rows COM object is released, so rowRange stays
             // usable.
-            Marshal.ReleaseComObject(rows);
+            if (Marshal.IsComObject(rows)) Marshal.ReleaseComObject(rows);
 
             var rangeControls = repository.GetRangeContentControls(rowRange);
             if (rangeControls.Count == 0)
@@ -630,7 +630,7 @@ namespace EVLENO.BaseBusinessLogic
             DocumentUtility.SelectionMoveDown(selection, oldEnd, false);
 
             selection.Paste();
-            Marshal.ReleaseComObject(selection);
+            if (Marshal.IsComObject(selection)) Marshal.ReleaseComObject(selection);
 
             LoggingHelper.LogOperationEnd(typeof(DocumentUtility), tickCount,
                 "CreateTableRowOnTabPress");

@@ -359,7 +359,7 @@ namespace EVLENO.DataGenerator
             }
 
             // The range COM object is released right away; tBand below uses its own range.
-            System.Runtime.InteropServices.Marshal.ReleaseComObject(oRng);
+            if (System.Runtime.InteropServices.Marshal.IsComObject(oRng)) System.Runtime.InteropServices.Marshal.ReleaseComObject(oRng);
 
             // The temporary paragraph is deleted only when it is still empty, so user text typed
             // into it is kept.

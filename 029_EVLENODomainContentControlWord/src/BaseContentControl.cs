@@ -576,7 +576,7 @@ namespace EVLENO.Domain.ContentControl.Word
                 // ticket #79489
                 // It was observed that if a document is opened and active XML data node gets reloaded/changed
                 // then control created using ContentControlFactory wasn't freed and consumes memory unnecessarily.
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(dataContextTag.Range);
+                if (System.Runtime.InteropServices.Marshal.IsComObject(dataContextTag.Range)) System.Runtime.InteropServices.Marshal.ReleaseComObject(dataContextTag.Range);
 
                 return baseContentControl;
             }

@@ -5,7 +5,6 @@ using Microsoft.Office.Interop.Word;
 using QueryInfo = SmartOffice.TFSLibrary.QueryInfo;
 using TalleFen.UC;
 using SmartPanelUc = TalleFen.UC.SmartPanelUc;
-using TfsController = SmartOffice.TFSComponent.Controllers.TfsController;
 using System.IO;
 using System.Xml;
 using System.Xml.Linq;
@@ -130,13 +129,13 @@ namespace TalleFen.Commands
             // user-based check below runs in every case.
             if (ResourceReaderUtility.ReadBooleanFromConfiguration(ConfigurationValues.SMARTOFFICE_VALIDATE_REGISTRYPATH))
             {
-                LMLib.LiscenceManager.Instance.Validate(LMLib.Helpers.LicenseUtility.SmartOfficeProducts.WordAddIn, this.MajorVersion, this.MinorVersion);
+                LMLib.LiscenceManager.Instance.Validate(LMLib.Helpers.LicenseUtility.SmartOfficeProducts.SmartWord4TFS, this.MajorVersion, this.MinorVersion);
             }
 
             // The user-based licence check takes the bare user name extracted from the value the
             // connection supplies.
             string userNameOnly = GeneralUtitlity.ExtractUserName(userName);
-            return LMLib.LiscenceManager.Instance.ValidateUserBasedLicense(userNameOnly, LMLib.Helpers.LicenseUtility.SmartOfficeProducts.WordAddIn, true);
+            return LMLib.LiscenceManager.Instance.ValidateUserBasedLicense(userNameOnly, LMLib.Helpers.LicenseUtility.SmartOfficeProducts.SmartWord4TFS, true);
         }
 
         /// <summary>

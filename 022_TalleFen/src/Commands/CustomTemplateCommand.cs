@@ -2,10 +2,8 @@ using System.Windows.Forms;
 using Microsoft.Office.Interop.Word;
 using TalleFen.UC;
 using SmartPanelUc = TalleFen.UC.SmartPanelUc;
-using TfsController = SmartOffice.TFSComponent.Controllers.TfsController;
 using EVLENO.Domain.ContentControl.Word;
 using EVLENO.Utility;
-using SmartOffice.Word.Template;
 
 namespace TalleFen.Commands
 {

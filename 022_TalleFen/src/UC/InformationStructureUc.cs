@@ -15,6 +15,7 @@ using EVLENO.Utility;
 using EVLENO.XSD;
 using SmartOffice.Word.BusinessLogic;
 using SmartOffice.Word.TemplateLibrary;
+using JaltaNix.Word.BusinessLogic;
 using Element = EVLENO.XSD.Element;
 using Attribute = EVLENO.XSD.Attribute;
 using Rectangle = System.Drawing.Rectangle;

@@ -8,17 +8,14 @@ using System.Windows;
 using System.Windows.Forms;
 using System.Xml.Linq;
 using System.Xml.XPath;
-using Microsoft.ApplicationInsights;
 using SmartOffice.Word.BusinessLogic;
 using TalleFen.Properties;
 using EVLENO.Adaptor;
 using EVLENO.BaseWordAddIn;
 using EVLENO.BaseWordAddIn.Form;
 using EVLENO.BaseWordAddIn.ImageData;
-using EVLENO.BaseWordAddIn.Session;
 using EVLENO.BaseWordAddIn.UC;
 using EVLENO.Domain.ContentControl.Word;
-using EVLENO.Domain.ContentControl.Word.BaseEntities;
 using EVLENO.Domain.ContentControl.Xml;
 using EVLENO.Utility;
 using EVLENO.XSD;
@@ -671,7 +668,7 @@ namespace TalleFen.UC
         /// </summary>
         public void HighLightNode(string xPath, BaseContentControl control, bool deSelect = false)
         {
-            if (control is SmartImage)
+            if (control is PictureContentControl)
             {
                 return;
             }

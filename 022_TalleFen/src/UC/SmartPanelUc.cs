@@ -12,9 +12,9 @@ using SmartWordInterface;
 using EVLENO.BaseWordAddIn.UC;
 using EVLENO.Domain.ContentControl.Word;
 using EVLENO.Utility;
-using ContentControl = EVLENO.BaseBusinessLogic.Word.ContentControl;
 using Table = Microsoft.Office.Interop.Word.Table;
 using EVLENO.XSD;
+using JaltaNix.Word.OpenXml.BusinessLogic;
 
 namespace TalleFen.UC
 {

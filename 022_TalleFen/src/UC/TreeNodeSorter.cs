@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using SmartOffice.Word.BusinessLogic;
 using EVLENO.Utility;
 using EVLENO.XSD;
+using JaltaNix.Word.BusinessLogic;
 
 namespace TalleFen.UC
 {

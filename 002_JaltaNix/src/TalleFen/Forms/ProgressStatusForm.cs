@@ -43,5 +43,28 @@ namespace TalleFen.Forms
         {
             progressBar.Value = value;
         }
+
+        /// <summary>
+        /// True when the form is closed by the code that opened it, false when the user closes it.
+        /// </summary>
+        public bool NormalCloseCall { get; set; }
+
+        /// <summary>
+        /// The team-server connection a worker reads while this form is shown (the add-in's ConnectionInfo).
+        /// </summary>
+        public dynamic CurrentConnection { get; set; }
+
+        /// <summary>
+        /// The process template schema a worker builds while this form is shown (the add-in's ProcessTemplateSchema).
+        /// </summary>
+        public dynamic ProcessTemplateSchema { get; set; }
+
+        /// <summary>
+        /// Shows or hides the progress bar.
+        /// </summary>
+        public void ShowHide(bool isShow)
+        {
+            progressBar.Visible = isShow;
+        }
     }
 }

@@ -1505,7 +1505,7 @@ namespace SmartOffice.Word.BusinessLogic
             int selStart = selection.Start;
             int selEnd = selection.End;
 
-            System.Runtime.InteropServices.Marshal.ReleaseComObject(selection);
+            if (System.Runtime.InteropServices.Marshal.IsComObject(selection)) System.Runtime.InteropServices.Marshal.ReleaseComObject(selection);
 
             // The template range is rebuilt from the copied offsets on the active document, so it
             // does not depend on the released selection.
@@ -1541,7 +1541,7 @@ namespace SmartOffice.Word.BusinessLogic
             int selStart = selection.Start;
             int selEnd = selection.End;
 
-            System.Runtime.InteropServices.Marshal.ReleaseComObject(selection);
+            if (System.Runtime.InteropServices.Marshal.IsComObject(selection)) System.Runtime.InteropServices.Marshal.ReleaseComObject(selection);
 
             dataContextTag.Range = WordSmartApplication.ActiveDocument.Range(selStart, selEnd);
             dataContextTag.Repository = repository;

@@ -489,7 +489,7 @@ namespace SmartOffice.Word.BusinessLogic
             }
             // The COM Range is released once it has been read, so it must not be used after this
             // line.
-            Marshal.ReleaseComObject(range);
+            if (Marshal.IsComObject(range)) Marshal.ReleaseComObject(range);
             return crCc;
         }
 

@@ -559,7 +559,7 @@ namespace SmartOffice.Word.BusinessLogic
                 // swallowed before this runs.
                 foreach (object o in customXmlParts)
                 {
-                    System.Runtime.InteropServices.Marshal.FinalReleaseComObject(o);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(o)) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(o);
                 }
 
                 hashTable = null;

@@ -946,7 +946,7 @@ namespace JaltaNix.Word.TemplateLibrary
 
                 // The Selection is released as a COM object. Each call gets a new runtime wrapper
                 // from Word.
-                Marshal.ReleaseComObject(orginalSelection);
+                if (Marshal.IsComObject(orginalSelection)) Marshal.ReleaseComObject(orginalSelection);
             }
         }
 

@@ -406,7 +406,7 @@ namespace SmartOffice.Word.OpenXml.TemplateLibrary
             undoRecord.StartCustomRecord(recordName);
             // Released only on this path; the early return leaves the COM reference to the
             // runtime.
-            Marshal.ReleaseComObject(undoRecord);
+            if (Marshal.IsComObject(undoRecord)) Marshal.ReleaseComObject(undoRecord);
 
             LoggingHelper.LogOperationEnd(typeof(TemplateUtility), startTime, "StartUndoRecord");
             return true;
@@ -437,7 +437,7 @@ namespace SmartOffice.Word.OpenXml.TemplateLibrary
 
             undoRecord.EndCustomRecord();
 
-            Marshal.ReleaseComObject(undoRecord);
+            if (Marshal.IsComObject(undoRecord)) Marshal.ReleaseComObject(undoRecord);
 
             LoggingHelper.LogOperationEnd(typeof(TemplateUtility), startTime, "EndUndoRecord");
             return true;
