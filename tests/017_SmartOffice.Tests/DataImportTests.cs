@@ -68,10 +68,7 @@ public class DataImportTests
         _repository = new ContentControlRepository(_document, 16, null) { EvlenoSchema = _schema };
     }
 
-    // The import opens Word's undo record and hands Word objects back with Marshal.ReleaseComObject
-    // (TemplateUtility.StartUndoRecord, ApplyDefaultTemplate), which Mono refuses for the in-memory
-    // Word model's objects, so the import stops before its first group under the stand-in.
-    [Fact(Skip = "Marshal.ReleaseComObject refuses the in-memory Word model's objects under Mono")]
+    [Fact]
     public void WorkItemsAreImportedIntoTheDocumentAndBoundToTheirFields()
     {
         var import = new SectionBasedDataImport(_host, Engine.LoadTemplates<DataContextTag, string>(XDocument.Parse(TemplatesXml)), new List<DynamicTemplate>(), _document, false);
@@ -84,7 +81,7 @@ public class DataImportTests
         Assert.Contains(imported, control => control.XPath.EndsWith("Task[2]/ns:State[1]") && control.Control.Range.Text == "Done");
     }
 
-    [Fact(Skip = "Marshal.ReleaseComObject refuses the in-memory Word model's objects under Mono")]
+    [Fact]
     public void ASectionImportLeavesOutTheWorkItemsTheDocumentAlreadyHolds()
     {
         var data = XDocument.Parse(Data);
