@@ -167,7 +167,7 @@ namespace TalleFen
 
         public override BasePanelUc CreatenPanelInstance()
         {
-            return new SmartPanelUc(this);
+            return new SmartPanelUc(this) { TemplatesXmlFilePath = "TalleFen.Resources.Templates.xml" };
         }
 
         public override void OpenInformationStructure(Schema schema)
