@@ -35,12 +35,14 @@ namespace Microsoft.TeamFoundation.WorkItemTracking.Controls
                 Columns.Add(field.ReferenceName, field.Name);
             }
 
-            var items = query.IsLinkQuery
-                ? query.RunLinkQuery().Select(l => query.WorkItemStore.GetWorkItem(l.TargetId))
-                : query.RunQuery().Cast<WorkItem>();
-            foreach (var item in items)
+            var rows = query.IsLinkQuery
+                ? query.RunLinkQuery().Select(l => Tuple.Create(query.WorkItemStore.GetWorkItem(l.TargetId), query.WorkItemStore.WorkItemLinkTypes.LinkTypeEnds.GetById(l.LinkTypeId)))
+                : query.RunQuery().Cast<WorkItem>().Select(w => Tuple.Create(w, (WorkItemLinkTypeEnd)null));
+            foreach (var row in rows)
             {
-                var index = Rows.Add(fields.Select(f => item.Fields.Contains(f.ReferenceName) ? item[f.ReferenceName] : null).ToArray());
+                var item = row.Item1;
+                // A link row's link type is the row's link type end, not a field of the linked item.
+                var index = Rows.Add(fields.Select(f => f.ReferenceName == "System.Links.LinkType" ? row.Item2?.Name : item.Fields.Contains(f.ReferenceName) ? item[f.ReferenceName] : null).ToArray());
                 Rows[index].Tag = item;
             }
         }

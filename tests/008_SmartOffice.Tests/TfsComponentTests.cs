@@ -104,4 +104,45 @@ public class TfsComponentTests : IDisposable
         Assert.Equal("3 - Good", response.Rating);
         Assert.Contains("Works as described", response.Description);
     }
+
+    /// <summary>
+    /// The links grid comes from the version library TFSObjectFactory picks, so this runs in a
+    /// domain based in the output folder, as the host runs the add-in (see the 009 factory test).
+    /// </summary>
+    [Fact]
+    public void AllLinksListsTheItemsLinks()
+    {
+        var setup = new AppDomainSetup
+        {
+            ApplicationBase = AppDomain.CurrentDomain.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar,
+            ConfigurationFile = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile
+        };
+        var addInDomain = AppDomain.CreateDomain("add-in", null, setup);
+        try
+        {
+            addInDomain.DoCallBack(ListLinksOfStory);
+
+            Assert.Equal("1 User Story ;2 Task Child;3 Task Child;4 Bug Related;5 Test Case Tested By", addInDomain.GetData("links"));
+        }
+        finally
+        {
+            AppDomain.Unload(addInDomain);
+        }
+    }
+
+    private static void ListLinksOfStory()
+    {
+        var connection = TFSObjectFactory.CreateConnectionObject();
+        connection.ValidLicense += userName => true;
+        connection.Open(LocalStore.ServerUrl + "/DefaultCollection/Sample Project");
+        var links = new AllLinksUC { TfsConnection = connection, SelectedWorkItem = connection.SelectedTeamProject.GetWorkItemById(1) };
+        using (var form = new Form())
+        {
+            form.Controls.Add(links);
+            form.Show();
+            links.UpdateDisplay();
+            var grid = Find<Panel>(links, "pnlGrid").Controls.OfType<WorkItemResultGridUC>().Single();
+            AppDomain.CurrentDomain.SetData("links", string.Join(";", grid.AllItems().Cast<DataGridViewRow>().Select(r => r.Cells[0].Value + " " + r.Cells[2].Value + " " + r.Cells[3].Value)));
+        }
+    }
 }
