@@ -55,6 +55,9 @@ public sealed partial class Session : MarshalByRefObject
         Directory.CreateDirectory(_store);
         File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "TfsStore", "DefaultCollection.xml"), Path.Combine(_store, "DefaultCollection.xml"));
         Environment.SetEnvironmentVariable("TFS_LOCAL_STORE", _store);
+        // The licence code's documents folder ("%public%\Documents") lies in the temporary store.
+        Environment.SetEnvironmentVariable("public", _store);
+        Directory.CreateDirectory(_store + "\\Documents");
 
         _addIn = new ThisAddIn(new WordFactory(), new Services(_word));
         _addIn.Initialize();

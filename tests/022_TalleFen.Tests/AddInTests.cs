@@ -29,4 +29,34 @@ public class AddInTests
         Assert.Equal(new[] { "2", "True", "Connected", "Sample Project", "True" }, connect.Take(5));
         Assert.StartsWith("vstfs:///Classification/TeamProject/", connect[5]);
     }
+
+    [Fact]
+    public void RemoveProjectInfoDropsTheConnectionAndTheDocumentsConnectionString()
+    {
+        Assert.Equal(new[] { "False", "Are you sure that you want to remove current connection?", "True", "" }, _session.RemoveProjectInfo());
+    }
+
+    [Fact]
+    public void ConvertToTextTurnsSelectedBulletsIntoPlainParagraphs()
+    {
+        Assert.Equal(new[] { "wdListBullet", "wdListNoNumbering", "First\rSecond\r" }, _session.ConvertToText());
+    }
+
+    [Fact]
+    public void ProjectInformationShowsTheConnectedProject()
+    {
+        Assert.Contains("Team Project=Sample Project", _session.ProjectInformation());
+    }
+
+    [Fact]
+    public void CreateBulletMakesTheCaretsParagraphABullet()
+    {
+        Assert.Equal(new[] { "wdListNoNumbering", "wdListBullet" }, _session.CreateBullet());
+    }
+
+    [Fact]
+    public void HelpWithoutHelpFileDisablesTheButtonAndTellsTheUser()
+    {
+        Assert.Equal(new[] { "False", "Latest Help file is downloading on backend; Please check after some time." }, _session.Help());
+    }
 }

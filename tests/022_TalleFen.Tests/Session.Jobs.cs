@@ -60,6 +60,7 @@ public sealed partial class Session
                 Panel.Repository = new ContentControlRepository(Panel.Document, _addIn.OfficeVersion, _addIn.Factory);
             Panel.UpdateUi(schema);
             _addIn.ActiveDocument.EmbedUniqueXml(schema.GetSchemaXml(), DocumentUtility.XmlSchema, DocumentUtility.XmlSchema);
+            Panel.Repository.EvlenoProperty.ConnectionString = connection.ConnectionString;
             return new[]
             {
                 pickers.ToString(),
@@ -69,6 +70,85 @@ public sealed partial class Session
                 (Panel.Schema == schema).ToString(),
                 (string)XDocument.Parse(DocumentUtility.ExtractEmbededXmlPart(_addIn.ActiveDocument, DocumentUtility.XmlSchema).XML).Root.Attribute("targetNamespace")
             };
+        }
+    }
+
+    /// <summary>Remove project info (after Connect): the question is closed unanswered (not "No"), so the panel and the document properties drop the connection.</summary>
+    public string[] RemoveProjectInfo()
+    {
+        if (Panel.CurrentConnection == null)
+            Connect();
+        var before = Panel.Repository.EvlenoProperty.ConnectionString;
+        using (var dialogs = new Dialogs())
+        {
+            Click("btnRemoveProjectInfo");
+            return new[]
+            {
+                string.IsNullOrEmpty(before).ToString(),
+                string.Join("|", dialogs.Messages),
+                (Panel.CurrentConnection == null).ToString(),
+                Panel.Repository.EvlenoProperty.ConnectionString
+            };
+        }
+    }
+
+    /// <summary>Convert to text: a selected bullet list becomes plain paragraphs with the same text.</summary>
+    public string[] ConvertToText()
+    {
+        var document = _addIn.ActiveDocument;
+        document.Content.Text = "First\rSecond";
+        var range = document.Content;
+        range.ListFormat.ApplyBulletDefault();
+        var before = range.ListFormat.ListType;
+        range.Select();
+        Click("btnConverttotext");
+        return new[] { before.ToString(), document.Content.ListFormat.ListType.ToString(), document.Content.Text };
+    }
+
+    /// <summary>Project information: the form shows the connected project's rows (the connection is dropped after).</summary>
+    public string[] ProjectInformation()
+    {
+        if (Panel.CurrentConnection == null)
+            Connect();
+        var rows = new string[0];
+        using (new Dialogs(form =>
+        {
+            if (form.Text == "Project Information")
+                rows = form.Controls.OfType<ListView>().Single().Items.Cast<ListViewItem>().Select(item => item.Text + "=" + item.SubItems[1].Text).ToArray();
+        }))
+        {
+            Click("btnProjectInformation");
+        }
+        Panel.SetCurrentConenction(null);
+        return rows;
+    }
+
+    /// <summary>Create bullet: with the caret in a document's last paragraph, that paragraph becomes a bullet.</summary>
+    public string[] CreateBullet()
+    {
+        var document = _addIn.ActiveDocument;
+        document.Content.Text = "First\rSecond";
+        document.Range(document.Content.End - 2, document.Content.End - 2).Select();
+        Click("btnCreateBullet");
+        return document.Paragraphs.Cast<Microsoft.Office.Interop.Word.Paragraph>().Select(paragraph => paragraph.Range.ListFormat.ListType.ToString()).ToArray();
+    }
+
+    /// <summary>
+    /// Help: with no help file at hand, the help button is disabled while the file is fetched and the user is told
+    /// (on a worker thread; the box is awaited).
+    /// </summary>
+    public string[] Help()
+    {
+        using (var dialogs = new Dialogs())
+        {
+            Click("btnHelp");
+            var enabled = ((Microsoft.Office.Tools.Ribbon.RibbonButton)typeof(TalleFen.SmartOfficeRibbon).GetField("btnHelp", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Ribbon)).Enabled;
+            for (var wait = 0; wait < 50 && dialogs.Messages.Count == 0; wait++)
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(100);
+            }
+            return new[] { enabled.ToString(), string.Join("|", dialogs.Messages) };
         }
     }
 }
