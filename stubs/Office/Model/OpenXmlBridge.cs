@@ -68,8 +68,21 @@ namespace Microsoft.Office.Model
                 {
                     if (paragraph != null) blocks.Add(paragraph);
                     paragraph = null;
-                    blocks.Add(TableXml(document, table));
+                    blocks.Add(TableXml(document, table, 1, table.RowCount));
                     i = table.End;
+                    continue;
+                }
+                // Whole rows of a table (a row's range) are written as a table of those rows, as Word does.
+                var host = WordTables.TableAt(document, i);
+                var first = host?.RowAt(i) ?? 0;
+                if (host != null && host.RowSpan(first).Item1 == i && host.RowSpan(first).Item2 <= end)
+                {
+                    var last = first;
+                    while (last < host.RowCount && host.RowSpan(last + 1).Item2 <= end) last++;
+                    if (paragraph != null) blocks.Add(paragraph);
+                    paragraph = null;
+                    blocks.Add(TableXml(document, host, first, last));
+                    i = host.RowSpan(last).Item2;
                     continue;
                 }
                 var control = story[i] == WordDocument.OpenMark ? document.ControlList.FirstOrDefault(c => c.Start - 1 == i && c.End < end) : null;
@@ -226,12 +239,12 @@ namespace Microsoft.Office.Model
             main.AddNewPart<StyleDefinitionsPart>().Styles = styles;
         }
 
-        private static W.Table TableXml(WordDocument document, WordTable table)
+        private static W.Table TableXml(WordDocument document, WordTable table, int firstRow, int lastRow)
         {
             var xml = new W.Table(new W.TableProperties(new W.TableBorders(new W.TopBorder { Val = W.BorderValues.Single }, new W.BottomBorder { Val = W.BorderValues.Single },
                 new W.LeftBorder { Val = W.BorderValues.Single }, new W.RightBorder { Val = W.BorderValues.Single }, new W.InsideHorizontalBorder { Val = W.BorderValues.Single }, new W.InsideVerticalBorder { Val = W.BorderValues.Single })));
             if (table.Look != null) xml.GetFirstChild<W.TableProperties>().AppendChild(table.Look.CloneNode(true));
-            for (var row = 1; row <= table.RowCount; row++)
+            for (var row = firstRow; row <= lastRow; row++)
             {
                 var rowXml = new W.TableRow();
                 for (var column = 1; column <= table.ColumnCount; column++)
@@ -370,7 +383,13 @@ namespace Microsoft.Office.Model
                     document.ControlList.Add(control);
                     added.Add(control);
                 }
-                foreach (var table in fragment.Tables) document.TableList.Add(new WordTable(document, at + table.Item1, at + table.Item2, table.Item3) { Look = table.Item4 });
+                foreach (var table in fragment.Tables)
+                {
+                    // Rows put right after a table with as many columns join it, as in Word.
+                    var above = table.Item1 == 0 && fragment.Tables.All(t => t.Item2 <= table.Item2) ? document.TableList.FirstOrDefault(t => t.End == at && t.ColumnCount == table.Item3) : null;
+                    if (above != null) above.End = at + table.Item2;
+                    else document.TableList.Add(new WordTable(document, at + table.Item1, at + table.Item2, table.Item3) { Look = table.Item4 });
+                }
                 // A paragraph's properties go to its mark; the last paragraph (which has no mark of its own) keeps them
                 // only where it makes up the whole paragraph it ends in.
                 var whole = at == 0 || document.Story[at - 1] == '\r' || document.Story[at - 1] == '\a';

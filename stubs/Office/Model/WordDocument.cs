@@ -111,7 +111,8 @@ namespace Microsoft.Office.Model
             foreach (var table in TableList)
             {
                 table.Start = MoveStart(table.Start, start, end, text.Length);
-                table.End = MoveEnd(table.End, start, end, text.Length);
+                // Text put at a table's end is after it (the paragraph below), not in its last row.
+                table.End = MoveStart(table.End, start, end, text.Length);
             }
             var moved = ParagraphData.Where(p => p.Key >= end).ToList();
             moved.ForEach(p => ParagraphData.Remove(p.Key));

@@ -66,7 +66,14 @@ namespace Microsoft.Office.Model
         public Paragraphs Paragraphs => new WordParagraphs(Doc, StartValue, EndValue);
         public Tables Tables => new WordTables(Doc, StartValue, EndValue);
         public Cells Cells => WordTables.CellsOf(Doc, StartValue, EndValue);
-        public Rows Rows => WordTables.TableAt(Doc, StartValue)?.Rows ?? throw new COMException("The range is not in a table.");
+        public Rows Rows
+        {
+            get
+            {
+                var table = WordTables.TableAt(Doc, StartValue) ?? throw new COMException("The range is not in a table.");
+                return new WordRows(table, table.RowAt(StartValue), table.RowAt(Math.Max(StartValue, Math.Min(EndValue, table.End) - 1)));
+            }
+        }
         public Columns Columns => WordTables.TableAt(Doc, StartValue)?.Columns ?? throw new COMException("The range is not in a table.");
         public ListFormat ListFormat => new WordListFormat(this);
         public InlineShapes InlineShapes => new NoShapes();

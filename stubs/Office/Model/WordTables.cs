@@ -53,6 +53,17 @@ namespace Microsoft.Office.Model
             return null;
         }
 
+        /// <summary>The row (1-based) the position is in; a row's end mark belongs to its row.</summary>
+        internal int RowAt(int position)
+        {
+            var marks = Marks();
+            var index = marks.FindIndex(m => position < m);
+            return index < 0 ? RowCount : index / (ColumnCount + 1) + 1;
+        }
+
+        /// <summary>A row's [start, end), its end mark included.</summary>
+        internal Tuple<int, int> RowSpan(int row) => Tuple.Create(CellSpan(row, 1).Item1, CellSpan(row, ColumnCount).Item2 + 2);
+
         internal Tuple<int, int> CellSpan(int row, int column)
         {
             var marks = Marks();
@@ -132,17 +143,26 @@ namespace Microsoft.Office.Model
         }
     }
 
+    /// <summary>A table's rows, or (for a range in a table) the rows the range touches.</summary>
     public sealed class WordRows : Rows
     {
         private readonly WordTable _table;
+        private readonly int _first;
+        private readonly int _last;
 
-        public WordRows(WordTable table)
+        public WordRows(WordTable table) : this(table, 1, -1)
         {
-            _table = table;
         }
 
-        public int Count => _table.RowCount;
-        public Row this[int Index] => Index >= 1 && Index <= Count ? new WordRow(_table, Index) : throw new COMException("The requested member of the collection does not exist.");
+        public WordRows(WordTable table, int first, int last)
+        {
+            _table = table;
+            _first = first;
+            _last = last;
+        }
+
+        public int Count => (_last < 0 ? _table.RowCount : _last) - _first + 1;
+        public Row this[int Index] => Index >= 1 && Index <= Count ? new WordRow(_table, _first + Index - 1) : throw new COMException("The requested member of the collection does not exist.");
         public IEnumerator GetEnumerator() => Enumerable.Range(1, Count).Select(i => this[i]).GetEnumerator();
     }
 
@@ -157,7 +177,7 @@ namespace Microsoft.Office.Model
         }
 
         public int Index { get; }
-        public Range Range => new WordRange(_table.Doc, _table.CellSpan(Index, 1).Item1, _table.CellSpan(Index, _table.ColumnCount).Item2 + 2);
+        public Range Range => new WordRange(_table.Doc, _table.RowSpan(Index).Item1, _table.RowSpan(Index).Item2);
         public Cells Cells => new WordCells(Enumerable.Range(1, _table.ColumnCount).Select(c => (Cell)new WordCell(_table, Index, c)).ToList());
     }
 
