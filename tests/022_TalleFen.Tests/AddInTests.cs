@@ -59,4 +59,30 @@ public class AddInTests
     {
         Assert.Equal(new[] { "False", "Latest Help file is downloading on backend; Please check after some time." }, _session.Help());
     }
+
+    [Fact]
+    public void FeedbackWithoutPublishedItemsShowsNothingAndTheDiscussionBoardOpensEmpty()
+    {
+        Assert.Equal(new[] { "0", "False", "True" }, _session.Collaboration());
+    }
+
+    [Theory]
+    [InlineData("btnControlProperties", "ControlPropUc")]
+    [InlineData("btnDiscover", "WebBrowserUC")]
+    public void PanelButtonsShowOnlyTheirPanel(string button, string panel)
+    {
+        Assert.Equal(new[] { panel, "True" }, _session.ShownPanel(button));
+    }
+
+    [Fact]
+    public void ValidateWithoutSmartPartsSaysSo()
+    {
+        Assert.Equal(new[] { "No smart data exists", "0" }, _session.WithoutSmartParts("btnValidate"));
+    }
+
+    [Fact]
+    public void WorkItemActionsWithoutASelectedWorkItemDoNothing()
+    {
+        Assert.Equal(new[] { "", "0" }, _session.WithoutSmartParts("btnEditWorkitem", "btnAllLinks"));
+    }
 }

@@ -6,6 +6,7 @@ using EVLENO.Domain.ContentControl.Word;
 using EVLENO.Utility;
 using LMLib;
 using SmartOffice.TFSLibrary;
+using SmartOffice.TFSComponent.UC;
 using TalleFen.UC;
 
 /// <summary>
@@ -149,6 +150,54 @@ public sealed partial class Session
                 System.Threading.Thread.Sleep(100);
             }
             return new[] { enabled.ToString(), string.Join("|", dialogs.Messages) };
+        }
+    }
+
+    /// <summary>
+    /// Feedback and discussion board (after Connect), with no smart part at the caret: feedback has no published
+    /// item to show; the board is added to the panel, emptied and disabled, and the pane is shown.
+    /// </summary>
+    public string[] Collaboration()
+    {
+        if (Panel.CurrentConnection == null)
+            Connect();
+        Click("btnFeedback");
+        var feedback = Panel.Controls.OfType<FeedbackUC>().Count();
+        Click("btnDiscussionBoard");
+        var board = Panel.Controls.OfType<DiscussionBoardUC>().Single();
+        Panel.SetCurrentConenction(null);
+        return new[] { feedback.ToString(), board.Enabled.ToString(), _addIn.PatternPanelTaskPane.Visible.ToString() };
+    }
+
+    /// <summary>Control properties and Discover (after Connect): each shows only its panel in the shown pane.</summary>
+    public string[] ShownPanel(string button)
+    {
+        if (Panel.CurrentConnection == null)
+            Connect();
+        _addIn.PatternPanelTaskPane.Visible = false;
+        Click(button);
+        Panel.SetCurrentConenction(null);
+        return new[] { string.Join(",", Panel.Controls.Cast<Control>().Where(control => control.Visible).Select(control => control.GetType().Name)), _addIn.PatternPanelTaskPane.Visible.ToString() };
+    }
+
+    /// <summary>Validate and the work item actions (after Connect) on a document without smart parts.</summary>
+    public string[] WithoutSmartParts(params string[] buttons)
+    {
+        if (Panel.CurrentConnection == null)
+            Connect();
+        _addIn.ActiveDocument.Content.Text = "Plain text";
+        var forms = 0;
+        using (var dialogs = new Dialogs(form => forms++))
+        {
+            foreach (var button in buttons)
+                Click(button);
+            for (var wait = 0; wait < 5; wait++)
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(100);
+            }
+            Panel.SetCurrentConenction(null);
+            return new[] { string.Join("|", dialogs.Messages), forms.ToString() };
         }
     }
 }
