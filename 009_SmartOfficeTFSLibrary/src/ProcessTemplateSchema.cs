@@ -384,11 +384,11 @@ namespace SmartOffice.TFSLibrary
                             // type.
                             if (allowedValueNodes.Count + suggestedValueNodes.Count == 0 || isGlobalListField)
                             {
-                                MakeNormalFields(fieldNode, witGroupSequence, outputSchema, formLabel, strCtName, enableWorkFlow, isReadOnly, isGlobalListField);
+                                MakeNormalFields(fieldNode, sequence, outputSchema, formLabel, strCtName, enableWorkFlow, isReadOnly, isGlobalListField);
                             }
                             else
                             {
-                                MakeEnumerationFields(strCtName, witGroupSequence, outputSchema, fieldNode, formLabel, isReadOnly);
+                                MakeEnumerationFields(strCtName, sequence, outputSchema, fieldNode, formLabel, isReadOnly);
                             }
                         }
                     }
@@ -397,7 +397,7 @@ namespace SmartOffice.TFSLibrary
                     {
                         // The reference to the shared WorkItemGroup is appended after all fields.
                         // This lets every work item nest child items of any type.
-                        this.AddGroupReference(witGroupSequence, outputSchema);
+                        this.AddGroupReference(sequence, outputSchema);
                     }
                 }
             }

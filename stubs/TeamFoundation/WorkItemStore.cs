@@ -459,7 +459,7 @@ namespace Microsoft.TeamFoundation.WorkItemTracking.Client
                     new XAttribute("refname", definition.ReferenceName),
                     new XAttribute("type", definition.FieldType.ToString()));
                 var rule = FieldRule(definition.ReferenceName);
-                if ((bool?)rule.Attribute("required") == true)
+                if ((bool?)rule?.Attribute("required") == true)
                 {
                     field.Add(new XElement("REQUIRED"));
                 }
@@ -469,7 +469,7 @@ namespace Microsoft.TeamFoundation.WorkItemTracking.Client
                     field.Add(new XElement("ALLOWEDVALUES", definition.AllowedValues.Cast<string>().Select(v => new XElement("LISTITEM", new XAttribute("value", v)))));
                 }
 
-                if ((string)rule.Attribute("default") != null)
+                if ((string)rule?.Attribute("default") != null)
                 {
                     field.Add(new XElement("DEFAULT", new XAttribute("from", "value"), new XAttribute("value", (string)rule.Attribute("default"))));
                 }

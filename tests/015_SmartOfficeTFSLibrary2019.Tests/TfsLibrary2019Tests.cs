@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Xml.Linq;
 using Microsoft.TeamFoundation.Local;
 using Microsoft.TeamFoundation.WorkItemTracking.Client;
 using SmartOffice.TFSLibrary;
@@ -49,6 +50,20 @@ public class TfsLibrary2019Tests : IDisposable
         Assert.IsType<TeamProject2019>(connection.SelectedTeamProject);
         Assert.Equal("Sample Project", connection.SelectedTeamProject.Name);
         Assert.Equal(TeamProject.TfsServerVersions.Tfs2019, connection.SelectedTeamProject.TfsServerVersion);
+    }
+
+    [Fact]
+    public void SchemaOfTheProjectHoldsItsWorkItemTypesWithTheirFields()
+    {
+        var xsd = new ProcessTemplateSchema(Open().SelectedTeamProject.ProcessTemplate).GetSchema().GetSchemaXml();
+
+        XNamespace xs = "http://www.w3.org/2001/XMLSchema";
+        var root = xsd.Root.Elements(xs + "element").Single(e => (string)e.Attribute("name") == "Root");
+        var taskGroup = root.Descendants(xs + "element").Single(e => (string)e.Attribute("name") == "TaskGroup");
+        Assert.Contains(root.Descendants(xs + "element"), e => (string)e.Attribute("name") == "TestCaseGroup");
+        Assert.Equal("ns:Task", (string)taskGroup.Descendants(xs + "element").Single().Attribute("type"));
+        var task = xsd.Root.Elements(xs + "complexType").Single(t => (string)t.Attribute("name") == "Task");
+        Assert.Contains(task.Descendants(xs + "element"), e => (string)e.Attribute("name") == "RemainingWork");
     }
 
     [Fact]
