@@ -5,7 +5,7 @@ using Xunit;
 /// The add-in's jobs through the ribbon's handlers; each runs in the add-in's domain (Session).
 /// </summary>
 [Collection("AddIn")]
-public class AddInTests
+public partial class AddInTests
 {
     private readonly Session _session;
 

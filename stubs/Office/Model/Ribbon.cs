@@ -66,8 +66,12 @@ namespace Microsoft.Office.Model
             public RibbonControlSize ControlSize { get; set; }
             public event RibbonControlEventHandler Click;
 
-            /// <summary>Raises Click as a user's press does.</summary>
-            public void PerformClick() => Click?.Invoke(this, new RibbonEventArgs(Ribbon, this));
+            /// <summary>Raises Click as a user's press does (a toggle button's press first turns it over).</summary>
+            public void PerformClick()
+            {
+                if (this is ToggleButton toggle) toggle.Checked = !toggle.Checked;
+                Click?.Invoke(this, new RibbonEventArgs(Ribbon, this));
+            }
         }
 
         /// <summary>Keeps the parent of every child added, so a control knows its ribbon.</summary>
