@@ -46,9 +46,15 @@ namespace TalleFen.UC
                 var stored = autoTagContext.TableMappingList.FirstOrDefault(mapping => mapping.TableIndex == index);
                 var workItem = stored != null && workItems.Contains(stored.Workitem) ? stored.Workitem : SelectWorkItemType;
                 var table = autoTagContext.TableList[index];
-                gridTables.Rows.Add(string.IsNullOrEmpty(table.TableName) ? "Table " + (index + 1) : table.TableName, workItem, stored?.TagHeaderRow ?? table.HasHeaderRow);
+                // A table's header row (its look's first row) is left out unless asked for.
+                gridTables.Rows.Add(string.IsNullOrEmpty(table.TableName) ? "Table " + (index + 1) : table.TableName, workItem, stored?.TagHeaderRow ?? !table.HasHeaderRow);
             }
-            gridTables.SelectionChanged += (sender, e) => ShowColumns(TableRowIndex);
+            gridTables.SelectionChanged += (sender, e) =>
+            {
+                // The grid clears its selection when the page is disposed; nothing is shown then.
+                if (!Disposing)
+                    ShowColumns(TableRowIndex);
+            };
             Controls.Add(gridColumns);
             Controls.Add(gridTables);
             ShowColumns(TableRowIndex);

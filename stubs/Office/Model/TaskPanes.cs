@@ -57,6 +57,8 @@ namespace Microsoft.Office.Model
                 Title = title;
                 Window = window;
                 Width = control.Width;
+                // The pane's window hosts the control from the start, shown or not: its handle is made here.
+                control.Handle.ToString();
             }
 
             public UserControl Control { get; private set; }

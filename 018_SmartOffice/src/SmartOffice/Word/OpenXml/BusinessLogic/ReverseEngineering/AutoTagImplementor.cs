@@ -109,8 +109,9 @@ namespace SmartOffice.Word.OpenXml.BusinessLogic.ReverseEngineering
                 this.autoTagContext.contentControlRepository.RecordNewControls(true);
 
                 // Form and table tagging are separate checks, and only the one matching
-                // TaggingType runs; any other type leaves insertedContent false.
-                if (this.autoTagContext.TaggingType == TaggingTypes.Form)
+                // TaggingType runs; advanced tagging (the dialog's) walks the headings as forms,
+                // trying a heading's table where it is no form.
+                if (this.autoTagContext.TaggingType == TaggingTypes.Form || this.autoTagContext.TaggingType == TaggingTypes.Advanced)
                 {
                     insertedContent = this.ApplyFormTemplate(ref groupId);
                 }

@@ -88,7 +88,7 @@ namespace SmartOffice.Word.OpenXml.BusinessLogic.ReverseEngineering
                 // the group has no description and the walk starts from null.
                 nextElement = nextElement is SectionProperties ? null : nextElement;   // group was in the end of document
 
-                if (nextElement is Table)
+                if (nextElement is DocumentFormat.OpenXml.Wordprocessing.Table)
                 {
                     return false;           //Requirement changes. Form shouldn't start with a Table.
                 }
@@ -117,7 +117,7 @@ namespace SmartOffice.Word.OpenXml.BusinessLogic.ReverseEngineering
                 }
                 // A table holding at least one content control anywhere in the description marks
                 // the group as a list.
-                var hasList = description.LastOrDefault(e => (e is Table) && e.Descendants<SdtElement>().Any()) != null;
+                var hasList = description.LastOrDefault(e => (e is DocumentFormat.OpenXml.Wordprocessing.Table) && e.Descendants<SdtElement>().Any()) != null;
                 var group = new Group
                                 {
                                     isForm = true,
