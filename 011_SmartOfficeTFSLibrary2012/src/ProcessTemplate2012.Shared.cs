@@ -33,20 +33,24 @@ namespace SmartOffice.TFSLibrary2012
 
             /// <summary>
             /// Runs <paramref name="call"/> on this template with the holder's queries, query
-            /// hierarchy, schema and definitions, and gives the holder back what it read.
+            /// hierarchy, schema and definitions, and gives the holder back what it read. One call at
+            /// a time (the connection's telemetry thread reads the template while the caller does).
             /// </summary>
             public T Call<T>(ProcessTemplate holder, List<WorkItemDefinition> definitions, Func<Shared, T> call, Action<List<WorkItemDefinition>, string, string, TeamProject.TfsServerVersions> readBack)
             {
-                QueryHierarchyXml = holder.QueryHierarchyXml;
-                XmlSchema = holder.XmlSchema;
-                Queries = holder.Queries;
-                _workItemDefinitions = definitions;
-                var result = call(this);
-                holder.QueryHierarchyXml = QueryHierarchyXml;
-                holder.XmlSchema = XmlSchema;
-                holder.Queries = Queries;
-                readBack(_workItemDefinitions, Namespace, ProcesstemplateName, TfsServerVersion);
-                return result;
+                lock (this)
+                {
+                    QueryHierarchyXml = holder.QueryHierarchyXml;
+                    XmlSchema = holder.XmlSchema;
+                    Queries = holder.Queries;
+                    _workItemDefinitions = definitions;
+                    var result = call(this);
+                    holder.QueryHierarchyXml = QueryHierarchyXml;
+                    holder.XmlSchema = XmlSchema;
+                    holder.Queries = Queries;
+                    readBack(_workItemDefinitions, Namespace, ProcesstemplateName, TfsServerVersion);
+                    return result;
+                }
             }
         }
     }

@@ -1,6 +1,7 @@
 using System.Linq;
 using EVLENO.BaseWordAddIn;
 using EVLENO.Domain.ContentControl.Word;
+using EVLENO.Utility;
 using EVLENO.XSD;
 
 namespace TalleFen
@@ -33,8 +34,8 @@ namespace TalleFen
         public string ProcessTemplateName { get; set; }
 
         /// <summary>
-        /// Puts the new schema into the repository and binds the smart parts to it; the document is marked
-        /// changed so the new schema is saved with it.
+        /// Puts the new schema into the repository and the document (in place of its schema part) and binds the
+        /// smart parts to it; the document is marked changed so the new schema is saved with it.
         /// </summary>
         public void ReplaceSchema(Schema newSchema, bool updateProcessTemplateFlag)
         {
@@ -46,7 +47,10 @@ namespace TalleFen
             _repository.EvlenoSchema = newSchema;
             UpdateElementsAndTags(_repository, newSchema);
             if (_smartWordAddin.ActiveDocument != null)
+            {
+                _smartWordAddin.ActiveDocument.EmbedUniqueXml(newSchema.GetSchemaXml(), DocumentUtility.XmlSchema, DocumentUtility.XmlSchema);
                 _smartWordAddin.ActiveDocument.Saved = false;
+            }
         }
 
         /// <summary>

@@ -119,7 +119,7 @@ namespace TalleFen
                 if (smartPanelUc == null)
                     return;
                 var ribbon = Globals.Ribbons.SmartOfficeRibbon;
-                var isSmartDocument = LoadInformationStructure(document) && LoadRepository(document);
+                var isSmartDocument = LoadRepository(document) && LoadInformationStructure(document);
                 ribbon.ShowHideProjectInfo(isSmartDocument);
                 if (isSmartDocument)
                 {
@@ -170,6 +170,17 @@ namespace TalleFen
             return new SmartPanelUc(this) { TemplatesXmlFilePath = "TalleFen.Resources.Templates.xml" };
         }
 
+        /// <summary>
+        /// The schema a smart document carries is shown in its panel.
+        /// </summary>
+        protected override bool PopulateXmlSchema(BasePanelUc basePanelUc, Schema schema)
+        {
+            if (schema == null)
+                return false;
+            basePanelUc.UpdateUi(schema);
+            return true;
+        }
+
         public override void OpenInformationStructure(Schema schema)
         {
             var smartPanelUc = (BaseUc ?? CreateBasePanelUc()) as SmartPanelUc;
@@ -205,8 +216,10 @@ namespace TalleFen
             var smartPanelUc = BaseUc as SmartPanelUc;
             if (smartPanelUc == null || smartPanelUc.Repository == null)
                 return;
-            new SmartOfficeBusinessLogic(this, PropertyXmlNamespace).SaveXml(smartPanelUc.Schema, this, smartPanelUc.Repository,
-                Globals.Ribbons.SmartOfficeRibbon.UseSaveOptimization, embedPropertiesXml);
+            var businessLogic = new SmartOfficeBusinessLogic(this, PropertyXmlNamespace);
+            businessLogic.SaveXml(smartPanelUc.Schema, this, smartPanelUc.Repository, Globals.Ribbons.SmartOfficeRibbon.UseSaveOptimization);
+            if (embedPropertiesXml)
+                businessLogic.EmbedPropertiesXml(smartPanelUc.Repository, document);
         }
 
         public override void OnDropPatternPanelOccurred(int x, int y, object toString)

@@ -447,7 +447,7 @@ namespace Microsoft.TeamFoundation.WorkItemTracking.Client
         internal XElement FieldRule(string referenceName) => Element.Elements("field").FirstOrDefault(f => string.Equals((string)f.Attribute("ref"), referenceName, StringComparison.OrdinalIgnoreCase));
 
         /// <summary>
-        /// The type as a work item type definition document (WITD).
+        /// The type as a work item type definition document (WITD: its root in the typedef namespace, the rest in none).
         /// </summary>
         public XmlDocument Export(bool includeGlobalListsFlag)
         {
@@ -479,7 +479,8 @@ namespace Microsoft.TeamFoundation.WorkItemTracking.Client
 
             var states = new XElement("STATES", StateNames.Select(s => new XElement("STATE", new XAttribute("value", s))));
             var transitions = new XElement("TRANSITIONS", StateNames.Take(1).Select(s => new XElement("TRANSITION", new XAttribute("from", string.Empty), new XAttribute("to", s))));
-            var document = new XDocument(new XElement("WITD",
+            XNamespace typedef = "http://schemas.microsoft.com/VisualStudio/2008/workitemtracking/typedef";
+            var document = new XDocument(new XElement(typedef + "WITD", new XAttribute(XNamespace.Xmlns + "witd", typedef),
                 new XAttribute("application", "Work item type editor"), new XAttribute("version", "1.0"),
                 new XElement("WORKITEMTYPE", new XAttribute("name", Name),
                     new XElement("DESCRIPTION", Description),

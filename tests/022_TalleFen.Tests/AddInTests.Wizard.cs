@@ -1,0 +1,16 @@
+using System.Linq;
+using Xunit;
+
+public partial class AddInTests
+{
+    [Fact]
+    public void WizardAppliesATaskFormAndKeepsItsSettingsInTheDocument()
+    {
+        var wizard = _session.Wizard();
+
+        Assert.Equal(new[] { "Template Settings", "" }, wizard.Take(2));
+        Assert.Contains("<template complexType=\"Task\" templateStyle=\"Form\"", wizard[2]);
+        Assert.Contains("<field elementName=\"Title\"", wizard[2]);
+        Assert.Equal(new[] { "\rTask\n\rTitle: Click here to enter text.\r", "0-1-0-0" }, wizard.Skip(3));
+    }
+}

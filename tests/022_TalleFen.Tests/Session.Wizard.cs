@@ -1,0 +1,55 @@
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using EVLENO.UI.UC;
+using EVLENO.Utility;
+using EVLENO.XSD;
+using Microsoft.Office.Interop.Word;
+
+/// <summary>The template wizard (after Connect, in a new document).</summary>
+public sealed partial class Session
+{
+    /// <summary>
+    /// Wizard: the template settings form opens on the connected project's schema; the user adds a section, makes it
+    /// a Task form with the Title field and applies it: the document keeps the settings and gets the section.
+    /// </summary>
+    public string[] Wizard()
+    {
+        return InNewDocument(() =>
+        {
+            Connect();
+            var shown = ApplyTaskFormWizard();
+            var document = _addIn.ActiveDocument;
+            return shown.Concat(new[]
+            {
+                DocumentUtility.ExtractEmbededXmlPart(document, "smartword4TFS_template_config").XML,
+                document.Content.Text,
+                string.Join(",", document.ContentControls.Cast<ContentControl>().Select(control => control.Tag.Split(',')[1]))
+            }).ToArray();
+        });
+    }
+
+    /// <summary>Runs btnWizard with a new Task form section of the Title field applied; returns the form's title and the messages shown.</summary>
+    private string[] ApplyTaskFormWizard()
+    {
+        string title = null;
+        using (var dialogs = new Dialogs(form =>
+        {
+            title = form.Text;
+            var wizard = form.Controls.OfType<WizardUC>().Single();
+            T Find<T>(string name) => (T)typeof(WizardUC).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(wizard);
+            Find<ToolStripButton>("btnNewSibling").PerformClick();
+            var types = Find<ComboBox>("cmbWorkitemType");
+            types.SelectedItem = types.Items.Cast<ComplexType>().Single(type => type.Name == "Task");
+            Find<ComboBox>("cmbSectiontype").SelectedItem = SectionType.Form;
+            var fields = Find<ListBox>("listAvailableFields");
+            fields.SelectedItem = fields.Items.Cast<Element>().Single(field => field.Name == "Title");
+            Find<Button>("btnSelectField").PerformClick();
+            Find<Button>("btnApply").PerformClick();
+        }))
+        {
+            Click("btnWizard");
+            return new[] { title, string.Join("|", dialogs.Messages) };
+        }
+    }
+}
