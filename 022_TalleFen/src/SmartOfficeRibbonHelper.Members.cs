@@ -32,8 +32,9 @@ namespace TalleFen
         private const string ListQueryType = "List";
 
         /// <summary>
-        /// Runs a query or a refresh on the worker thread: reads the work items from the server, turns them
-        /// into data XML and imports it into the document. The context is handed on as the result.
+        /// Runs a query or a refresh on the worker thread: a query's work items are read from the server, turned
+        /// into data XML and imported into the document; a refresh reads the new values of the work items the
+        /// smart parts refer to into their controls. The context is handed on as the result.
         /// </summary>
         private void WorkerDoWork(object sender, DoWorkEventArgs e)
         {
@@ -52,38 +53,21 @@ namespace TalleFen
                 var repository = dataImportContext.Repository;
                 var teamProject = connection.SelectedTeamProject;
 
-                List<WorkItemWrapper> workItems;
                 if (dataImportContext.IsRefreshProcess)
                 {
-                    List<DataReference> dataReferences;
+                    // A refresh reads the new values of the work items the document's smart parts refer to (all, or
+                    // those in the selection) into their controls.
+                    List<DataReference> dataReferences = null;
                     List<QueryBlockControl> queryBlockControls;
-                    var ids = new List<int>();
-                    if (dataImportContext.IsSelectedRefresh)
+                    if (dataImportContext.IsSelectedRefresh && SelectedRefreshProcess(dataImportContext, repository, repository, out dataReferences, out queryBlockControls))
                     {
-                        if (SelectedRefreshProcess(dataImportContext, repository, repository, out dataReferences, out queryBlockControls))
-                        {
-                            return;
-                        }
-                        ids.AddRange(dataReferences.Select(reference => ParseId(reference.Id)));
-                    }
-                    else
-                    {
-                        ids.AddRange(repository.BaseContentControls.Select(control => CheckWorkItemId(control)));
-                    }
-
-                    var idList = ids.Where(id => id > 0).Distinct().ToArray();
-                    if (idList.Length == 0)
-                    {
-                        dataImportContext.IsQueryEmpty = true;
                         return;
                     }
-                    workItems = teamProject.GetWorkItemByQuery(idList);
-                }
-                else
-                {
-                    workItems = teamProject.GetWorkItemByQuery(dataImportContext.QueryInfo.QueryText);
+                    dataImportContext.IsQueryEmpty = !new SmartOfficeBusinessLogic(_smartWordAddin).GetReferenceProcess(connection, repository, dataReferences, false, true);
+                    return;
                 }
 
+                var workItems = teamProject.GetWorkItemByQuery(dataImportContext.QueryInfo.QueryText);
                 if (workItems == null || workItems.Count == 0)
                 {
                     dataImportContext.IsQueryEmpty = true;
@@ -93,13 +77,12 @@ namespace TalleFen
                 var genericRepository = repository as GenericControlRepository;
                 if (genericRepository != null)
                 {
-                    // The import lays a query's items out as a list unless the query is a tree or one-hop query;
-                    // a refresh keeps the layout the items have.
+                    // The import lays a query's items out as a list unless the query is a tree or one-hop query.
                     var queryType = dataImportContext.QueryInfo?.QueryType;
                     genericRepository.DataImportContext = new SmartWordInterface.DataImportContext
                     {
-                        IsQuery = !dataImportContext.IsRefreshProcess,
-                        IsList = dataImportContext.IsRefreshProcess || string.IsNullOrEmpty(queryType) || queryType == ListQueryType
+                        IsQuery = true,
+                        IsList = string.IsNullOrEmpty(queryType) || queryType == ListQueryType
                     };
                 }
 
@@ -122,13 +105,6 @@ namespace TalleFen
             {
                 LoggingHelper.LogOperationEnd(GetType(), methodToken, "WorkerDoWork");
             }
-        }
-
-        private static int ParseId(string id)
-        {
-            int result;
-            int.TryParse(id, out result);
-            return result;
         }
 
         /// <summary>

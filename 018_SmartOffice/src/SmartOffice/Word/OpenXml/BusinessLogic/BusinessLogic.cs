@@ -11,6 +11,7 @@ namespace SmartOffice.Word.OpenXml.BusinessLogic
     using SmartWordInterface;
     using EVLENO.BaseWordAddIn;
     using EVLENO.Domain.ContentControl.Word;
+    using EVLENO.Domain.ContentControl.Xml;
     using EVLENO.Utility;
 
     /// <summary>
@@ -54,7 +55,7 @@ namespace SmartOffice.Word.OpenXml.BusinessLogic
             var listNames = LanguagePack.GetList(MyField.List).Select(x => x.ToLower()).Distinct().ToList();
             var listElements = dataSource.XDocument.Root.Descendants().ToList().FindAll(elem => listNames.Contains(elem.Name.LocalName.ToLower()));
             var result = generator.ImportToFile(dataSource.XDocument, listElements, CultureInfo.CurrentUICulture.Name);
-            InsertImportedFile(repository, result);
+            InsertImportedFile(repository, result, connectionInfo, dataSource);
             return result;
         }
 
@@ -72,7 +73,7 @@ namespace SmartOffice.Word.OpenXml.BusinessLogic
             try
             {
                 var result = documentGenerator.ImportData(repository, CultureInfo.CurrentUICulture.Name);
-                InsertImportedFile(repository, result);
+                InsertImportedFile(repository, result, connectionInfo, dataSource);
                 return result;
             }
             finally
@@ -82,15 +83,26 @@ namespace SmartOffice.Word.OpenXml.BusinessLogic
         }
 
         /// <summary>
-        /// Nothing is inserted when the import failed.
+        /// Nothing is inserted when the import failed. The controls the file brings are recorded, so that they keep
+        /// their imported values, and each is joined to its work item's field by the import's mapping of its id.
         /// </summary>
-        private void InsertImportedFile(ContentControlRepository repository, ServiceDataImportContext result)
+        private void InsertImportedFile(ContentControlRepository repository, ServiceDataImportContext result, ConnectionInfo connectionInfo, DataSource dataSource)
         {
             if (result == null)
                 return;
 
             repository.EvlenoProperty.LastUniqueMax = result.LastUniquiMax;
+            repository.RecordNewControls();
             _wordApplication.Application.Selection.Range.InsertFile(repository.FileToImport);
+            foreach (var control in repository.CachedControls())
+            {
+                var mapping = result.OpenXmlMappings?.Select(pair => pair.Value).FirstOrDefault(map => map.ControlId == control.Control.ID && map.DataElementXPath != null);
+                var element = mapping == null ? null : dataSource.XDocument.Descendants().FirstOrDefault(node => XmlUtility.GetAbsoluteXPath(node) == mapping.DataElementXPath);
+                var reference = element == null ? null : connectionInfo.SelectedTeamProject.GetDataReference(element, false);
+                if (reference != null)
+                    control.MetaInfo.SysRef.Add(new SysRef { SystemName = reference.SystemName, ProjectPath = reference.ProjectPath, ObjectPath = reference.ObjectPath, Id = reference.Id, Name = reference.Name, XPath = reference.ObjectPath, ReferenceType = EVLENO.Adaptor.ReferenceType.Writable.ToString(), Recordtype = mapping.WorkItemType });
+            }
+            repository.TerminateRecordingControls();
         }
 
         public void OnUpdateCounter(string message)

@@ -218,7 +218,8 @@ namespace SmartOffice.Word.OpenXml.TemplateLibrary.GroupTemplates
                 if (run != null)
                 {
                     var tmpRun = run.Clone() as OpenXmlCompositeElement;
-                    run.Remove();
+                    // A run the control holds in a paragraph leaves with its paragraph, as in CustomTableTemplate.
+                    (run.Parent as Paragraph ?? (OpenXmlElement)run).Remove();
                     contentBlock.AppendChild(new Paragraph(tmpRun));
                 }
             }

@@ -1,0 +1,40 @@
+using Xunit;
+
+public partial class AddInTests
+{
+    [Fact]
+    public void GetWorkItemsImportsTheStoredQuerysItems()
+    {
+        var texts = _session.GetWorkItems("Open Tasks", true);
+        Assert.Contains("Build the sign-in form", texts);
+        Assert.Contains("Check the password rules", texts);
+    }
+
+    [Fact]
+    public void GetWorkItemsCancelledAtTheQuerysDialogImportsNothing()
+    {
+        Assert.Empty(_session.GetWorkItems("Open Tasks", false));
+    }
+
+    [Fact]
+    public void GetWorkItemsWithoutConnectionShowsNoError()
+    {
+        Assert.Empty(_session.GetWorkItemsWithoutConnection());
+    }
+
+    [Fact]
+    public void QueryBuilderBookmarksTheSelectionAndLinksIt()
+    {
+        Assert.Equal(new[] { "Sign-in", "Sign-in" }, _session.QueryBuilder());
+    }
+
+    [Theory]
+    [InlineData("btnRefresh", "Check the new password rules")]
+    [InlineData("btnSelectedRefresh", "Check the password rules")]
+    public void RefreshShowsTheStoresChangedTitles(string button, string secondTitle)
+    {
+        var texts = _session.Refresh(button);
+        Assert.Contains("Build the new sign-in form", texts);
+        Assert.Contains(secondTitle, texts);
+    }
+}
