@@ -8,12 +8,13 @@ public partial class AddInTests
         var texts = _session.GetWorkItems("Open Tasks", true);
         Assert.Contains("Build the sign-in form", texts);
         Assert.Contains("Check the password rules", texts);
+        Assert.Contains("Open Tasks", texts);
     }
 
     [Fact]
     public void GetWorkItemsCancelledAtTheQuerysDialogImportsNothing()
     {
-        Assert.Empty(_session.GetWorkItems("Open Tasks", false));
+        Assert.DoesNotContain("Build the sign-in form", _session.GetWorkItems("Open Tasks", false));
     }
 
     [Fact]

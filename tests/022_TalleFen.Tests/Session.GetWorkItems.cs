@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -11,14 +12,16 @@ using Microsoft.TeamFoundation.WorkItemTracking.Client;
 /// </summary>
 public sealed partial class Session
 {
+    private string[] _shownQueries;
+
     /// <summary>
     /// Get work items: btnGetWorkItem reopens the connection and shows the query panel; the stored query is run
     /// from the query menu (opened as the ribbon does), its dialog accepted (or cancelled). Returns the content
-    /// controls' texts.
+    /// controls' texts, then the queries the query panel shows.
     /// </summary>
     public string[] GetWorkItems(string query, bool accept)
     {
-        return Done(Import(query, accept));
+        return Done(Import(query, accept)).Concat(_shownQueries).ToArray();
     }
 
     /// <summary>
@@ -62,6 +65,10 @@ public sealed partial class Session
             timer.Tick += (sender, e) => Application.OpenForms.OfType<TalleFen.Forms.PreQueryDialog>().ToList().ForEach(form => ((Button)(accept ? form.AcceptButton : form.CancelButton)).PerformClick());
             timer.Start();
             Click("btnGetWorkItem");
+            // The query panel the button shows lists the project's stored queries.
+            Func<TreeNodeCollection, IEnumerable<string>> names = null;
+            names = nodes => nodes.Cast<TreeNode>().SelectMany(node => new[] { node.Text }.Concat(names(node.Nodes)));
+            _shownQueries = Panel.Controls.OfType<SmartOffice.TFSLibrary.QueryUC>().Where(panel => panel.Visible).SelectMany(panel => names(panel.Controls.OfType<TreeView>().Single().Nodes)).ToArray();
             var menu = (RibbonObjectFactory.Menu)typeof(TalleFen.SmartOfficeRibbon).GetField("menuQuery", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Ribbon);
             menu.PerformItemsLoading();
             Flatten(menu.Items).OfType<RibbonObjectFactory.Button>().FirstOrDefault(item => item.Label == query)?.PerformClick();
