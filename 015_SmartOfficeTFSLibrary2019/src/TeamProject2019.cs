@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Xml.Linq;
 using Microsoft.TeamFoundation.WorkItemTracking.Client;
 using SmartOffice.TFSLibrary;
 
@@ -23,6 +25,20 @@ namespace SmartOffice.TFSLibrary2019
         public override WorkItemWrapper GetNewWorkItemWrapper(string workItemType)
         {
             return new WorkItemWrapper2019(Project.WorkItemTypes[workItemType].NewWorkItem(), ConnectionInfo.SelectedTeamProject);
+        }
+
+        /// <summary>
+        /// Publishes on this project's own connection (the 2017 library's, which the 2017 code casts the given
+        /// connection to) when given the 2019 connection that holds it.
+        /// </summary>
+        public override bool CheckForUpdates(ConnectionInfo connection, IList<DataReference> dataReferences, XDocument xDocument, bool supportHierarchySchema = true)
+        {
+            return base.CheckForUpdates(connection is ConnectionInfo2019 ? ConnectionInfo : connection, dataReferences, xDocument, supportHierarchySchema);
+        }
+
+        public override bool BatchCheckForUpdates(ConnectionInfo connection, IList<DataReference> dataReferences, XDocument xDocument, bool supportHierarchySchema = true, object smartOfficeOperation = null)
+        {
+            return base.BatchCheckForUpdates(connection is ConnectionInfo2019 ? ConnectionInfo : connection, dataReferences, xDocument, supportHierarchySchema, smartOfficeOperation);
         }
 
         /// <summary>

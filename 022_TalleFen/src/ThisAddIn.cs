@@ -160,6 +160,26 @@ namespace TalleFen
             }
         }
 
+        /// <summary>
+        /// Leaving a smart part marks it changed (for publish) when its value differs from the cached one.
+        /// </summary>
+        protected override void ActiveDocumentContentControlOnExit(Microsoft.Office.Interop.Word.ContentControl contentControl, ref bool cancel)
+        {
+            var smartPanelUc = BaseUc as SmartPanelUc;
+            if (IgnoreEvents || smartPanelUc?.Repository == null)
+                return;
+            smartPanelUc.Repository.RangeInsideControl(contentControl.Range)?.SetDirtyValue();
+        }
+
+        /// <summary>
+        /// A smart part deleted from the document leaves the repository.
+        /// </summary>
+        protected override void ActiveDocumentContentControlBeforeDelete(Microsoft.Office.Interop.Word.ContentControl oldContentControl, bool inUndoRedo)
+        {
+            if (!IgnoreEvents)
+                (BaseUc as SmartPanelUc)?.Repository?.Remove(oldContentControl);
+        }
+
         private void ThisAddInShutdown(object sender, EventArgs e)
         {
             DisposeExternalProcess();

@@ -320,13 +320,13 @@ namespace SmartOffice.Word.BusinessLogic
                 });
             });
 
-            // Only live controls that carry a static-query reference are returned. When no control
-            // in the list matches, null is returned rather than an empty list.
+            // Only live controls that carry a reference other than a static-query one are returned.
+            // When no control in the list matches, null is returned rather than an empty list.
             if (dirtyContentControl.Count > 0)
             {
                 string refType = EVLENO.Adaptor.ReferenceType.StaticQuery.ToString();
                 return dirtyContentControl.FindAll(cc => cc.Deleted == false &&
-                                                         cc.SysRef.Exists(obj => obj.ReferenceType == refType));
+                                                         cc.SysRef.Exists(obj => obj.ReferenceType != refType));
             }
             return null;
         }
