@@ -153,10 +153,26 @@ namespace TalleFen
         public override void LoadAllDynamicTemplates(bool readExplicitly = false)
         {
             var smartPanelUc = SmartWordAddin.BaseUc as SmartPanelUc;
-            if (smartPanelUc?.DynamicTemplates == null)
+            if (smartPanelUc?.Repository == null || smartPanelUc.Schema == null)
                 return;
+            smartPanelUc.DynamicTemplates = new SmartOffice.Word.BusinessLogic.SmartOfficeBusinessLogic(SmartWordAddin).GetDynamicTemplates(smartPanelUc.Schema, smartPanelUc.Repository, readExplicitly) ?? new List<DynamicTemplate>();
             var customTemplates = smartPanelUc.WizarConfig == null ? new List<CustomTemplate>() : SmartOfficeRibbonHelper.GetWizardTemplates()?.Templates ?? new List<CustomTemplate>();
             CreateRibbonButton(smartPanelUc.DynamicTemplates, customTemplates);
+        }
+
+        /// <summary>
+        /// Makes a smart part of the selected controls and adds it to the authoring menu.
+        /// </summary>
+        protected override void CreateTemplateBasedOnSelection()
+        {
+            var smartPanelUc = SmartWordAddin.BaseUc as SmartPanelUc;
+            if (smartPanelUc?.Repository == null || smartPanelUc.Schema == null)
+                return;
+            var dialogResult = System.Windows.Forms.DialogResult.None;
+            if (new SmartOffice.Word.BusinessLogic.SmartOfficeBusinessLogic(SmartWordAddin).GetDynamicTemplatesBasedOnSelection(false, ref dialogResult, smartPanelUc.Schema, smartPanelUc.Repository, out var templates, out _, smartPanelUc.DynamicTemplates) == null)
+                return;
+            smartPanelUc.DynamicTemplates = templates;
+            CreateRibbonButton(templates, smartPanelUc.WizarConfig == null ? new List<CustomTemplate>() : SmartOfficeRibbonHelper.GetWizardTemplates()?.Templates ?? new List<CustomTemplate>());
         }
 
         protected override void RemoveAllDynamicTemplates()

@@ -54,8 +54,8 @@ namespace Microsoft.Office.Model
             text = (text ?? string.Empty).Replace(OpenMark.ToString(), string.Empty).Replace(CloseMark.ToString(), string.Empty);
             end = KeepLastMark(end);
             start = Math.Min(start, end);
-            // A cell's end mark stays: setting a cell's text replaces what is before it (a range from outside the table replaces it whole).
-            if (end - start >= 2 && Story[end - 1] == '\a' && Story[end - 2] == '\r' && WordTables.TableAt(this, end - 1) != null && WordTables.TableAt(this, start) == WordTables.TableAt(this, end - 1)) end -= 2;
+            // A cell's end mark stays: setting a cell's text replaces what is before it (a range from outside the cell, or over whole tables, replaces it whole).
+            if (end - start >= 2 && Story[end - 1] == '\a' && Story[end - 2] == '\r' && WordTables.TableAt(this, end - 1) != null && Story.ToString(start, end - 2 - start).IndexOf('\a') < 0) end -= 2;
             Check(start, end);
             // An edit inside a control that shows its placeholder replaces the placeholder.
             foreach (var control in ControlList.Where(c => c.ShowingPlaceholderText && start >= c.Start && end <= c.End).OrderByDescending(c => c.Start).Take(1).ToList())
