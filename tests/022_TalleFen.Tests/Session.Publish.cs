@@ -49,7 +49,7 @@ public sealed partial class Session
         return new[] { messages, unchanged.ToString() };
     }
 
-    private string InsertTaskAndPublish(string title, string button)
+    private string InsertTaskAndPublish(string title, string button, System.Action<Form> script = null)
     {
         if (Panel.CurrentConnection == null)
             Connect();
@@ -71,14 +71,14 @@ public sealed partial class Session
         Panel.Repository.BaseContentControls.Last(control => control.Element.FieldName == "Title").Control.Range.Text = title;
         Panel.Repository.BaseContentControls.Last(control => control.Element.FieldName == "Description").Control.Range.Text = "Publish through the ribbon";
         Panel.NextTimeShowDialog = false;
-        return ClickPublish(button);
+        return ClickPublish(button, script);
     }
 
     /// <summary>Clicks a publish button; returns the message boxes' texts and the labels of other forms shown.</summary>
-    private string ClickPublish(string button)
+    private string ClickPublish(string button, System.Action<Form> script = null)
     {
         var texts = new System.Collections.Generic.List<string>();
-        using (var dialogs = new Dialogs(shown => texts.AddRange(shown.Controls.Cast<Control>().SelectMany(control => control.Controls.Cast<Control>()).OfType<Label>().Select(label => label.Text))))
+        using (var dialogs = new Dialogs(script ?? (shown => texts.AddRange(shown.Controls.Cast<Control>().SelectMany(control => control.Controls.Cast<Control>()).OfType<Label>().Select(label => label.Text)))))
         {
             Click(button);
             return string.Join("|", dialogs.Messages.Concat(texts));
