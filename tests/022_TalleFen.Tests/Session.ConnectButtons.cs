@@ -77,8 +77,14 @@ public sealed partial class Session
         var folder = ZipUtility.UnZip(templates.GetTemplateData(templates.GetTemplateIndex("Agile")), null);
         using (new Dialogs(form =>
         {
-            All(form).OfType<ComboBox>().First(box => box.Text == "ProcessTemplate").Text = Path.Combine(folder.FullName, "ProcessTemplate.xml");
-            All(form).OfType<Button>().First(button => button.Text == "Open").PerformClick();
+            // The dialog starts in the folder the last file dialog on this machine left (Mono keeps it in its
+            // config), which may not exist: the folder is opened first, as a user does, then the file.
+            var name = All(form).OfType<ComboBox>().First(box => box.Text == "ProcessTemplate");
+            var open = All(form).OfType<Button>().First(button => button.Text == "Open");
+            name.Text = folder.FullName;
+            open.PerformClick();
+            name.Text = Path.Combine(folder.FullName, "ProcessTemplate.xml");
+            open.PerformClick();
         }))
         {
             Click("btnLocal");

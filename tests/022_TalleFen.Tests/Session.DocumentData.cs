@@ -15,9 +15,11 @@ public sealed partial class Session
         TagDocument(true);
         _addIn.PatternPanelTaskPane.Visible = false;
         Click("btnDocumentData");
-        var tree = Panel.Controls.OfType<PropertyUc>().Single().MappingUc.Controls.Find("treeViewMapping", true).OfType<TreeView>().Single();
-        // The groups' fields are added by the panel's loading thread.
-        for (var wait = 0; wait < 50 && tree.Nodes.Cast<TreeNode>().Any(node => node.Nodes.Count == 0); wait++)
+        var mapping = Panel.Controls.OfType<PropertyUc>().Single().MappingUc;
+        var tree = mapping.Controls.Find("treeViewMapping", true).OfType<TreeView>().Single();
+        // The groups' fields (node, then its text) are added by the panel's loading thread, which drops the
+        // wait cursor when it has done.
+        for (var wait = 0; wait < 50 && mapping.UseWaitCursor; wait++)
         {
             Application.DoEvents();
             System.Threading.Thread.Sleep(100);
