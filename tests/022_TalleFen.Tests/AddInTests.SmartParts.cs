@@ -31,7 +31,7 @@ public partial class AddInTests
         Assert.Equal(new[] { "wdListBullet 29", "wdListNoNumbering 29", "First\rSecond" }, convert);
     }
 
-    [Fact(Skip = "The stand-in Word's paragraph range takes in the row inserted at its start, so the temporary paragraph's deletion (021 DynamicTemplate.ApplyRepeatable) removes the new row")]
+    [Fact]
     public void AddNewRowAddsARowOfTheTableSmartPart()
     {
         Assert.Equal(new[] { "2 29", "3 58" }, _session.AddNewRow());

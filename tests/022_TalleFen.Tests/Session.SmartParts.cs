@@ -148,8 +148,7 @@ public sealed partial class Session
             Click("btnAutoCreateSmartParts");
         var table = _addIn.ActiveDocument.Tables[1];
         var before = table.Rows.Count + " " + ContentControls.Count;
-        var last = ContentControls.Last();
-        _addIn.ActiveDocument.Range(last.Range.Start, last.Range.Start).Select();
+        table.Cell(table.Rows.Count, table.Columns.Count).Range.Select();
         Click("btnAddNewRow");
         return LeaveBlank(before, table.Rows.Count + " " + ContentControls.Count);
     }
