@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -66,9 +65,7 @@ public sealed partial class Session
             timer.Start();
             Click("btnGetWorkItem");
             // The query panel the button shows lists the project's stored queries.
-            Func<TreeNodeCollection, IEnumerable<string>> names = null;
-            names = nodes => nodes.Cast<TreeNode>().SelectMany(node => new[] { node.Text }.Concat(names(node.Nodes)));
-            _shownQueries = Panel.Controls.OfType<SmartOffice.TFSLibrary.QueryUC>().Where(panel => panel.Visible).SelectMany(panel => names(panel.Controls.OfType<TreeView>().Single().Nodes)).ToArray();
+            _shownQueries = Panel.Controls.OfType<SmartOffice.TFSLibrary.QueryUC>().Where(panel => panel.Visible).SelectMany(panel => Flatten(panel.Controls.OfType<TreeView>().Single().Nodes).Select(node => node.Text)).ToArray();
             var menu = (RibbonObjectFactory.Menu)typeof(TalleFen.SmartOfficeRibbon).GetField("menuQuery", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Ribbon);
             menu.PerformItemsLoading();
             Flatten(menu.Items).OfType<RibbonObjectFactory.Button>().FirstOrDefault(item => item.Label == query)?.PerformClick();
