@@ -12,13 +12,15 @@ using JaltaNix.AutoUpdater.Form;
 using JaltaNix.AutoUpdater.Uc;
 using Xunit;
 
-public class AutoUpdaterTests : IDisposable
+public partial class AutoUpdaterTests : IDisposable
 {
     // The build output (the test run may load the assemblies from a shadow copy).
     private static readonly string BinFolder = Path.GetDirectoryName(new Uri(typeof(AutoUpdaterRunner).Assembly.CodeBase).LocalPath);
     private readonly string _root = Path.Combine(Path.GetTempPath(), "002_JaltaNix_" + Guid.NewGuid().ToString("N"));
     private readonly string _served;
     private readonly UpdateService.UpdateService _service;
+    private static readonly string Msiexec = Path.GetFullPath(Path.Combine(BinFolder, "..", "..", "..", "..", "..", "stubs", "Msiexec"));
+    private bool _installsUpdate;
 
     public AutoUpdaterTests()
     {
@@ -58,10 +60,20 @@ public class AutoUpdaterTests : IDisposable
             UseShellExecute = false,
             RedirectStandardOutput = true,
         };
+        if (_installsUpdate)
+            psi.EnvironmentVariables["RUNNER_INSTALLS_UPDATE"] = "1";
+        return Process.Start(InRoot(psi));
+    }
+
+    /// <summary>Home, data and temp folders under _root; the msiexec stand-in on PATH.</summary>
+    private ProcessStartInfo InRoot(ProcessStartInfo psi)
+    {
         psi.EnvironmentVariables["HOME"] = Path.Combine(_root, "home");
         psi.EnvironmentVariables["XDG_CONFIG_HOME"] = Path.Combine(_root, "home", ".config");
+        psi.EnvironmentVariables["XDG_DATA_HOME"] = Path.Combine(_root, "home", ".local", "share");
         psi.EnvironmentVariables["TMPDIR"] = Path.Combine(_root, "tmp");
-        return Process.Start(psi);
+        psi.EnvironmentVariables["PATH"] = Msiexec + ":" + Environment.GetEnvironmentVariable("PATH");
+        return psi;
     }
 
     /// <summary>Standard output up to the given line (true), or to the end of the run (false).</summary>
@@ -78,7 +90,12 @@ public class AutoUpdaterTests : IDisposable
             }
             return false;
         });
-        Assert.True(read.Wait(TimeSpan.FromSeconds(90)), "the auto-updater did not finish");
+        if (!read.Wait(TimeSpan.FromSeconds(90)))
+        {
+            process.Kill();
+            read.Wait();
+            Assert.Fail("the auto-updater did not finish: " + string.Join("|", lines));
+        }
         return read.Result;
     }
 

@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 using LMLib;
@@ -18,13 +19,20 @@ public class LicenseTests
     {
         LiscenceManager manager = new LiscenceManager(false);
         bool userLicensed;
+        StringWriter trace = new StringWriter();
+        TextWriterTraceListener listener = new TextWriterTraceListener(trace);
+        Trace.Listeners.Add(listener);
         using (Dialogs dialogs = new Dialogs())
         {
             manager.Validate(Product, 1, 0);
+            Trace.Listeners.Remove(listener);
             userLicensed = manager.ValidateUserBasedLicense(Env.NewUser(), Product, false);
             Assert.Empty(dialogs.Messages);
         }
 
+        // With this machine's board serial (the WMI stand-in) the licence checks run, not only the trial.
+        Assert.Contains("LicenseInvoker.TryForLegacy: Start", trace.ToString());
+        Assert.Contains("IsFeatureExists", trace.ToString());
         Assert.True(manager.IsValidationCompleted);
         Assert.False(manager.ProductActivated || manager.SmartOfficeActivated || manager.IsTrialLicenseAlreadyActivated);
         Assert.False(userLicensed);
