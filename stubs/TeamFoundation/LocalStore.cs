@@ -66,7 +66,7 @@ namespace Microsoft.TeamFoundation.Local
             {
                 var path = Path.Combine(Folder, name + ".xml");
                 CollectionData data;
-                if (Loaded.TryGetValue(path, out data))
+                if (Loaded.TryGetValue(path, out data) && File.GetLastWriteTimeUtc(path) == data.ReadTime)
                 {
                     return data;
                 }
@@ -76,6 +76,7 @@ namespace Microsoft.TeamFoundation.Local
                     return null;
                 }
 
+                // First read, or the file changed on disk since it was read or written here (another user's change).
                 data = new CollectionData(path);
                 Loaded[path] = data;
                 return data;
@@ -93,8 +94,12 @@ namespace Microsoft.TeamFoundation.Local
         public CollectionData(string path)
         {
             FilePath = path;
+            ReadTime = File.GetLastWriteTimeUtc(path);
             Document = XDocument.Load(path);
         }
+
+        /// <summary>The file's write time when it was last read or written here.</summary>
+        public DateTime ReadTime { get; private set; }
 
         public string FilePath { get; private set; }
 
@@ -148,6 +153,7 @@ namespace Microsoft.TeamFoundation.Local
             {
                 var result = change();
                 Document.Save(FilePath);
+                ReadTime = File.GetLastWriteTimeUtc(FilePath);
                 return result;
             }
         }

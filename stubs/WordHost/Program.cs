@@ -1,6 +1,6 @@
 // Stands in for Word as the add-in's host: starts the in-memory Word application, opens the .docx given on the
-// command line (else a new document), loads the add-in as Word's add-in runtime does (constructor, Initialize,
-// ribbons, Startup) and shows the host window.
+// command line (else, or when it can't be opened, a new document), loads the add-in as Word's add-in runtime
+// does (constructor, Initialize, ribbons, Startup) and shows the host window.
 using System;
 using System.IO;
 using System.Windows.Forms;
@@ -25,7 +25,16 @@ namespace WordHost
             if (args.Length > 0)
             {
                 object fileName = Path.GetFullPath(args[0]);
-                word.Documents.Open(ref fileName);
+                try
+                {
+                    word.Documents.Open(ref fileName);
+                }
+                catch (System.Runtime.InteropServices.COMException exception)
+                {
+                    // As Word: the message, then a new document.
+                    MessageBox.Show(exception.Message, "Microsoft Word", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                    word.Documents.Add();
+                }
             }
             else
             {

@@ -72,13 +72,14 @@ namespace Microsoft.Office.Model
                     i = table.End;
                     continue;
                 }
-                // Whole rows of a table (a row's range) are written as a table of those rows, as Word does.
+                // A range from a cell past that cell's end (whole rows, or cells of rows) is written as a table of the rows it touches, as Word does.
                 var host = WordTables.TableAt(document, i);
-                var first = host?.RowAt(i) ?? 0;
-                if (host != null && host.RowSpan(first).Item1 == i && host.RowSpan(first).Item2 <= end)
+                var cell = host?.CellAt(i);
+                if (cell != null && host.CellSpan(cell.RowIndex, cell.ColumnIndex).Item2 < end)
                 {
+                    var first = cell.RowIndex;
                     var last = first;
-                    while (last < host.RowCount && host.RowSpan(last + 1).Item2 <= end) last++;
+                    while (last < host.RowCount && host.RowSpan(last + 1).Item1 < end) last++;
                     if (paragraph != null) blocks.Add(paragraph);
                     paragraph = null;
                     blocks.Add(TableXml(document, host, first, last));
@@ -328,8 +329,28 @@ namespace Microsoft.Office.Model
             }
             else if (xml.Contains("<w:document")) body = new W.Document(xml).Body;
             else if (xml.Contains("<w:body")) body = new W.Body(xml);
-            else throw new COMException("XML markup cannot be inserted in the specified location.");
+            else body = new W.Body(TextOf(xml).Select(text => new W.Paragraph(new W.Run(new W.Text(text) { Space = SpaceProcessingModeValues.Preserve }))));
             return Insert(document, start, end, body, null, styles, numbering);
+        }
+
+        /// <summary>
+        /// Other XML (an XHTML value, say) goes in as its text, its markup dropped as Word drops custom XML: a paragraph
+        /// per innermost XHTML block (p, div, li, h1–h6), else one paragraph. Text that is not XML cannot be inserted.
+        /// </summary>
+        private static IEnumerable<string> TextOf(string xml)
+        {
+            System.Xml.Linq.XElement root;
+            try
+            {
+                root = System.Xml.Linq.XElement.Parse(xml);
+            }
+            catch (System.Xml.XmlException)
+            {
+                throw new COMException("XML markup cannot be inserted in the specified location.");
+            }
+            var blocks = new[] { "p", "div", "li", "h1", "h2", "h3", "h4", "h5", "h6" };
+            var paragraphs = root.DescendantsAndSelf().Where(e => blocks.Contains(e.Name.LocalName) && !e.Descendants().Any(d => blocks.Contains(d.Name.LocalName))).Select(e => e.Value).ToList();
+            return paragraphs.Count > 0 ? paragraphs : new List<string> { root.Value };
         }
 
         internal static int InsertFile(WordDocument document, int start, int end, string fileName)
@@ -440,12 +461,20 @@ namespace Microsoft.Office.Model
                     var columns = 0;
                     foreach (var row in table.Elements<W.TableRow>())
                     {
-                        var cells = row.Elements<W.TableCell>().ToList();
+                        // A cell-level control (w:sdt around a w:tc) holds its cell's content.
+                        var cells = row.Elements().Where(e => e is W.TableCell || e is W.SdtCell).ToList();
                         columns = Math.Max(columns, cells.Count);
                         foreach (var cell in cells)
                         {
-                            var content = cell.ChildElements.Where(e => e is W.Paragraph || e is W.SdtBlock || e is W.Table).ToList();
+                            var control = cell as W.SdtCell;
+                            var controlStart = control == null ? 0 : text.Append(WordDocument.OpenMark).Length;
+                            var content = (control?.SdtContentCell?.GetFirstChild<W.TableCell>() ?? cell).ChildElements.Where(e => e is W.Paragraph || e is W.SdtBlock || e is W.Table).ToList();
                             for (var c = 0; c < content.Count; c++) Block(content[c], fragment, c == content.Count - 1);
+                            if (control != null)
+                            {
+                                fragment.Controls.Add(Tuple.Create(control.SdtProperties, controlStart, text.Length));
+                                text.Append(WordDocument.CloseMark);
+                            }
                             text.Append(WordTable.EndMark);
                         }
                         text.Append(WordTable.EndMark);

@@ -78,7 +78,7 @@ namespace Microsoft.Office.Model
             var previous = _active;
             if (previous != null) WindowDeactivate?.Invoke(previous, previous.ActiveWindow);
             _active = document;
-            _selection.MoveTo(document, 0, 0);
+            if (document != null) _selection.MoveTo(document, 0, 0);
             if (document != null) WindowActivate?.Invoke(document, document.ActiveWindow);
         }
 

@@ -62,13 +62,14 @@ namespace Telerik.WinControls.RichTextBox.FileFormats.Html
         {
             var html = new HtmlDocument();
             html.LoadHtml(input ?? string.Empty);
-            var body = html.DocumentNode.SelectSingleNode("//body") ?? html.DocumentNode;
             var document = new RadDocument();
             var section = new Section();
             document.Sections.Add(section);
             var context = new ImportContext(section.Blocks.Add);
             var format = new Span { FontSize = ImportSettings.DefaultFontSize, FontFamily = ImportSettings.DefaultFontFamily };
-            ReadChildren(body, context, format);
+            // The whole input is read (head, script and style skipped): text before or after a <body>, or a
+            // second document put after the first, is shown too.
+            ReadChildren(html.DocumentNode, context, format);
             context.Close();
             if (section.Blocks.Count == 0)
             {
@@ -148,6 +149,12 @@ namespace Telerik.WinControls.RichTextBox.FileFormats.Html
             var inner = ApplyInlineFormat(tag, style, node, format);
             if (BlockTags.Contains(tag))
             {
+                // An empty block (<p></p>, as the parser leaves a <p> that the next <p> closes) shows nothing, as in a browser.
+                if (!node.HasChildNodes)
+                {
+                    return;
+                }
+
                 var paragraph = context.StartParagraph();
                 ApplyParagraphFormat(paragraph, style, node);
                 if (tag.Length == 2 && tag[0] == 'h' && char.IsDigit(tag[1]))
