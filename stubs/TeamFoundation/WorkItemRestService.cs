@@ -1,12 +1,15 @@
 // Stands in for the team server's work item REST endpoint (PATCH {collection}/{project}/_apis/wit/workitems/${type}):
-// served on this machine by an HttpListener, it creates the work item from the json-patch body and
-// saves it into the local store (LocalStore.cs).
+// served on this machine by an HttpListener (https: the certificate of the prefix's port lies in Mono's
+// ~/.config/.mono/httplistener, see stubs/WorkItemRest), it signs the user in against the collection's users,
+// creates the work item from the json-patch body and saves it into the local store (LocalStore.cs).
 using System;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
+using System.Xml.Linq;
 using Microsoft.TeamFoundation.Client;
 using Microsoft.TeamFoundation.WorkItemTracking.Client;
 using Newtonsoft.Json;
@@ -15,7 +18,7 @@ using Newtonsoft.Json.Linq;
 namespace Microsoft.TeamFoundation.Local
 {
     /// <summary>
-    /// A small work item endpoint on a local prefix such as http://127.0.0.1:8089/.
+    /// A small work item endpoint on a local prefix such as https://127.0.0.1:8443/.
     /// </summary>
     public class WorkItemRestService : IDisposable
     {
@@ -69,7 +72,7 @@ namespace Microsoft.TeamFoundation.Local
         }
 
         /// <summary>
-        /// Checks the basic credentials against the collection's users, then creates the item from
+        /// Checks the basic credentials (user and password) against the collection's users, then creates the item from
         /// the "add" operations on /fields/... and saves it.
         /// </summary>
         private static void Handle(HttpListenerContext context)
@@ -94,10 +97,13 @@ namespace Microsoft.TeamFoundation.Local
             }
 
             var header = request.Headers["Authorization"] ?? string.Empty;
-            var user = header.StartsWith("Basic ", StringComparison.Ordinal)
-                ? Encoding.ASCII.GetString(Convert.FromBase64String(header.Substring(6))).Split(':')[0]
+            var credentials = header.StartsWith("Basic ", StringComparison.Ordinal)
+                ? Encoding.ASCII.GetString(Convert.FromBase64String(header.Substring(6))).Split(new[] { ':' }, 2)
+                : new string[0];
+            var identity = credentials.Length == 2
+                ? data.Identities.FirstOrDefault(i => string.Equals(((string)i.Attribute("account")).Split('\\').Last(), credentials[0].Split('\\').Last(), StringComparison.OrdinalIgnoreCase))
                 : null;
-            if (string.IsNullOrEmpty(user) || !data.Identities.Any(i => string.Equals(((string)i.Attribute("account")).Split('\\').Last(), user.Split('\\').Last(), StringComparison.OrdinalIgnoreCase)))
+            if (identity == null || !PasswordMatches(identity, credentials[1]))
             {
                 Reply(context, 401, new JObject { ["message"] = "TF400813: The user is not authorized to access this resource." });
                 return;
@@ -149,6 +155,24 @@ namespace Microsoft.TeamFoundation.Local
                 ["fields"] = fields,
                 ["url"] = request.Url.GetLeftPart(UriPartial.Authority) + "/" + collectionName + "/_apis/wit/workItems/" + workItem.Id
             });
+        }
+
+        /// <summary>
+        /// Whether the password is the identity's: its passwordHash attribute holds "salt:hash" (Base64), the hash
+        /// being PBKDF2 (10000 rounds, 32 bytes) of the password with that salt.
+        /// </summary>
+        private static bool PasswordMatches(XElement identity, string password)
+        {
+            var stored = ((string)identity.Attribute("passwordHash") ?? string.Empty).Split(':');
+            if (stored.Length != 2)
+            {
+                return false;
+            }
+
+            using (var pbkdf2 = new Rfc2898DeriveBytes(password, Convert.FromBase64String(stored[0]), 10000))
+            {
+                return Convert.ToBase64String(pbkdf2.GetBytes(32)) == stored[1];
+            }
         }
 
         public void Dispose()

@@ -1,7 +1,7 @@
 // Stands in for the auto-updater's update web service (IAutoUpdater, SOAP over HTTP) and its library
 // server: answers from a local folder on 127.0.0.1. The folder holds one sub-folder per version
-// (named by the version, holding that version's setup.exe and .msi) and TFSLib/<library>/ with the
-// library files offered for download.
+// (named by the version, holding that version's setup.exe and .msi), help/ with the help file offered
+// to the add-in, and TFSLib/<library>/ with the library files offered for download.
 using System;
 using System.IO;
 using System.Linq;
@@ -46,18 +46,21 @@ namespace UpdateService
         public ProjectData GetProjectDataXml(string productName)
         {
             var latest = LatestVersionFolder();
-            if (latest == null)
+            var help = Directory.Exists(Path.Combine(_folder, "help")) ? Directory.GetFiles(Path.Combine(_folder, "help")).FirstOrDefault() : null;
+            if (latest == null && help == null)
             {
                 return null;
             }
-            var version = Path.GetFileName(latest);
-            var files = Directory.GetFiles(latest).Select(Path.GetFileName).ToList();
+            var version = latest == null ? null : Path.GetFileName(latest);
+            var files = latest == null ? new string[0] : Directory.GetFiles(latest).Select(Path.GetFileName).ToArray();
             var setup = FileUrl(version, files.FirstOrDefault(f => f.Equals("setup.exe", StringComparison.OrdinalIgnoreCase)));
             var msi = FileUrl(version, files.FirstOrDefault(f => f.EndsWith(".msi", StringComparison.OrdinalIgnoreCase)));
             return new ProjectData
             {
                 productNameField = productName,
                 productVersionField = version,
+                helpUrl = FileUrl("help", Path.GetFileName(help)),
+                helpLastModified = help == null ? DateTime.MinValue : File.GetLastWriteTimeUtc(help),
                 installerLocationField = new[]
                 {
                     new ProjectDataInstallerLocation { setup32BitLocationField = setup, msi32BitLocationField = msi, setup64BitLocationField = setup, msi64BitLocationField = msi }

@@ -55,9 +55,13 @@ public partial class AddInTests
     }
 
     [Fact]
-    public void HelpWithoutHelpFileDisablesTheButtonAndTellsTheUser()
+    public void HelpWithoutHelpFileFetchesItFromTheUpdateService()
     {
-        Assert.Equal(new[] { "False", "Latest Help file is downloading on backend; Please check after some time." }, _session.Help());
+        // The add-in opens the file once it has arrived: Mono's help viewer (chmsee) is not on this machine.
+        var help = _session.Help();
+
+        Assert.Equal(new[] { "False", "True", "help from the update service" }, new[] { help[0], help[2], help[3] });
+        Assert.StartsWith("Latest Help file is downloading on backend; Please check after some time.|The help viewer could not load.", help[1]);
     }
 
     [Fact]

@@ -135,21 +135,38 @@ public sealed partial class Session
     }
 
     /// <summary>
-    /// Help: with no help file at hand, the help button is disabled while the file is fetched and the user is told
-    /// (on a worker thread; the box is awaited).
+    /// Help: with no help file at hand, the help button is disabled and the user is told (on a worker thread) while
+    /// the updater (installer.exe beside the add-in) fetches the file from the UpdateServiceURL setting's update
+    /// service (the stand-in, serving help/ of a folder) into the user's application data (XDG_CONFIG_HOME, here in
+    /// the temporary store), where the add-in opens it; the button is enabled again when the updater has ended.
     /// </summary>
     public string[] Help()
     {
-        using (var dialogs = new Dialogs())
+        var served = System.IO.Path.Combine(_store, "updates");
+        System.IO.Directory.CreateDirectory(System.IO.Path.Combine(served, "help"));
+        System.IO.File.WriteAllText(System.IO.Path.Combine(served, "help", "SmartWord4TFS.chm"), "help from the update service");
+        var button = (Microsoft.Office.Tools.Ribbon.RibbonButton)typeof(TalleFen.SmartOfficeRibbon).GetField("btnHelp", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Ribbon);
+        var config = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+        Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", System.IO.Directory.CreateDirectory(System.IO.Path.Combine(_store, "config")).FullName);
+        try
         {
-            Click("btnHelp");
-            var enabled = ((Microsoft.Office.Tools.Ribbon.RibbonButton)typeof(TalleFen.SmartOfficeRibbon).GetField("btnHelp", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Ribbon)).Enabled;
-            for (var wait = 0; wait < 50 && dialogs.Messages.Count == 0; wait++)
+            using (new UpdateService.UpdateService(served, new Uri(System.Configuration.ConfigurationManager.AppSettings["UpdateServiceURL"]).GetLeftPart(UriPartial.Authority) + "/"))
+            using (var dialogs = new Dialogs())
             {
-                Application.DoEvents();
-                System.Threading.Thread.Sleep(100);
+                Click("btnHelp");
+                var enabled = button.Enabled;
+                for (var wait = 0; wait < 600 && (dialogs.Messages.Count < 2 || !button.Enabled); wait++)
+                {
+                    Application.DoEvents();
+                    System.Threading.Thread.Sleep(100);
+                }
+                var help = System.IO.Path.Combine(_store, "config", "SmartOffice4TFS", "Smart_Office_Word_Help.chm");
+                return new[] { enabled.ToString(), string.Join("|", dialogs.Messages), button.Enabled.ToString(), System.IO.File.Exists(help) ? System.IO.File.ReadAllText(help) : "" };
             }
-            return new[] { enabled.ToString(), string.Join("|", dialogs.Messages) };
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config);
         }
     }
 
