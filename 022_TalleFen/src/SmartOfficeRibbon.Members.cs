@@ -144,10 +144,21 @@ namespace TalleFen
             btnLocal.Visible = isShow;
         }
 
+        /// <summary>
+        /// The New Work Item menu: a button for each work item type of the connected project.
+        /// </summary>
         public override void FillMenuWorkitemList()
         {
             menuNewWorkItems.Items.Clear();
-            SmartOfficeRibbonHelper.LoadWorkItemsMenu(menuNewWorkItems);
+            var workItemTypes = (SmartWordAddin.BaseUc as SmartPanelUc)?.CurrentConnection?.SelectedTeamProject?.GetWorkItemTypes();
+            foreach (var workItemType in workItemTypes ?? new List<string>())
+            {
+                var button = Factory.CreateRibbonButton();
+                button.Label = workItemType;
+                button.Tag = workItemType;
+                button.Click += WorkItemTypeClick;
+                menuNewWorkItems.Items.Add(button);
+            }
         }
 
         public override void LoadAllDynamicTemplates(bool readExplicitly = false)

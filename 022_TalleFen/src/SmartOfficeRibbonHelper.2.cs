@@ -242,6 +242,7 @@ namespace TalleFen
             {
                 // Menu and query refresh failures are swallowed, so SetRibbonState below still
                 // runs.
+                Globals.ThisAddIn.ConnectionEstablished();
                 smartOfficeIrbbon.FillMenuWorkitemList();
                 smartOfficeIrbbon.FetchQueries(false);
                 Globals.ThisAddIn.SetControlStateBeforeDialog();
@@ -439,6 +440,7 @@ namespace TalleFen
             }
             try
             {
+                Globals.ThisAddIn.ConnectionEstablished();
                 smartOfficeIrbbon.FillMenuWorkitemList();
                 smartOfficeIrbbon.FetchQueries(false);
                 Globals.ThisAddIn.SetControlStateBeforeDialog();

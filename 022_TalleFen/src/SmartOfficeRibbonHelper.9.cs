@@ -497,6 +497,7 @@ namespace TalleFen
                     smartOfficeRibbon1.ShowHideDesigningButtons(true);
                     try
                     {
+                        Globals.ThisAddIn.ConnectionEstablished();
                         smartOfficeRibbon1.FillMenuWorkitemList();
                         smartOfficeRibbon1.FetchQueries(false);
                         Globals.ThisAddIn.SetControlStateBeforeDialog();
@@ -607,6 +608,7 @@ namespace TalleFen
                     smartOfficeRibbon1.ShowHideDesigningButtons(true);
                     try
                     {
+                        Globals.ThisAddIn.ConnectionEstablished();
                         smartOfficeRibbon1.FillMenuWorkitemList();
                         smartOfficeRibbon1.FetchQueries(false);
                         Globals.ThisAddIn.SetControlStateBeforeDialog();

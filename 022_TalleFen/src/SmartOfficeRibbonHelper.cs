@@ -527,6 +527,7 @@ namespace TalleFen
                 // logged without undoing the connection or the embedded schema.
                 try
                 {
+                    Globals.ThisAddIn.ConnectionEstablished();
                     LoggingHelper.LogDebug(this.GetType(), "baseSmartRibbon.FillMenuWorkitemList();");
                     smartRibbon.FillMenuWorkitemList();
 

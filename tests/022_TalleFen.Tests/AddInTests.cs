@@ -25,9 +25,11 @@ public partial class AddInTests
     {
         var connect = _session.Connect();
 
-        // The picker ran twice: on the click (refused: no connection kept) and behind the check.
+        // The picker ran twice: on the click (the licence manager refused: no connection kept) and behind the check.
         Assert.Equal(new[] { "2", "True", "Connected", "Sample Project", "True" }, connect.Take(5));
         Assert.StartsWith("vstfs:///Classification/TeamProject/", connect[5]);
+        // The New Work Item menu lists the project's types; no connected button stays disabled.
+        Assert.Equal(new[] { "User Story=User Story,Task=Task,Bug=Bug,Test Case=Test Case,Shared Steps=Shared Steps", "" }, connect.Skip(6));
     }
 
     [Fact]

@@ -94,18 +94,20 @@ public sealed partial class Session
 
     /// <summary>
     /// btnChooseTeamProject (after Connect): the connection is made again from the document's connection string,
-    /// without a dialog; the licence check refuses, so the panel's connection stays closed. Behind the check: the
-    /// same connection opens the project, and its template's schema is the document's one (no incompatibility).
+    /// without a dialog; the licence manager refuses (its activation form shows), so the panel's connection stays
+    /// closed. Behind the check: the same connection opens the project, and its template's schema is the document's
+    /// one (no incompatibility).
     /// </summary>
     public string[] ChooseTeamProject()
     {
         Panel.SetCurrentConenction(null);
         Connect();
         var stored = Panel.Repository.EvlenoProperty.ConnectionString;
-        using (var dialogs = new Dialogs())
+        var activation = false;
+        using (var dialogs = new Dialogs(form => activation |= form is LMLib.ActivationForm))
         {
             Click("btnChooseTeamProject");
-            var refused = Panel.CurrentConnection.State == ConnectionState.Closed;
+            var refused = activation && Panel.CurrentConnection.State == ConnectionState.Closed;
 
             var connection = Panel.CreateConnection(stored);
             connection.ValidLicense += userName => true;

@@ -2,10 +2,8 @@ using System;
 using System.Linq;
 using System.Windows.Forms;
 using System.Xml.Linq;
-using EVLENO.Domain.ContentControl.Word;
 using EVLENO.Utility;
 using LMLib;
-using SmartOffice.TFSLibrary;
 using SmartOffice.TFSComponent.UC;
 using TalleFen.UC;
 
@@ -31,16 +29,18 @@ public sealed partial class Session
 
     /// <summary>
     /// Connect: btnTeamProject shows the project picker (the sample collection's project is accepted); the
-    /// connection's licence check asks the add-in, which refuses, so the panel keeps no connection. Behind the
-    /// check: the connection the panel makes is opened on the same pick, with the answer the refused check
-    /// would give on an activated product, and the steps ConnectToTeamProject runs after the open follow
-    /// (schema of the project's process template, panel, schema in the document).
+    /// connection's licence check asks the licence manager, which refuses (its activation form shows and is closed),
+    /// so the panel keeps no connection. Behind the check: the connection the panel makes is opened on the same pick,
+    /// with the answer the refused check would give on an activated product, and every step ConnectToTeamProject runs
+    /// after the open follows.
     /// </summary>
     public string[] Connect()
     {
         var pickers = 0;
+        var activation = false;
         using (new Dialogs(form =>
         {
+            activation |= form is ActivationForm;
             if (form.Text == "Connect to Team Project" && form.AcceptButton is Button ok)
             {
                 pickers++;
@@ -49,28 +49,21 @@ public sealed partial class Session
         }))
         {
             Click("btnTeamProject");
-            var refused = Panel.CurrentConnection == null;
+            var refused = activation && Panel.CurrentConnection == null;
 
             var connection = Panel.CreateConnection();
             connection.ValidLicense += userName => true;
             var state = connection.Open(Guid.Empty);
-            var schema = new ProcessTemplateSchema(connection.SelectedTeamProject.ProcessTemplate, true, true).GetSchema();
-            connection.EvlenoSchema = schema;
-            connection.Schema = schema.XmlSchema;
-            if (Panel.Repository == null)
-                Panel.Repository = new ContentControlRepository(Panel.Document, _addIn.OfficeVersion, _addIn.Factory);
-            Panel.UpdateUi(schema);
-            _addIn.ActiveDocument.EmbedUniqueXml(schema.GetSchemaXml(), DocumentUtility.XmlSchema, DocumentUtility.XmlSchema);
-            Panel.Repository.EvlenoProperty.ConnectionString = connection.ConnectionString;
+            AfterOpen(connection);
             return new[]
             {
                 pickers.ToString(),
                 refused.ToString(),
                 state.ToString(),
                 connection.SelectedTeamProject.Name,
-                (Panel.Schema == schema).ToString(),
+                (Panel.Schema == connection.EvlenoSchema).ToString(),
                 (string)XDocument.Parse(DocumentUtility.ExtractEmbededXmlPart(_addIn.ActiveDocument, DocumentUtility.XmlSchema).XML).Root.Attribute("targetNamespace")
-            };
+            }.Concat(ConnectedRibbon()).ToArray();
         }
     }
 

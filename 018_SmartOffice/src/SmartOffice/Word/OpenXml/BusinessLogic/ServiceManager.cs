@@ -95,11 +95,11 @@ namespace SmartOffice.Word.OpenXml.BusinessLogic
             nServices = Math.Round(nServices, MidpointRounding.AwayFromZero);
             nServices = nServices < 1 ? 1 : nServices;
 
-            int numberofservices = Convert.ToInt32(nServices);
-
             // At most 5 hosts start here, matching the value that KillServices uses as its keep
-            // limit.
-            numberofservices = numberofservices > 5 ? 5 : numberofservices;
+            // limit. The cap comes before the conversion, which an infinite quotient would overflow.
+            nServices = nServices > 5 ? 5 : nServices;
+
+            int numberofservices = Convert.ToInt32(nServices);
             #endregion
 
             Type classtype = typeof(ServiceManager);
