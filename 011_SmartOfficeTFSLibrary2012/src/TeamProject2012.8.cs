@@ -107,15 +107,18 @@ namespace SmartOffice.TFSLibrary2012
 
         /// <summary>
         /// Copies each referenced element's value into its field when it differs; read-only and
-        /// unknown fields and elements no longer in the document are skipped. True when a field
-        /// changed.
+        /// unknown fields and elements no longer in the document are skipped. A control's element
+        /// is found at the path the publish data gave it (it holds only the changed items, so a
+        /// second item of a type may be the first there); other references by their own path. True
+        /// when a field changed.
         /// </summary>
         private bool ApplyDocumentValues(WorkItem workItem, IEnumerable<DataReference> references, XDocument xDocument)
         {
             var changed = false;
             foreach (var reference in references)
             {
-                var element = xDocument.Descendants().FirstOrDefault(e => e.GetAbsoluteXPath() == reference.ObjectPath);
+                var path = DocumentData?.GetXpath(reference.ControlId);
+                var element = xDocument.Descendants().FirstOrDefault(e => e.GetAbsoluteXPath() == (string.IsNullOrEmpty(path) ? reference.ObjectPath : path));
                 if (element == null || !workItem.Fields.Contains(reference.Name))
                     continue;
 
