@@ -191,13 +191,15 @@ namespace TalleFen
         }
 
         /// <summary>
-        /// The schema a smart document carries is shown in its panel.
+        /// The schema a smart document carries is shown in its panel, and the smart parts read from the document
+        /// get their schema elements.
         /// </summary>
         protected override bool PopulateXmlSchema(BasePanelUc basePanelUc, Schema schema)
         {
             if (schema == null)
                 return false;
             basePanelUc.UpdateUi(schema);
+            SmartOfficeBusinessLogic.SetElementOfBaseContentControls(basePanelUc.Repository, schema, this);
             return true;
         }
 
