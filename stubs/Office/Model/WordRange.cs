@@ -42,9 +42,10 @@ namespace Microsoft.Office.Model
         public int Start { get => StartValue; set => MoveTo(value, Math.Max(value, EndValue)); }
         public int End { get => EndValue; set => MoveTo(Math.Min(StartValue, value), value); }
 
+        /// <summary>A collapsed range's text is null through interop, as Word gives it.</summary>
         public string Text
         {
-            get => Doc.TextOf(StartValue, EndValue);
+            get => StartValue == EndValue ? null : Doc.TextOf(StartValue, EndValue);
             set
             {
                 var start = StartValue;
@@ -249,7 +250,7 @@ namespace Microsoft.Office.Model
 
         public int ComputeStatistics(WdStatistic Statistic)
         {
-            var text = Text;
+            var text = Doc.TextOf(StartValue, EndValue);
             switch (Statistic)
             {
                 case WdStatistic.wdStatisticCharacters: return text.Count(c => !char.IsWhiteSpace(c) && c != '\a');
