@@ -527,11 +527,19 @@ namespace SmartOffice.Word.OpenXml.BusinessLogic.ReverseEngineering
                 // whichever was found first.
                 OpenXmlElement contentDropdown = contentBlock;
 
-                // Existing drop-down content is cleared only when there is real content to replace
-                // it. With nothing to move, the control keeps its own placeholder.
-                if (contentDropdown is SdtContentDropDownList && Elements.Any())
+                // A drop-down's list goes into the control's properties and the elements into a
+                // content block. With nothing to move, the block keeps the list's placeholder.
+                if (contentDropdown is SdtContentDropDownList)
                 {
+                    contentDropdown.Remove();
+                    contentBlock = Control.AppendChild(new SdtContentBlock());
+                    if (!Elements.Any())
+                    {
+                        contentBlock.Append(contentDropdown.ChildElements.Select(child => child.CloneNode(true)));
+                    }
                     contentDropdown.RemoveAllChildren();
+                    Control.Descendants<SdtProperties>().First().AppendChild(contentDropdown);
+                    contentDropdown = contentBlock;
                 }
 
                 foreach (OpenXmlElement element in Elements)
