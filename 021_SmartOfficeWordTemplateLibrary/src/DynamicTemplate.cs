@@ -1278,9 +1278,7 @@ namespace SmartOffice.Word.TemplateLibrary
                 // the repeatable entry because that entry is matched by XsdTag.
                 if (Repeated)
                 {
-                    // Repeatable entries are removed by Name here, while Repeated matches them by
-                    // XsdTag.
-                    _evlenoProperties.QuickParts.RemoveAll(qp => qp.Name == _repeatableQPName);
+                    _evlenoProperties.QuickParts.RemoveAll(qp => qp.XsdTag == _repeatableQPName);
                 }
             }
             #region "Logging Code"

@@ -279,9 +279,18 @@ namespace TalleFen
                         documentRibbonState.AddControl(controlState);
                 }
             }
-            if (RibbonState.TryGetValue(document, out var oldState))
-                documentRibbonState.SubMenus = oldState.SubMenus;
             RibbonState[document] = documentRibbonState;
+        }
+
+        /// <summary>
+        /// The document's smart-part buttons (their templates) are kept with its ribbon state when the state is
+        /// taken or restored, so Clear Smart Parts deletes the templates the document stores (quick parts,
+        /// building blocks).
+        /// </summary>
+        protected override void RestoreExistingSubMenus(Microsoft.Office.Tools.Ribbon.RibbonMenu ribbonButton, List<ControlState> list, DocumentRibbonState documentRibbonState)
+        {
+            if (ribbonButton == Globals.Ribbons.SmartOfficeRibbon.menuAuthoringAvailableTemplates && ribbonButton.Items.Count > 0)
+                documentRibbonState.SubMenus = ribbonButton.Items.ToList();
         }
 
         public override void SetRibbonState(Document document)
