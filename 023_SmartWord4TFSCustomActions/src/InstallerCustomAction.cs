@@ -739,8 +739,8 @@ namespace SmartWord4TFSCustomActions
 
                 //Copy And Rename Folders
                 var foldersToBeRenamed = Directory.EnumerateDirectories(currentAppPath)
-                                                            .Where(dir => dir.StartsWith("tfs", StringComparison.InvariantCultureIgnoreCase) && !dir.Equals(tfsFolder, StringComparison.InvariantCultureIgnoreCase))
-                                                            .Select(d => new DirectoryInfo(d)).ToList();
+                                                            .Select(d => new DirectoryInfo(d))
+                                                            .Where(dir => dir.Name.StartsWith("tfs", StringComparison.InvariantCultureIgnoreCase) && !dir.Name.Equals(tfsFolder, StringComparison.InvariantCultureIgnoreCase)).ToList();
 
                 foldersToBeRenamed.ForEach(folder =>
                                            {

@@ -95,6 +95,19 @@ public class InstallerCustomActionTests : IClassFixture<SignedLibrary>, IDisposa
     }
 
     [Fact]
+    public void CopyTFSLibrariesToApplicationFolder_SetsAsideTheOtherTfsFolders()
+    {
+        AddFile(Path.Combine(root, "vs", "Common7", "IDE"), "PrivateAssemblies/Microsoft.TeamFoundation.Client.dll", signedDll);
+        var app = Directory.CreateDirectory(Path.Combine(root, "app")).FullName;
+        Directory.CreateDirectory(Path.Combine(app, "TFS2013"));
+        Directory.CreateDirectory(Path.Combine(app, "TFS2015"));
+
+        new InstallerCustomAction().CopyTFSLibrariesToApplicationFolder(app);
+
+        Assert.Equal(new[] { "-TFS2013", "TFS2015" }, Directory.GetDirectories(app).Select(Path.GetFileName).OrderBy(name => name, StringComparer.Ordinal));
+    }
+
+    [Fact]
     public void InstallThenUninstall_FillsAndRemovesTheTfsFolderOfTheTargetDir()
     {
         AddFile(Path.Combine(root, "vs", "Common7", "IDE"), "PrivateAssemblies/Microsoft.TeamFoundation.Client.dll", signedDll);
