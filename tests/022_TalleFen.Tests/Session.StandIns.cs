@@ -1,8 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
-using System.Windows.Forms;
 using System.Xml.Linq;
 using EVLENO.UI.UC;
 using EVLENO.XSD;
@@ -20,28 +18,10 @@ public sealed partial class Session
         return InNewDocument(() =>
         {
             Connect();
-            using (var dialogs = new Dialogs(form =>
-            {
-                var wizard = form.Controls.OfType<WizardUC>().Single();
-                T Find<T>(string name) => (T)typeof(WizardUC).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(wizard);
-                Find<ToolStripButton>("btnNewSibling").PerformClick();
-                var types = Find<ComboBox>("cmbWorkitemType");
-                types.SelectedItem = types.Items.Cast<ComplexType>().Single(type => type.Name == "Bug");
-                Find<ComboBox>("cmbSectiontype").SelectedItem = SectionType.Table;
-                var fields = Find<ListBox>("listAvailableFields");
-                foreach (var name in new[] { "Title", "Severity" })
-                {
-                    fields.SelectedItem = fields.Items.Cast<Element>().Single(field => field.Name == name);
-                    Find<Button>("btnSelectField").PerformClick();
-                }
-                Find<Button>("btnApply").PerformClick();
-            }))
-            {
-                Click("btnWizard");
-                var tables = _addIn.ActiveDocument.Tables;
-                var row = tables[1].Rows[2].Range;
-                return new[] { string.Join("|", dialogs.Messages), tables.Count.ToString(), string.Join(",", row.ContentControls.Cast<ContentControl>().Select(control => control.Title)), row.Text };
-            }
+            var shown = ApplyWizardSection("Bug", SectionType.Table, "Title", "Severity");
+            var tables = _addIn.ActiveDocument.Tables;
+            var row = tables[1].Rows[2].Range;
+            return new[] { shown[1], tables.Count.ToString(), string.Join(",", row.ContentControls.Cast<ContentControl>().Select(control => control.Title)), row.Text };
         });
     }
 

@@ -32,6 +32,12 @@ public sealed partial class Session
     /// <summary>Runs btnWizard with a new Task form section of the Title field applied; returns the form's title and the messages shown.</summary>
     private string[] ApplyTaskFormWizard()
     {
+        return ApplyWizardSection("Task", SectionType.Form, "Title");
+    }
+
+    /// <summary>Runs btnWizard with a new section of the type, style and fields applied; returns the form's title and the messages shown.</summary>
+    private string[] ApplyWizardSection(string workItemType, SectionType sectionType, params string[] fieldNames)
+    {
         string title = null;
         using (var dialogs = new Dialogs(form =>
         {
@@ -40,11 +46,14 @@ public sealed partial class Session
             T Find<T>(string name) => (T)typeof(WizardUC).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(wizard);
             Find<ToolStripButton>("btnNewSibling").PerformClick();
             var types = Find<ComboBox>("cmbWorkitemType");
-            types.SelectedItem = types.Items.Cast<ComplexType>().Single(type => type.Name == "Task");
-            Find<ComboBox>("cmbSectiontype").SelectedItem = SectionType.Form;
+            types.SelectedItem = types.Items.Cast<ComplexType>().Single(type => type.Name == workItemType);
+            Find<ComboBox>("cmbSectiontype").SelectedItem = sectionType;
             var fields = Find<ListBox>("listAvailableFields");
-            fields.SelectedItem = fields.Items.Cast<Element>().Single(field => field.Name == "Title");
-            Find<Button>("btnSelectField").PerformClick();
+            foreach (var name in fieldNames)
+            {
+                fields.SelectedItem = fields.Items.Cast<Element>().Single(field => field.Name == name);
+                Find<Button>("btnSelectField").PerformClick();
+            }
             Find<Button>("btnApply").PerformClick();
         }))
         {
