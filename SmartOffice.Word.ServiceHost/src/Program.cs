@@ -8,17 +8,14 @@ namespace SmartOffice.Word.ServiceHost
     using SmartOffice.Word.OpenXml.BusinessLogic;
 
     /// <summary>
-    /// Hosts a document generator service at the net.pipe address ServiceManager gives and lives as
-    /// long as the add-in's process. Arguments: the host's id (SmartOfficeDataImportId for the
-    /// document generator, SmartOfficeDataXmlGenerationId for the data xml generator), the address
+    /// Hosts the document generator service at the net.pipe address ServiceManager gives and lives as
+    /// long as the add-in's process. Arguments: the host's id (SmartOfficeDataImportId), the address
     /// and the add-in's process id.
     /// </summary>
     static class Program
     {
         static void Main(string[] arguments)
         {
-            bool dataImport = arguments[0] == "SmartOfficeDataImportId";
-
             // The binding is the client's (ServiceManager.GetServiceInstance): large documents and
             // long generation runs.
             NetNamedPipeBinding binding = new NetNamedPipeBinding();
@@ -26,8 +23,8 @@ namespace SmartOffice.Word.ServiceHost
             binding.SendTimeout = new TimeSpan(0, 50, 0);
             binding.ReaderQuotas.MaxStringContentLength = int.MaxValue;
 
-            ServiceHost serviceHost = new ServiceHost(dataImport ? typeof(DocumentGeneratorService) : typeof(DataXmlGeneratorService));
-            serviceHost.AddServiceEndpoint(dataImport ? typeof(IDocumentGenerator) : typeof(IDataXmlGenerator), binding, arguments[1]);
+            ServiceHost serviceHost = new ServiceHost(typeof(DocumentGeneratorService));
+            serviceHost.AddServiceEndpoint(typeof(IDocumentGenerator), binding, arguments[1]);
             serviceHost.Open();
 
             // The add-in's process is polled: Mono's WaitForExit returns at once for a process
