@@ -74,8 +74,8 @@ public class TfsComponentTests : IDisposable
             Find<RadRichTextBox>(board, "txtDescription").Insert("Please check the sign in timeout");
             Find<Button>(board, "btnAdd").PerformClick();
 
-            // Each entry is headed by its author and time.
-            Assert.Matches("Alex Morgan .*\r\nPlease check the sign in timeout", Text(Find<RadRichTextBox>(board, "rchtxtAllComments")));
+            // Each entry is headed by its author and time, the time once.
+            Assert.Matches(@"^Alex Morgan \([\d/]+ [\d:]+( [AP]M)?\)\r\nPlease check the sign in timeout", Text(Find<RadRichTextBox>(board, "rchtxtAllComments")));
         }
 
         var reread = new DiscussionBoardUC(_connection, 2);

@@ -28,7 +28,7 @@ namespace SmartOffice.TFSComponent.UC
             var sb = new StringBuilder();
             foreach (var entry in wi.GetAllDicussionsInfo(uri => uri.AbsoluteUri).OrderByDescending(d => d.TimeOfComment))
             {
-                sb.AppendFormat("<p><b>{0}</b> {1}</p>", WebUtility.HtmlEncode(entry.EditedBy), entry.TimeOfComment.ToString("g"));
+                sb.AppendFormat("<p><b>{0}</b></p>", WebUtility.HtmlEncode(entry.EditedBy));
                 sb.Append(entry.Description);
             }
 
