@@ -137,8 +137,8 @@ namespace TalleFen
         }
 
         /// <summary>
-        /// Entering a smart part shows its work item's feedback, links and discussion in the panel when those
-        /// are open.
+        /// Entering a smart part fills a drop-down with its field's allowed values and shows its work item's feedback,
+        /// links and discussion in the panel when those are open.
         /// </summary>
         protected override void ActiveDocumentContentControlOnEnter(Microsoft.Office.Interop.Word.ContentControl contentcontrol)
         {
@@ -148,6 +148,7 @@ namespace TalleFen
             try
             {
                 var baseContentControl = smartPanelUc.Repository.RangeInsideControl(contentcontrol.Range);
+                new WorkFlowBusinessLogic().FillControlWithAllowedValues(smartPanelUc.CurrentConnection, baseContentControl);
                 var ribbon = Globals.Ribbons.SmartOfficeRibbon;
                 ribbon.ShowFeedbackPanelOnEnter(baseContentControl, smartPanelUc);
                 ribbon.ShowAllLinksPanelOnEnter(smartPanelUc);
