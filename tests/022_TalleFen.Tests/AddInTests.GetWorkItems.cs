@@ -38,4 +38,13 @@ public partial class AddInTests
         Assert.Contains("Build the new sign-in form", texts);
         Assert.Contains(secondTitle, texts);
     }
+
+    [Fact]
+    public void RefreshAfterTwoImportsShowsAChangeToAnItemOfEach()
+    {
+        var texts = _session.RefreshTwoImports();
+        Assert.Single(texts, "Build the sign-in form");
+        Assert.Contains("Check the new password rules", texts);
+        Assert.Contains("Sign in with a new account", texts);
+    }
 }

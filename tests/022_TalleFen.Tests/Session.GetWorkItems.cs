@@ -51,13 +51,14 @@ public sealed partial class Session
         }
     }
 
-    private string[] Import(string query, bool accept = true)
+    private string[] Import(string query, bool accept = true, bool intoEmpty = true)
     {
         if (Panel.CurrentConnection == null)
             Connect();
         // ConnectToTeamProject's step after the open: the panel holds the project's process template.
         Panel.SelectedProcessTemplate = Panel.CurrentConnection.SelectedTeamProject.ProcessTemplate;
-        _addIn.ActiveDocument.Content.Text = "";
+        if (intoEmpty)
+            _addIn.ActiveDocument.Content.Text = "";
         using (var timer = new Timer { Interval = 100 })
         {
             // The query's dialog is answered; the progress form closes itself when the import is done.
@@ -94,11 +95,27 @@ public sealed partial class Session
         return Done(Texts());
     }
 
-    /// <summary>Changes both tasks' titles in the store (and back after the refresh, for the other tests).</summary>
-    private static void SetTitles(string from, string to)
+    /// <summary>
+    /// Two imports into one document, the second at the selection the first leaves; then the store changes an item
+    /// of each (the second task, the story) and btnRefresh refreshes the document. Returns the controls' texts.
+    /// </summary>
+    public string[] RefreshTwoImports()
+    {
+        Import("Open Tasks");
+        Import("Active User Stories", intoEmpty: false);
+        SetTitles("the ", "the new ", 3);
+        SetTitles("an ", "a new ", 1);
+        Click("btnRefresh");
+        SetTitles("the new ", "the ", 3);
+        SetTitles("a new ", "an ", 1);
+        return Done(Texts());
+    }
+
+    /// <summary>Changes the titles of the work items given (both tasks if none) in the store (and back after the refresh, for the other tests).</summary>
+    private static void SetTitles(string from, string to, params int[] ids)
     {
         var store = new WorkItemStore("http://localhost:8080/tfs/DefaultCollection");
-        foreach (var id in new[] { 2, 3 })
+        foreach (var id in ids.Length > 0 ? ids : new[] { 2, 3 })
         {
             var workItem = store.GetWorkItem(id);
             workItem.Title = workItem.Title.Replace(from, to);

@@ -120,8 +120,12 @@ namespace Microsoft.Office.Model
             _ranges.RemoveAll(w => !w.IsAlive);
             foreach (var range in _ranges.Select(w => w.Target).OfType<WordRange>())
             {
-                // A collapsed range stays before text put at its position by another range (the selection moves past it).
-                if (start == end && range.StartValue == start && range.EndValue == start && !(range is WordSelection)) continue;
+                // A collapsed range stays before text put at its position by another range; the selection moves past it.
+                if (start == end && range.StartValue == start && range.EndValue == start)
+                {
+                    if (range is WordSelection) range.MoveTo(start + text.Length, start + text.Length);
+                    continue;
+                }
                 range.MoveTo(MoveStart(range.StartValue, start, end, text.Length), MoveEnd(range.EndValue, start, end, text.Length));
             }
             placeNew?.Invoke(start);

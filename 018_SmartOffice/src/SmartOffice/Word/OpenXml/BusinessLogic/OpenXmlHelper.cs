@@ -15,17 +15,15 @@ namespace SmartOffice.Word.OpenXml.BusinessLogic
         private static WordprocessingDocument _document;
 
         /// <summary>
-        /// An empty or missing file gets a new blank document. The starting package is copied into
-        /// the stream; what the templates write is saved into the file when the document closes.
+        /// The file gets a new blank document (a repository imports every time into the same file, which
+        /// still holds the last import). The starting package is copied into the stream; what the
+        /// templates write is saved into the file when the document closes.
         /// </summary>
         public static WordprocessingDocument GetDocument(Stream stream, string fileName)
         {
-            if (!File.Exists(fileName) || new FileInfo(fileName).Length == 0)
+            using (var blank = WordprocessingDocument.Create(fileName, DocumentFormat.OpenXml.WordprocessingDocumentType.Document))
             {
-                using (var blank = WordprocessingDocument.Create(fileName, DocumentFormat.OpenXml.WordprocessingDocumentType.Document))
-                {
-                    blank.AddMainDocumentPart().Document = new Document(new Body());
-                }
+                blank.AddMainDocumentPart().Document = new Document(new Body());
             }
 
             var bytes = File.ReadAllBytes(fileName);
