@@ -13,4 +13,10 @@ public partial class AddInTests
         Assert.Contains("<field elementName=\"Title\"", wizard[2]);
         Assert.Equal(new[] { "\rTask\n\rTitle: Click here to enter text.\r", "0-1-0-0" }, wizard.Skip(3));
     }
+
+    [Fact]
+    public void WizardTableShowsFieldsWithAllowedValuesAsDropDowns()
+    {
+        Assert.Equal(new[] { "wdContentControlText Bug Title", "wdContentControlDropdownList 3 - Medium", "wdContentControlDropdownList New" }, _session.WizardDropDowns());
+    }
 }

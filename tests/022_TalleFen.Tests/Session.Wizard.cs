@@ -29,6 +29,21 @@ public sealed partial class Session
         });
     }
 
+    /// <summary>
+    /// Wizard: a Bug table of Title, Severity and State (fields with allowed values) applied; returns each control of
+    /// the table's second row as its type and the text it shows.
+    /// </summary>
+    public string[] WizardDropDowns()
+    {
+        return InNewDocument(() =>
+        {
+            Connect();
+            ApplyWizardSection("Bug", SectionType.Table, "Title", "Severity", "State");
+            var row = _addIn.ActiveDocument.Tables[1].Rows[2].Range;
+            return row.ContentControls.Cast<ContentControl>().Select(control => control.Type + " " + control.Range.Text).ToArray();
+        });
+    }
+
     /// <summary>Runs btnWizard with a new Task form section of the Title field applied; returns the form's title and the messages shown.</summary>
     private string[] ApplyTaskFormWizard()
     {

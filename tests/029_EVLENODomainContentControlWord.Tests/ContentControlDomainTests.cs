@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Xml.Schema;
 using EVLENO.Adaptor;
 using EVLENO.Domain.ContentControl.Word;
@@ -99,5 +100,21 @@ public class ContentControlDomainTests
 
         Assert.Null(_repository[id]);
         Assert.Empty(_repository.BaseContentControls);
+    }
+
+    /// <summary>
+    /// A rich-text value holding a row of empty content controls (as the add-in's OpenXml side writes fields without
+    /// values) goes in at once: each control shows its placeholder once.
+    /// </summary>
+    [Fact]
+    public void EmptyControlsOfARichTextValueShowTheirPlaceholderOnce()
+    {
+        var control = (RichTextContentControl)Create(WdContentControlType.wdContentControlRichText, "Title", false);
+        const string empty = "<w:sdt><w:sdtPr/><w:sdtContent/></w:sdt>";
+
+        control.SetControlValue("<w:body xmlns:w='http://schemas.openxmlformats.org/wordprocessingml/2006/main'><w:p>" + empty + empty + empty + "</w:p></w:body>");
+
+        var inner = control.Control.Range.ContentControls.Cast<ContentControl>();
+        Assert.Equal(Enumerable.Repeat("Click here to enter text.", 3), inner.Select(c => c.Range.Text));
     }
 }

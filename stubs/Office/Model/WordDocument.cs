@@ -152,6 +152,8 @@ namespace Microsoft.Office.Model
         {
             foreach (var control in ControlList.Where(c => c.Start == c.End && !c.Showing).ToList())
             {
+                // A control that the Splice of an earlier one has restored is skipped.
+                if (control.Showing) continue;
                 control.Showing = true;
                 var placeholder = control.PlaceholderString;
                 if (placeholder.Length > 0) Splice(control.Start, control.Start, placeholder, null);

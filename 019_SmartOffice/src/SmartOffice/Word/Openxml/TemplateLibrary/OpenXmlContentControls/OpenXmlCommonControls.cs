@@ -131,15 +131,8 @@ namespace SmartOffice.Word.Openxml.TemplateLibrary.OpenXmlContentControls
             var firstRun = defaultContentControlTemplate.Descendants<DocumentFormat.OpenXml.Wordprocessing.Run>().FirstOrDefault();
             if (firstRun != null)
             {
-                // The run is cloned before the blocks holding it are removed, so the drop-down
-                // keeps its placeholder text.
-                var run = firstRun.Clone() as DocumentFormat.OpenXml.Wordprocessing.Run;
-                sdtContentDropDownList.AppendChild(run);
-
-                //* 3.remove all rich-text related to this content-control. Although we put the template into a RTF cc, the content-control the user-incorporated is still a plain text.
-                defaultContentControlTemplate.Descendants<DocumentFormat.OpenXml.Wordprocessing.SdtContentBlock>().ToList().ForEach(b => b.Remove());
-
-                defaultContentControlTemplate.AppendChild(sdtContentDropDownList);
+                //* 3.the list goes into the control's properties; the content keeps the placeholder run.
+                defaultContentControlTemplate.Descendants<DocumentFormat.OpenXml.Wordprocessing.SdtProperties>().First().AppendChild(sdtContentDropDownList);
             }
             return defaultContentControlTemplate;
         }
