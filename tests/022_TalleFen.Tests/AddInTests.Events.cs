@@ -12,4 +12,10 @@ public partial class AddInTests
         Assert.Contains(">Write the release notes<", events[2]);
         Assert.Equal(new[] { "Bug,Shared Steps,Task,Test Case,User Story", "1", "http://localhost:8080/tfs/DefaultCollection/8c2d4b6e-51a7-4f0d-b2c3-7d9e1a2b3c40" }, events.Skip(3));
     }
+
+    [Fact]
+    public void SaveOfAReopenedSmartDocumentWritesEachTypedFieldIntoItsDataXmlPart()
+    {
+        Assert.Contains("<Title>Title typed</Title><Tags>Tags typed</Tags>", _session.ReopenedSave());
+    }
 }

@@ -46,4 +46,37 @@ public sealed partial class Session
             opened.Close(ref save, ref missing, ref missing);
         }
     }
+
+    /// <summary>
+    /// Save of a reopened smart document: a Task form of Title and Tags, saved empty, gets both typed in the opened
+    /// file (the caret leaving each part, as a user moves on) and the file is saved (DocumentBeforeSave). Returns
+    /// the data XML part.
+    /// </summary>
+    public string ReopenedSave()
+    {
+        object path = Path.Combine(_store, "reopened.docx"), missing = Type.Missing, save = false;
+        InNewDocument(() =>
+        {
+            Connect();
+            ApplyWizardSection("Task", SectionType.Form, "Title", "Tags");
+            _addIn.ActiveDocument.SaveAs(ref path, ref missing);
+            return null;
+        });
+        var opened = _word.Documents.Open(ref path, ref missing, ref missing, ref missing);
+        try
+        {
+            foreach (var control in opened.ContentControls.Cast<ContentControl>())
+            {
+                control.Range.Select();
+                control.Range.Text = control.Title + " typed";
+                opened.Range(0, 0).Select();
+            }
+            opened.Save();
+            return DocumentUtility.ExtractEmbededXmlPart(opened, Panel.Schema.SchemaUri).XML;
+        }
+        finally
+        {
+            opened.Close(ref save, ref missing, ref missing);
+        }
+    }
 }

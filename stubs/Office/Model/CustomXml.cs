@@ -1,6 +1,7 @@
 // Stands in for Office's custom XML parts of a document (CustomXMLParts, CustomXMLPart, CustomXMLNode(s),
 // CustomXMLPrefixMappings): each part is an XmlDocument with a "{GUID}" id, queried by XPath with the part's
-// own prefix mappings (or those a content control's mapping names), and saved with the document.
+// prefix mappings (Word's automatic ns0, ns1, … and those added, or those a content control's mapping names),
+// and saved with the document.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -149,24 +150,22 @@ namespace Microsoft.Office.Model
             _xml = xml;
         }
 
-        /// <summary>The prefix added for the namespace, else the one the part's XML declares for it, else "".</summary>
-        public string LookupPrefix(string NamespaceURI)
-        {
-            var mapped = _items.FirstOrDefault(i => i.Value == NamespaceURI).Key;
-            if (mapped != null) return mapped;
-            var declaration = _xml.SelectNodes("//namespace::*")?.Cast<XmlNode>().FirstOrDefault(n => n.Value == NamespaceURI && n.LocalName != "xmlns" && n.Name.StartsWith("xmlns:", StringComparison.Ordinal));
-            return declaration?.LocalName ?? string.Empty;
-        }
+        /// <summary>Word's automatic mappings, "ns0", "ns1", … for each namespace the part's XML uses, in order of appearance, then those added.</summary>
+        private List<KeyValuePair<string, string>> All => _xml.SelectNodes("//* | //@*").Cast<XmlNode>().Select(n => n.NamespaceURI).Where(uri => uri.Length > 0).Distinct()
+            .Select((uri, index) => new KeyValuePair<string, string>("ns" + index, uri)).Concat(_items).ToList();
 
-        public int Count => _items.Count;
+        /// <summary>The prefix added for the namespace, else Word's automatic one, else "".</summary>
+        public string LookupPrefix(string NamespaceURI) => _items.Concat(All).FirstOrDefault(i => i.Value == NamespaceURI).Key ?? string.Empty;
+
+        public int Count => All.Count;
         public void AddNamespace(string Prefix, string NamespaceURI) => _items.Add(new KeyValuePair<string, string>(Prefix, NamespaceURI));
-        public string LookupNamespace(string Prefix) => _items.FirstOrDefault(i => i.Key == Prefix).Value ?? string.Empty;
-        public IEnumerator GetEnumerator() => _items.GetEnumerator();
+        public string LookupNamespace(string Prefix) => All.LastOrDefault(i => i.Key == Prefix).Value ?? string.Empty;
+        public IEnumerator GetEnumerator() => All.GetEnumerator();
 
         internal XmlNamespaceManager Manager(XmlNameTable names)
         {
             var manager = new XmlNamespaceManager(names);
-            _items.ForEach(i => manager.AddNamespace(i.Key, i.Value));
+            All.ForEach(i => manager.AddNamespace(i.Key, i.Value));
             return manager;
         }
     }
