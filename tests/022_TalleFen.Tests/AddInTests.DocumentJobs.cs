@@ -28,9 +28,9 @@ public partial class AddInTests
     }
 
     [Fact]
-    public void AutoTagKeepsTheValuesOfAColumnWithAllowedValues()
+    public void AutoTagKeepsTheValuesOfAColumnWithAllowedValuesAndListsThemOnceTheCaretEntersIt()
     {
-        Assert.Equal(new[] { "Title=Write tests", "Priority=2", "Title=Fix tests", "Priority=7" }, _session.AutoTagListColumn());
+        Assert.Equal(new[] { "Title=Write tests", "Priority=2", "Title=Fix tests", "Priority=7", "Choose an item.", "1", "2", "3", "4" }, _session.AutoTagListColumn());
     }
 
     [Fact]

@@ -78,7 +78,8 @@ public sealed partial class Session
 
     /// <summary>
     /// Auto tag (after Connect) of a heading over a table whose columns are the Task's Title and Priority (a
-    /// number with allowed values): the document's content controls (title=text).
+    /// number with allowed values): the document's content controls (title=text), then the entries of the first
+    /// Priority once the caret enters it.
     /// </summary>
     public string[] AutoTagListColumn()
     {
@@ -117,7 +118,6 @@ public sealed partial class Session
         {
             Click("btnAutoTag");
         }
-        Panel.SetCurrentConenction(null);
         // The result comes in a box that closes itself after 3 s.
         var shown = false;
         for (var wait = 0; wait < 100; wait++)
@@ -129,9 +129,13 @@ public sealed partial class Session
                 break;
             shown |= open;
         }
-        var controls = document.ContentControls.Cast<ContentControl>().Select(control => control.Title + "=" + control.Range.Text).ToArray();
+        var controls = document.ContentControls.Cast<ContentControl>().Select(control => control.Title + "=" + control.Range.Text).ToList();
+        var priority = document.ContentControls.Cast<ContentControl>().First(control => control.Title == "Priority");
+        document.Range(priority.Range.Start, priority.Range.Start).Select();
+        controls.AddRange(priority.DropdownListEntries.Cast<ContentControlListEntry>().Select(entry => entry.Text));
+        Panel.SetCurrentConenction(null);
         ClearSmartParts();
-        return controls;
+        return controls.ToArray();
     }
 
     /// <summary>
