@@ -11,7 +11,8 @@ public sealed partial class Session
 {
     /// <summary>
     /// Wizard: the template settings form opens on the connected project's schema; the user adds a section, makes it
-    /// a Task form with the Title field and applies it: the document keeps the settings and gets the section.
+    /// a Task form with the Title field (placeholder "Chore Title") and applies it: the document keeps the settings and
+    /// gets the section.
     /// </summary>
     public string[] Wizard()
     {
@@ -31,7 +32,7 @@ public sealed partial class Session
 
     /// <summary>
     /// Wizard: a Bug table of Title, Severity and State (fields with allowed values) applied; returns each control of
-    /// the table's second row as its type and the text it shows.
+    /// the table's second row as its type, the text it shows and its list's entries.
     /// </summary>
     public string[] WizardDropDowns()
     {
@@ -40,17 +41,20 @@ public sealed partial class Session
             Connect();
             ApplyWizardSection("Bug", SectionType.Table, "Title", "Severity", "State");
             var row = _addIn.ActiveDocument.Tables[1].Rows[2].Range;
-            return row.ContentControls.Cast<ContentControl>().Select(control => control.Type + " " + control.Range.Text).ToArray();
+            return row.ContentControls.Cast<ContentControl>().Select(control => control.Type + " " + control.Range.Text + string.Concat(control.DropdownListEntries.Cast<ContentControlListEntry>().Select(entry => " | " + entry.Text))).ToArray();
         });
     }
 
-    /// <summary>Runs btnWizard with a new Task form section of the Title field applied; returns the form's title and the messages shown.</summary>
+    /// <summary>Runs btnWizard with a new Task form section of the Title field (placeholder "Chore Title") applied; returns the form's title and the messages shown.</summary>
     private string[] ApplyTaskFormWizard()
     {
-        return ApplyWizardSection("Task", SectionType.Form, "Title");
+        return ApplyWizardSection("Task", SectionType.Form, "Title=Chore Title");
     }
 
-    /// <summary>Runs btnWizard with a new section of the type, style and fields applied; returns the form's title and the messages shown.</summary>
+    /// <summary>
+    /// Runs btnWizard with a new section of the type, style and fields applied (a field as "name=placeholder" gets the
+    /// placeholder typed into its row); returns the form's title and the messages shown.
+    /// </summary>
     private string[] ApplyWizardSection(string workItemType, SectionType sectionType, params string[] fieldNames)
     {
         string title = null;
@@ -64,10 +68,12 @@ public sealed partial class Session
             types.SelectedItem = types.Items.Cast<ComplexType>().Single(type => type.Name == workItemType);
             Find<ComboBox>("cmbSectiontype").SelectedItem = sectionType;
             var fields = Find<ListBox>("listAvailableFields");
-            foreach (var name in fieldNames)
+            foreach (var setting in fieldNames.Select(name => name.Split('=')))
             {
-                fields.SelectedItem = fields.Items.Cast<Element>().Single(field => field.Name == name);
+                fields.SelectedItem = fields.Items.Cast<Element>().Single(field => field.Name == setting[0]);
                 Find<Button>("btnSelectField").PerformClick();
+                if (setting.Length > 1)
+                    Find<DataGridView>("dgvSelectedFields").Rows.Cast<DataGridViewRow>().Last().Cells["placeholderDataGridViewTextBoxColumn"].Value = setting[1];
             }
             Find<Button>("btnApply").PerformClick();
         }))

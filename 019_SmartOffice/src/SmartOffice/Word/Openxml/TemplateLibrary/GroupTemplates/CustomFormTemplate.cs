@@ -157,10 +157,9 @@ namespace SmartOffice.Word.OpenXml.TemplateLibrary.GroupTemplates
                 if (!string.IsNullOrEmpty(customElement.DefaultValue))
                 {
                     string defaultValue = customElement.DefaultValue;
-                    // Only one content kind is filled: a block (text or rich) is checked first,
-                    // then a drop-down list, then a date, so a control holding more than one only
-                    // gets the block default.
-                    if (columnContentControl != null)
+                    // Only one content kind is filled: a block (text or rich) that is not a
+                    // drop-down's content is checked first, then a drop-down list, then a date.
+                    if (columnContentControl != null && columnContentList == null)
                     {
                         var textElement = columnContentControl.Descendants<Text>().FirstOrDefault();
                         var runStyle = columnContentControl.Descendants<RunStyle>().FirstOrDefault();

@@ -177,7 +177,7 @@ namespace SmartOffice.Word.OpenXml.TemplateLibrary.GroupTemplates
                 {
                     string defaultValue = element.DefaultValue;
 
-                    if (contentBlockElement != null)
+                    if (contentBlockElement != null && dropDownListElement == null)
                     {
                         Text textElement = contentBlockElement.Descendants<Text>().FirstOrDefault();
                         RunStyle runStyleElement =

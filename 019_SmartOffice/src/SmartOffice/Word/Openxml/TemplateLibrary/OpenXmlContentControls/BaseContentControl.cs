@@ -69,7 +69,8 @@ namespace SmartOffice.Word.Openxml.TemplateLibrary.OpenXmlContentControls
         public bool IsTableTemplate { get; set; }
 
         /// <summary>
-        /// Whether the placeholder run is wrapped in a paragraph inside the block content.
+        /// Whether a rich-text control wraps its placeholder run in a paragraph inside the block
+        /// content; a plain control keeps a bare run for the paragraph or cell it is put in.
         /// </summary>
         public bool CreateParaInControl { get; set; }
 
@@ -151,10 +152,6 @@ namespace SmartOffice.Word.Openxml.TemplateLibrary.OpenXmlContentControls
         {
             OpenXmlElement container = GetSdtContentBlockContainer();
             OpenXmlElement run = new Run(new RunProperties(new RunStyle { Val = PlaceholderTextStyle }), new Text(PlaceHolderText));
-            if (CreateParaInControl)
-            {
-                run = new Paragraph(run);
-            }
             container.Append(new SdtContentBlock(run));
             return container;
         }
