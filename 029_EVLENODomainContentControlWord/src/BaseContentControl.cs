@@ -2107,8 +2107,8 @@ namespace EVLENO.Domain.ContentControl.Word
                     return;
                 if (!Control.ShowingPlaceholderText)
                 {
-                    // A cached value is preferred over live text. Text only counts when the
-                    // placeholder is not showing.
+                    // A cached value is preferred over live text (a changed plain value has dropped it in
+                    // SetDirtyValue). Text only counts when the placeholder is not showing.
                     var controlValue = CachedValue;
                     if (string.IsNullOrEmpty(controlValue))
                     {
@@ -2195,6 +2195,9 @@ namespace EVLENO.Domain.ContentControl.Word
                     {
                         // MetaInfo may not be available in repository's new functionality
                         Dirty = true;
+                        // A changed value drops its cached value, as a dirty control does above, so the save
+                        // writes the live text; rich text keeps its cached WordprocessingML, never its text.
+                        if (!(this is RichTextContentControl)) CachedValue = null;
                     }
                     // Bug 176969 Made screen updating true only if office version is higher than 07
                     if (Repository.OfficeVersion > 12)

@@ -48,9 +48,9 @@ public sealed partial class Session
     }
 
     /// <summary>
-    /// Save of a reopened smart document: a Task form of Title and Tags, saved empty, gets both typed in the opened
-    /// file (the caret leaving each part, as a user moves on) and the file is saved (DocumentBeforeSave). Returns
-    /// the data XML part.
+    /// Save of a reopened smart document: a Task form of Title and Tags, saved with a title (Tags empty), gets both
+    /// typed in the opened file (the caret leaving each part, as a user moves on) and the file is saved
+    /// (DocumentBeforeSave). Returns the data XML part.
     /// </summary>
     public string ReopenedSave()
     {
@@ -59,6 +59,7 @@ public sealed partial class Session
         {
             Connect();
             ApplyWizardSection("Task", SectionType.Form, "Title", "Tags");
+            _addIn.ActiveDocument.ContentControls[1].Range.Text = "Title saved";
             _addIn.ActiveDocument.SaveAs(ref path, ref missing);
             return null;
         });
