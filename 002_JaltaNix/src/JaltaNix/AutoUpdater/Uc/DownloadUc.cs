@@ -272,7 +272,7 @@ namespace JaltaNix.AutoUpdater.Uc
                     string msiName = ProductName;
                     if (!UninstallationProcess(msiName))
                     {
-                        SetAlreadyDownloadState(DownloadTempFolder);
+                        Invoke((MethodInvoker)(() => SetAlreadyDownloadState(DownloadTempFolder)));
                         return;
                     }
 
@@ -294,7 +294,7 @@ namespace JaltaNix.AutoUpdater.Uc
             }
             catch
             {
-                SetAlreadyDownloadState(DownloadTempFolder);
+                Invoke((MethodInvoker)(() => SetAlreadyDownloadState(DownloadTempFolder)));
             }
         }
 
@@ -373,9 +373,12 @@ namespace JaltaNix.AutoUpdater.Uc
         {
             try
             {
-                btnInstall.Enabled = false;
-                lblPercentage.Visible = true;
-                lblPercentage.Text = @"Uninstallation in progress";
+                Invoke((MethodInvoker)delegate
+                {
+                    btnInstall.Enabled = false;
+                    lblPercentage.Visible = true;
+                    lblPercentage.Text = @"Uninstallation in progress";
+                });
                 code = GetProductCode(msiName);
                 if (string.IsNullOrEmpty(code))
                 {
@@ -389,14 +392,20 @@ namespace JaltaNix.AutoUpdater.Uc
                 ProcessStartInfo processStartInfo = new ProcessStartInfo("msiexec", uninstallationProcess) { Verb = "runas" };
                 Process process1 = new Process { StartInfo = processStartInfo, SynchronizingObject = Parent };
                 process1.Start();
-                progressBar1.Style = ProgressBarStyle.Marquee;
-                progressBar1.Refresh();
+                Invoke((MethodInvoker)delegate
+                {
+                    progressBar1.Style = ProgressBarStyle.Marquee;
+                    progressBar1.Refresh();
+                });
 
                 process1.WaitForExit();
                 if (process1.HasExited)
                 {
-                    lblPercentage.Visible = false;
-                    pnlUninstallation.Visible = true;
+                    Invoke((MethodInvoker)delegate
+                    {
+                        lblPercentage.Visible = false;
+                        pnlUninstallation.Visible = true;
+                    });
                     return true;
                 }
 
