@@ -213,7 +213,7 @@ namespace JaltaNix.AutoUpdater.Form
                 }
                 var productCurrentVer = new Version(productInstalledVersion);
                 var productServerVer = new Version(productServerVersion);
-                if (productServerVer >= productCurrentVer)
+                if (productServerVer == productCurrentVer)
                 {
                     return true;
                 }
@@ -331,7 +331,7 @@ namespace JaltaNix.AutoUpdater.Form
             {
                 IsSetupExecutable = true;
                 ExecuteSetup(Guid.Empty);
-
+                return;
             }
             string firstArgument = _args[0];
             Guid productGuid;
@@ -1134,7 +1134,8 @@ namespace JaltaNix.AutoUpdater.Form
                 {
                     if (fileName.EndsWith(@"//"))
                     {
-                        return;//because of there may be an error at the last file, in that case "ffffdddfdff.dll//".
+                        TotalFileCount--;
+                        continue;//because of there may be an error at the last file, in that case "ffffdddfdff.dll//".
 
                     }
                     var addrass = serverUrl + @"/" + fileName;
@@ -1273,6 +1274,18 @@ namespace JaltaNix.AutoUpdater.Form
         private static void WcDownloadOnDownloadFileCompleted(object sender, AsyncCompletedEventArgs args)
         {
             var arguments = (string)args.UserState;
+            if (args.Error != null || args.Cancelled)
+            {
+                if (args.Error != null) Trace.WriteLine(args.Error.Message);
+                if (!_progressbar.IsDisposed)
+                {
+                    _progressbar.Close();
+                    _progressbar.Dispose();
+                }
+                MessageBox.Show("Could not download the required files.", SmartOfficeMessageBoxTitle, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+                InstallerProcessKillEvent.Invoke();
+                return;
+            }
             DownloadingCount++;
             _progressbar.UpdateProgress("Downloaded file " + DownloadingCount + " of " + TotalFileCount);
             if (DownloadingCount == TotalFileCount)
