@@ -80,6 +80,10 @@ namespace JaltaNix.Command
             if (commandParamType != null)
             {
                 Type commandType = this.GetCommadImplementorType(commandParamType);
+                if (commandType == null)
+                {
+                    return;
+                }
 
                 object commandParamObject = this.GetCommandParamInstance(command, commandParamType);
                 
