@@ -135,9 +135,10 @@ namespace SmartOffice.ControlLibrary
                 {
                     parent = parent.Parent;
                 }
-                // For example, an 800-pixel-wide window gives a 770-pixel control.
-                control.Width = parent.Width - 30;
+                // For example, an 800-pixel-wide parent gives a 770-pixel control.
+                control.Width = control.Parent.ClientSize.Width - 30;
                 control.Height = 10;
+                control.Left = (control.Parent.ClientSize.Width - control.Width) / 2;
             }
             catch { }
         }
