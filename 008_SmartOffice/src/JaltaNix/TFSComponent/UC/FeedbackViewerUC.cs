@@ -205,6 +205,10 @@ namespace SmartOffice.TFSComponent.UC
             // Height/Width was set prior
             MatchCollection cssExistWidths = Regex.Matches(imageTag, @"width=[^""]*", options);
             MatchCollection cssExisitHeights = Regex.Matches(imageTag, @"height=[^""]*", options);
+            if (cssExistWidths.Count == 0 || cssExisitHeights.Count == 0)
+            {
+                return imageTag;
+            }
             // The collection whose first match is longer is the one rewritten. The other attribute
             // survives unless it was swallowed by that match.
             MatchCollection matchingValue = cssExistWidths[0].Value.Count() > cssExisitHeights[0].Value.Count() ? cssExistWidths : cssExisitHeights;
