@@ -444,7 +444,7 @@ namespace SmartOffice.TFSComponent.UC
 
         /// <summary>
         /// Arrow keys re-check the selection; Delete removes the selected links at once, with no
-        /// confirmation and outside the button's try block.
+        /// confirmation, logging any failure.
         /// </summary>
         private void KeyDown_Event(KeyEventArgs e)
         {
@@ -468,7 +468,14 @@ namespace SmartOffice.TFSComponent.UC
                     }
                     break;
                 case Keys.Delete:
-                    BreakLink();
+                    try
+                    {
+                        BreakLink();
+                    }
+                    catch (Exception ex)
+                    {
+                        LoggingHelper.LogException(GetType(), ex);
+                    }
                     break;
             }
 
