@@ -361,13 +361,12 @@ namespace SmartOffice.TFSComponent.UC
                 if (wi != null && wi.TypeName.ToLower() == FeedbackResponseWorkItemType.ToLower())
                 {
 
-                    // Every matching link is charted, duplicates included. A response linked from
-                    // two published items counts twice in the votes, but the id check below shows
-                    // it only once in the list.
-                    feedbackResponseWi.Add(wi);
+                    // A response linked from two published items is charted and listed only once,
+                    // because of the id check below.
                     if (!feedbackWorkitems.Contains(id))
                     {
                         feedbackWorkitems.Add(id);
+                        feedbackResponseWi.Add(wi);
                         feedbackResponseWiList.Add(wi);
                     }
                 }
