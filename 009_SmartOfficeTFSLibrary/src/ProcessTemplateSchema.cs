@@ -497,7 +497,7 @@ namespace SmartOffice.TFSLibrary
                 {
                     //Case when the control node is missing in the Form node
                     //Create the control node
-                    workitemTypedocument = CreateUIControlNode(referenceName, uiControlType, fieldName, "Top", ownerDocument);
+                    workitemTypedocument = CreateUIControlNode(fieldName, referenceName, uiControlType, "Top", ownerDocument);
 
                     if (workitemTypedocument != null)
                     {
@@ -1312,9 +1312,9 @@ namespace SmartOffice.TFSLibrary
                         else if (type == "double")
                         {
                             double doubleValue = 0;
-                            // Doubles are parsed with the current culture and written out with the
-                            // invariant culture, for example "1.50" becomes "1.5".
-                            if (!double.TryParse(itemValue, out doubleValue))
+                            // Doubles are parsed and written out with the invariant culture, for
+                            // example "1.50" becomes "1.5".
+                            if (!double.TryParse(itemValue, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out doubleValue))
                             {
                                 continue;
                             }
