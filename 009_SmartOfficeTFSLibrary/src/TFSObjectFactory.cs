@@ -426,6 +426,8 @@ namespace SmartOffice.TFSLibrary
                 // version is found or the found version has no config entry.
                 Thread thr = new Thread(() =>
                 {
+                    try
+                    {
                     string lastPath = string.Empty;
                     if (string.IsNullOrEmpty(GetVisualStudioInstallationDir(VisualStudioVersion.Vs2019)))
                     {
@@ -473,6 +475,11 @@ namespace SmartOffice.TFSLibrary
                     }
 
                     return;
+                    }
+                    catch (Exception exception)
+                    {
+                        LoggingHelper.LogException(typeof(TFSObjectFactory), exception);
+                    }
                 });
                 thr.Start();
             }
