@@ -2705,7 +2705,7 @@ namespace SmartOffice.TFSLibrary
             // An item is removed when any filter pair fails to match its field's value as a
             // string. An item lacking a filter field is removed too, since null never equals the
             // expected text. For example {State: Active} keeps only Active items.
-            workItemWrappers.RemoveAll(wi => fieldFilter.Any(kv => wi.GetField(kv.Key)?.Value.ToString() != kv.Value));
+            workItemWrappers.RemoveAll(wi => fieldFilter.Any(kv => wi.GetField(kv.Key)?.Value?.ToString() != kv.Value));
 
             // Filtering recurses into both child lists, each filtered independently of its parent.
             foreach (var wi in workItemWrappers)
@@ -2750,10 +2750,10 @@ namespace SmartOffice.TFSLibrary
             {
                 if (tfsConnection.EvlenoSchema?.ComplexTypes != null)
                 {
-                    // Matches on the element's full name. A type not in the schema throws, and the
+                    // Matches on the element's local name. A type not in the schema throws, and the
                     // exception is logged, so empty is returned.
                     return tfsConnection.EvlenoSchema.ComplexTypes.Find(
-                            ct => ct.Name == workItemDocNode.Name.ToString()).AppInfo;
+                            ct => ct.Name == workItemDocNode.Name.LocalName).AppInfo;
                 }
             }
             catch (Exception ex)

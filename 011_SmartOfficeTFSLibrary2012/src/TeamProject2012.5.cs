@@ -84,7 +84,7 @@ namespace SmartOffice.TFSLibrary2012
 
             // Maps the document element name to a work item type name. The name comes from the
             // inner text of the first appinfo markup on the matching schema complex type.
-            var currentTFSWorkItemType = tfsConnection.Schema.SchemaTypes.Values.OfType<XmlSchemaComplexType>().ToList().Find(obj => obj.Name == workItemDocNode.Name).Annotation.Items.Cast<XmlSchemaAppInfo>().First().Markup.First().InnerText;
+            var currentTFSWorkItemType = tfsConnection.Schema.SchemaTypes.Values.OfType<XmlSchemaComplexType>().ToList().Find(obj => obj.Name == workItemDocNode.Name.LocalName).Annotation.Items.Cast<XmlSchemaAppInfo>().First().Markup.First().InnerText;
             WorkItem newWorkItem = new WorkItem(selectedProject.WorkItemTypes[currentTFSWorkItemType]);
 
             // testCase may be null for types without test steps. Their Microsoft.VSTS.TCM fields

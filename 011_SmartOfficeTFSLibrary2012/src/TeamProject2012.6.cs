@@ -54,7 +54,7 @@ namespace SmartOffice.TFSLibrary2012
             // The work item type name is read from the first appinfo markup of the schema complex
             // type whose name matches this element.
             var selectedComplexType = tfsConnection.Schema.SchemaTypes.Values.OfType<XmlSchemaComplexType>().ToList()
-                .Find(obj => obj.Name.ToString() == workItemDocNode.Name);
+                .Find(obj => obj.Name.ToString() == workItemDocNode.Name.LocalName);
             var firstOrDefault = selectedComplexType.Annotation.Items.Cast<XmlSchemaAppInfo>().First().Markup;
             var selectedType = firstOrDefault.First().InnerText;
             WorkItemType selectedWITy = selectedProject.WorkItemTypes[selectedType];
@@ -238,7 +238,7 @@ namespace SmartOffice.TFSLibrary2012
                     {
                         var typeElement =
                             tfsConnection.EvlenoSchema.ComplexTypes.Where(
-                                ct => ct.Name == workItemDocNode.Name).FirstOrDefault()
+                                ct => ct.Name == workItemDocNode.Name.LocalName).FirstOrDefault()
                                 .Elements.Where(e => e.FieldName == errorField.FieldDefinition.Name)
                                 .FirstOrDefault();
                         XElement missingElement =
