@@ -587,9 +587,9 @@ namespace SmartOffice.TFSLibrary
                     if (nameparts.Count() > 1)
                     {
                         var prefix = nameparts[0];
-                        // Replace affects every occurrence of the prefix text in the step,
-                        // including inside the local name or a predicate.
-                        strTemp = tag.Replace(prefix, "*");
+                        // Only the leading prefix of the step is replaced; the local name and any
+                        // predicate stay as they are.
+                        strTemp = "*" + tag.Substring(prefix.Length);
                     }                   
                     else
                     {
@@ -675,7 +675,7 @@ namespace SmartOffice.TFSLibrary
                     var libraryFile1 =
                         filesInFolder1.Find(file => file.Name.ToLower() == "workitems.xml");
                     processTemplatesLibrary1 = libraryFile1; 
-                    return true;
+                    return libraryFile1 != null;
                 }
                 processTemplatesLibrary1 = null;
                 return false;
