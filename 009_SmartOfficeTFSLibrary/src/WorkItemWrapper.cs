@@ -57,9 +57,9 @@ namespace SmartOffice.TFSLibrary
                     heightSize = pct * heightSize / 100;
                     widthSize = pct * widthSize / 100;
                 }
-                // Both over the limit: 1200x800 gives 50% for width and 50% for height. The larger
-                // percentage is applied, so one side can stay above its limit; 1200x1600 uses 50%
-                // and ends at 600x800.
+                // Both over the limit: 1200x800 gives 50% for width and 50% for height. The smaller
+                // percentage is applied, so both sides end within their limits; 1200x1600 uses 25%
+                // and ends at 300x400.
                 if (heightSize > maxImageHeight && widthSize > maxImageWidth)
                 {
                     double percW = maxImageWidth / widthSize * 100;
@@ -67,7 +67,7 @@ namespace SmartOffice.TFSLibrary
 
                     // A side exactly equal to its limit matches none of the three cases and is
                     // left as is.
-                    if (percW > percH)
+                    if (percW < percH)
                     {
                         widthSize = percW * widthSize / 100;
                         heightSize = percW * heightSize / 100;
