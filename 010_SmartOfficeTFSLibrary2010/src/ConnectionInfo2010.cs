@@ -314,11 +314,26 @@ namespace SmartOffice.TFSLibrary2010
                 // never replaces the current TfsTeamProjectCollection.
                 collectionInfo.EnsureAuthenticated();
 
+                var previousCollection = TfsTeamProjectCollection;
+                var previousProject = SelectedProject;
                 TfsTeamProjectCollection = collectionInfo;
 
                 // Generate sets TargetNameSpace, which the next line turns into the stored
                 // connection string, so it must run first.
-                Generate(tfsPicker, collectionInfo);
+                try
+                {
+                    Generate(tfsPicker, collectionInfo);
+                }
+                catch
+                {
+                    TfsTeamProjectCollection = previousCollection;
+                    throw;
+                }
+                if (ReferenceEquals(SelectedProject, previousProject))
+                {
+                    TfsTeamProjectCollection = previousCollection;
+                    return false;
+                }
                 var pi = new Uri(TargetNameSpace);
                 ConnectionString = pi.AbsoluteUri;
                 var l = new List<object> { 

@@ -375,9 +375,18 @@ namespace SmartOffice.TFSLibrary2012
                 // Authentication must succeed before the collection is stored and Generate queries
                 // the work item store.
                 tfs.EnsureAuthenticated();
+                var previousCollection = TfsTeamProjectCollection;
                 TfsTeamProjectCollection = tfs;
 
-                Generate(tfsPp, tfs);
+                try
+                {
+                    Generate(tfsPp, tfs);
+                }
+                catch
+                {
+                    TfsTeamProjectCollection = previousCollection;
+                    throw;
+                }
 
                 // TargetNameSpace is set by Generate to "collectionUrl/projectGuid". Its absolute
                 // form becomes the connection string that later reopens this project.
