@@ -27,9 +27,9 @@ namespace SmartOffice.TFSLibrary2010
         {
             get
             {
-                // Unlike OldValue, the new value is returned as a string, so callers compare
-                // differently typed values.
-                return _field.Value.ToString();
+                // Unlike OldValue, the new value is returned as a string (null stays null), so
+                // callers compare differently typed values.
+                return _field.Value?.ToString();
             }
         }
 
