@@ -1681,9 +1681,8 @@ namespace SmartOffice.TFSLibrary2010
         {
             var wi = selectWi as WorkItemWrapper2010;
             WorkItemLinkTypeEnd wi2;
-            // The parent end is always used here, whatever linkType is passed. The linkType
-            // argument only feeds the duplicate check.
-            wi.WorkItem.Store.WorkItemLinkTypes.LinkTypeEnds.TryGetByName(SelectedTeamProject.GetWorkItemLinkTypeName(LinkType.Parent), out wi2);
+            // The end named by linkType is used for the new link and for the duplicate check.
+            wi.WorkItem.Store.WorkItemLinkTypes.LinkTypeEnds.TryGetByName(linkType, out wi2);
             Microsoft.TeamFoundation.WorkItemTracking.Client.Link wiLink = new RelatedLink(wi2, currentWi.Id);
             if (!wi.WorkItem.Links.Contains(wiLink) && !IsAlreadyLinked(selectWi.LinksCollection, currentWi.Id, linkType))
             {
@@ -1925,9 +1924,10 @@ namespace SmartOffice.TFSLibrary2010
         {
             try
             {
-                // Removes every related link to linkId and saves after each removal. The
-                // enumerator then keeps going over the changed collection.
-                foreach (WorkItemLink wiLink in WorkItem.WorkItemLinks)
+                // Removes every related link to linkId and saves after each removal. The links
+                // are copied into a list first, so removing them does not change the collection
+                // being enumerated.
+                foreach (WorkItemLink wiLink in WorkItem.WorkItemLinks.Cast<WorkItemLink>().ToList())
                 {
                     if (wiLink.BaseType == BaseLinkType.RelatedLink)
                     {

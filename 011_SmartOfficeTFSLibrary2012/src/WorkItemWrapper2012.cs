@@ -1937,9 +1937,9 @@ namespace SmartOffice.TFSLibrary2012
         {
             try
             {
-                // Removing inside the foreach may break the enumeration after the first removal.
-                // The exception is logged, and links already removed stay saved.
-                foreach (WorkItemLink worItmLink in WorkItem.WorkItemLinks)
+                // The links are copied into a list first, so removing them does not change the
+                // collection being enumerated.
+                foreach (WorkItemLink worItmLink in WorkItem.WorkItemLinks.Cast<WorkItemLink>().ToList())
                 {
                     if (worItmLink.BaseType == BaseLinkType.RelatedLink && worItmLink.TargetId == linkId)
                     {
