@@ -154,9 +154,12 @@ namespace SmartOffice.TFSLibrary2012
         /// <returns>Dictionary<System.String, List<System.String>>.</returns>
         public override Dictionary<string, List<String>> GetCategoryVersusWiTypesCollection()
         {
-            // Unlike LoadHiddenWorkItemTypes, no null check follows, so this throws if no
-            // categories were loaded.
+            // As in LoadHiddenWorkItemTypes, null is returned if no categories were loaded.
             GetWorkItemDefinitions();
+            if (_categoriesXml == null)
+            {
+                return null;
+            }
 
             XmlNodeList catnode = this._categoriesXml.SelectNodes("//CATEGORY/@name");
             if (catnode != null)
@@ -764,7 +767,7 @@ namespace SmartOffice.TFSLibrary2012
                     var pi = this._fieldDefinitionType.GetProperty(fieldName, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
                     if (pi != null)
                     {
-                        mi = pi.GetGetMethod();
+                        mi = pi.GetGetMethod(true);
                         this._methodInfos.Add(fieldName, mi);
                     }
                 }
@@ -878,11 +881,18 @@ namespace SmartOffice.TFSLibrary2012
         /// </returns>
         public override string GetFeedbackResponseWorkitemType()
         {
-            // Reloads from the project, which needs _project. With a folder or collection source
-            // it throws on the null project.
+            // Reloads from the project when there is one. With a folder or collection source the
+            // regular definition loading is used instead.
             if (this._categoriesXml == null)
             {
-                this.LoadWorkItemDefinitionsFromProject();
+                if (this._project != null)
+                {
+                    this.LoadWorkItemDefinitionsFromProject();
+                }
+                else
+                {
+                    this.GetWorkItemDefinitions();
+                }
             }
 
             return this.GetWorkitemTypeName(this._categoriesXml, microsoftFeedbackresponsecategory);
@@ -898,7 +908,14 @@ namespace SmartOffice.TFSLibrary2012
         {
             if (this._categoriesXml == null)
             {
-                this.LoadWorkItemDefinitionsFromProject();
+                if (this._project != null)
+                {
+                    this.LoadWorkItemDefinitionsFromProject();
+                }
+                else
+                {
+                    this.GetWorkItemDefinitions();
+                }
             }
 
             return this.GetWorkitemTypeName(this._categoriesXml, microsoftTestcasecategory);
@@ -915,7 +932,14 @@ namespace SmartOffice.TFSLibrary2012
 
             if (this._categoriesXml == null)
             {
-                this.LoadWorkItemDefinitionsFromProject();
+                if (this._project != null)
+                {
+                    this.LoadWorkItemDefinitionsFromProject();
+                }
+                else
+                {
+                    this.GetWorkItemDefinitions();
+                }
             }
 
             foreach (string header in categories)
