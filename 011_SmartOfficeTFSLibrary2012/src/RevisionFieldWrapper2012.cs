@@ -40,9 +40,9 @@ namespace SmartOffice.TFSLibrary2012
         {
             get
             {
-                // Converted to a string, so a null current value throws here, while OldValue
-                // returns the raw object unconverted.
-                return _field.Value.ToString();
+                // Converted to a string, with a null current value returned as null, while
+                // OldValue returns the raw object unconverted.
+                return _field.Value == null ? null : _field.Value.ToString();
             }
         }
 
