@@ -265,7 +265,7 @@ namespace SmartOffice.TFSLibrary2012
 
         /// <summary>
         /// Builds the server address from the collection's scheme, host and port followed by the
-        /// authenticated user's display name, then lists every project in every collection. If the
+        /// configuration server's virtual directory, then lists every project in every collection. If the
         /// connection is not an ITfsConnection2012, uri stays empty and the Uri constructor throws.
         /// </summary>
         public List<string> GetTeamProjects()
@@ -277,8 +277,8 @@ namespace SmartOffice.TFSLibrary2012
                 uri = String.Concat(connectionInfo2010.TfsTeamProjectCollection.Uri.Scheme, "://",
                                     connectionInfo2010.TfsTeamProjectCollection.Uri.Host, ":",
                                     connectionInfo2010.TfsTeamProjectCollection.Uri.Port, "/",
-                                    connectionInfo2010.TfsTeamProjectCollection.TeamFoundationServer.
-                                        AuthenticatedUserDisplayName);
+                                    connectionInfo2010.TfsTeamProjectCollection.ConfigurationServer.
+                                        Uri.AbsolutePath.TrimStart('/'));
 
             TfsConfigurationServer configurationServer = TfsConfigurationServerFactory.GetConfigurationServer(new Uri(uri));
             foreach (CatalogNode collectionNode in configurationServer.CatalogNode.QueryChildren(
