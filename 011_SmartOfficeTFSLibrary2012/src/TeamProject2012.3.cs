@@ -394,7 +394,7 @@ namespace SmartOffice.TFSLibrary2012
             }
 
             var ns = xdocument.Root.Name.Namespace;
-            var prefix = xdocument.Root.GetPrefixOfNamespace(xdocument.Root.Name.Namespace);
+            var prefix = xdocument.Root.GetPrefixOfNamespace(xdocument.Root.Name.Namespace) ?? string.Empty;
             xmlNsManager.AddNamespace(prefix, ns.NamespaceName);
 
             foreach (var field in defaultValuesList)
