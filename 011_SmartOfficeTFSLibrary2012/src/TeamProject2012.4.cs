@@ -62,7 +62,7 @@ namespace SmartOffice.TFSLibrary2012
 
 
             // This replaces the caller's list and recursion overwrites it again. The default-value
-            // pass below therefore sees the groups of the node handled last.
+            // pass below uses the groups of this node.
             elementGroupList = groupedElements.ToList();
 
 
@@ -178,9 +178,9 @@ namespace SmartOffice.TFSLibrary2012
                     // Fields that may repeat (MaxOccur other than 1) are written even when empty.
                     // This keeps test step positions in line. Single fields with no value are left
                     // to server defaults.
-                    if (!string.IsNullOrEmpty(value) && isEditableField || evlenoElement.MaxOccur != 1)
+                    if (!string.IsNullOrEmpty(value) && isEditableField || (evlenoElement != null && evlenoElement.MaxOccur != 1))
                     {
-                        if (evlenoElement.MaxOccur != 1 && string.IsNullOrEmpty(value))
+                        if (evlenoElement != null && evlenoElement.MaxOccur != 1 && string.IsNullOrEmpty(value))
                             value = string.Empty;
 
                         try
@@ -333,7 +333,7 @@ namespace SmartOffice.TFSLibrary2012
             {
                 try
                 {
-                    foreach (var element in elementGroupList)
+                    foreach (var element in groupedElements)
                     {
                         var xelement = element.FirstOrDefault();
                         if (xelement != null)
