@@ -196,11 +196,11 @@ namespace SmartOffice.TFSLibrary2012
 
                         // only write to field if data is not null/empty or the element type maxoccur is not one which for TFS
                         // indicates it should be UNBOUNDED and thus requires elements to do reliable insert and update
-                        if (((!String.IsNullOrEmpty(fieldValue)) && (isValid == true)) || (element.MaxOccur != 1))
+                        if (((!String.IsNullOrEmpty(fieldValue)) && (isValid == true)) || (element != null && element.MaxOccur != 1))
                         {
                             // only attempt to set the value of the field if we really have a value to set, 
                             // and not if we don't just because we need an element to update it
-                            if ((element.MaxOccur != 1) && (String.IsNullOrEmpty(fieldValue)))
+                            if ((element != null && element.MaxOccur != 1) && (String.IsNullOrEmpty(fieldValue)))
                                 fieldValue = string.Empty;
                             // Fields whose element repeats (MaxOccur other than 1) are written
                             // even when empty, so the server holds a value that later updates can
@@ -533,7 +533,7 @@ namespace SmartOffice.TFSLibrary2012
                         if (xmlShareStepCol != null && xmlShareStepCol.Count != 0)
                         {
                             string actionString = xmlShareStepCol[0].InnerXml;
-                            string expectedResultString = xmlShareStepCol[1].InnerXml;
+                            string expectedResultString = xmlShareStepCol.Count > 1 ? xmlShareStepCol[1].InnerXml : string.Empty;
 
                             var actionNode = alteredXmlDocument.CreateElement("Action");
                             var expectedResultNode = alteredXmlDocument.CreateElement("ExpectedResult");
