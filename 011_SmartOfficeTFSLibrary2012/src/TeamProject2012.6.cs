@@ -241,6 +241,8 @@ namespace SmartOffice.TFSLibrary2012
                                 ct => ct.Name == workItemDocNode.Name.LocalName).FirstOrDefault()
                                 .Elements.Where(e => e.FieldName == errorField.FieldDefinition.Name)
                                 .FirstOrDefault();
+                        if (typeElement == null)
+                            continue;
                         XElement missingElement =
                             new XElement(typeElement.Name);
                         workItemDocNode.Add(missingElement);
