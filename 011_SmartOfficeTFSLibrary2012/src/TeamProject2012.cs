@@ -160,7 +160,7 @@ namespace SmartOffice.TFSLibrary2012
         {
             return
                 TFSProject.Store.WorkItemLinkTypes.LinkTypeEnds.ToList()
-                    .Find(x => x.Name.ToLower().Equals(linkName.ToLower())).ImmutableName;
+                    .Find(x => x.Name.ToLower().Equals(linkName.ToLower()))?.ImmutableName;
         }
 
         /// <summary>
