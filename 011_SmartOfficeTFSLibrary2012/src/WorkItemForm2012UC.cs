@@ -188,7 +188,7 @@ namespace SmartOffice.TFSLibrary2012
                     {
                         // Only the first failing field gets focus and highlighting. The rest are
                         // reported after the user saves again.
-                        string firstFailedFieldReferenceName = validate[0] as string;
+                        string firstFailedFieldReferenceName = (validate[0] as Field)?.ReferenceName;
                         _control.HandleFirstFieldError(firstFailedFieldReferenceName);
                     }
                 }
@@ -212,8 +212,9 @@ namespace SmartOffice.TFSLibrary2012
                 }
                 catch (Exception ex)
                 {
-                    // Other failures are only logged, with no message to the user.
+                    // Other failures are logged and shown to the user.
                     LoggingHelper.LogException(GetType(), ex);
+                    MessageBox.Show(ex.Message, "SmartWord4DevOps", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 }
             }
             else
