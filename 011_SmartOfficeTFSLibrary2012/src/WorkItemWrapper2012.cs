@@ -169,7 +169,7 @@ namespace SmartOffice.TFSLibrary2012
                 Field rateField = _workItem.Fields.Cast<Field>().ToList().Find(f => f.ReferenceName == "Microsoft.VSTS.Common.Rating");
                 if (rateField != null)
                 {
-                    return rateField.Value.ToString();
+                    return rateField.Value?.ToString() ?? string.Empty;
                 }
                 return string.Empty;
             }
@@ -816,7 +816,7 @@ namespace SmartOffice.TFSLibrary2012
             {
                 // Any failure to read the field, such as a type without Description, is logged and
                 // treated as not rich text.
-                return (_workItem.Fields[CoreField.Description].FieldDefinition.FieldType == FieldType.Double);
+                return (_workItem.Fields[CoreField.Description].FieldDefinition.FieldType == FieldType.Html);
             }
             catch
             {
