@@ -193,7 +193,8 @@ namespace SmartOffice.TFSLibrary2013
 					}
 					else
 					{
-						var message = valid[0] as string;
+						var field = valid[0] as Field;
+						var message = field != null ? field.ReferenceName : null;
 						_control.HandleFirstFieldError(message);
 					}
 				}
@@ -220,6 +221,10 @@ namespace SmartOffice.TFSLibrary2013
 				catch (Exception ex)
 				{
 					LoggingHelper.LogException(GetType(), ex);
+					System.Windows.Forms.MessageBox.Show(ex.Message,
+							"SmartWord4DevOps",
+							System.Windows.Forms.MessageBoxButtons.OK,
+							System.Windows.Forms.MessageBoxIcon.Warning);
 				}
 			}
 			else
