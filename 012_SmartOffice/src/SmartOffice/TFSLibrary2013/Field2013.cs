@@ -125,8 +125,8 @@ namespace SmartOffice.TFSLibrary2013
             get
             {
                 // Reports the current value as a string while the old value keeps its original
-                // type; a null current value throws here.
-                return (_field.Value).ToString();
+                // type; a null current value is returned as null.
+                return _field.Value?.ToString();
             }
         }
 
