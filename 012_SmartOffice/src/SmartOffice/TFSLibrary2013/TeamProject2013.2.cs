@@ -146,12 +146,8 @@ namespace SmartOffice.TFSLibrary2013
             var connection = ConnectionInfo as ConnectionInfo2013;
 
             var connectionString = string.Empty;
-            if (connection?.TfsTeamProjectCollection.TeamFoundationServer != null)
-                connectionString = connection.TfsTeamProjectCollection.Uri.Scheme + "://" +
-                                   connection.TfsTeamProjectCollection.Uri.Host
-                                   + ":" + connection.TfsTeamProjectCollection.Uri.Port
-                                   + "/" + connection.TfsTeamProjectCollection.TeamFoundationServer
-                                       .AuthenticatedUserDisplayName;
+            if (connection?.TfsTeamProjectCollection.ConfigurationServer != null)
+                connectionString = connection.TfsTeamProjectCollection.ConfigurationServer.Uri.ToString();
             var tfs = TfsConfigurationServerFactory.GetConfigurationServer(new Uri(connectionString));
             foreach (var collection in tfs.CatalogNode.QueryChildren(
                 new[] { CatalogResourceTypes.ProjectCollection }, false, CatalogQueryOptions.None))
