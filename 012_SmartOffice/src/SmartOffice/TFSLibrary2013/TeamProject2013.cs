@@ -187,16 +187,23 @@ namespace SmartOffice.TFSLibrary2013
                 var testProject = connInfo2013.SelectedTestProject as TestManagementProject2013;
                 var invalidElements = new List<WorkItem>();
                 var invalidFields = new List<WorkItem>();
+                var elementFailed = false;
                 // Third-level elements of the document XML are the work item nodes. A failure on
-                // one element is swallowed so that the remaining elements are still validated.
+                // one element is logged and marks it invalid; the remaining elements are still validated.
                 foreach (var element in documentData.DataXml.XPathSelectElements("/*/*/*"))
                 {
                     try
                     {
                         ValidateWorkItem(ConnectionInfo, project, element, testProject, invalidElements, invalidFields, listDataReferences, invalidElement);
                     }
-                    catch
+                    catch (Exception e)
                     {
+                        LoggingHelper.LogException(GetType(), e);
+                        elementFailed = true;
+                        if (invalidElement != null && !invalidElement.Contains(element))
+                        {
+                            invalidElement.Add(element);
+                        }
                     }
                 }
                 var invalidMessageBuilder = new StringBuilder();
@@ -210,6 +217,10 @@ namespace SmartOffice.TFSLibrary2013
                         invalidMessageBuilder.AppendLine(field.Name);
                     }
                     MessageBox.Show(invalidMessageBuilder.ToString(), "SmartWord4DevOps", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                    return false;
+                }
+                if (elementFailed)
+                {
                     return false;
                 }
             }

@@ -163,9 +163,10 @@ namespace SmartOffice.TFSLibrary2017
                 var selectedTestProject = connectionInfo.SelectedTestProject as TestManagementProject2017;
                 var newWorkItems = new List<WorkItem>();
                 var invalidFields = new List<WorkItem>();
+                var elementFailed = false;
 
                 // Each third-level element of the data XML is one work item. A failure while
-                // validating one element is swallowed so the remaining elements are still checked.
+                // validating one element is logged and marks it invalid; the remaining elements are still checked.
                 foreach (var wiXElement in documentData.DataXml.XPathSelectElements("/*/*/*"))// /Data/Element
                 {
                     try
@@ -173,9 +174,14 @@ namespace SmartOffice.TFSLibrary2017
                         ValidateWorkItem(ConnectionInfo, project, wiXElement, selectedTestProject, newWorkItems, invalidFields, listDataReferences, invalidElement);
 
                     }
-                    catch
+                    catch (Exception e)
                     {
-
+                        LoggingHelper.LogException(GetType(), e);
+                        elementFailed = true;
+                        if (invalidElement != null && !invalidElement.Contains(wiXElement))
+                        {
+                            invalidElement.Add(wiXElement);
+                        }
                     }
                 }
                 var boulder = new StringBuilder();
@@ -193,6 +199,10 @@ namespace SmartOffice.TFSLibrary2017
                     }
                     MessageBox.Show(boulder.ToString(), "SmartWord4DevOps", MessageBoxButtons.OK,
                         MessageBoxIcon.Warning);
+                    return false;
+                }
+                if (elementFailed)
+                {
                     return false;
                 }
 
