@@ -195,8 +195,9 @@ namespace SmartOffice.TFSLibrary2015
                     else
                     {
                         // Only the first entry is shown to the user, and it is passed on as a
-                        // string; any other entry type arrives as null.
-                        var failedList = validationFailedList[0] as string;
+                        // string: a field gives its reference name; any other entry type arrives as null.
+                        var failedField = validationFailedList[0] as Field;
+                        var failedList = failedField != null ? failedField.ReferenceName : validationFailedList[0] as string;
                         _control.HandleFirstFieldError(failedList);
                     }
                     // Returning here means the error branches below run only when an exception is
@@ -222,9 +223,10 @@ namespace SmartOffice.TFSLibrary2015
                 }
                 catch (Exception ex)
                 {
-                    // Other failures are only logged, so the user sees no message and the form
+                    // Other failures are logged and shown to the user, and the form
                     // stays open.
                     LoggingHelper.LogException(GetType(), ex);
+                    System.Windows.Forms.MessageBox.Show(ex.Message, "SmartWord4DevOps", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
             }
             else
