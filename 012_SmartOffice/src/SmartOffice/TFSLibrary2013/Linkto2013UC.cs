@@ -110,7 +110,7 @@ namespace SmartOffice.TFSLibrary2013
                     var grid = ctrl as DataGridView;
                     if (grid != null)
                     {
-                        grid.DataSource = wi;
+                        grid.DataSource = new[] { wi };
                         return;
                     }
                 }

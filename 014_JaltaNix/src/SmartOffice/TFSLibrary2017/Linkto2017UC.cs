@@ -86,7 +86,7 @@ namespace SmartOffice.TFSLibrary2017
                     DataGridView dataGridView = control as DataGridView;
                     if (dataGridView != null)
                     {
-                        dataGridView.DataSource = tfsWorkitem;
+                        dataGridView.DataSource = new[] { tfsWorkitem };
                         return;
                     }
                 }
