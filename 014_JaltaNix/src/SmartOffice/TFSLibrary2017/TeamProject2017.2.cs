@@ -130,10 +130,7 @@ namespace SmartOffice.TFSLibrary2017
             // Without a 2017 connection and an authorized identity the URL stays empty, and the
             // Uri constructor below throws.
             if (conn != null && conn.TfsTeamProjectCollection.AuthorizedIdentity != null)
-                    tfsServerUrL = conn.TfsTeamProjectCollection.Uri.Scheme + "://" +
-                                   conn.TfsTeamProjectCollection.Uri.Host + ":" +
-                                   conn.TfsTeamProjectCollection.Uri.Port + "/" +
-                                   conn.TfsTeamProjectCollection.AuthorizedIdentity.DisplayName;
+                    tfsServerUrL = conn.TfsTeamProjectCollection.ConfigurationServer.Uri.AbsoluteUri;
 
             TfsConfigurationServer configurationServer = TfsConfigurationServerFactory.GetConfigurationServer(new Uri(tfsServerUrL));
 
