@@ -146,9 +146,8 @@ namespace SmartOffice.TFSLibrary2019
     /// </summary>
     public override object NewValue
     {
-      // Converts to string, so a field whose current value is null throws here rather than
-      // returning null.
-      get { return _field.Value.ToString(); }
+      // Converts to string; a field whose current value is null gives null.
+      get { return _field.Value == null ? null : _field.Value.ToString(); }
     }
 
     /// <summary>
