@@ -170,7 +170,7 @@ namespace SmartOffice.TFSLibrary2019
                     }
                     else
                     {
-                        var errorMsg = invalids[0] as string;
+                        var errorMsg = (invalids[0] as Field)?.ReferenceName;
                         _control.HandleFirstFieldError(errorMsg);
                     }
                 }
@@ -189,8 +189,9 @@ namespace SmartOffice.TFSLibrary2019
                 }
                 catch (Exception ex)
                 {
-                    // Other failures are only logged, so the form stays open and no event fires.
+                    // Other failures are logged and shown to the user; the form stays open and no event fires.
                     LoggingHelper.LogException(GetType(), ex);
+                    MessageBox.Show(ex.Message, "SmartWord4DevOps", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 }
             }
             else
