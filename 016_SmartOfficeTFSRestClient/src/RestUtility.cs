@@ -142,9 +142,9 @@ namespace SmartOffice.TFSRestClient
                     client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue(
                     "Basic", Convert.ToBase64String(byteArray));
 
-                    // The work item id is put into the query string as given, without any
+                    // The work item id is put into the path as given, without any
                     // encoding.
-                    var url = string.Format("https://devops-account.example/defaultcollection/_apis/wit/workitems?id={0}&api-version=1.0", workitemId);
+                    var url = string.Format("https://devops-account.example/defaultcollection/_apis/wit/workitems/{0}?api-version=1.0", workitemId);
 
                     using (HttpResponseMessage response = client.GetAsync(url).Result)
                     {
