@@ -539,9 +539,9 @@ namespace SmartOffice.Word.BusinessLogic
             var id = LoggingHelper.LogOperationStart(this.GetType(), "WorkItemImported");
 
             var listid = EVLENO.Utility.LanguagePack.GetList(MyField.SystemId).Select(x => x.ToLower()).Distinct().ToList();
-            // Element names are compared using the full name string, including any namespace, in
-            // lower case. GetUnMappedGroupElements uses only the local name.
-            XElement firstOrDefault = xElement.Elements().FirstOrDefault(elem => listid.Contains(elem.Name.ToString().ToLower()));
+            // Element names are compared by local name in lower case, as in
+            // GetUnMappedGroupElements.
+            XElement firstOrDefault = xElement.Elements().FirstOrDefault(elem => listid.Contains(elem.Name.LocalName.ToLower()));
 
             // When the element has no system-id child, firstOrDefault is null and the check is
             // false for every control. Such an element always counts as not imported.
@@ -1012,9 +1012,9 @@ namespace SmartOffice.Word.BusinessLogic
             XElement workItemTypeNode = dataToTemplateMapping.Xelement.Elements().FirstOrDefault(elem =>
                 {
                     var list = LanguagePack.GetList(MyField.Type, MyField.SystemWorkItemType).Select(x => x.ToLower()).Distinct().ToList();
-                    // The type-name list is in lower case, but element names are compared as
-                    // written. Only lower-case element names match here.
-                    return list.Contains(elem.Name.LocalName);
+                    // The type-name list is in lower case, and element names are compared in
+                    // lower case as well.
+                    return list.Contains(elem.Name.LocalName.ToLower());
                 });
             if (workItemTypeNode == null)
             {
@@ -1593,7 +1593,7 @@ namespace SmartOffice.Word.BusinessLogic
                 if (targetDataXml != null && targetDataXml.Root != null)
                 {
                     string prefix = targetDataXml.Root.GetPrefixOfNamespace(targetDataXml.Root.Name.Namespace);
-                    namespaceManager.AddNamespace(prefix, targetDataXml.Root.Name.NamespaceName);
+                    namespaceManager.AddNamespace(prefix ?? string.Empty, targetDataXml.Root.Name.NamespaceName);
 
                     bool deletedAny = false;
                     // Data under paths that no longer belong to a control is removed from the
@@ -1638,7 +1638,7 @@ namespace SmartOffice.Word.BusinessLogic
 
             if (combinedList.Any(tXpath => tXpath.StartsWith(xPath))) 
             {
-                foreach (XElement element in xElement.Elements())
+                foreach (XElement element in xElement.Elements().ToList())
                 {
                     this.RemoveDeletedControlsDataElements(repositoryControls, targetXpathCollection, element, ref deletedAny);
                 }
@@ -1700,7 +1700,7 @@ namespace SmartOffice.Word.BusinessLogic
                         // Need Xpaths Like Without Index
                         if (sourceXpath.Replace(sourceElementXpath, string.Empty).Count(x => x == '/') <= 1 /*0 or 1*/)
                         {
-                            string controlId = sourceXPathCollection.Keys.OfType<string>().FirstOrDefault(s => ((string)sourceXPathCollection[s]).Contains(xpath));
+                            string controlId = sourceXPathCollection.Keys.OfType<string>().FirstOrDefault(s => (string)sourceXPathCollection[s] == xpath);
                             var baseCAssociated = repository.GetControlById(controlId);
                             string targetControlXpath = baseCAssociated.XPath;
                             // A control marked None has no place in the target yet, so the element
@@ -1743,7 +1743,7 @@ namespace SmartOffice.Word.BusinessLogic
                         // "/r/i[3]" becomes "/r/i[3]/t".
                         string actualTargetXpath = fromTargetXpath + toBeAddedXpath;
                         string controlId =
-                            sourceXPathCollection.Keys.OfType<string>().FirstOrDefault(s => ((string)sourceXPathCollection[s]).Contains(xpath));
+                            sourceXPathCollection.Keys.OfType<string>().FirstOrDefault(s => (string)sourceXPathCollection[s] == xpath);
                         if (controlId != null)
                         {
                             // Hashtable.Add throws on a key already present, so each control id
@@ -1781,7 +1781,7 @@ namespace SmartOffice.Word.BusinessLogic
                         if (targetDataXml.Root != null)
                         {
                             string actualTargetXpath = targetParentsSibling + toBeAddedXpath;
-                            string controlId = sourceXPathCollection.Keys.OfType<string>().FirstOrDefault(s => ((string)sourceXPathCollection[s]).Contains(xpath));
+                            string controlId = sourceXPathCollection.Keys.OfType<string>().FirstOrDefault(s => (string)sourceXPathCollection[s] == xpath);
                             if (controlId != null)
                             {
                                 targetXPathsCollection.Add(controlId, actualTargetXpath);
@@ -1898,7 +1898,7 @@ namespace SmartOffice.Word.BusinessLogic
                     if (targetDataXml != null && targetDataXml.Root != null)
                     {
                         string prefix = targetDataXml.Root.GetPrefixOfNamespace(targetDataXml.Root.Name.Namespace);
-                        namespaceManager.AddNamespace(prefix, targetDataXml.Root.Name.NamespaceName);
+                        namespaceManager.AddNamespace(prefix ?? string.Empty, targetDataXml.Root.Name.NamespaceName);
 
                         bool deletedAny = false;
                         this.RemoveDeletedElements(
@@ -2208,7 +2208,7 @@ namespace SmartOffice.Word.BusinessLogic
                             string xpath = sourceXpath;
                             string toBeAddedXpath = xpath.Replace(sourceElementXpath, string.Empty);
                             string actualTargetXpath = fromTargetXpath + toBeAddedXpath;
-                            string controlId = sourceXPathCollection.Keys.OfType<string>().FirstOrDefault(s => ((string)sourceXPathCollection[s]).Contains(xpath));
+                            string controlId = sourceXPathCollection.Keys.OfType<string>().FirstOrDefault(s => (string)sourceXPathCollection[s] == xpath);
                             if (controlId != null)
                             {
                                 targetXPathsCollection.Add(controlId, actualTargetXpath);

@@ -548,7 +548,7 @@ namespace SmartOffice.Word.BusinessLogic
 
             // The root's own namespace is registered under whatever prefix the root uses for it,
             // which may be empty.
-            prefixOfNamespace = xDocument.Root.GetPrefixOfNamespace(xDocument.Root.Name.Namespace);
+            prefixOfNamespace = xDocument.Root.GetPrefixOfNamespace(xDocument.Root.Name.Namespace) ?? string.Empty;
             namespaceMgr.AddNamespace(prefixOfNamespace, ns.NamespaceName);
 
             return namespaceMgr;
