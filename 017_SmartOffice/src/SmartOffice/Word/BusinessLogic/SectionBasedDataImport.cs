@@ -55,9 +55,9 @@ namespace SmartOffice.Word.BusinessLogic
             bool isFlatList = parentElement != null && parentElement.Elements().All(elem => elem.HasElements);
             if (!isFlatList && parentElement != null)
             {
-                // Only the English name of the result ID is searched here, unlike the
-                // case-insensitive lookup in WorkItemImported.
-                parentElementId = parentElement.Elements().FirstOrDefault(elem => elem.Name.LocalName == LanguagePack.Instance[MyLanguages.English, MyField.quotaResultID]);
+                // The result ID is searched by any name in the pack, ignoring case, as in
+                // WorkItemImported.
+                parentElementId = parentElement.Elements().FirstOrDefault(elem => LanguagePack.GetList(MyField.quotaResultID).Select(x => x.ToLower()).Distinct().ToList().Contains(elem.Name.LocalName.ToLower()));
             }
 
             XElement child = element.Elements().FirstOrDefault(elem => LanguagePack.GetList(MyField.systemIDListId, MyField.quotaIDListId).Select(x => x.ToLower()).Distinct().ToList().Contains(elem.Name.LocalName.ToLower()));
@@ -78,7 +78,7 @@ namespace SmartOffice.Word.BusinessLogic
                 // Flat lists match only top-level controls, whose ParentId is an empty string, not
                 // null.
                 return elem != null && (elem.ComplexType.AppInfo == workItemTyeValue && baseCc.ParentId == string.Empty);
-            }) : baseContentControls.FindAll(baseCc => baseCc.MetaInfo.SysRef != null && baseCc.MetaInfo.SysRef.Exists(sysRef => parentElementId != null && sysRef.Id == parentElementId.Value))).OrderBy(baseCc => baseCc.EndRange).LastOrDefault();
+            }) : baseContentControls.FindAll(baseCc => baseCc.MetaInfo != null && baseCc.MetaInfo.SysRef != null && baseCc.MetaInfo.SysRef.Exists(sysRef => parentElementId != null && sysRef.Id == parentElementId.Value))).OrderBy(baseCc => baseCc.EndRange).LastOrDefault();
             LoggingHelper.LogOperationEnd(GetType(), start, "FindImediateControl");
             return baseContentControl;
         }
