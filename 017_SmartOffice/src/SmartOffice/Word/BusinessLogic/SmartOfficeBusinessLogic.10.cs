@@ -142,12 +142,12 @@ namespace SmartOffice.Word.BusinessLogic
         protected override bool WorkItemImported(XElement xElement, ContentControlRepository repository)
         {
             // The id element may be named after any language's label for the Id field. Names are
-            // lowercased and de-duplicated before matching, so the element's local name has to be
-            // lowercase to match.
+            // lowercased and de-duplicated before matching, and the element's local name is
+            // lowercased for the comparison.
             List<string> idList = LanguagePack.GetList(MyField.Id).ToList().Select(s => s.ToLower()).Distinct().ToList();
 
             // WorkItem
-            XElement id = xElement.Elements().FirstOrDefault(elem => idList.Contains(elem.Name.LocalName));
+            XElement id = xElement.Elements().FirstOrDefault(elem => idList.Contains(elem.Name.LocalName.ToLower()));
             // True only when some control already in this query block has a SysRef whose Id equals
             // the item's id element. When the item has no id element, nothing counts as imported
             // and the item is imported again.
