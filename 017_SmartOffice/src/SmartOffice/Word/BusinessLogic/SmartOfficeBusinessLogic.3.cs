@@ -210,9 +210,9 @@ namespace SmartOffice.Word.BusinessLogic
                         });
                         if (newelement == null)
                         {
-                            // Stops the whole pass rather than skipping this control, so controls
-                            // after the first unmatched one are not remapped.
-                            return;
+                            // Skips this control only, so controls after an unmatched one are
+                            // still remapped.
+                            continue;
                         }
 
                         string newTag = newelement.XsdTag.TagString;
@@ -355,7 +355,10 @@ namespace SmartOffice.Word.BusinessLogic
                         }
                     }
                 }
-                catch { }
+                catch (Exception ex)
+                {
+                    LoggingHelper.LogException(GetType(), ex);
+                }
                 finally
                 {
                     // Runs even if saving threw, so an empty document never keeps old data XML;
