@@ -263,11 +263,11 @@ namespace SmartOffice.Word.BusinessLogic
                         var pos = objectPath1.LastIndexOf('[');
                         var pos1 = objectPath1.LastIndexOf(']');
 
-                        var len = objectPath1.Length - pos1;
+                        var len = pos1 - pos - 1;
                         // The index is the number inside the last bracket pair of the object path.
                         // For "a/b[2]", pos is 3, pos1 is 5 and len is 1, so Substring(4, 1) gives
                         // "2". A path too short for that span is skipped.
-                        if (objectPath1.Length < pos + 1 + len)
+                        if (len < 0 || objectPath1.Length < pos + 1 + len)
                             continue;
                         int index;
                         int.TryParse(objectPath1.Substring(pos + 1, len), out index);
