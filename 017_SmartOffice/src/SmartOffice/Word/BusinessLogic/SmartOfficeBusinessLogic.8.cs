@@ -879,9 +879,9 @@ namespace SmartOffice.Word.BusinessLogic
                 foreach (var currentDocNode in currentDocumentNodeElements)
                 {
                     // Child elements are paired by position. When the stored node has fewer
-                    // children, indexing past its end throws, and the caller's catch handles it.
+                    // children, the extra current children have no counterpart and are skipped.
                     int index = currentDocumentNodeElements.IndexOf(currentDocNode);
-                    if (index != -1)
+                    if (index != -1 && index < previousDataNodeElements.Count)
                     {
                         XElement compressedXDocNode = previousDataNodeElements[index];
                         DeepCompareAndMarkContentControl(repository, currentDocNode, compressedXDocNode);
