@@ -165,7 +165,7 @@ namespace SmartOffice.Word.BusinessLogic
                     // The xpaths in the hashtable use the "ns" prefix, so it must be bound to the
                     // schema URI before selecting.
                     nsmgr.AddNamespace("ns", uri);
-                    var xElement = dataXmlForRichText.XPathSelectElement(xPath, nsmgr).Parent;
+                    var xElement = dataXmlForRichText.XPathSelectElement(xPath, nsmgr)?.Parent;
 
                     // Empty work items get no hidden fields, so they remain empty for later
                     // checks.
@@ -362,6 +362,10 @@ namespace SmartOffice.Word.BusinessLogic
                 {
                     string controlId = entry.Key.ToString();
                     BaseContentControl bccControl = repository.GetControlById(controlId);
+                    if (bccControl == null)
+                    {
+                        continue;
+                    }
                     // Each group is searched in full, so one control with a system reference marks
                     // every xpath of that group.
                     List<BaseContentControl> controls = repository.GetBaseContentControlsForGroupId(bccControl.GroupId);
@@ -375,9 +379,8 @@ namespace SmartOffice.Word.BusinessLogic
                         }
                     }
                     string xPath = entry.Value.ToString();
-                    // If any step throws, including a duplicate xpath key, the whole map is logged
-                    // and null is returned.
-                    returnDictionary.Add(xPath, hasSysRef);
+                    // If any step throws, the error is logged and null is returned.
+                    returnDictionary[xPath] = hasSysRef;
                 }
                 return returnDictionary;
             }
@@ -679,6 +682,10 @@ namespace SmartOffice.Word.BusinessLogic
                 // The rebuilt data replaces the caller's updatedDataXml for the hashing and
                 // comparison below. It may be null, as BuildDataXml allows.
                 updatedDataXml = BuildDataXml(schema, repository.BaseContentControls, repository, _smartWordAddin, PropertyXmlNamespace);
+                if (updatedDataXml == null)
+                {
+                    return;
+                }
             }
 
 
