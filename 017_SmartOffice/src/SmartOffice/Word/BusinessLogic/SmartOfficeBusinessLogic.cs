@@ -137,7 +137,7 @@ namespace SmartOffice.Word.BusinessLogic
             if (ccsWithSysRef != null && ccsWithSysRef.Count != 0)
             {
                 // References are grouped by the sequence of SysRef ids on each control.
-                var filteredSysRef = ccsWithSysRef.GroupBy(obj => obj.SysRef.Select(sysRef => sysRef.Id)).Distinct();
+                var filteredSysRef = GroupBySequence(ccsWithSysRef, obj => obj.SysRef.Select(sysRef => sysRef.Id)).Distinct();
                 CreateDataReferences(filteredSysRef, listDataReferences, repository);
                 //Create Data references for non-control fields
                 CreateDataReferencesForNonControlFields(listDataReferences, repository, dataDocument, dataToControlMap);
@@ -481,6 +481,33 @@ namespace SmartOffice.Word.BusinessLogic
                 baseContentControl.MetaInfo.IsFalseDirty = false;
             }
             return controlsToBeReset;
+        }
+
+        private static IEnumerable<IGrouping<IEnumerable<TKey>, TSource>> GroupBySequence<TSource, TKey>(IEnumerable<TSource> source, Func<TSource, IEnumerable<TKey>> keySelector)
+        {
+            return source.GroupBy(keySelector, new SequenceKeyComparer<TKey>());
+        }
+
+        private sealed class SequenceKeyComparer<T> : IEqualityComparer<IEnumerable<T>>
+        {
+            public bool Equals(IEnumerable<T> x, IEnumerable<T> y)
+            {
+                if (ReferenceEquals(x, y)) return true;
+                if (x == null || y == null) return false;
+                return x.SequenceEqual(y);
+            }
+
+            public int GetHashCode(IEnumerable<T> obj)
+            {
+                if (obj == null) return 0;
+                unchecked
+                {
+                    var hash = 17;
+                    foreach (var item in obj)
+                        hash = hash * 31 + (item == null ? 0 : EqualityComparer<T>.Default.GetHashCode(item));
+                    return hash;
+                }
+            }
         }
 
         #endregion
