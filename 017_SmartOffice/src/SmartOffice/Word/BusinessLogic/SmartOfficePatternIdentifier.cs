@@ -49,7 +49,9 @@ namespace SmartOffice.Word.BusinessLogic
                 // Header and footer stories have their own position numbering, so their controls
                 // are left out of the start and end comparison.
                 var controls = contentControls.Where(baseCc => baseCc.Control != null)
-                        .Where(baseCc=>baseCc.Control.Range.StoryType != Microsoft.Office.Interop.Word.WdStoryType.wdPrimaryHeaderStory && baseCc.Control.Range.StoryType != Microsoft.Office.Interop.Word.WdStoryType.wdPrimaryFooterStory).ToList();
+                        .Where(baseCc=>baseCc.Control.Range.StoryType != Microsoft.Office.Interop.Word.WdStoryType.wdPrimaryHeaderStory && baseCc.Control.Range.StoryType != Microsoft.Office.Interop.Word.WdStoryType.wdPrimaryFooterStory
+                            && baseCc.Control.Range.StoryType != Microsoft.Office.Interop.Word.WdStoryType.wdFirstPageHeaderStory && baseCc.Control.Range.StoryType != Microsoft.Office.Interop.Word.WdStoryType.wdFirstPageFooterStory
+                            && baseCc.Control.Range.StoryType != Microsoft.Office.Interop.Word.WdStoryType.wdEvenPagesHeaderStory && baseCc.Control.Range.StoryType != Microsoft.Office.Interop.Word.WdStoryType.wdEvenPagesFooterStory).ToList();
                 // SingleOrDefault throws if two controls share the lowest start (or highest end),
                 // and it returns null when the filtered list is empty, in which case the group is
                 // skipped.
