@@ -103,6 +103,10 @@ namespace SmartOffice.Word.BusinessLogic
                             var value = relatedControl.GetValue();
                             controlValues = connectionInfo.SelectedTeamProject.GetAllowedValues(connectionInfo, Convert.ToInt32(sysRef), relatedControl.Element.FieldName, value, baseContentControl.Element.FieldName);
                         }
+                        else
+                        {
+                            controlValues = connectionInfo.SelectedTeamProject.GetAllowedValues(connectionInfo, Convert.ToInt32(sysRef), baseContentControl.Element.FieldName, null);
+                        }
                     }
                     if (baseContentControl.Element.WorkflowFields == null || (baseContentControl.Element.WorkflowFields.Count == 0 && (controlValues == null || controlValues.Count == 0)))
                     {
@@ -169,6 +173,10 @@ namespace SmartOffice.Word.BusinessLogic
                     var relatedControl = relatedControls[0];
                     var value = relatedControl.GetValue();
                     allowedValues = currentConnection.SelectedTeamProject.GetAllowedValues(currentConnection, processName, relatedControl.Element.FieldName, value, baseContentControl.Element.FieldName);
+                }
+                else
+                {
+                    allowedValues = currentConnection.SelectedTeamProject.GetAllowedValues(currentConnection, processName, baseContentControl.Element.FieldName, string.Empty);
                 }
             }
             if (baseContentControl.Element.WorkflowFields == null || (baseContentControl.Element.WorkflowFields.Count == 0 && (allowedValues == null || allowedValues.Count == 0)))
