@@ -429,6 +429,15 @@ namespace JaltaNix.Word.OpenXml.BusinessLogic
                         el.RemoveAllChildren<DocumentFormat.OpenXml.Wordprocessing.Run>();
                         openXmlElement = el;
                     }
+                    else if (openXmlElement is TableCell)
+                    {
+                        foreach (var child in openXmlElement.ChildElements.Where(c => !(c is TableCellProperties)).ToList())
+                        {
+                            child.Remove();
+                        }
+
+                        openXmlElement = openXmlElement.AppendChild(new Paragraph());
+                    }
                     else
                     {
                         openXmlElement.RemoveAllChildren();
