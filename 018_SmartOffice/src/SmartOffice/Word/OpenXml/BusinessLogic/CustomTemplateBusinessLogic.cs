@@ -62,6 +62,8 @@ namespace SmartOffice.Word.OpenXml.BusinessLogic
         {
             var templateInserted = false;
 
+            var recordingStarted = false;
+
             byte[] contentBytes;
 
             var path = TempManagerUtility.GetTempFileName();
@@ -108,6 +110,7 @@ namespace SmartOffice.Word.OpenXml.BusinessLogic
                 // Recording has to start before InsertFile so that the controls created by the
                 // insert go into the repository cache read below.
                 this._repository.RecordNewControls(true);
+                recordingStarted = true;
                 
                 try
                 {
@@ -165,7 +168,7 @@ namespace SmartOffice.Word.OpenXml.BusinessLogic
                 });
 
                 // The method returns true only when at least one control was recorded. Any
-                // exception here is swallowed, and the result stays whatever was set so far.
+                // exception here is logged, and the result is false.
                 templateInserted = controls.Count > 0;
 
                 GroupManager.SetGroupId(controls);
@@ -173,10 +176,18 @@ namespace SmartOffice.Word.OpenXml.BusinessLogic
                 GroupManager.SetParent(controls);
 
                 this._repository.TerminateRecordingControls();
+                recordingStarted = false;
             }
-            catch
+            catch (Exception exception)
             {
-                // ignored
+                LoggingHelper.LogException(this.GetType(), exception);
+
+                templateInserted = false;
+
+                if (recordingStarted)
+                {
+                    this._repository.TerminateRecordingControls();
+                }
             }
             finally
             {
