@@ -33,7 +33,11 @@ namespace SmartOffice.Word.OpenXml.BusinessLogic
         /// </summary>
         private static void CreateRoot(XElement xRoot)
         { 
-            _root = new XElement(_ns + "Root", new XAttribute(XNamespace.Xmlns + "ns", _ns));
+            _root = new XElement(_ns + "Root");
+            if (_ns != XNamespace.None)
+            {
+                _root.Add(new XAttribute(XNamespace.Xmlns + "ns", _ns));
+            }
             foreach (var attribute in xRoot.Attributes())
             {
                 _root.SetAttributeValue(attribute.Name, attribute.Value);
@@ -120,6 +124,7 @@ namespace SmartOffice.Word.OpenXml.BusinessLogic
             var weightCount = 0;
 			XDocument xDoc;
 			var clonedElement = new Dictionary<XElement, Int32>();
+			var lastDocElements = new Dictionary<XElement, Int32>();
 
         	//Special handling for the top level element with thresholdValue as parameter
 			for (int i = 0; i < elements.Count; i++)
@@ -149,6 +154,7 @@ namespace SmartOffice.Word.OpenXml.BusinessLogic
                     // The single-element document maps its last level-2 target path to the source
                     // element's path.
                     BreakedDocXpath.Add(xDoc, new Dictionary<String, String> { { GetLatestXElement(xDoc.Root, 2, 0).GetAbsoluteXPath(), knull.GetAbsoluteXPath() } });
+					lastDocElements = new Dictionary<XElement, Int32>(tempElem);
 					tempElem.Clear();
 					weightCount++;
 				}
@@ -161,6 +167,7 @@ namespace SmartOffice.Word.OpenXml.BusinessLogic
                     documentsWithWeightage.Add(xDoc, weight);
 					documentsList.Add(xDoc, ++docSequence);
 					BreakedDocXpath.Add(xDoc, _xPathDictionary);
+					lastDocElements = new Dictionary<XElement, Int32>(clonedElement);
                     clonedElement.Clear();
 
 					//after creating the document, assign the weight to 1 to add current element node weight
@@ -172,28 +179,24 @@ namespace SmartOffice.Word.OpenXml.BusinessLogic
             {
                 var weight = clonedElement.Values.Sum();
                 // A small trailing group is merged with the previous document by rebuilding it
-                // from the tail of the element list; the last document added is removed from all
+                // together with that document's elements; the last document added is removed from all
                 // three maps.
                 if ((weight <= thresholdValue * PercentageForLastGroup) && documentsList.Count != 0)
                 {
                     //if max limit exceeds then remove the last element from the list to create a last document with more allocation
-                    var element = elements.Count-1;
-                    // Example: 10 elements, 2 pending, threshold 5 gives start 9-(1+5)=3, so
-                    // elements 3 to 9 form the last document.
-                    var start = element - ((clonedElement.Count - 1) + thresholdValue);
-                    clonedElement.Clear();
-                    for (var i = start; i <= element; i++)
-                    {
-						clonedElement.Add(elements.Keys.ElementAt(i), elements.Values.ElementAt(i));
-                    }
+                    // The previous document's elements and the trailing group form the last
+                    // document, in source order.
+                    var lastGroup = clonedElement.Concat(lastDocElements).ToDictionary(p => p.Key, p => p.Value);
+                    clonedElement = elements.Where(p => lastGroup.ContainsKey(p.Key)).ToDictionary(p => p.Key, p => p.Value);
 
                     documentsWithWeightage.Remove(documentsList.Keys.ElementAt(documentsList.Count - 1));
                     documentsList.Remove(documentsList.Keys.ElementAt(documentsList.Count - 1));
                     BreakedDocXpath.Remove(BreakedDocXpath.Keys.ElementAt(BreakedDocXpath.Count - 1));
                     docSequence--;
                 }
-                // The final document is not added to documentsWithWeightage, unlike the others.
+                // The final document is added to documentsWithWeightage, like the others.
                 xDoc = FillDocument(clonedElement);
+                documentsWithWeightage.Add(xDoc, clonedElement.Values.Sum());
                 documentsList.Add(xDoc, ++docSequence);
                 BreakedDocXpath.Add(xDoc, _xPathDictionary);
                 clonedElement.Clear();
@@ -278,9 +281,9 @@ namespace SmartOffice.Word.OpenXml.BusinessLogic
                 {
 					if (parent != tempkey)
                     {
-                        // Ancestors are recreated as empty elements; their attributes are not
+                        // Ancestors are recreated without children; their attributes are
                         // copied.
-                        temp = new XElement(_ns + parent.Name.LocalName);
+                        temp = new XElement(_ns + parent.Name.LocalName, parent.Attributes());
 						if (!MatchDocWTemp(xDoc, current, parent))
                         {
                             temp.Add(current);
