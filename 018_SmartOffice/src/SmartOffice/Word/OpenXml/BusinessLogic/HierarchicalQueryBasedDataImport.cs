@@ -83,7 +83,7 @@ namespace SmartOffice.Word.OpenXml.BusinessLogic
                 // Matches the same element, or one with the same complex type and name; only
                 // unmapped entries are candidates.
                 var mapping = groupData.ToList().Find(
-                        dataToTemp => dataToTemp.IsMapped == false &&
+                        dataToTemp => dataToTemp.IsMapped == false && dataToTemp.Element != null &&
                             (dataToTemp.Element == elementByXsdTag ||
                              (dataToTemp.Element.ComplexType == elementByXsdTag.ComplexType && dataToTemp.Element.Name == elementByXsdTag.Name)
                             )
