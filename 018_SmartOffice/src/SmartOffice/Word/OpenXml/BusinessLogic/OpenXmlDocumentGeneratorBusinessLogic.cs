@@ -239,10 +239,13 @@ namespace SmartOffice.Word.OpenXml.BusinessLogic
                         task = new Task(() =>
                         {
                             string base64String = XmlUtility.GetOpenXmlUsingDocument(controlValueContext.Document, GenericControlRepository.OfficeVersion);
-                            if (controlValueContext.SdtId != null && !GenericControlRepository.CachedRichMl.ContainsKey(controlValueContext.SdtId.Val))
+                            lock (GenericControlRepository.CachedRichMl)
                             {
-                                List<string> openXmlContent = new List<string> { base64String, string.Empty };
-                                GenericControlRepository.CachedRichMl.Add(controlValueContext.SdtId.Val, openXmlContent);
+                                if (controlValueContext.SdtId != null && !GenericControlRepository.CachedRichMl.ContainsKey(controlValueContext.SdtId.Val))
+                                {
+                                    List<string> openXmlContent = new List<string> { base64String, string.Empty };
+                                    GenericControlRepository.CachedRichMl.Add(controlValueContext.SdtId.Val, openXmlContent);
+                                }
                             }
                         });
                         taskList.Add(task);
@@ -1021,7 +1024,7 @@ namespace SmartOffice.Word.OpenXml.BusinessLogic
                                     {
                                         // Clone to work with multiple.
                                         SdtElement sdtElement = (SdtElement)sdtcontrol.Clone();
-                                        SdtId id = sdtcontrol.SdtProperties.ChildElements.First<SdtId>();
+                                        SdtId id = sdtElement.SdtProperties.ChildElements.First<SdtId>();
                                         if (id != null)
                                         {
                                             id.Val = (Int32Value)this.GenericControlRepository.GetNewControlId();
@@ -1674,7 +1677,10 @@ namespace SmartOffice.Word.OpenXml.BusinessLogic
             if (controlValue == string.Empty && id != null)
             {
                 var openXmlContents = new List<string> { controlValue };
-                this.GenericControlRepository.CachedRichMl.Add(id.Val, openXmlContents);
+                lock (this.GenericControlRepository.CachedRichMl)
+                {
+                    this.GenericControlRepository.CachedRichMl.Add(id.Val, openXmlContents);
+                }
             }
 
             return false;
@@ -1732,12 +1738,15 @@ namespace SmartOffice.Word.OpenXml.BusinessLogic
 
                 // Each cached entry holds the markup and the source HTML. The first entry for an
                 // id wins.
-                if (id != null && !this.GenericControlRepository.CachedRichMl.ContainsKey(id.Val))
+                lock (this.GenericControlRepository.CachedRichMl)
                 {
-                    var openXmlContents = new List<string>();
-                    openXmlContents.Add(wordMl);
-                    openXmlContents.Add(cValue);
-                    this.GenericControlRepository.CachedRichMl.Add(id.Val, openXmlContents);
+                    if (id != null && !this.GenericControlRepository.CachedRichMl.ContainsKey(id.Val))
+                    {
+                        var openXmlContents = new List<string>();
+                        openXmlContents.Add(wordMl);
+                        openXmlContents.Add(cValue);
+                        this.GenericControlRepository.CachedRichMl.Add(id.Val, openXmlContents);
+                    }
                 }
 
                 #endregion Rtl
@@ -1791,7 +1800,10 @@ namespace SmartOffice.Word.OpenXml.BusinessLogic
 
             // The container width is stored on the mapping even when the element has no type and
             // nothing is generated.
-            dataToTemplateMapping.OpenXmlMapping.ContainerWidth = containerWidth;
+            if (dataToTemplateMapping.OpenXmlMapping != null)
+            {
+                dataToTemplateMapping.OpenXmlMapping.ContainerWidth = containerWidth;
+            }
             if (type == null)
             {
                 return string.Empty;
@@ -1800,8 +1812,12 @@ namespace SmartOffice.Word.OpenXml.BusinessLogic
             var tabularFieldColumns = type.TabularFieldColumns;
             var executingAssembly = this.GetType().Assembly;
 
-            var tempKeyValue = this.GenericControlRepository.GetOpenXmlMapping(dataToTemplateMapping.OpenXmlMapping.ControlId);
-            string tempKey = tempKeyValue.Key;
+            string tempKey = null;
+            if (dataToTemplateMapping.OpenXmlMapping != null)
+            {
+                var tempKeyValue = this.GenericControlRepository.GetOpenXmlMapping(dataToTemplateMapping.OpenXmlMapping.ControlId);
+                tempKey = tempKeyValue.Key;
+            }
             int workItemId = 0;
             if (tempKey != null)
             {
@@ -1924,14 +1940,15 @@ namespace SmartOffice.Word.OpenXml.BusinessLogic
                     }
                     else
                     {
+                        OpenXmlElement textRun = controlText.Parent;
                         foreach (string value in values)
                         {
                             var run = new Run();
                             var text = new Text(value);
                             run.Append(text);
-                            controlText.InsertBeforeSelf(run);
+                            textRun.InsertBeforeSelf(run);
                             Run runBreak = new Run(new Break());
-                            controlText.InsertBeforeSelf(runBreak);
+                            textRun.InsertBeforeSelf(runBreak);
                         }
 
                         if (controlText != null)
