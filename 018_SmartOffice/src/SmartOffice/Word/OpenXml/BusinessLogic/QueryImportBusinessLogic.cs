@@ -382,7 +382,7 @@ namespace SmartOffice.Word.OpenXml.BusinessLogic
                     // repeats its whole containing table.
                     var tableToRepeat = imediateControlTag.Ancestors<Table>().LastOrDefault();
                     if (tableToRepeat == null)
-                        imediateControlTag = GetImediateControlTag(body, dataToTemplateMapping);
+                        imediateControlTag = GetImediateControlTag(body, dataToTemplateMapping) ?? imediateControlTag;
                     // code to remove ControlIds control
                     var removeAddedControl = false;
                     var parentNodeSdtElement = imediateControlTag.Ancestors<SdtElement>().FirstOrDefault();
@@ -649,7 +649,8 @@ namespace SmartOffice.Word.OpenXml.BusinessLogic
                 topDataToTemplateMapping.Bottom = dataToTemplateMapping;
                 dataSource.TopOfHeirarchy = topDataToTemplateMapping;
                 // The loop ends only when no unmapped child groups remain. A child that never
-                // becomes mapped keeps it running.
+                // becomes mapped is dropped from the list once it has been applied.
+                var appliedChildNodes = new HashSet<XElement>();
                 while (UnMappedChildNodes.Count > 0)
                 {
                     var childNode = UnMappedChildNodes.FirstOrDefault();
@@ -658,9 +659,10 @@ namespace SmartOffice.Word.OpenXml.BusinessLogic
                     if (childNode == null || !UnMappedChildNodes.Contains(childNode.Parent))
                     {
                         ApplyGroupTemplate(childNode, dynamicTemplates, dataSource, wordDocument, allDescendents, pageWidth);
+                        appliedChildNodes.Add(childNode);
                         // The list is rebuilt after each application because applying a child maps
                         // it and may map its descendants.
-                        UnMappedChildNodes = GetUnMappedChildGroupElements(xElement, true);
+                        UnMappedChildNodes = GetUnMappedChildGroupElements(xElement, true).Where(node => !appliedChildNodes.Contains(node)).ToList();
                         var map1 = dataSource.GetDataToTemplateMapping(childNode);
                         map1.Top = topDataToTemplateMapping;
                     }
