@@ -195,7 +195,7 @@ namespace SmartOffice.Word.OpenXml.BusinessLogic.ReverseEngineering
 
                         // Elements is empty here, so InsertElements puts the control before the
                         // placeholder run instead of after it.
-                        InsertElements(groupTitleInDocument.ChildElements.First(), Control, Elements);
+                        InsertElements(run, Control, Elements);
                         return true;
                     }
                 }
@@ -291,7 +291,7 @@ namespace SmartOffice.Word.OpenXml.BusinessLogic.ReverseEngineering
                 }
                 foreach (var commentref in commentReference)
                 {
-                    groupTitleInDocument.Append(new List<OpenXmlElement>() { commentref });
+                    groupTitleInDocument.Append(new List<OpenXmlElement>() { new Run(commentref) });
                 }
 
             }
