@@ -219,10 +219,11 @@ namespace SmartOffice.Word.OpenXml.BusinessLogic.ReverseEngineering
                     var cellArray = row.Descendants<TableCell>().ToList();
                     for (int index = 0; index < columnFields.Count; index++)
                     {
-                        // controlList is indexed by column position, but SetControlList skips
-                        // unmatched columns, so the indexes line up only when every column
-                        // resolves to a schema field.
-                        if (controlList[index].IsHtml) continue;
+                        // The schema field is looked up by Name for this column, and columns
+                        // that do not resolve to a schema field are not checked.
+                        var controlField = complexType.SubElements.FirstOrDefault(e => string.Equals(e.Name, columnFields[index]
+                            , StringComparison.CurrentCultureIgnoreCase));
+                        if (controlField == null || controlField.IsHtml) continue;
 
                         var celList = cellArray[index].ChildElements.ToList().FindAll(x => !(x is TableCellProperties));
                         bool isempty = HasIrrelevantData(celList);
