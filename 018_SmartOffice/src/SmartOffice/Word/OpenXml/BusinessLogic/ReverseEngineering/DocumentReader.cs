@@ -247,7 +247,7 @@ namespace SmartOffice.Word.OpenXml.BusinessLogic.ReverseEngineering
                         if (rows.Any())
                         {
                             var firstRow = rows.First();
-                            var columnCount = firstRow.OfType<TableCell>().Count();
+                            var columnCount = firstRow.Descendants<TableCell>().Count();
                             // A table is skipped when any row has a different cell count from the
                             // first row, or when any cell is vertically merged. This keeps the
                             // column list aligned with every row.
