@@ -244,11 +244,12 @@ namespace SmartOffice.Word.OpenXml.BusinessLogic.ReverseEngineering
             catch (Exception ex)
             {
                 LoggingHelper.LogException(this.GetType(), ex);
+                LoggingHelper.LogOperationEnd(this.GetType(), logStart, "Apply");
+                return false;
             }
 
             LoggingHelper.LogOperationEnd(this.GetType(), logStart, "Apply");
-            // Returns true even after an exception, so callers cannot tell a failed fill from a
-            // successful one; only a missing mapping, schema element or title fill gives false.
+            // A missing mapping, schema element or title fill, or an exception, gives false.
             return true;
         }
 
@@ -278,7 +279,7 @@ namespace SmartOffice.Word.OpenXml.BusinessLogic.ReverseEngineering
         }
 
         /// <summary>
-        /// Recursion depth grows with the number of siblings in the section, one call per block
+        /// Walks the siblings of the section in a loop, one step per block
         /// element. Elements holding tracked deletions are skipped but the walk continues past
         /// them.
         /// </summary>
@@ -293,19 +294,19 @@ namespace SmartOffice.Word.OpenXml.BusinessLogic.ReverseEngineering
                 // Reference equality: the end heading is returned without being added, so it never
                 // becomes part of this group's description. A null sibling with a null endHeading
                 // also ends here.
-                if (sibling == endHeading)
-                    return sibling;
+                while (sibling != endHeading)
+                {
+                    if (!sibling.Descendants<Deleted>().Any())
+                        descriptionElements.Add(sibling);
 
-                if (!sibling.Descendants<Deleted>().Any())
-                    descriptionElements.Add(sibling);
+                    var next = sibling.NextSibling();
+                    // The end of the body returns null, telling the caller the group runs to the end
+                    // of the document.
+                    if (next is SectionProperties)
+                        return null;
 
-                var next = sibling.NextSibling();
-                // The end of the body returns null, telling the caller the group runs to the end
-                // of the document.
-                if (next is SectionProperties)
-                    return null;
-                
-                sibling = GetDescription(descriptionElements, next, endHeading);
+                    sibling = next;
+                }
                 return sibling;
             }
             catch (Exception ex)
