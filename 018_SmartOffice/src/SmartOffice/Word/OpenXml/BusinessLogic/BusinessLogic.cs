@@ -70,6 +70,9 @@ namespace SmartOffice.Word.OpenXml.BusinessLogic
 
             repository.DataImportContext.GeneratedData = dataSource.XDocument.ToString();
             var documentGenerator = ServiceManager.GetAvailableService(this);
+            // Without a host that answers, the import runs in this process.
+            if (documentGenerator == null)
+                return ImportDataProcess(connectionInfo, dataSource, repository, totalWi);
             try
             {
                 var result = documentGenerator.ImportData(repository, CultureInfo.CurrentUICulture.Name);

@@ -171,29 +171,42 @@ namespace SmartOffice.Word.OpenXml.BusinessLogic
                     // A host that fails the ping is dropped from the pool but its process is not
                     // killed here; PingHost has usually removed it already, and removing it twice
                     // does no harm.
-                    HostProcesses.Remove(host);
+                    RemoveHost(host);
                 }
             }
 
             // If any available service host not found, create a new one
             bool isValidProcess = false;
 
-            // New addresses continue from the current pool size, so they may repeat the address of
-            // a host that was removed earlier.
+            // New addresses continue from the current pool size and skip any address still held by
+            // a pooled host.
             int index = HostProcesses.Count;
+            int attempts = 0;
 
             LoggingHelper.LogDebug(classtype, "Service Manager no Service available creating new ");
 
-            // This loop keeps starting hosts at rising indexes until one answers a ping, with no
-            // upper bound. If StartServiceHost returns null, for example when the executable is
-            // missing, the log call on the next line throws.
-            while (!isValidProcess)
+            // This loop keeps starting hosts at rising indexes until one answers a ping, for at
+            // most the default service limit of attempts. If StartServiceHost returns null, for
+            // example when the executable is missing, the loop stops.
+            while (!isValidProcess && attempts < _defaultServiceLimit)
             {
+                attempts++;
+
+                while (FindHost(p => p.Address == string.Concat(Path, index)) != null)
+                {
+                    index++;
+                }
+
                 string address = string.Concat(Path, index);
 
                 LoggingHelper.LogDebug(classtype, "Service Manager GetServiceHost Start");
 
                 HostProcessData startServiceHost = StartServiceHost(address);
+
+                if (startServiceHost == null)
+                {
+                    break;
+                }
 
                 LoggingHelper.LogDebug(classtype, "Service Manager GetServiceInstance End ");
 
@@ -219,7 +232,7 @@ namespace SmartOffice.Word.OpenXml.BusinessLogic
                 index++;
             }
 
-            return documentGenerator;
+            return isValidProcess ? documentGenerator : null;
         }
 
         /// <summary>
@@ -234,7 +247,7 @@ namespace SmartOffice.Word.OpenXml.BusinessLogic
             }
 
             // If client has finished using the service, remove it from the client list of host process object
-            HostProcessData hostProcessObject = HostProcesses.Find(p => p.ClientList.Contains(documentGenerator));
+            HostProcessData hostProcessObject = FindHost(p => p.ClientList.Contains(documentGenerator));
             // A channel that belongs to no pooled host is ignored, for example when its host has
             // already exited or been removed.
             if (hostProcessObject == null)
@@ -260,7 +273,7 @@ namespace SmartOffice.Word.OpenXml.BusinessLogic
             int removecount = 0;
 
             // Kill the inactive host processes
-            foreach (HostProcessData hostProcessData in HostProcesses.ToList())
+            foreach (HostProcessData hostProcessData in SnapshotHosts())
             {
                 try
                 {
@@ -273,7 +286,7 @@ namespace SmartOffice.Word.OpenXml.BusinessLogic
                         // Kill all the host process items, regardless of anything.
                         // This should be called when the application is about to exit.
                         hostProcessData.HostProcess.Kill();
-                        HostProcesses.Remove(hostProcessData);
+                        RemoveHost(hostProcessData);
                         continue;
                     }
 
@@ -293,7 +306,7 @@ namespace SmartOffice.Word.OpenXml.BusinessLogic
                     if (removecount >= _defaultServiceLimit)
                     {
                         hostProcessData.HostProcess.Kill();
-                        HostProcesses.Remove(hostProcessData);
+                        RemoveHost(hostProcessData);
                     }
 
                     // The counter counts every host visited, not only the ones restarted or
@@ -320,7 +333,7 @@ namespace SmartOffice.Word.OpenXml.BusinessLogic
             LoggingHelper.LogDebug(classtype, "Service Manager RefreshServices Start");
 
             // Refresh the host processes
-            foreach (HostProcessData hostProcessData in HostProcesses.ToList())
+            foreach (HostProcessData hostProcessData in SnapshotHosts())
             {
                 try
                 {
@@ -375,7 +388,7 @@ namespace SmartOffice.Word.OpenXml.BusinessLogic
             // The old entry is removed before the replacement starts, so the new host gets the
             // same address without a duplicate entry.
             hostProcessData.HostProcess.Kill();
-            HostProcesses.Remove(hostProcessData);
+            RemoveHost(hostProcessData);
 
             StartServiceHost(address);
 
@@ -413,11 +426,11 @@ namespace SmartOffice.Word.OpenXml.BusinessLogic
             }
 
             // If not connected even after 10 tries remove the host and return false.
-            HostProcessData hostProcessData = HostProcesses.Find(p => p.Address == address);
+            HostProcessData hostProcessData = FindHost(p => p.Address == address);
 
             if (hostProcessData != null)
             {
-                HostProcesses.Remove(hostProcessData);
+                RemoveHost(hostProcessData);
             }
 
             return false;
@@ -500,7 +513,10 @@ namespace SmartOffice.Word.OpenXml.BusinessLogic
                 process.Exited += DataImportprocess_Exited;
                 process.Start();
                 HostProcessData hostProcessData = new HostProcessData(process, address, new List<IDocumentGenerator>());
-                HostProcesses.Add(hostProcessData);
+                lock (HostProcesses)
+                {
+                    HostProcesses.Add(hostProcessData);
+                }
 
                 LoggingHelper.LogDebug(typeof(ServiceManager),
                     "ServiceManager.StartServiceHost added startServiceHost.HostProcess.Id "
@@ -512,9 +528,15 @@ namespace SmartOffice.Word.OpenXml.BusinessLogic
             }
             catch (Exception e)
             {
-                // Kill runs only if the process object was created. If Start itself failed, Kill
-                // throws from inside this catch block.
-                process?.Kill();
+                // Kill runs only if the process object was created. If Start itself failed, the
+                // InvalidOperationException from Kill is ignored.
+                try
+                {
+                    process?.Kill();
+                }
+                catch (InvalidOperationException)
+                {
+                }
                 LoggingHelper.LogDebug(typeof(ServiceManager), e.Message);
                 return null;
             }
@@ -531,9 +553,9 @@ namespace SmartOffice.Word.OpenXml.BusinessLogic
             {
                 // Process objects are compared by reference here, which works because the same
                 // instance was stored in HostProcessData. Exited is raised on a worker thread, so
-                // this list is changed without any lock.
-                HostProcessData hostProcessData = HostProcesses.Find(p => p.HostProcess == sender);
-                HostProcesses.Remove(hostProcessData);
+                // this list is changed under the pool lock.
+                HostProcessData hostProcessData = FindHost(p => p.HostProcess == sender);
+                RemoveHost(hostProcessData);
             }
             catch (Exception ex)
             {
@@ -550,17 +572,19 @@ namespace SmartOffice.Word.OpenXml.BusinessLogic
         {
             LoggingHelper.LogDebug(typeof(ServiceManager), "In GetServiceHost ");
 
-            if (HostProcesses.Count == 0)
+            List<HostProcessData> hosts = SnapshotHosts();
+
+            if (hosts.Count == 0)
             {
                 return null;
             }
 
             // Get the host process with the fewest clients; it is returned only if no client is connected and its memory usage is within the limit, otherwise null is returned
-            int minimumClientsCount = HostProcesses[0].ClientList.Count;
-            HostProcessData selectedHost = HostProcesses[0];
+            int minimumClientsCount = hosts[0].ClientList.Count;
+            HostProcessData selectedHost = hosts[0];
             long memoryusage = default(long);
 
-            foreach (HostProcessData hostProcessData in HostProcesses.ToList())
+            foreach (HostProcessData hostProcessData in hosts)
             {
                 LoggingHelper.LogDebug(typeof(ServiceManager), "GetServiceHost host " + hostProcessData.HostProcess.Id);
 
@@ -585,6 +609,39 @@ namespace SmartOffice.Word.OpenXml.BusinessLogic
             }
 
             return null;
+        }
+
+        /// <summary>
+        /// Returns a copy of the host list taken under the pool lock.
+        /// </summary>
+        private static List<HostProcessData> SnapshotHosts()
+        {
+            lock (HostProcesses)
+            {
+                return HostProcesses.ToList();
+            }
+        }
+
+        /// <summary>
+        /// Removes a host from the pool under the pool lock.
+        /// </summary>
+        private static void RemoveHost(HostProcessData hostProcessData)
+        {
+            lock (HostProcesses)
+            {
+                HostProcesses.Remove(hostProcessData);
+            }
+        }
+
+        /// <summary>
+        /// Finds a host in the pool under the pool lock.
+        /// </summary>
+        private static HostProcessData FindHost(Predicate<HostProcessData> match)
+        {
+            lock (HostProcesses)
+            {
+                return HostProcesses.Find(match);
+            }
         }
 
         /// <summary>
