@@ -55,12 +55,12 @@ namespace SmartOffice.Word.OpenXml.TemplateLibrary
         /// </returns>
         private static Style GetPlaceHolderStyle()
         {
-            // This style is given the StyleId "DefaultParagraphFont", the same ID the default
-            // paragraph font style uses, and its display name is "Placeholder Text".
+            // This style is given the StyleId "PlaceholderText", and its display name is
+            // "Placeholder Text".
             Style style18 = new Style()
             {
                 Type = StyleValues.Character,
-                StyleId = "DefaultParagraphFont",
+                StyleId = "PlaceholderText",
                 CustomStyle = true,
                 UIPriority = new UIPriority() { Val = 99 }
             };
