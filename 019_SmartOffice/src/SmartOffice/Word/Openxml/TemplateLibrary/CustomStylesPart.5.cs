@@ -9,8 +9,8 @@ namespace SmartOffice.Word.OpenXml.TemplateLibrary
     {
         /// <summary>
         /// Adds a numbering part holding one bullet list with the given number of levels (1-9),
-        /// each level indented 720 twips further, and the list instances 1 and 2 that the
-        /// templates' list paragraphs refer to.
+        /// each level indented 720 twips further, and the list instances 1 and 2; the templates'
+        /// list paragraphs refer to instance 1.
         /// </summary>
         private static NumberingDefinitionsPart AddNumberingPartToPackage(WordprocessingDocument document, int level)
         {

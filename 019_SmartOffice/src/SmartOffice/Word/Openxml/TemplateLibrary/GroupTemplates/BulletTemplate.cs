@@ -77,7 +77,7 @@ namespace SmartOffice.Word.OpenXml.TemplateLibrary.GroupTemplates
                     {
                         var paragraph = ApplyBulletTemplate(document, subElements, dataContext);
                         if (paragraph != null)
-                            result.AddRange(paragraph);
+                            result.Add(paragraph);
                     }
                     // The document is disposed before the stream is read, so its parts are flushed
                     // into the stream. Rewinding is needed because writing leaves the position at
@@ -93,7 +93,7 @@ namespace SmartOffice.Word.OpenXml.TemplateLibrary.GroupTemplates
                 var paragraph = ApplyBulletTemplate(WordDocument, subElements, dataContext);
 
                 if (paragraph != null)
-                    result.AddRange(paragraph);
+                    result.Add(paragraph);
             }            
             LoggingHelper.LogOperationEnd(typeof(SimpleFormTemplate), startTime, "ApplyTemplate");
             return result;
@@ -117,7 +117,7 @@ namespace SmartOffice.Word.OpenXml.TemplateLibrary.GroupTemplates
 
                 string fieldName = GeneralUtitlity.NormalizeByUpperCase(element.Name);
 
-                // The numbering definitions are rebuilt before each field, so the base abstract
+                // The numbering definitions are ensured before each field, so the base abstract
                 // numbering and instance 1 are in place when GetNewParagraph looks them up.
                 CreateNumberingDocumentPart(document);
                 paragraph = InsertField(document, "ListParagraph", fieldName, element, dataContext);
@@ -200,10 +200,11 @@ namespace SmartOffice.Word.OpenXml.TemplateLibrary.GroupTemplates
             {
                 document.MainDocumentPart.AddNewPart<NumberingDefinitionsPart>();
             }
-            // This assigns a whole new Numbering root, so it replaces any definitions already in
-            // the part, including clones added earlier by GetNewNumberingProperties. It runs once
-            // per simple field.
-            document.MainDocumentPart.NumberingDefinitionsPart.Numbering = numbering1;
+            // A new Numbering root is assigned only when the part lacks instance 1, so clones
+            // added earlier by GetNewNumberingProperties are kept. It runs once per simple field.
+            if (document.MainDocumentPart.NumberingDefinitionsPart.Numbering == null ||
+                !document.MainDocumentPart.NumberingDefinitionsPart.Numbering.OfType<NumberingInstance>().Any(ni => ni.NumberID.Value == 1))
+                document.MainDocumentPart.NumberingDefinitionsPart.Numbering = numbering1;
         }
 
         protected virtual OpenXmlElement InsertContentControl(WordprocessingDocument document,Element xsdElement, OpenXmlElement paragraph, DataContextTag dataContext)
@@ -246,9 +247,9 @@ namespace SmartOffice.Word.OpenXml.TemplateLibrary.GroupTemplates
             // The body indent is 1080 per group level. For example, group level 2 gives "2160".
             string paragraphIndent = (groupLevel * defaultIdent).ToString(CultureInfo.InvariantCulture);
 
-            // This asks for numbering id 2, to be cloned into a per-group instance so separate
+            // This asks for numbering id 1, to be cloned into a per-group instance so separate
             // groups do not continue each other's numbers.
-            NumberingProperties numberingProperties = GetNewNumberingProperties(dataContextTag, document, 2);
+            NumberingProperties numberingProperties = GetNewNumberingProperties(dataContextTag, document, 1);
             _paragraph = new Paragraph(new List<OpenXmlElement>()
                                         {
                                                             new ParagraphProperties()
