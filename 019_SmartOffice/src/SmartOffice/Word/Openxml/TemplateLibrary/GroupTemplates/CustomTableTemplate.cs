@@ -70,11 +70,15 @@ namespace SmartOffice.Word.OpenXml.TemplateLibrary.GroupTemplates
             // Columns and widths are sized from every sub-element, including ones skipped below
             // for a null field name or complex type, so skipped fields still take up a share of
             // the width.
+            if (!subElements.Any())
+            {
+                return null;
+            }
             Table table = InsertTable(document, subElements.Count());
             TableRow originalRow = new TableRow();
             TableRow controlRow = new TableRow();
             // 9360 is split evenly across all sub-elements, e.g. 4 fields give "2340" per cell. An
-            // empty sequence throws DivideByZeroException here, and heading fields are already
+            // empty sequence returns no table above, and heading fields are already
             // excluded by the caller.
             string cellWidth = (9360/subElements.Count()).ToString();
             foreach (CustomElement subElement in subElements)
