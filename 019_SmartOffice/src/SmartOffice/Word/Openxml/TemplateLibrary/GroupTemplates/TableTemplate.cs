@@ -28,7 +28,9 @@ namespace SmartOffice.Word.OpenXml.TemplateLibrary.GroupTemplates
         {
             // A top-level element qualifies only if it has at least one simple-typed field or a
             // field with a base type.
-            if (dataContextTag == null || (dataContextTag.Element.ParentElement == null &&
+            if (dataContextTag == null || (dataContextTag.Element != null && dataContextTag.Element.Type != null &&
+                                           dataContextTag.Element.Type.Elements != null &&
+                                           dataContextTag.Element.ParentElement == null &&
                                            !dataContextTag.Element.Type.Elements.Exists(elem =>
                                                elem.Type is SimpleType || !string.IsNullOrEmpty(elem.BaseType))))
             {
@@ -87,7 +89,7 @@ namespace SmartOffice.Word.OpenXml.TemplateLibrary.GroupTemplates
 
                         if (openXmlElement != null)
                         {
-                            openXmlElements.AddRange(openXmlElement);
+                            openXmlElements.Add(openXmlElement);
                         }
                     }
 
@@ -199,8 +201,10 @@ namespace SmartOffice.Word.OpenXml.TemplateLibrary.GroupTemplates
             var hyperlink = dataContextTag.Hyperlink;
 
             // A link is added only to the one field that is the same instance as HyperlinkElement,
-            // and only when a link target is set; equal but distinct elements get no link.
-            bool hasHyperLink = !string.IsNullOrEmpty(hyperlink) && ReferenceEquals(field, dataContextTag.HyperlinkElement);
+            // and only when a link target is set and is a valid absolute URI; equal but distinct
+            // elements get no link.
+            OpenXmlElement hyperLink = !string.IsNullOrEmpty(hyperlink) && ReferenceEquals(field, dataContextTag.HyperlinkElement) ? GetHyperLinkForControl(document, hyperlink) : null;
+            bool hasHyperLink = hyperLink != null;
 
             contentBlock = contentControl.Control.Descendants<SdtContentBlock>().FirstOrDefault();
 
@@ -240,7 +244,6 @@ namespace SmartOffice.Word.OpenXml.TemplateLibrary.GroupTemplates
 
             if (hasHyperLink)
             {
-                OpenXmlElement hyperLink = GetHyperLinkForControl(document, hyperlink);
                 hyperLink.Append(element);
                 var hyperLinkCell = new TableCell(tableCell, new Paragraph(hyperLink));
                 tableRow.Append(hyperLinkCell);
