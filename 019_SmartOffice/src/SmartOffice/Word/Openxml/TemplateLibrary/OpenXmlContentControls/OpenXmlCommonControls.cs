@@ -180,7 +180,9 @@ namespace SmartOffice.Word.Openxml.TemplateLibrary.OpenXmlContentControls
                 }
                 else
                 {
-                    block.Append(new SdtContentText() { MultiLine = true });
+                    var properties = contentControlTemplate.Descendants<SdtProperties>().FirstOrDefault();
+                    if (properties != null)
+                        properties.Append(new SdtContentText() { MultiLine = true });
                 }
             }
             return contentControlTemplate;
