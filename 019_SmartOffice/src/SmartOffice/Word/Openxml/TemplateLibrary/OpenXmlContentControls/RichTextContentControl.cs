@@ -71,6 +71,9 @@ namespace SmartOffice.Word.Openxml.TemplateLibrary.OpenXmlContentControls
 
         private const string MainDocumentStylesPartPath = "/word/styles.xml";
 
+        // Content element that received the copied body during the current append.
+        private OpenXmlElement _appendedContent;
+
         /// <summary>
         /// Set Rich Text Field Value
         /// </summary>
@@ -168,6 +171,7 @@ namespace SmartOffice.Word.Openxml.TemplateLibrary.OpenXmlContentControls
             // The elements are appended to the target before the parts are merged, but
             // relationship ids in the copied body are not updated here.
             referenceElement.Append(objRefElements);
+            _appendedContent = referenceElement;
             AppendParts(openXmlParts, currentDocument);
         }
 
@@ -252,8 +256,8 @@ namespace SmartOffice.Word.Openxml.TemplateLibrary.OpenXmlContentControls
                         //numbering part type
                         NumberingDefinitionsPart newNumberingPart = numberingPart ??
                                                                     ownerDoc.AddNewPart<NumberingDefinitionsPart>();
-                        // Numbering entries are appended without renumbering, so ids that clash
-                        // with the template's own stay as they are.
+                        // Numbering entries are renumbered past the template's own ids before
+                        // they are added.
                         MoveNumberingPart(sourcePart, newNumberingPart);
                     }
                     else if (sourcePart.GetType() == typeof(ImagePart))
@@ -427,13 +431,37 @@ namespace SmartOffice.Word.Openxml.TemplateLibrary.OpenXmlContentControls
                     newNumberingDefinitionsPart.Numbering = new Numbering();
                 }
 
-                // Every child of the source numbering is appended, abstract definitions and
-                // instances alike, in source order.
+                // Every child of the source numbering is added with ids shifted past the target's
+                // own; abstract definitions go before the target's first instance.
+                Numbering targetNumbering = newNumberingDefinitionsPart.Numbering;
+                int abstractOffset = targetNumbering.Elements<AbstractNum>()
+                    .Select(a => a.AbstractNumberId != null ? a.AbstractNumberId.Value : 0).DefaultIfEmpty(-1).Max() + 1;
+                int numOffset = targetNumbering.Elements<NumberingInstance>()
+                    .Select(n => n.NumberID != null ? n.NumberID.Value : 0).DefaultIfEmpty(0).Max();
+                NumberingInstance firstInstance = targetNumbering.Elements<NumberingInstance>().FirstOrDefault();
                 foreach (var elem in numberingDefinitionsPartForMainDoc.Numbering.Elements())
                 {
                     var element = elem.Clone() as OpenXmlElement;
-                    if (element != null)
-                        newNumberingDefinitionsPart.Numbering.Append(element);
+                    var abstractNum = element as AbstractNum;
+                    var instance = element as NumberingInstance;
+                    if (abstractNum != null && abstractNum.AbstractNumberId != null)
+                        abstractNum.AbstractNumberId = abstractNum.AbstractNumberId.Value + abstractOffset;
+                    if (instance != null && instance.NumberID != null)
+                        instance.NumberID = instance.NumberID.Value + numOffset;
+                    if (instance != null && instance.AbstractNumId != null && instance.AbstractNumId.Val != null)
+                        instance.AbstractNumId.Val = instance.AbstractNumId.Val.Value + abstractOffset;
+                    if (abstractNum != null && firstInstance != null)
+                        targetNumbering.InsertBefore(element, firstInstance);
+                    else if (element != null)
+                        targetNumbering.Append(element);
+                }
+                if (numOffset > 0 && _appendedContent != null)
+                {
+                    foreach (var numberingId in _appendedContent.Descendants<NumberingId>())
+                    {
+                        if (numberingId.Val != null && numberingId.Val.Value > 0)
+                            numberingId.Val = numberingId.Val.Value + numOffset;
+                    }
                 }
             }
             catch { }
