@@ -320,15 +320,16 @@ namespace SmartOffice.Word.OpenXml.TemplateLibrary
 
             try
             {
+                var recordStarted = wordApplication.OfficeVersion >= 14 && StartUndoRecord(wordApplication, template.Name);
                 var cceData = template.ApplyTemplate(dataContext);
 
                 // Undo grouping needs Office version 14 or later; on older versions the template
                 // runs with no undo record.
                 if (wordApplication.OfficeVersion >= 14)
                 {
-                    // The custom record is started and ended after the template has already run,
-                    // so on success it only ends a record that is just opened.
-                    if (StartUndoRecord(wordApplication, template.Name))
+                    // The custom record is started before the template runs and ended here, so
+                    // the template's edits are grouped into one undo step.
+                    if (recordStarted)
                     {
                         EndUndoRecord(wordApplication);
                     }
