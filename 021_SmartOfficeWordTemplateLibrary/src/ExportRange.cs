@@ -13,7 +13,7 @@ namespace SmartOffice.Word.TemplateLibrary
     {
         /// <summary>
         /// Copies the range into a hidden new document and reads back the saved file's bytes as
-        /// text. The file is written in the default document format, so the returned string is that
+        /// text. The file is written in RTF format, so the returned string is that
         /// file's content read with the system code page.
         /// </summary>
         public static string ExportAsRtf(this Range range)
@@ -26,7 +26,7 @@ namespace SmartOffice.Word.TemplateLibrary
             // WordOpenXML is inserted there to reproduce its formatting.
             docNew.Paragraphs[1].Range.InsertXML(fileWml);
             tempFileName = Path.GetTempFileName();
-            docNew.SaveAs(tempFileName, WdSaveFormat.wdFormatDocumentDefault);
+            docNew.SaveAs(tempFileName, WdSaveFormat.wdFormatRTF);
             // The document must be closed before the file is opened, or Word still holds it.
             docNew.Close();
             using (FileStream sourceFileStream = new FileStream(tempFileName, FileMode.Open))
