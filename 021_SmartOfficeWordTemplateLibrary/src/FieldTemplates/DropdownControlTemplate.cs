@@ -37,9 +37,9 @@ namespace SmartOffice.Word.TemplateLibrary.FieldTemplates {
             int paragraphCount = dataContext.Range.Paragraphs.Count;
             int i = 0;
             foreach (Paragraph p in GetListofParagraph(dataContext.Range.Paragraphs)) {
-                // Unlike the other field templates, the text is not trimmed here, so only
-                // paragraphs with exactly empty text are skipped.
-                if (paragraphCount > 1 && p.Range.Text.Equals(string.Empty)) {
+                // As in the other field templates, the text is trimmed here, so paragraphs
+                // holding only a paragraph mark or whitespace are skipped.
+                if (paragraphCount > 1 && p.Range.Text.Trim().Equals(string.Empty)) {
                     dataContext.Range.Start = p.Range.End;
                     continue;
                 }
