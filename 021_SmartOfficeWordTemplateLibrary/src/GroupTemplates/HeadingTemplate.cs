@@ -68,7 +68,12 @@ namespace SmartOffice.Word.TemplateLibrary.GroupTemplates
                 // block and the code after the try switch it back on.
                 TemplateUtility.ApplicationScreening(dataContext.WordSmartApplication, false);
                 if (dataContext.Element.SubElements.Count == 0)
+                {
+                    LoggingHelper.LogOperationEnd(typeof(HeadingTemplate), startTime, "ApplyTemplate");
+                    TemplateUtility.ApplicationScreening(dataContext.WordSmartApplication, true);
+                    LockReadonlyContentControls(dataContext);
                     return String.Empty;
+                }
                 MSWord.Paragraph paragraph = dataContext.Range.Paragraphs.First;
                 MSWord.Range paraRange = paragraph.Range;
                 ContentControlRepository contentcontrolrepository = dataContext.Repository as ContentControlRepository;
@@ -398,6 +403,20 @@ namespace SmartOffice.Word.TemplateLibrary.GroupTemplates
                 }
             }
             return string.Empty;
+        }
+
+        /// <summary>
+        /// Locks the read-only fields that are not locked yet.
+        /// </summary>
+        private static void LockReadonlyContentControls(DataContextTag dataContext)
+        {
+            ContentControlRepository ccRepository = dataContext.Repository as ContentControlRepository;
+            if (ccRepository == null)
+                return;
+            foreach (var cC in ccRepository.BaseContentControls.FindAll(cc => cc.Element.Readonly && !cc.Control.LockContents))
+            {
+                cC.Control.LockContents = true;
+            }
         }
 
         /// <summary>
