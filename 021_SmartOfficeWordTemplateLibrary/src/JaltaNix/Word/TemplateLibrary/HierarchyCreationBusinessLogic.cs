@@ -160,7 +160,7 @@ namespace JaltaNix.Word.TemplateLibrary
             if (isHeadingLevel && currentGroupHeadingRange != null)
             {
                 var paraBeforeHeading = currentGroupHeadingRange.Previous(WdUnits.wdParagraph);
-                if (HeadingLevel(paraBeforeHeading.Paragraphs.First) > 0)
+                if (paraBeforeHeading != null && HeadingLevel(paraBeforeHeading.Paragraphs.First) > 0)
                 {
                     currentGroupHeadingRange = paraBeforeHeading.Paragraphs.First.Range;
                     processRange = currentGroupHeadingRange;
@@ -1122,7 +1122,7 @@ namespace JaltaNix.Word.TemplateLibrary
                                     {
                                         var previousOfParent = this.GotoPrevious(currentControlParagraph.Range);
                                         rangeParaLevel = ParagraphHeadingOrBulletLevel(
-                                            previousOfParent.Paragraphs.First, out isBulletLevel1, out isHeadingLevel);
+                                            previousOfParent != null ? previousOfParent.Paragraphs.First : null, out isBulletLevel1, out isHeadingLevel);
                                     }
                                     else
                                     {
