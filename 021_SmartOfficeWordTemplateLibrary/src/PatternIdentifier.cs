@@ -414,7 +414,7 @@ namespace SmartOffice.Word.TemplateLibrary
                 // The parent's group tag is the tag up to its last dash, so "A-B-C" nests under
                 // "A-B"; a tag with no dash makes Substring throw here.
                 var substring = xsdTag.Substring(0, xsdTag.LastIndexOf(Dash));
-                var parentTemplate = CheckIdentifiedTemplateExistence(DynamicTemplates, substring);
+                var parentTemplate = CheckIdentifiedTemplateExistence(DynamicTemplates, substring, true);
                 if (parentTemplate != null)
                 {
                     parentTemplate.AddChildTemplate(dynamicTemplate);
@@ -989,7 +989,9 @@ namespace SmartOffice.Word.TemplateLibrary
         private BaseContentControl UpdateLastControlRange(BaseContentControl baseContentControl)
         {
             var solvingByGroupIdBaseCC = Repository.BaseContentControls.FindAll(baseCc => baseCc != baseContentControl && baseCc.GroupId == baseContentControl.GroupId);
-            // Max and Min throw if the group has no other control.
+            // A group with no other control has no bound to move to.
+            if (solvingByGroupIdBaseCC.Count == 0)
+                return null;
             int maximumEndRange = solvingByGroupIdBaseCC.Max(baseCc => baseCc.EndRange);
             var baseConrolHavingMaxEndRange = solvingByGroupIdBaseCC.FirstOrDefault(baseCc => baseCc.EndRange == maximumEndRange);
             return baseConrolHavingMaxEndRange;
@@ -998,6 +1000,8 @@ namespace SmartOffice.Word.TemplateLibrary
         private BaseContentControl UpdateFirstControlRange(BaseContentControl baseContentControl)
         {
             var solvingByGroupIdBaseCC = Repository.BaseContentControls.FindAll(baseCc => baseCc != baseContentControl && baseCc.GroupId == baseContentControl.GroupId);
+            if (solvingByGroupIdBaseCC.Count == 0)
+                return null;
             var minStartRange = solvingByGroupIdBaseCC.Min(baseCc => baseCc.StartRange);
             var baseConrolHavingMinStartRange = solvingByGroupIdBaseCC.FirstOrDefault(baseCc => baseCc.StartRange == minStartRange);
             return baseConrolHavingMinStartRange;
