@@ -103,10 +103,10 @@ namespace TalleFen.Commands
 
             // A null repository means no properties have been embedded in this document yet, so
             // the schema and properties XML are written only on that first pass.
-            if (SmartPanelUc.Repository == null)
+            if (SmartPanelUc.Repository == null && schema != null)
             {
                 // If the connection factory returned null, schema is still null here and the embed
-                // step will fail on schema.GetSchemaXml().
+                // step is skipped, since it needs schema.GetSchemaXml().
                 this.EmbedSchemaAndPropertiesXml(connectionString, schema);
             }
 
