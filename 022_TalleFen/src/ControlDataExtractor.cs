@@ -66,10 +66,9 @@ namespace TalleFen
 						 select e)
 					   .Aggregate(new StringBuilder(), (sb, e) =>
 					   {
-						   // Every run under sdtContent must hold a t child, or t is null here and
-						   // the call throws.
+						   // A run without a t child (tab, break or field character) adds nothing.
 						   var t = GetNamedChildElement(e, ControlDataExtractor.Text);
-						   sb.Append(t.Value);
+						   sb.Append(t?.Value);
 						   return sb;
 					   });
 			return value.ToString();
@@ -90,13 +89,13 @@ namespace TalleFen
             {
 				var attr = element.Attribute(w + "val");
 				if (attr == null || attr.Value != unsignedId.ToString()) continue;
-				// Only the first run of the first paragraph is read, so text split across runs
-				// comes back truncated.
+				// The text of every run in every paragraph is joined in document order.
 				var p = element?.Parent?.Parent;
 				var sdtContent = GetNamedChildElement(p, ControlDataExtractor.SDTContent);
-				var paragraph = GetNamedChildElement(sdtContent, ControlDataExtractor.Paragraph);
-				var run = GetNamedChildElement(paragraph, ControlDataExtractor.Run);
-				return GetNamedChildElement(run, ControlDataExtractor.Text)?.Value;
+				var texts = sdtContent?.Descendants()
+					.Where(e => e.Name.LocalName == ControlDataExtractor.Text)
+					.Select(e => e.Value).ToList();
+				return texts == null || texts.Count == 0 ? null : string.Concat(texts);
 			}
 
 			return null;
