@@ -125,9 +125,10 @@ namespace TalleFen
 
                     if (!File.Exists(GetWiParamValue)) return null;
                     String getWiParamText = File.ReadAllText(GetWiParamValue);
-                    // Every CRLF, tab and space is removed before parsing, so "12 3" in the file
-                    // becomes "123" and "id rev" pairs no longer split. Only commas still separate
-                    // entries.
+                    String rawWiParamText = getWiParamText;
+                    // Every CRLF, tab and space is removed from the text used for the JSON parse;
+                    // the plain id list below reads the original text, so line breaks and
+                    // "id rev" pairs still separate entries there.
                     getWiParamText = getWiParamText.Replace("\r\n", string.Empty);
                     getWiParamText = getWiParamText.Replace("\t", string.Empty);
                     getWiParamText = getWiParamText.Replace(" ", string.Empty);
@@ -147,9 +148,9 @@ namespace TalleFen
                         LoggingHelper.LogDebug(GetType(), ex.Message);
                     }
 
-                    // Used only when the JSON yields nothing; because line breaks were removed,
-                    // only commas separate ids here.
-                    result = _getWorkItemParametersContainer ?? GetIdsFromText(getWiParamText);
+                    // Used only when the JSON yields nothing; line breaks and commas separate ids
+                    // here.
+                    result = _getWorkItemParametersContainer ?? GetIdsFromText(rawWiParamText);
                     if (result != null && result.ListForGetWorkItem.Count > 0)
                     {
                         return _getWorkItemParametersContainer = result;
@@ -245,12 +246,12 @@ namespace TalleFen
             parameterValue = string.Empty;
             try
             {
-                // The first piece containing "/xx:" wins, and the whole piece is lowercased, so
-                // returned values, including paths and connection strings, are always lowercase.
+                // The first piece containing "/xx:" wins; the returned value, including paths and
+                // connection strings, keeps its original case.
                 string foundLine = args.FirstOrDefault(a => a.ToLower().Contains("/" + commandLineParameter.ToString().ToLower() + ":"));
                 if (!string.IsNullOrEmpty(foundLine))
                 {
-                    string arg = foundLine.ToLower();
+                    string arg = foundLine;
                     // Takes everything after the first colon, so later colons such as "c:\..." or
                     // "https:" stay in the value.
                     parameterValue = arg.Substring(arg.IndexOf(':') + 1);
