@@ -178,8 +178,8 @@ namespace TalleFen
                         XDocument xmlDocument = null;
                         try
                         {
-                            TFSLib.ApplyGroup eventHandler;
-                            TFSLib.ShowHideProgressBar eventHandler1;
+                            TFSLib.ApplyGroup eventHandler = null;
+                            TFSLib.ShowHideProgressBar eventHandler1 = null;
                             try
                             {
                                 // Screen updating stays off while content controls are rewritten.
@@ -263,8 +263,7 @@ namespace TalleFen
                                 }
 
                                 // Project progress events are routed to the form. They are
-                                // unsubscribed only on the success path while the form is visible,
-                                // so on other paths they stay attached to SelectedTeamProject.
+                                // unsubscribed once the publish call returns or throws.
                                 eventHandler = new TFSLib.ApplyGroup(progressStatusForm.UpdateProgress);
                                 smartPanelUc.CurrentConnection.SelectedTeamProject.GroupApplied += eventHandler;
 
@@ -310,12 +309,23 @@ namespace TalleFen
                                     // The success box closes itself after 1500 ms.
                                     MessageBoxEx.Show(WorkitemPublishedSuccessfully, SmartWordAddin.MessageTitle, MessageBoxButtons.OK, MessageBoxIcon.Information, 1500);
                                 }
+                                smartPanelUc.CurrentConnection.SelectedTeamProject.GroupApplied -= eventHandler;
+                                smartPanelUc.CurrentConnection.SelectedTeamProject.ShowHide -= eventHandler1;
                                 // The IsNew flags are refreshed after every publish attempt that
                                 // does not throw, whether it succeeded or not.
                                 UpdateIsNewProperty(repository, null);
                             }
                             catch (Exception exception)
                             {
+                                if (eventHandler != null)
+                                {
+                                    smartPanelUc.CurrentConnection.SelectedTeamProject.GroupApplied -= eventHandler;
+                                }
+                                if (eventHandler1 != null)
+                                {
+                                    smartPanelUc.CurrentConnection.SelectedTeamProject.ShowHide -= eventHandler1;
+                                }
+                                repository.TfsProcessStart = false;
                                 if (progressStatusForm.Visible)
                                 {
                                     progressStatusForm.Close();
@@ -325,6 +335,7 @@ namespace TalleFen
                                     }
                                 }
                                 LoggingHelper.LogException(GetType(), exception);
+                                MessageBox.Show(exception.Message, SmartWordAddin.MessageTitle, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                             }
                             catch
                             {
@@ -584,8 +595,8 @@ namespace TalleFen
                                             DocumentUtility.MoveRichToNextLineIfLabelBeforeRich(bcc.Control);
                                         }
                                     }
-                                    // If the list is empty, Max throws, and the catch logs it.
-                                    smartPartEnd = list.Max(bcc => bcc.EndRange);
+                                    // If the list is empty, Max returns null.
+                                    smartPartEnd = list.Max(bcc => (int?)bcc.EndRange);
                                 }
                             }
                             // Old smart parts are cleared before the new range is set, because the
