@@ -59,7 +59,8 @@ namespace TalleFen
                     List<int> publishedWorkitemsOnDocuemnts = FeedbackUcPublishedWorkitemList();
                     //if the publishedlist in tfs is same as on document we dont need to refresh, as there was no change
                     if (publishedWorkitemsOnDocuemnts != null && feedbackUc.PublishWorkitemList != null
-                        && publishedWorkitemsOnDocuemnts.Except(feedbackUc.PublishWorkitemList).ToList().Count == 0)
+                        && publishedWorkitemsOnDocuemnts.Except(feedbackUc.PublishWorkitemList).ToList().Count == 0
+                        && feedbackUc.PublishWorkitemList.Except(publishedWorkitemsOnDocuemnts).ToList().Count == 0)
                     {
                         return;
                     }
