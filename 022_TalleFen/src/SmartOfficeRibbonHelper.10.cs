@@ -205,14 +205,12 @@ namespace TalleFen
         /// <param name="smartPanelUc">The smart panel uc.</param>
         public void InitializeDiscoverUc(SmartPanelUc smartPanelUc)
         {
-            // Creation is skipped when a browser control exists, but a worker that is still
-            // running is not detected, so two quick calls can each start a thread.
+            // Creation is skipped when a browser control exists.
             if (smartPanelUc.BrowserUc != null) return;
 
-            // The browser control is built on a separate thread; the panel's BrowserUc stays null
-            // until it finishes, which ShowBrowserUc tolerates.
-            var worker = new Thread(InitializeWebBrowserUc);
-            worker.Start(smartPanelUc);
+            // The browser control is built on the calling UI thread; if creation fails the
+            // panel's BrowserUc stays null, which ShowBrowserUc tolerates.
+            InitializeWebBrowserUc(smartPanelUc);
         }
 
         /// <summary>
@@ -289,7 +287,7 @@ namespace TalleFen
                     // An embedded data xml is preferred as the comparison source; otherwise the
                     // values are read from the document package and a data xml is rebuilt from
                     // them.
-                    if (dataXml != null)
+                    if (dataXml != null && dataXml.Root != null)
                     {
                         dataXml = CacheValueFromEmbededDataXml(repository, dataXml);
                         sourceXmlForComparison = dataXml;
@@ -351,9 +349,9 @@ namespace TalleFen
                 // read and keep their previous cached value.
                 if (String.IsNullOrEmpty(contentControl.XPath) || contentControl.XPath == "None")
                     continue;
-                // The value is read without a null check, so an XPath that matches no node throws
-                // and aborts caching for the remaining controls.
+                // A control whose XPath matches no node keeps its previous cached value.
                 var elemXml = XmlUtility.GetElementByXPath(dataXml, contentControl.XPath);
+                if (elemXml == null) continue;
                 contentControl.CachedValue = elemXml.Value;
             }
 
