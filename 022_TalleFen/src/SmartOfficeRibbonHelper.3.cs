@@ -46,13 +46,13 @@ namespace TalleFen
                 return;
             }
 
-            // Paired with TelemeteryLogOperationEnd in the finally block, so the end is logged
+            // Paired with TelemeteryLogOperationEnd on every exit, so the end is logged
             // even when the query fails.
             long operationId = LoggingHelper.TelemeteryLogOperationStart();
 
             #region setting block properties for telemetery
             ContentControlRepository repository = (ContentControlRepository)userControlActive.Repository;
-            // Reset to false in the finally block. The flag stays set only while this query runs.
+            // Reset to false on every exit. The flag stays set only while this query runs.
             repository.IsQueryOrGet = true;
 
             Schema schema = userControlActive.Schema;
@@ -107,6 +107,8 @@ namespace TalleFen
                     }
                     else if (resultPrompt == DialogResult.Cancel)
                     {
+                        repository.IsQueryOrGet = false;
+                        LoggingHelper.TelemeteryLogOperationEnd(operationId, SmartWordOperations.QueryResults, new Dictionary<string, string>(), new Dictionary<string, double> { { "WorkItemCount", totalWiCount } });
                         return;
                     }
 
@@ -134,6 +136,8 @@ namespace TalleFen
                 if (HeaderFooterValidation(selectedRange))
                 {
                     MessageBox.Show("Invalid Range", _smartWordAddin.MessageTitle, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+                    repository.IsQueryOrGet = false;
+                    LoggingHelper.TelemeteryLogOperationEnd(operationId, SmartWordOperations.QueryResults, new Dictionary<string, string>(), new Dictionary<string, double> { { "WorkItemCount", totalWiCount } });
                     return;
                 }
             }
@@ -268,7 +272,7 @@ namespace TalleFen
                                             {
                                                 return true;
                                             }
-                                            else if (sourceElement.FieldName.ToLower().EndsWith(processTemplateName))
+                                            else if (sourceElement.FieldName.ToLower().EndsWith(processTemplateName.ToLower()))
                                             {
                                                 try
                                                 {
@@ -571,9 +575,13 @@ namespace TalleFen
                 {
                     foreach (var fTemplate in cTemplate.Fields)
                     {
-                        // GetElement can return null. The lookup on the next line then throws into
-                        // the catch, which ends the remaining walk.
+                        // GetElement can return null. Such a field is skipped and the walk goes on.
                         var element = GetElement(sourceSchema, cTemplate.ComplexType, fTemplate.ElementName);
+                        if (element == null)
+                        {
+                            continue;
+                        }
+
                         var existingElement = allElements.FirstOrDefault(e => e.ComplexType.AppInfo.ToLower() == element.ComplexType.AppInfo.ToLower() && e.FieldName.ToLower() == element.FieldName.ToLower());
                         if (existingElement == null)
                         {
