@@ -299,7 +299,8 @@ namespace TalleFen
 
                             var element = repository.EvlenoSchema.GetElementByXsdTag(tags[1]);
 
-                            if (element.ComplexType == null ||
+                            if (element == null ||
+                                element.ComplexType == null ||
                                 element.ComplexType.AppInfo.ToLower() != complexType.AppInfo.ToLower())
                             {
                                 continue;
@@ -311,8 +312,7 @@ namespace TalleFen
                 }
                 catch (Exception)
                 {
-                    // Parse failures and any other exception for one part, including a tag the
-                    // schema cannot resolve, skip that part.
+                    // Parse failures and any other exception for one part skip that part.
                     continue;
                 }
             }
