@@ -368,8 +368,8 @@ namespace TalleFen
                     return;
                 }
                 // These flags are set before PerformIndent and cleared afterwards. The finally
-                // block always clears IndentOutdentProcess. IgnoreOnEnterEvent and ScreenUpdating
-                // are reset only when no exception occurs.
+                // block always clears IndentOutdentProcess and IgnoreOnEnterEvent and restores
+                // ScreenUpdating.
                 smartPanelUc.Repository.IndentOutdentProcess = true;
                 smartPanelUc.IgnoreOnEnterEvent = true;
                 var hierarchyCreationBusiness = new HierarchyCreationBusinessLogic(basePanelUc.Repository,_smartWordAddin);
@@ -404,9 +404,11 @@ namespace TalleFen
             }
             finally
             {
+                _smartWordAddin.Application.ScreenUpdating = true;
                 var smartPanel = (Globals.ThisAddIn.BaseUc ?? Globals.ThisAddIn.CreateBasePanelUc()) as SmartPanelUc;
                 if (smartPanel != null)
                 {
+                    smartPanel.IgnoreOnEnterEvent = false;
                     smartPanel.Repository.IndentOutdentProcess = false;
                 }
             }
@@ -465,6 +467,7 @@ namespace TalleFen
                 var smartPanel = (Globals.ThisAddIn.BaseUc ?? Globals.ThisAddIn.CreateBasePanelUc()) as SmartPanelUc;
                 if (smartPanel != null)
                 {
+                    smartPanel.IgnoreOnEnterEvent = false;
                     smartPanel.Repository.IndentOutdentProcess = false;
                 }
             }
