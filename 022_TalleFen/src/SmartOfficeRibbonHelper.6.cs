@@ -310,10 +310,11 @@ namespace TalleFen
                     xmlNamespaceManager.AddNamespace("pkg", "http://schemas.microsoft.com/office/2006/xmlPackage");
                     xmlNamespaceManager.AddNamespace("w", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
                     var nodes = xmlDoc.SelectNodes(xpathForContentControl, xmlNamespaceManager);
-                    // A quick part without content controls is skipped together with its child
-                    // templates, because continue also bypasses the recursive call below.
+                    // A quick part without content controls has nothing to clean itself, so only
+                    // its child templates are processed before moving on.
                     if (nodes != null && nodes.Count <= 0)
                     {
+                        deletedQuickParts.AddRange(GetRemovedQuickParts(sourceXsdSchema, complexTypeKeyValue, xpathForContentControl, dynamicTemplate.Templates, evlenoProperties));
                         continue;
                     }
 
@@ -341,14 +342,16 @@ namespace TalleFen
                                             {
                                                 var repeatableQpCol = new List<QuickPart>
                                                 {
-                                                    currQp
+                                                    currQp,
+                                                    repeatableQp
                                                 };
                                                 var childTemplates = dynamicTemplate.Templates;
                                                 GetAllChildTemplates(childTemplates, repeatableQpCol);
-                                                deletedQuickParts.AddRange(repeatableQpCol);
+                                                deletedQuickParts.AddRange(repeatableQpCol.Where(qp => qp != null));
                                                 // When the whole complex type is gone, this quick
-                                                // part and all its descendants' quick parts and
-                                                // repeatable parts are marked for removal. The rest
+                                                // part, its repeatable part and all its descendants'
+                                                // quick parts and repeatable parts are marked for
+                                                // removal. The rest
                                                 // of its controls are not scanned.
                                                 break;
                                             }
@@ -685,11 +688,12 @@ namespace TalleFen
                 var workItemDefinition = processTemplate.GetWorkItemDefinitions().Find(wi => wi != null && wi.Name == type);
                 if (workItemDefinition != null)
                 {
-                    // The result of the description check replaces isAllow. The description must
+                    // A failed description check also clears isAllow. The description must
                     // appear on the form layout, compared case-insensitively. When no definition
                     // is found, the earlier result stands.
-                    if (!(isAllow = workItemDefinition.GetWorkItemFormLayoutFields().Exists(fl => fl != null && fl.ReferenceName.ToLower() == DescriptionReference.ToLower())))
+                    if (!workItemDefinition.GetWorkItemFormLayoutFields().Exists(fl => fl != null && fl.ReferenceName.ToLower() == DescriptionReference.ToLower()))
                     {
+                        isAllow = false;
                         LoggingHelper.Log(GetType(), "Feedback Response's description field doesn't exist in formlayout.");
                     }
                 }
