@@ -280,9 +280,10 @@ namespace TalleFen
                 connectionInfo.EvlenoSchema = schema;
                 connectionInfo.Schema = schema.XmlSchema;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                // A failure here is not logged; the form is still returned through finally.
+                // A failure here is logged; the form is still returned through finally.
+                LoggingHelper.LogException(GetType(), ex);
                 return;
             }
             finally
@@ -372,9 +373,10 @@ namespace TalleFen
                     LoggingHelper.LogException(GetType(), ex);
                     MessageBox.Show(ex.Message, _smartWordAddin.MessageTitle, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
-                catch
+                catch (Exception ex)
                 {
-
+                    LoggingHelper.LogException(GetType(), ex);
+                    MessageBox.Show(ex.Message, _smartWordAddin.MessageTitle, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
             }
             catch (Exception ex)
@@ -474,6 +476,10 @@ namespace TalleFen
 
                 var processTemplateSchema = new ProcessTemplateSchema(processTemplate, true, true);
                 var schema = processTemplateSchema.GetSchema();
+                if (schema == null)
+                {
+                    return;
+                }
                 connectionInfo.EvlenoSchema = schema;
                 connectionInfo.Schema = schema.XmlSchema;
             }
