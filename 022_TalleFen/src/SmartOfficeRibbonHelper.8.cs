@@ -197,8 +197,8 @@ namespace TalleFen
                 {
                     bool useSaveOptimization = Globals.Ribbons.SmartOfficeRibbon.UseSaveOptimization;
                     // This flag stays true until worker_SaveXmlCompleted gets the repository back
-                    // as the result; if the worker throws or returns early, the result is null and
-                    // the flag is never cleared here.
+                    // as the result; if the worker returns early, the result is null and the flag
+                    // is never cleared here.
                     repository.SaveXmlInSeperateThread = true;
 
                     // The control list and the ribbon setting are read here on the calling thread
@@ -250,6 +250,7 @@ namespace TalleFen
 
                     IWordApplication application = parameters[0] as IWordApplication;
                     ContentControlRepository repository = parameters[1] as ContentControlRepository;
+                    e.Result = repository;
                     Schema schema = parameters[2] as Schema;
                     // An unboxing cast, so a non-bool in slot 3 throws and is logged like any
                     // other failure.
@@ -360,12 +361,12 @@ namespace TalleFen
                         // mapped evleno xml part namespace prefix
                         string namespacePrefix = xmlPrefixMappings.LookupPrefix(schema.SchemaUri);
                         // The stored XPath uses the literal prefix "ns". Replace changes every
-                        // "ns" in the string, element names included, into the prefix the part
+                        // "ns:" prefix in the string into the prefix the part
                         // really uses. For example, with prefix "ns0", "/ns:root/ns:field" becomes
                         // "/ns0:root/ns0:field".
                         string xpath = unMappedControl.XPath;
                         // replace "ns" to real mapped xml part prefix for validation to pass
-                        xpath = xpath.Replace("ns", namespacePrefix);
+                        xpath = xpath.Replace("ns:", namespacePrefix + ":");
 
                         // so that corrupt xml node content is deleted
                         mappedEvlenoXmlPart.SelectSingleNode(xpath).Text = string.Empty;
@@ -851,7 +852,8 @@ namespace TalleFen
                     // Controls are grouped by the sequence of their SysRef ids.
                     var contentControls =
                         sysRefContentControls.GroupBy(
-                            obj => (from sysRef in obj.SysRef select sysRef.Id)).Distinct();
+                            obj => (from sysRef in obj.SysRef select sysRef.Id),
+                            new SysRefIdSequenceComparer()).Distinct();
 
                     smartOfficeBusinessLogic.CreateDataReferences(
                         contentControls, dataReferences, null);
@@ -912,6 +914,26 @@ namespace TalleFen
                     {
                     }
                 }
+            }
+        }
+
+        /// <summary>
+        /// Compares SysRef id sequences by their contents
+        /// </summary>
+        private sealed class SysRefIdSequenceComparer : IEqualityComparer<IEnumerable<string>>
+        {
+            public bool Equals(IEnumerable<string> x, IEnumerable<string> y)
+            {
+                if (x == null || y == null)
+                {
+                    return ReferenceEquals(x, y);
+                }
+                return x.SequenceEqual(y);
+            }
+
+            public int GetHashCode(IEnumerable<string> obj)
+            {
+                return obj == null ? 0 : string.Join(",", obj.ToArray()).GetHashCode();
             }
         }
     }
