@@ -755,7 +755,7 @@ namespace TalleFen
                    newElement => newElement.FieldName.ToLower() == oldElement.FieldName.ToLower()
                                || ((newElement.SubElements == null || newElement.SubElements.Count == 0)
                                && (oldElement.SubElements == null || oldElement.SubElements.Count == 0)
-                               && oldElement.RefNameAppInfo != null && (newElement.RefNameAppInfo.ToLower() == oldElement.RefNameAppInfo.ToLower())));
+                               && oldElement.RefNameAppInfo != null && newElement.RefNameAppInfo != null && (newElement.RefNameAppInfo.ToLower() == oldElement.RefNameAppInfo.ToLower())));
                 if (p != null)
                 {
                     newXsdElement = p;
