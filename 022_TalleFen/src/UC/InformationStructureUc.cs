@@ -150,10 +150,6 @@ namespace TalleFen.UC
         }
         private void TreeControlNodeMouseDoubleClick(object sender, TreeNodeMouseClickEventArgs e)
         {
-            if (Repository.OfficeVersion > 12)
-            {
-                Repository.Document.Application.ScreenUpdating = false;
-            }
             // Only leaf nodes insert content on double-click; nodes that have children do nothing
             // here.
             if (e.Node.Nodes.Count != 0) return;
@@ -162,6 +158,10 @@ namespace TalleFen.UC
 
             var xsdTag = node.Tag as XsdTag;
             if (xsdTag == null) return;
+            if (Repository.OfficeVersion > 12)
+            {
+                Repository.Document.Application.ScreenUpdating = false;
+            }
             var cachedRange = WordSmartApplication.ActiveDocument.Application.Selection.Range;
             var dataContextTag = new DataContextTag(WordSmartApplication)
             {
@@ -380,6 +380,7 @@ namespace TalleFen.UC
                 LoggingHelper.LogDebug(GetType(), "if (childElement.MinOccur == 0 && childElement.SubElements != null && childElement.SubElements.Count > 0)");
                 // An optional child (MinOccur 0) that has its own sub-elements is not shown
                 // itself. Its sub-elements with a FieldName are added directly under treeNode, and
+                // also as tree roots while treeNode is not in the tree (a schema root), and
                 // their non-complex children are attached one level below them.
                 if (childElement.MinOccur == 0 && childElement.SubElements != null && childElement.SubElements.Count > 0)
                 {
@@ -394,7 +395,8 @@ namespace TalleFen.UC
                         if (childPopulating != null)
                         {
                             LoggingHelper.LogDebug(GetType(), "treeView.Nodes.Add(childPopulating);");
-                            treeView.Nodes.Add(childPopulating);
+                            if (treeNode.TreeView == null)
+                                treeView.Nodes.Add(childPopulating);
                             LoggingHelper.LogDebug(GetType(), "if (subElement.SubElements.Count > 0)");
                             if (subElement.SubElements.Count > 0)
                             {
@@ -498,12 +500,12 @@ namespace TalleFen.UC
             if (Templates == null) return;
             foreach (var applicableTemplate in Templates)
             {
-                using (var toolStripMenuItem = new ToolStripMenuItem
+                var toolStripMenuItem = new ToolStripMenuItem
                 {
                     Name = applicableTemplate.Name,
                     Tag = applicableTemplate,
                     Text = applicableTemplate.Name,
-                })
+                };
                 {
                     AddTemplateImageInImageList(applicableTemplate, WordSmartApplication.OfficeVersion);
                     // Dictionary.Add throws when two templates share a name. The Load handler
