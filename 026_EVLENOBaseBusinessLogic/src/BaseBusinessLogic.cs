@@ -503,7 +503,7 @@ namespace EVLENO.BaseBusinessLogic
             var ns = xDocument.Root.Name.Namespace;
             // The root's own prefix is registered, which may be empty for a default namespace.
             // Control XPaths must use that same prefix.
-            prefixOfNamespace = xDocument.Root.GetPrefixOfNamespace(xDocument.Root.Name.Namespace);
+            prefixOfNamespace = xDocument.Root.GetPrefixOfNamespace(xDocument.Root.Name.Namespace) ?? string.Empty;
             namespaceManager.AddNamespace(prefixOfNamespace, ns.NamespaceName);
             return namespaceManager;
         }
