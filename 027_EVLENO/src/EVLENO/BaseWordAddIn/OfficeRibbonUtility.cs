@@ -68,9 +68,9 @@ namespace EVLENO.BaseWordAddIn
                     if (newAddInTab != null)
                     {
                         newRibbon.Tabs.Add(newAddInTab);
-                        // The new tab's control id is set to the Office type only after it has
+                        // The new tab's control id is set to the Custom type only after it has
                         // been added to the ribbon's Tabs.
-                        newAddInTab.ControlId.ControlIdType = RibbonControlIdType.Office;
+                        newAddInTab.ControlId.ControlIdType = RibbonControlIdType.Custom;
                         newAddInTab.Label = xmlTab.label;
                     }
                 }
@@ -406,9 +406,12 @@ namespace EVLENO.BaseWordAddIn
                     {
                         if (stream != null)
                         {
-                            // The stream is disposed as soon as this returns, although the Bitmap
-                            // is created from it.
-                            return new Bitmap(stream);
+                            // The stream is disposed as soon as this returns, so the returned
+                            // Bitmap is a copy that does not depend on it.
+                            using (Bitmap source = new Bitmap(stream))
+                            {
+                                return new Bitmap(source);
+                            }
                         }
                     }
                 }
