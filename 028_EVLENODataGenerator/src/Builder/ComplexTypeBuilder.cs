@@ -291,7 +291,7 @@ namespace EVLENO.DataGenerator.Builder
             if (groupNode.ChildNodes != null)
             {
                 Node prevNode = groupNode.ChildNodes.Find(n => n.Name == prevElement.Name);
-                if (prevElement != null && prevNode == null)
+                if (prevElement != null && prevNode == null && indexOf > 0)
                 {
                     prevNode = GetPreviousNode(indexOf, groupNode);
                 }
