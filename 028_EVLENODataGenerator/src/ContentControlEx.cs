@@ -478,7 +478,7 @@ namespace EVLENO.DataGenerator
 
                     #region Remove extra Tab in center aligned content
 
-                    XmlUtility.RemoveSymbolTabsInWordMl(WordMl);
+                    WordMl = XmlUtility.RemoveSymbolTabsInWordMl(WordMl);
 
                     #endregion
 
