@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 
 namespace EVLENO.DataGenerator
 {
@@ -54,9 +55,9 @@ namespace EVLENO.DataGenerator
             {
 
                 _childNodes.Add(node);
-                // List.Sort is not stable, so children with equal GroupId may change their
-                // relative order on each add.
-                _childNodes.Sort((node1, node2) => node1.GroupId.CompareTo(node2.GroupId));
+                // Children are ordered by GroupId; the sort is stable, so children with equal
+                // GroupId keep their relative order on each add.
+                SortChildrenByGroup();
             }
         }
 
@@ -82,7 +83,14 @@ namespace EVLENO.DataGenerator
                     AddChild(nodes[i]);
                 }
             }
-            _childNodes.Sort((node1, node2) => node1.GroupId.CompareTo(node2.GroupId));
+            SortChildrenByGroup();
+        }
+
+        private void SortChildrenByGroup()
+        {
+            var sorted = _childNodes.OrderBy(n => n.GroupId).ToList();
+            _childNodes.Clear();
+            _childNodes.AddRange(sorted);
         }
 
         public List<Node> GetChildNodes()
