@@ -126,10 +126,11 @@ namespace EVLENO.DataGenerator
                         {
                             //This operation creates Missing Mandatory Elements which is common for all cases!
 
-                            var newElement = new XElement(schemaElement.Name);
+                            var newElement = string.Equals(_elementQualifier, Qualified) ? new XElement(_xmlns + schemaElement.Name) :
+                                new XElement(schemaElement.Name);
                             // Each copy is placed after the nearest earlier schema sibling already
-                            // present, or first in the container; copies are created without the
-                            // target namespace.
+                            // present, or first in the container; copies take the target namespace
+                            // when the element form is qualified.
                             var previousElement = FindPreviousElement(schemaElement, containerElement);
                             if (previousElement != null)
                             {

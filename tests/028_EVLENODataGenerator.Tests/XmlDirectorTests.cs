@@ -71,7 +71,8 @@ public class XmlDirectorTests
         var completed = new XmlDirector(controls).BuildXml(schema, null, new Hashtable());
         var asBuilt = new XmlDirector(controls).BuildXml(schema, null, new Hashtable(), generateMandatoryElements: false);
 
-        Assert.Equal(string.Empty, (string)completed.Root.Element("State"));
-        Assert.Null(asBuilt.Root.Element("State"));
+        XNamespace ns = "urn:test:bug";
+        Assert.Equal(string.Empty, (string)completed.Root.Element(ns + "State"));
+        Assert.Null(asBuilt.Root.Element(ns + "State"));
     }
 }
