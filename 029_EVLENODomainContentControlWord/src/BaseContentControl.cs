@@ -223,7 +223,7 @@ namespace EVLENO.Domain.ContentControl.Word
             : this(datacontexttag.Range, controlType)
         {
             Datacontextcontrol = datacontexttag.Clone() as DataContextTag;
-            if (Datacontextcontrol == null)
+            if (Datacontextcontrol == null || MetaInfo == null)
             {
                 return;
             }
@@ -2063,7 +2063,7 @@ namespace EVLENO.Domain.ContentControl.Word
             {
                 // Don't update bounding if compatibility wesion is 2013(15)
                 // because 2013 will take care of updating dataxml
-                if (!Repository.KeepControlsBinding && Repository.OfficeVersion >= 15 && officeCompatibilityVersion >= 15)
+                if (Repository.KeepControlsBinding && Repository.OfficeVersion >= 15 && officeCompatibilityVersion >= 15)
                     return;
 
                 var nav = new XmlNamespaceManager(new NameTable());
