@@ -137,7 +137,7 @@ namespace EVLENO.Domain.ContentControl.Word
 			this.LockControl(unlocked);
 		}
 
-		public string ClassName { get { return "CheckBoxContentControl"; } }
+		public override string ClassName { get { return "CheckBoxContentControl"; } }
 		public override void SetPlaceHolder()
 		{
 			this.Control.Checked = false;
