@@ -1383,7 +1383,7 @@ namespace EVLENO.Domain.ContentControl.Word
                 if (bc.Control != null && bc.Dirty)
                 {
                     var metaInfo = bc.MetaInfo;
-                    if (metaInfo != null && metaInfo.SysRef.Count != 0)
+                    if (metaInfo != null && metaInfo.SysRef != null && metaInfo.SysRef.Count != 0)
                     {
                         var sysRef = metaInfo.SysRef.FirstOrDefault();
                         if (sysRef != null)
@@ -1477,6 +1477,10 @@ namespace EVLENO.Domain.ContentControl.Word
             while (!string.IsNullOrEmpty(parentId))
             {
                 var parentCC = GetBaseContentControlForGroupId(parentId);
+                if (parentCC == null)
+                {
+                    break;
+                }
                 parentId = parentCC.ParentId;
                 parentsTrace.Push(parentCC);
             }
