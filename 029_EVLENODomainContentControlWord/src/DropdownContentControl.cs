@@ -292,18 +292,24 @@ namespace EVLENO.Domain.ContentControl.Word
             if (Repository.KeepDefaultValues && !String.IsNullOrEmpty(GetValue()))
                 return;
 
-            // UnLockControl runs before the early returns below, so those paths do not call
-            // LockControl again.
+            // UnLockControl runs before the early returns below, so those paths call
+            // LockControl as well.
             var IsLocked = UnLockControl();
                         var isView = Element != null && Element.IsSystemField;
             // Only system-field elements are cleared; any other element returns here.
             if (!isView)
+            {
+                LockControl(IsLocked);
                 return;
+            }
 
             var toDelete = new List<ContentControlListEntry>();
             var listEntries = Control.DropdownListEntries;
             if (listEntries.Count <= 0)
+            {
+                LockControl(IsLocked);
                 return;
+            }
             bool placeHolderFound = false;
             foreach (ContentControlListEntry lEntry in listEntries)
             {
