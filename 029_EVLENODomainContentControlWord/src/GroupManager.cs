@@ -457,7 +457,7 @@ namespace EVLENO.Domain.ContentControl.Word
                 var grouped = xccInGroup.GroupBy(xmlcc => xmlcc.GroupId);
                 string closeGroupId = string.Empty;
                 string closeParentId = string.Empty;
-                var diff = 0;
+                var diff = -1;
                 BaseContentControl closeBaseCc = null;
 
                 foreach (var group in grouped)
@@ -509,10 +509,9 @@ namespace EVLENO.Domain.ContentControl.Word
                         // control's start is measured the same way as one that ends before it. For
                         // example, endRange 120 and start 150 give -30, which becomes 30.
                         nearDiff = nearDiff < 0 ? (~nearDiff) + 1 : nearDiff; /* gets Two's complement for negative number in case of expected Control which is in next line*/
-                        // A diff of 0 means no candidate has been scored yet, so the first
-                        // distance seen becomes the baseline. A candidate at distance 0 also
-                        // leaves diff at 0, so the next candidate is taken as the new baseline.
-                        diff = diff == 0 ? nearDiff : diff;
+                        // A negative diff means no candidate has been scored yet, so the first
+                        // distance seen becomes the baseline.
+                        diff = diff < 0 ? nearDiff : diff;
 
                         // The comparison is <= rather than <, so when two candidates are equally
                         // close, the one visited later wins.
