@@ -118,10 +118,10 @@ namespace Microsoft.Office.Interop.Word
             get;
         }
 
-        [DispId(1)]
+        [DispId(1000)]
         Application Application
         {
-            [DispId(1)]
+            [DispId(1000)]
             [MethodImpl(MethodImplOptions.InternalCall)]
             [return: MarshalAs(UnmanagedType.Interface)]
             get;
