@@ -116,8 +116,11 @@ namespace EVLENO.Domain.ContentControl.Word
             {
                 using (var ms = new MemoryStream(binaryData))
                 {
-                    // The image is loaded from a stream that is disposed right after.
-                    image = Image.FromStream(ms);
+                    // The image is copied into a Bitmap before the stream is disposed.
+                    using (var loaded = Image.FromStream(ms))
+                    {
+                        image = new Bitmap(loaded);
+                    }
                 }
             }
             else
