@@ -174,6 +174,7 @@
                 ComplexType = ComplexType,
                 SectionName = SectionName,
                 GroupLevel = GroupLevel,
+                NotDeleted = NotDeleted,
                 Heading = Heading == null ? null : Heading.Clone() as HeadingType,
             };
             return clone;
