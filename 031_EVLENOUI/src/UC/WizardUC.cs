@@ -1764,6 +1764,7 @@ namespace EVLENO.UI.UC
 
                 //Create a new clone, so that the existing _clone will not be affected. (No side effect on the copied workitem tree)
                 _cloneNode = _cloneNode.Clone() as RadTreeNode;
+                CloneNode(_cloneNode);
                 RemoveInvalidNodes();
                 return;
             }
@@ -1776,6 +1777,7 @@ namespace EVLENO.UI.UC
             }
             cmbSectiontype.DataSource = Enum.GetValues(typeof(SectionType));
             _cloneNode = _cloneNode.Clone() as RadTreeNode;
+            CloneNode(_cloneNode);
         }
 
         /// <summary>
@@ -2985,8 +2987,8 @@ namespace EVLENO.UI.UC
                 return;
             }
             var type = template.ComplexType;
-            // The type is matched by Name only, unlike GetElement, which also accepts AppInfo.
-            var eletemplate = _schema.ComplexTypes.Find(cmplx => cmplx.Name == type);
+            // The type is matched by Name or AppInfo, as in GetElement.
+            var eletemplate = _schema.ComplexTypes.Find(cmplx => cmplx.Name == type || cmplx.AppInfo == type);
             var schemaElements = FindElementFromScema(eletemplate);
 
             var elementtemplate = schemaElements.SubElements.Find(elem => elem.Name == currentField.ElementName || elem.FieldName == currentField.ElementName);
@@ -3236,8 +3238,8 @@ namespace EVLENO.UI.UC
         }
 
         /// <summary>
-        /// A blank heading is restored to the type's AppInfo, with the type matched by Name. A
-        /// section whose type is None always gets Fixed Text.
+        /// A blank heading is restored to the type's AppInfo, with the type matched by Name or
+        /// AppInfo. A section whose type is None always gets Fixed Text.
         /// </summary>
         private void txtHeading_Leave(object sender, EventArgs e)
         {
@@ -3248,7 +3250,7 @@ namespace EVLENO.UI.UC
             {
                 if (String.IsNullOrEmpty(currentComplexType.HeadingText) || String.IsNullOrWhiteSpace(currentComplexType.HeadingText))
                 {
-                    var complexType = _schema.ComplexTypes.Find(cmplx => cmplx.Name == currentComplexType.ComplexType);
+                    var complexType = _schema.ComplexTypes.Find(cmplx => cmplx.Name == currentComplexType.ComplexType || cmplx.AppInfo == currentComplexType.ComplexType);
                     if (complexType != null)
                     {
                         currentComplexType.HeadingText = complexType.AppInfo;
