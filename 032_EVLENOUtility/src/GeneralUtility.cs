@@ -91,6 +91,7 @@ namespace EVLENO.Utility
                 bool foundTE2013Updates = false;
                 bool foundTE2012Updates = false;
                 bool foundTE2010Updates = false;
+                bool foundAnyKey = false;
 
                 // Each path is tried independently. A key that cannot be opened is logged and
                 // skipped rather than ending the scan.
@@ -117,6 +118,7 @@ namespace EVLENO.Utility
                         continue;
                     }
 
+                    foundAnyKey = true;
                     var versionObject = rootKey.GetValue("Version");
                     LoggingHelper.LogDebug(typeof(GeneralUtility), path + "/Version, Value=" + versionObject);
 
@@ -207,6 +209,10 @@ namespace EVLENO.Utility
                     {
                         break;
                     }
+                }
+                if (!foundAnyKey)
+                {
+                    messageLogger("Team Explorer is Missing");
                 }
             }
             catch (Exception)
