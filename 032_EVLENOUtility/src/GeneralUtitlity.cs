@@ -243,17 +243,18 @@ namespace EVLENO.Utility
         }
 
         /// <summary>
-        /// Reads ProductTitle from the XML file whose path is the first space-separated token of
-        /// args, as built by CreateArgumentDataXml. Any failure yields an empty title, so the temp
+        /// Reads ProductTitle from the XML file whose path is the first token of args, quoted or
+        /// space-separated, as built by CreateArgumentDataXml. Any failure yields an empty title, so the temp
         /// file names below become just "installer.exe" and "updater.exe".
         /// </summary>
         private static string GetProductTitle(string args)
         {
             try
             {
-                // Split on the first space, so an argument file path containing spaces would be
-                // cut short. The temp path from GetTempFileName is used here.
-                XDocument xDoc = XDocument.Load(args.Split(' ')[0]);
+                // A quoted path is read up to its closing quote; otherwise the text up to the
+                // first space is used. The temp path from GetTempFileName is used here.
+                var argumentFilePath = args.StartsWith("\"") ? args.Substring(1, args.IndexOf('"', 1) - 1) : args.Split(' ')[0];
+                XDocument xDoc = XDocument.Load(argumentFilePath);
                 var serializer = new XmlSerializer(typeof(ArgumentsData));
                 var argumentsData = ((ArgumentsData)serializer.Deserialize(xDoc.CreateReader())) ?? new ArgumentsData();
                 return argumentsData.ProductTitle;
@@ -306,17 +307,17 @@ namespace EVLENO.Utility
                 string tempInstallerPartPath = Path.Combine(Path.GetTempPath(), tempInstallerFileName);
                 string tempUpdaterPartPath = Path.Combine(Path.GetTempPath(), tempUpdaterFileName);
                 if (string.IsNullOrEmpty(tempInstallerPartPath)) return;
-                // A stale temp copy is detected by comparing assembly versions. Assembly.LoadFrom
-                // keeps both files loaded into this AppDomain, and any failure, including a locked
-                // file, is swallowed, so the old copy is reused.
+                // A stale temp copy is detected by comparing assembly versions, read without
+                // loading either file. Any failure, including a locked file, is swallowed, so the
+                // old copy is reused.
                 if (File.Exists(tempInstallerPartPath))
                 {
                     try
                     {
-                        var tempInstallerAssembly = Assembly.LoadFrom(tempInstallerPartPath);
-                        var tempInstallerVersion = tempInstallerAssembly.GetName().Version;
-                        var installerAssembly = Assembly.LoadFrom(installerPartPath);
-                        if (installerAssembly.GetName().Version != tempInstallerVersion)
+                        var tempInstallerAssembly = AssemblyName.GetAssemblyName(tempInstallerPartPath);
+                        var tempInstallerVersion = tempInstallerAssembly.Version;
+                        var installerAssembly = AssemblyName.GetAssemblyName(installerPartPath);
+                        if (installerAssembly.Version != tempInstallerVersion)
                         {
                             // GetProcessesByName expects a name without extension, so this lookup
                             // includes ".exe" as it stands.
@@ -422,10 +423,10 @@ namespace EVLENO.Utility
             catch (Exception)
             {
                 // Kill throws if the process never started or has already exited, and that
-                // exception is not caught here.
+                // exception is ignored here.
                 if (autoUpdateProcess != null)
                 {
-                    autoUpdateProcess.Kill();
+                    try { autoUpdateProcess.Kill(); } catch { }
                 }
                 try
                 {
@@ -505,7 +506,7 @@ namespace EVLENO.Utility
         }
 
         /// <summary>
-        /// Writes the update arguments to a new temp .xml file and returns "path \"productName\"",
+        /// Writes the update arguments to a new temp .xml file and returns "\"path\" \"productName\"",
         /// ready to pass as process arguments. GetTempFileName leaves an empty .tmp file behind,
         /// because only the extension is changed here. On a write failure, the path is still
         /// returned.
@@ -540,7 +541,7 @@ namespace EVLENO.Utility
             {
                 Console.WriteLine(e);
             }
-            return $"{argumentFilePath} \"{productName}\"";
+            return $"\"{argumentFilePath}\" \"{productName}\"";
         }
 
         /// <summary>
@@ -550,6 +551,7 @@ namespace EVLENO.Utility
         /// </summary>
         public static bool InvokeDataImportProcess(string address)
         {
+            Process dataImportProcess = null;
             try
             {
                 var dataXmlGeneratorId = "SmartOfficeDataImportId";
@@ -565,7 +567,7 @@ namespace EVLENO.Utility
                     UseShellExecute = false
                 };
 
-                var dataImportProcess = new Process { StartInfo = startInfoProcess, EnableRaisingEvents = true };
+                dataImportProcess = new Process { StartInfo = startInfoProcess, EnableRaisingEvents = true };
                 dataImportProcess.Exited += DataImportprocess_Exited;
                 dataImportProcess.Start();
 
@@ -575,11 +577,12 @@ namespace EVLENO.Utility
             }
             catch
             {
-                // On failure, this kills the most recently recorded process, which is not the one
-                // that failed to start. ElementAt throws on an empty list, and that exception
-                // escapes this method.
-                if (DataImportProcess != null)
-                    DataImportProcess.ElementAt(DataImportProcess.Count - 1).Kill();
+                // On failure, this kills the process this call created, if any. A Kill that
+                // throws is ignored.
+                if (dataImportProcess != null)
+                {
+                    try { dataImportProcess.Kill(); } catch { }
+                }
                 return false;
             }
         }
@@ -589,6 +592,7 @@ namespace EVLENO.Utility
         /// </summary>
         public static bool InvokeDataImportProcess()
         {
+            Process dataImportProcess = null;
             try
             {
                 var dataXmlGeneratorId = "SmartOfficeDataImportId";
@@ -604,7 +608,7 @@ namespace EVLENO.Utility
                     UseShellExecute = false
                 };
 
-                var dataImportProcess = new Process { StartInfo = startInfoProcess, EnableRaisingEvents = true };
+                dataImportProcess = new Process { StartInfo = startInfoProcess, EnableRaisingEvents = true };
                 dataImportProcess.Exited += DataImportprocess_Exited;
                 dataImportProcess.Start();
 
@@ -614,8 +618,10 @@ namespace EVLENO.Utility
             }
             catch
             {
-                if (DataImportProcess != null)
-                    DataImportProcess.ElementAt(DataImportProcess.Count - 1).Kill();
+                if (dataImportProcess != null)
+                {
+                    try { dataImportProcess.Kill(); } catch { }
+                }
                 return false;
             }
         }
@@ -660,21 +666,26 @@ namespace EVLENO.Utility
             catch
             {
                 if (DataXmlGeneratorProcess != null)
-                    DataXmlGeneratorProcess.Kill();
+                {
+                    try { DataXmlGeneratorProcess.Kill(); } catch { }
+                    DataXmlGeneratorProcess = null;
+                }
                 return false;
             }
         }
 
         /// <summary>
-        /// Kills every recorded import process and clears the list. The first Kill that throws, for
-        /// example on an already-exited process, skips the rest and leaves the list uncleared.
+        /// Kills every recorded import process and clears the list. A Kill that throws, for
+        /// example on an already-exited process, is ignored and the rest are still killed.
         /// </summary>
         public static void StopDataImportProcess()
         {
             try
             {
                 foreach (var process in DataImportProcess)
-                    process.Kill();
+                {
+                    try { process.Kill(); } catch { }
+                }
                 DataImportProcess.Clear();
             }
             catch
