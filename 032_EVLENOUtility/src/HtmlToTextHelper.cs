@@ -30,7 +30,7 @@ namespace EVLENO.Utility
                     // Emits the span text of each p directly under a root td, one per line.
                     // Paragraphs without a span give an empty line. Input whose root is not td
                     // produces no output.
-                    var xslDoc = XDocument.Parse(@"<?xml version=""1.0"" encoding=""UTF-8""?><xsl:stylesheet version=""1.0"" xmlns:xsl=""http://www.w3.org/1999/XSL/Transform"" exclude-result-prefixes=""xsl""><xsl:output method=""html"" indent=""yes"" version=""4.0"" omit-xml-declaration=""yes"" encoding=""UTF-8""/><xsl:template match=""/""><xsl:for-each select=""td/p""><xsl:value-of select=""span""/>\r\n</xsl:for-each></xsl:template></xsl:stylesheet>");
+                    var xslDoc = XDocument.Parse(@"<?xml version=""1.0"" encoding=""UTF-8""?><xsl:stylesheet version=""1.0"" xmlns:xsl=""http://www.w3.org/1999/XSL/Transform"" exclude-result-prefixes=""xsl""><xsl:output method=""html"" indent=""yes"" version=""4.0"" omit-xml-declaration=""yes"" encoding=""UTF-8""/><xsl:template match=""/""><xsl:for-each select=""td/p""><xsl:value-of select=""concat(span, '&#13;&#10;')""/></xsl:for-each></xsl:template></xsl:stylesheet>");
                     _transformer.Load(xslDoc.CreateNavigator());
                 }
                 return _transformer;
