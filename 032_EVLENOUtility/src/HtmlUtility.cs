@@ -925,7 +925,7 @@ namespace EVLENO.Utility
 
             // All paragraphs are stripped from a copy of the Telerik output. The chosen paragraphs
             // are put back after the body tag further below.
-            string tableOPHtmlModified = Regex.Replace(telerikHtml, "<p[^>]*>(.*?)<\\/p>", string.Empty, RegexOptions.Singleline);
+            string tableOPHtmlModified = Regex.Replace(telerikHtml, "<p[^>]*>(.*?)<\\/p>", string.Empty, RegexOptions.IgnoreCase | RegexOptions.Singleline);
             // The paragraph regex is non-greedy, so nested or unclosed paragraphs pair differently
             // in the two inputs and the positional matching below goes wrong.
             MatchCollection matchesTableOPHtmlAvailablePara = Regex.Matches(telerikHtml, "<p[^>]*>(.*?)<\\/p>", RegexOptions.IgnoreCase | RegexOptions.Singleline);
@@ -982,10 +982,11 @@ namespace EVLENO.Utility
 
             string modifiedSourceTableOutputHtml = returnedHtml.ToString();
 
-            // This needs a literal "<body>" with no attributes. Without it, the index is -1 and
-            // the paragraphs are inserted at position 5.
-            int htmlBodyTagIndex = tableOPHtmlModified.LastIndexOf("<body>", StringComparison.Ordinal);
-            string modifiedOutputHtml = tableOPHtmlModified.Insert(htmlBodyTagIndex + 6, modifiedSourceTableOutputHtml);
+            // The paragraphs go after the last body start tag, in any case and with any
+            // attributes. Without a body tag they go at the start.
+            Match htmlBodyTagMatch = Regex.Match(tableOPHtmlModified, "<body(>|\\s+[^>]*>)", RegexOptions.IgnoreCase | RegexOptions.RightToLeft);
+            int htmlBodyTagIndex = htmlBodyTagMatch.Success ? htmlBodyTagMatch.Index + htmlBodyTagMatch.Length : 0;
+            string modifiedOutputHtml = tableOPHtmlModified.Insert(htmlBodyTagIndex, modifiedSourceTableOutputHtml);
 
             return !string.IsNullOrEmpty(modifiedOutputHtml) ? modifiedOutputHtml : telerikHtml;
         }
@@ -1433,7 +1434,7 @@ namespace EVLENO.Utility
 
             // The order is: normalise background to background-color, convert pt, in and % units
             // in paragraph tags, then fix table width attributes, padding and borders.
-            return ValidateTableStructure(PixelsConversion(ValidateHtmlStyleStructure(modifiedHtml, stylesAndTable, "background:(.)*?(;|>)", true), "<p(>|\\s+[^>]*>)"), pageWidth);
+            return ValidateTableStructure(PixelsConversion(ValidateHtmlStyleStructure(modifiedHtml, stylesAndTable, "background:(.)*?(;|>)", true), "<p(>|\\s+[^>]*>)", pageWidth), pageWidth);
         }
 
         /// <summary>
@@ -1710,9 +1711,13 @@ namespace EVLENO.Utility
                             else
                             {
                                 // A cell style without padding gets zero padding added after its
-                                // last ';'. When there is no ';', it goes right after "style=" at
-                                // index 0 of the tag.
+                                // last ';'. When there is no ';', it goes at the start of the
+                                // style value.
                                 int indexLastColon = tdMatchTag.LastIndexOf(';');
+                                if (indexLastColon < 0)
+                                {
+                                    indexLastColon = styleMatchForTdTag.Groups[1].Index;
+                                }
                                 string modifiedHtmlV = tdMatchTag.Insert(indexLastColon + 1, "padding:0px 0px 0px 0px;");
                                 tdMatchValue = tdMatchValue.Replace(tdTagMatch.Value, modifiedHtmlV);
                             }
@@ -2396,7 +2401,9 @@ namespace EVLENO.Utility
                             borderPositions.Insert(1, "none");
                         }
 
-                        modifiedValueToInsert = string.Format("{0} {1} {2}; ", borderPositions[0], borderPositions[1], borderPositions[2]);
+                        modifiedValueToInsert = borderPositions.Count() == 3
+                            ? string.Format("{0} {1} {2}; ", borderPositions[0], borderPositions[1], borderPositions[2])
+                            : string.Format("{0} {1}; ", borderPositions[0], borderPositions[1]);
                     }
                     else
                     {
@@ -3711,10 +3718,8 @@ namespace EVLENO.Utility
                     else
                     {
                         int indexToInsert = tableMatchValue.IndexOf('>');
-                        // This inserts one character before '>', so for "<table>" it gives "<tabl
-                        // style=...e>". It needs at least one attribute, or a trailing space, to
-                        // produce a valid tag.
-                        string htmlTableValue = tableMatchValue.Insert(indexToInsert - 1, " style=\"font-family: Segoe UI;\"");
+                        // The style is inserted right before '>'.
+                        string htmlTableValue = tableMatchValue.Insert(indexToInsert, " style=\"font-family: Segoe UI;\"");
                         htmlString = htmlString.Replace(match.Value, htmlTableValue);
                     }
                 }
@@ -3748,9 +3753,10 @@ namespace EVLENO.Utility
                         {
                             if (!Regex.Match(paraTagValue.ToLower(), @"<font[^>]*>(.*?)<\/font>", RegexOptions.IgnoreCase).Success)
                             {
-                                // The output opens a font tag that is never closed, and it drops
-                                // the paragraph's original attributes.
-                                string modifiedValue = string.Format("<p><span><font face='Segoe UI'>{0}</span></p>", paraTagValue);
+                                // The content is wrapped in a Segoe UI font element inside a span,
+                                // keeping the paragraph's own start tag.
+                                string paraStartTag = match.Value.Substring(0, match.Groups[1].Index - match.Index);
+                                string modifiedValue = string.Format("{0}<span><font face='Segoe UI'>{1}</font></span></p>", paraStartTag, paraTagValue);
                                 htmlString = htmlString.Replace(match.Value, modifiedValue);
                             }
                         }
