@@ -122,7 +122,7 @@ namespace EVLENO.Utility
                     if (counterName != CounterNames.AvailableMemory)
                     {
                         //for process category and working set  (private )
-                        pc.InstanceName = process.ProcessName;
+                        pc.InstanceName = GetProcessInstanceName(process);
                     }
 
                     // Counter bytes divided by 1024 twice give whole MB, rounded down, e.g.
@@ -141,6 +141,28 @@ namespace EVLENO.Utility
             }
 
             return 0;
+        }
+
+        private static string GetProcessInstanceName(Process process)
+        {
+            PerformanceCounterCategory category = new PerformanceCounterCategory(CategoryNames.MemoryBeingUsed);
+            foreach (string instance in category.GetInstanceNames())
+            {
+                if (!instance.StartsWith(process.ProcessName, StringComparison.Ordinal))
+                    continue;
+                try
+                {
+                    using (PerformanceCounter idCounter = new PerformanceCounter(CategoryNames.MemoryBeingUsed, "ID Process", instance, true))
+                    {
+                        if (idCounter.RawValue == process.Id)
+                            return instance;
+                    }
+                }
+                catch (InvalidOperationException)
+                {
+                }
+            }
+            return process.ProcessName;
         }
     }
 }
