@@ -57,8 +57,7 @@ namespace EVLENO.Utility
                             {
                                 //Fetch Table width
                                 var cellWidth = tableWidth.GetAttribute("w", XmlNamespaceUri);
-                                // Convert.ToInt32 throws on a decimal string such as the "0.00"
-                                // format written further below. It also throws on a missing w
+                                // Convert.ToInt32 throws on a decimal string. It also throws on a missing w
                                 // attribute. Either exception is caught and logged by the outer
                                 // catch, and the rest of the tables are then left untouched.
                                 double dxaCellWidth = Convert.ToInt32(cellWidth.Value);
@@ -118,10 +117,11 @@ namespace EVLENO.Utility
                                     foreach (var shape in shapes)
                                     {
                                         // GetShapeWidth returns the width in the unit it was
-                                        // written in (pt or in), not in dxa. The reduced value is
-                                        // later written back with a pt suffix, so an inch width
-                                        // turns into a much smaller point value.
-                                        reducedShapeWidth = ReduceCellWidth(GetShapeWidth(shape, out dxaShapeWidth),
+                                        // written in (pt or in), not in dxa. The dxa value is
+                                        // turned back into points before it is reduced, because
+                                        // it is later written back with a pt suffix.
+                                        GetShapeWidth(shape, out dxaShapeWidth);
+                                        reducedShapeWidth = ReduceCellWidth(dxaShapeWidth / 20,
                                             reductionPercentageToBeApplied);
                                         shapeWithMaxWidth = shape;
                                     }
@@ -155,7 +155,7 @@ namespace EVLENO.Utility
                                     }
 
                                     //Update Table
-                                    cellWidth.Value = string.Format("{0:0.00}", reducedCellWidth);
+                                    cellWidth.Value = Convert.ToInt32(reducedCellWidth).ToString(CultureInfo.InvariantCulture);
                                     tableWidth.SetAttribute(cellWidth);
                                 }
                             }
@@ -526,7 +526,7 @@ namespace EVLENO.Utility
                             {
                                 // Tables whose indentation already has a w value are skipped, so a
                                 // left indentation that was set earlier is kept.
-                                var widthAttribute = tableIndentation.GetAttribute("w:w", XmlNamespaceUri);
+                                var widthAttribute = tableIndentation.GetAttribute("w", XmlNamespaceUri);
                                 if (widthAttribute.Value != null)
                                     continue;
                             }
