@@ -269,8 +269,8 @@ namespace EVLENO.Utility
 
         /// <summary>
         /// Appends &lt;w:p&gt;&lt;w:r&gt;&lt;w:t xml:space="preserve"&gt;
-        /// &lt;/w:t&gt;&lt;/w:r&gt;&lt;/w:p&gt; at the end of the body, after any w:sectPr already
-        /// there.
+        /// &lt;/w:t&gt;&lt;/w:r&gt;&lt;/w:p&gt; at the end of the body, before a trailing w:sectPr
+        /// if there is one.
         /// </summary>
         private static void CreatePreservePara(XmlDocument doc, string namespaceUri, XmlNode bodyNode)
         {
@@ -284,16 +284,19 @@ namespace EVLENO.Utility
                 extraRunNode.Attributes.Append(extraTextAttribute);
             }
 
-            bodyNode.AppendChild(extraParagraph);
+            var lastNode = bodyNode.LastChild;
+            bodyNode.InsertBefore(extraParagraph, lastNode != null && lastNode.LocalName == "sectPr" ? lastNode : null);
         }
 
         /// <summary>
-        /// Appends an empty &lt;w:p/&gt; as the last child of the body.
+        /// Appends an empty &lt;w:p/&gt; at the end of the body, before a trailing w:sectPr if there
+        /// is one.
         /// </summary>
         private static void CreateNonPreservePara(XmlDocument doc, string namespaceUri, XmlNode bodyNode)
         {
             var extraParagraph = doc.CreateNode(XmlNodeType.Element, "w", "p", namespaceUri);
-            bodyNode.AppendChild(extraParagraph);
+            var lastNode = bodyNode.LastChild;
+            bodyNode.InsertBefore(extraParagraph, lastNode != null && lastNode.LocalName == "sectPr" ? lastNode : null);
         }
 
         /// <summary>
@@ -610,7 +613,7 @@ namespace EVLENO.Utility
                     return doc.OuterXml;
                 }
 
-                foreach (XmlNode child in hyperLinks)
+                foreach (XmlNode child in hyperLinks.Cast<XmlNode>().ToList())
                 {
                     if (child.HasChildNodes)
                     {
@@ -637,7 +640,7 @@ namespace EVLENO.Utility
                                 if (parentNode != null)
                                 {
                                     wrapperNode.AppendChild(clonedChild);
-                                    parentNode.AppendChild(wrapperNode);
+                                    parentNode.InsertBefore(wrapperNode, child);
                                     parentNode.RemoveChild(child);
                                 }
                             }
