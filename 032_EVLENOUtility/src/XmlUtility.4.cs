@@ -279,10 +279,10 @@ namespace EVLENO.Utility
 
                     int colIndex = columnsForTable.Count;
 
-                    // The available width of 8786 twips is split evenly between the columns; for 4
-                    // columns each gets 2196.5. An empty column list gives infinity here, and each
-                    // width is written as text.
-                    float colWidth = 8786f / colIndex;
+                    // The available width of 8786 twips is split evenly between the columns and
+                    // rounded down to whole twips; for 4 columns each gets 2196. An empty column
+                    // list gives infinity here, and each width is written as text.
+                    float colWidth = (float)Math.Floor(8786f / colIndex);
 
                     Table table = body.Descendants<Table>().FirstOrDefault();
 
@@ -642,10 +642,9 @@ namespace EVLENO.Utility
 
                 // Each pass consumes the first element matching every reference name, so rows are
                 // built in document order: the first occurrence of each name forms row 1, the
-                // second forms row 2, and so on. The loop both raises i and lowers total, so it
-                // runs about half as many times as there are elements; with 6 elements and 3 names
-                // it runs 3 times and yields up to 3 rows.
-                for (int i = 0; i < total; total--, i++)
+                // second forms row 2, and so on. The loop runs once per element, so every
+                // occurrence is reached; passes that find no matching elements add no cells.
+                for (int i = 0; i < total; i++)
                 {
                     foreach (KeyValuePair<string, string> referenceName in dictReferenceNames)
                     {
