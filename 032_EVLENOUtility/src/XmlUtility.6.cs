@@ -74,7 +74,7 @@ namespace EVLENO.Utility
                     // Section properties are removed so the body can be placed into another
                     // document without bringing page size, margins or headers along. The list is
                     // materialised first because children are removed while it is being walked.
-                    content.Descendants<SectionProperties>().ToList().ForEach(sp => { content.RemoveChild(sp); });
+                    content.Descendants<SectionProperties>().ToList().ForEach(sp => { sp.Remove(); });
 
                     return content.OuterXml;
                 }
@@ -320,10 +320,10 @@ namespace EVLENO.Utility
                                 if (styleMatches.Count > 0)
                                 {
                                     string styleString = styleMatches[0].Value;
-                                    // The new declaration goes right after the last semicolon in
-                                    // the matched text. With no semicolon, the index is -1 and the
-                                    // insert lands at position 0.
-                                    int lastSemiColonIndex = styleString.LastIndexOf(";");
+                                    // The new declaration goes at the end of the style value,
+                                    // before its closing quote, after a ';' when the value lacks one.
+                                    int styleValueEnd = styleMatches[0].Groups[2].Index - styleMatches[0].Index + styleMatches[0].Groups[2].Length - 1;
+                                    string separator = styleString.Substring(0, styleValueEnd).TrimEnd().EndsWith(";") ? string.Empty : ";";
 
                                     // CultureUs keeps "." as the decimal separator whatever the
                                     // machine culture is.
@@ -337,7 +337,7 @@ namespace EVLENO.Utility
 
                                     string indentation = Convert.ToString(indentaionValue, CultureUs) + typeValue;
 
-                                    string newTableStyleString = styleString.Insert(lastSemiColonIndex + 1, string.Format("{0}{1}", "margin-left:", indentation));
+                                    string newTableStyleString = styleString.Insert(styleValueEnd, string.Format("{0}{1}{2}", separator, "margin-left:", indentation));
                                     // Only the first occurrence is replaced, because identical tag
                                     // text elsewhere would otherwise be changed too.
                                     html = ReplaceFirst(html, styleString, newTableStyleString);
@@ -624,7 +624,10 @@ namespace EVLENO.Utility
                     // The root's own prefix is registered, so xPath must use that prefix for the
                     // root namespace.
                     string nsPrefix = root.GetPrefixOfNamespace(root.Name.Namespace);
-                    nsManager.AddNamespace(nsPrefix, root.Name.NamespaceName);
+                    if (!string.IsNullOrEmpty(nsPrefix))
+                    {
+                        nsManager.AddNamespace(nsPrefix, root.Name.NamespaceName);
+                    }
                 }
 
                 return xDocument.XPathSelectElement(xPath, nsManager);
