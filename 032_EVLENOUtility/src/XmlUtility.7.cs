@@ -127,13 +127,13 @@ namespace EVLENO.Utility
                             // Update the text which is in the child node
                             else if (parentNode.LocalName.ToLower() == "p")
                             {
-                                // This picks up every field instruction in the whole paragraph,
+                                // This picks up every hyperlink field instruction in the whole paragraph,
                                 // not just those near the control, so a paragraph holding several
                                 // controls can contribute the same nodes more than once.
                                 var textNodes = parentNode.SelectNodes(".//w:r/w:instrText", bodyNsmgr);
                                 if (textNodes != null && textNodes.Count > 0)
                                 {
-                                    hyperlinkTextNodesToRemove.AddRange(textNodes.Cast<XmlNode>());
+                                    hyperlinkTextNodesToRemove.AddRange(textNodes.Cast<XmlNode>().Where(x => x.InnerText.TrimStart().StartsWith("HYPERLINK", StringComparison.OrdinalIgnoreCase)));
                                 }
                             }
                         }
