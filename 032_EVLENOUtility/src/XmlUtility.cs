@@ -285,7 +285,7 @@ namespace EVLENO.Utility
             var xmlPartsToBeDeleted = new List<CustomXMLPart>();
 
             //Get all Custom XML Parts which reference the XML schema instance namespace and not containing PropertyXmlNamespace
-            var filteredCustomXmlParts = customXmlParts.Where(xmlPart => xmlPart.XML.Contains(XmlschemaInstance) && !xmlPart.XML.Contains(PropertyXmlNamespace)).ToList();
+            var filteredCustomXmlParts = customXmlParts.Where(xmlPart => xmlPart.XML.Contains(XmlschemaInstance) && !xmlPart.XML.Contains(PropertyXmlNamespace) && !xmlPart.XML.Contains(PropertyXmlNamespaceForSmartOffice)).ToList();
             foreach (CustomXMLPart xmlPart in filteredCustomXmlParts)
             {
                 // Only the kept data part decides which schema parts to delete: those whose text
@@ -854,9 +854,8 @@ namespace EVLENO.Utility
                         {
                             List<DocumentFormat.OpenXml.Wordprocessing.TableCell> tableColumns = tableRow.ChildElements.OfType<DocumentFormat.OpenXml.Wordprocessing.TableCell>().ToList();
 
-                            // Cells are indexed from their position in the row. After a spanning
-                            // cell, later cells still start at their own list index, not the grid
-                            // column they occupy.
+                            // Cells are indexed from their position in the row. The grid column a
+                            // cell starts at is worked out from the spans of the cells before it.
                             for (int i = 0; i < tableColumns.Count; i++)
                             {
                                 ModifyWidthOfCell(tableColumns, i, grids);
@@ -899,10 +898,16 @@ namespace EVLENO.Utility
 
                 int totalWidtOfGridColumns = 0;
                 int mergeCellsCoutn = 1;
-                // Example: with gridSpan 2 starting at column i=1 and grid widths 100, 200, 300,
+                int gridStart = 0;
+                for (int k = 0; k < i; k++)
+                {
+                    gridStart += GetCellGridSpan(tableColumns[k]);
+                }
+
+                // Example: with gridSpan 2 starting at grid column 1 and grid widths 100, 200, 300,
                 // the new width is 200+300=500. The loop stops early if the grid runs out of
                 // columns.
-                for (int index = i; index < gridColumns.Count; index++)
+                for (int index = gridStart; index < gridColumns.Count; index++)
                 {
                     if (mergeCellsCoutn > cellSpaceCount)
                     {
@@ -932,6 +937,18 @@ namespace EVLENO.Utility
             {
                 LoggingHelper.LogException(typeof(XmlUtility), ex);
             }
+        }
+
+        private static int GetCellGridSpan(DocumentFormat.OpenXml.Wordprocessing.TableCell cell)
+        {
+            TableCellProperties properties = cell.ChildElements.OfType<TableCellProperties>().FirstOrDefault();
+            GridSpan span = properties == null ? null : properties.ChildElements.OfType<GridSpan>().FirstOrDefault();
+            if (span == null || span.Val == null || !span.Val.HasValue || span.Val.Value < 1)
+            {
+                return 1;
+            }
+
+            return span.Val.Value;
         }
     }
 }
