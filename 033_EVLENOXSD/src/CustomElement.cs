@@ -78,10 +78,9 @@ namespace EVLENO.XSD
         
         public override Schema Schema
         {
-            get { return _schema; }
-            // The assigned value is ignored; the getter returns null until this setter has been
-            // called once.
-            set { _schema = _element.Schema; }
+            get { return _element.Schema; }
+            // The schema is read from and assigned to the wrapped element.
+            set { _element.Schema = value; }
         }
         public override XsdTag XsdTag
         {
