@@ -84,17 +84,16 @@ namespace EVLENO.XSD
             var xmlSchemaAnnotation = xmlSchemaElement.Annotation;
             if (xmlSchemaAnnotation != null)
             {
-                // Annotation items are cast, not filtered, so an annotation holding anything other
-                // than appinfo throws here; "Readonly" text must parse as a bool or construction
-                // fails.
-                var readonlyInfo = xmlSchemaAnnotation.Items.Cast<XmlSchemaAppInfo>().FirstOrDefault(appInfo => appInfo.Source == "Readonly");
+                // Only appinfo items are considered; "Readonly" text must parse as a bool or
+                // construction fails.
+                var readonlyInfo = xmlSchemaAnnotation.Items.OfType<XmlSchemaAppInfo>().FirstOrDefault(appInfo => appInfo.Source == "Readonly");
                 Readonly = readonlyInfo != null && bool.Parse(readonlyInfo.Markup.First().InnerText);
-                var item = xmlSchemaAnnotation.Items.Cast<XmlSchemaAppInfo>().FirstOrDefault(appInfo => appInfo.Source == "refname");
+                var item = xmlSchemaAnnotation.Items.OfType<XmlSchemaAppInfo>().FirstOrDefault(appInfo => appInfo.Source == "refname");
                 if (item != null)
                 {
                     RefNameAppInfo = item.Markup.First().InnerText;
                 }
-                var labelInfo= xmlSchemaAnnotation.Items.Cast<XmlSchemaAppInfo>().FirstOrDefault(appInfo => appInfo.Source == "Label");
+                var labelInfo= xmlSchemaAnnotation.Items.OfType<XmlSchemaAppInfo>().FirstOrDefault(appInfo => appInfo.Source == "Label");
                 ControlLabel = labelInfo != null ? labelInfo.Markup.First().InnerText : string.Empty;
                 // Only set when an annotation exists; otherwise the default value comes from the
                 // assignment above.
@@ -403,9 +402,12 @@ namespace EVLENO.XSD
         {
             get
             {
-                // Reads only the navigator, so elements built from the schema object model throw
-                // here; the setter's value is never read back.
-                return _xpathNavigator.BaseURI;
+                // A stored value wins; otherwise the navigator's base URI is used when present.
+                if (_baseUri != null)
+                {
+                    return _baseUri;
+                }
+                return _xpathNavigator != null ? _xpathNavigator.BaseURI : null;
             }
             set
             {
