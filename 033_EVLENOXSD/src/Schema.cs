@@ -204,8 +204,8 @@ namespace EVLENO.XSD
             return foundType; ;
         }
         /// <summary>
-        /// Same resolution as GetElementType, but over root elements. Unlike the other lookups,
-        /// there is no null check on the repository result before RootElements is read.
+        /// Same resolution as GetElementType, but over root elements. A namespace that is not
+        /// loaded in the repository gives null.
         /// </summary>
         public Element GetElement(string refAttrib)
         {
@@ -226,7 +226,7 @@ namespace EVLENO.XSD
                 string nameSpace = _nameSpaces[prefix];
                 if (nameSpace != null && nameSpace != "http://www.w3.org/2001/XMLSchema")
                 {
-                    foundElement = _schemaRepository[nameSpace].RootElements.Find(elem => elem.Name == elementName);
+                    foundElement = _schemaRepository[nameSpace]?.RootElements.Find(elem => elem.Name == elementName);
                 }
             }
             return foundElement;
@@ -634,8 +634,8 @@ namespace EVLENO.XSD
 
         /// <summary>
         /// The search matches on FieldName, or, in case-insensitive mode for two leaf elements, on
-        /// RefNameAppInfo. Level limits how deep the recursion goes. The assignment inside the call
-        /// lowers level for the later siblings as well.
+        /// RefNameAppInfo. Level limits how deep the recursion goes. Every sibling is searched with
+        /// the same remaining level.
         /// </summary>
         public Element GetElementByNameRecursive(Element element, Element elementToSearch, bool ignoreCase, int level = 1)
         {
@@ -661,7 +661,7 @@ namespace EVLENO.XSD
                     if ((subElement.SubElements == null || subElement.SubElements.Count == 0) &&
                         (elementToSearch.SubElements == null || elementToSearch.SubElements.Count == 0)
                         && (elementToSearch.RefNameAppInfo != null))
-                        if (subElement.RefNameAppInfo.ToLower() == elementToSearch.RefNameAppInfo.ToLower())
+                        if (subElement.RefNameAppInfo?.ToLower() == elementToSearch.RefNameAppInfo.ToLower())
                             return subElement;
                 }
                 else
@@ -676,7 +676,7 @@ namespace EVLENO.XSD
             {
                 foreach (var subElement in element.SubElements)
                 {
-                    var subElementMatch = GetElementByNameRecursive(subElement, elementToSearch, ignoreCase, level = level - 1);
+                    var subElementMatch = GetElementByNameRecursive(subElement, elementToSearch, ignoreCase, level - 1);
 
                     if (subElementMatch != null)
                         return subElementMatch;
@@ -720,9 +720,14 @@ namespace EVLENO.XSD
 
         /// <summary>
         /// Breadth first, one type level per call. The search ends when a level contributes no
-        /// types. Recursive type references can make it run without end.
+        /// types. Each type is visited at most once.
         /// </summary>
         private Element GetElementRecursive(List<ElementType> elementTypes, string name)
+        {
+            return GetElementRecursive(elementTypes, name, new HashSet<ElementType>(elementTypes));
+        }
+
+        private Element GetElementRecursive(List<ElementType> elementTypes, string name, HashSet<ElementType> visited)
         {
             if (elementTypes.Count == 0)
             {
@@ -737,11 +742,11 @@ namespace EVLENO.XSD
                     {
                         return element;
                     }
-                    if (element.Type != null)
+                    if (element.Type != null && visited.Add(element.Type))
                         newElementTypes.Add(element.Type);
                 }
             }
-            return GetElementRecursive(newElementTypes, name);
+            return GetElementRecursive(newElementTypes, name, visited);
         }
 
         /// <summary>
@@ -854,15 +859,15 @@ namespace EVLENO.XSD
             if (string.IsNullOrEmpty(xPath) || xPath == "None")
                 return null;
             // The element is taken from the second-to-last path step. It has to carry a predicate
-            // such as "a[1]", or null is returned. GetElemetByName may return null, and then .Type
-            // throws.
+            // such as "a[1]", or null is returned. GetElemetByName may return null, and then null
+            // is returned as well.
             var t = xPath.Split('/');
             var t1 = t[t.Length - 2].Split(':');
             var element = t1[t1.Length - 1];
             if (element.Contains('['))
             {
                 var t2 = element.Remove(element.IndexOf('['));
-               return GetElemetByName(t2).Type;
+               return GetElemetByName(t2)?.Type;
             }
             return null;
         }
@@ -875,11 +880,11 @@ namespace EVLENO.XSD
             {
                 _complexTypes = new List<ComplexType>();
 
-                // Types are picked by the kind of their base type.
+                // Types are picked by their own kind.
                 // ForEachXmlSchemaComplexTypeElement then keeps only the ones that are themselves
                 // XmlSchemaComplexType.
                 List<XmlSchemaType> complexElements = 
-                    _xmlSchema.SchemaTypes.Values.Cast<XmlSchemaType>().ToList().FindAll(item => item.BaseXmlSchemaType is XmlSchemaComplexType);
+                    _xmlSchema.SchemaTypes.Values.Cast<XmlSchemaType>().ToList().FindAll(item => item is XmlSchemaComplexType);
 
                 if (complexElements.Count > 0)
                     complexElements.ForEach(ForEachXmlSchemaComplexTypeElement);
