@@ -54,8 +54,7 @@ namespace EVLENO.XSD
         }
 
         /// <summary>
-        /// Recomputed on every read. On the compiled path every facet counts, so any restriction
-        /// with a length or pattern facet also gives a count above zero.
+        /// Recomputed on every read. On the compiled path only enumeration facets are counted.
         /// </summary>
         public override bool IsEnum
         {
@@ -63,7 +62,9 @@ namespace EVLENO.XSD
             {
                 if (XmlSchemaType != null)
                 {
-                    int count = EnumerationFacetCount();
+                    var simpleType = XmlSchemaType as XmlSchemaSimpleType;
+                    var restriction = simpleType != null ? simpleType.Content as XmlSchemaSimpleTypeRestriction : null;
+                    int count = restriction != null ? restriction.Facets.OfType<XmlSchemaEnumerationFacet>().Count() : 0;
                     _isEnum = count > 0 && !_isPattern;
                 }
                 else
@@ -267,7 +268,8 @@ namespace EVLENO.XSD
 
         /// <summary>
         /// XPath path. The iterator is walked once here, for either enum values or patterns.
-        /// _baseType is the base attribute of the first child, normally the restriction.
+        /// _baseType is the base attribute of the restriction child, or of the first child when
+        /// there is no restriction.
         /// </summary>
         protected override void PopulateElements()
         {
@@ -298,9 +300,12 @@ namespace EVLENO.XSD
                     }
                 }
 
-                var xPathNavigator = XpathNavigator;
+                var xPathNavigator = XpathNavigator.Clone();
                 if (xPathNavigator.MoveToFirstChild())
-                    _baseType = xPathNavigator.GetAttribute("base", "");
+                {
+                    var restrictionNode = XpathNavigator.SelectSingleNode("./*[local-name()= 'restriction']");
+                    _baseType = (restrictionNode ?? xPathNavigator).GetAttribute("base", "");
+                }
             }
         }
 
