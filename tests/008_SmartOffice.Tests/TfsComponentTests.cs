@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -104,6 +105,22 @@ public class TfsComponentTests : IDisposable
             .Single(w => w.TypeName == "Feedback Response");
         Assert.Equal("3 - Good", response.Rating);
         Assert.Contains("Works as described", response.Description);
+    }
+
+    [Fact]
+    public void ResponseLinkedFromTwoPublishedItemsIsCountedOnceInTheVotes()
+    {
+        var response = _connection.SelectedTeamProject.GetNewWorkItemWrapper("Feedback Response");
+        response.Title = "Feedback on the document";
+        response.Rating = "5 - Excellent";
+        response.Save();
+        response.CreateWorkItemRelatedLink(response, 1);
+        response.CreateWorkItemRelatedLink(response, 2);
+        response.Save();
+
+        var panel = new FeedbackUC(_connection, new List<int> { 1, 2 });
+
+        Assert.Equal(new[] { 0, 0, 0, 1 }, Find<RatingVotesUC>(panel, "ratingVotesUC1").DataPoints);
     }
 
     /// <summary>
