@@ -64,6 +64,16 @@ public class TeamProjectTests : IDisposable
     }
 
     [Fact]
+    public void FieldFilterKeepsOnlyItemsWithTheValueAndSkipsEmptyFields()
+    {
+        var filter = new Dictionary<string, string> { { "Description", "<p>As a user I can sign in with my account.</p>" } };
+
+        var items = Project.GetWorkItemByQuery("SELECT [System.Id] FROM WorkItems", filter);
+
+        Assert.Equal(new[] { 1 }, items.Select(w => w.Id));
+    }
+
+    [Fact]
     public void NewWorkItemIsSavedAndReadBackWithItsRevision()
     {
         var task = Project.GetNewWorkItemWrapper("Task");
