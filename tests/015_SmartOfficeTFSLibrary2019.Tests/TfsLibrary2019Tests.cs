@@ -67,6 +67,16 @@ public class TfsLibrary2019Tests : IDisposable
     }
 
     [Fact]
+    public void ValidationFailsForAnElementOfAWorkItemTypeTheProjectLacks()
+    {
+        var data = XDocument.Parse("<Root><EpicGroup><Epic><Title>Plan the release</Title></Epic></EpicGroup></Root>");
+        var invalid = new List<XElement>();
+
+        Assert.False(Open().SelectedTeamProject.WorkItemValidation(new DocumentData(data, new System.Collections.Hashtable()), true, null, invalid));
+        Assert.Equal("Epic", Assert.Single(invalid).Name.LocalName);
+    }
+
+    [Fact]
     public void ChangedFieldIsSavedAndReadBack()
     {
         var wrapper = Open().SelectedTeamProject.GetWorkItemById(2);
