@@ -108,6 +108,20 @@ public class OpenXmlTemplateTests
     }
 
     [Fact]
+    public void BulletTemplateWritesTheGroupAsAListParagraphOnADefinedList()
+    {
+        var schema = LoadSchema();
+        using (var document = Build(new BulletTemplate(), TaskGroup(schema)))
+        {
+            var paragraph = document.MainDocumentPart.Document.Body.Elements<Paragraph>().Single();
+            var lists = document.MainDocumentPart.NumberingDefinitionsPart.Numbering.Elements<NumberingInstance>();
+
+            Assert.Contains(paragraph.ParagraphProperties.NumberingProperties.NumberingId.Val.Value, lists.Select(list => list.NumberID.Value));
+            Assert.Equal(new[] { "Title", "State", "Due" }, FieldsFoundAgain(document, schema));
+        }
+    }
+
+    [Fact]
     public void GroupTemplatesRefuseAnElementWithoutSimpleFields()
     {
         var project = LoadSchema().RootElements[0];
