@@ -92,4 +92,22 @@ public class WizardFormTests
             Assert.NotEqual(DialogResult.Yes, form.DialogResult);
         }
     }
+
+    [Fact]
+    public void EditsTheDefaultValueOfAFieldOfATypeWhoseAppInfoDiffersFromItsName()
+    {
+        using (var form = NewWizard())
+        {
+            ClickTool(form, "btnNewSibling");
+            Find<ComboBox>(form, "cmbWorkitemType").SelectedIndex = 1;
+            var available = Find<ListBox>(form, "listAvailableFields");
+            available.SetSelected(available.Items.Cast<Element>().ToList().FindIndex(e => e.Name == "Title"), true);
+            Find<Button>(form, "btnSelectField").PerformClick();
+            var grid = Find<DataGridView>(form, "dgvSelectedFields");
+            grid.CurrentCell = grid.Rows[0].Cells[grid.Columns.Cast<DataGridViewColumn>().Single(c => c.HeaderText == "Default Value").Index];
+
+            // The section stores the type's AppInfo "Bug"; the type's Name is "BugType".
+            Assert.True(grid.BeginEdit(false));
+        }
+    }
 }
