@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Xml.Linq;
 using System.Xml.Schema;
 using EVLENO.Adaptor;
 using EVLENO.Domain.ContentControl.Word;
@@ -116,5 +117,20 @@ public class ContentControlDomainTests
 
         var inner = control.Control.Range.ContentControls.Cast<ContentControl>();
         Assert.Equal(Enumerable.Repeat("Click here to enter text.", 3), inner.Select(c => c.Range.Text));
+    }
+
+    /// <summary>Word 2013 and later keep only bound controls' data XML up to date, so an unbound control writes its own.</summary>
+    [Fact]
+    public void AnUnboundControlWritesItsTextIntoTheDataXml()
+    {
+        var control = Create(WdContentControlType.wdContentControlText, "Title", false);
+        control.Control.Range.Text = "Crash on save";
+        control.XPath = "/ns:Task/ns:Title";
+        _repository.KeepControlsBinding = false;
+        var data = XDocument.Parse("<ns:Task xmlns:ns='urn:task'><ns:Title>Old</ns:Title></ns:Task>");
+
+        control.UpdateBoundDataXml(data, 15);
+
+        Assert.Equal("Crash on save", data.Root.Value);
     }
 }
