@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -8,6 +9,7 @@ using EVLENO.Adaptor;
 using EVLENO.BaseWordAddIn;
 using EVLENO.Domain.ContentControl.Word;
 using EVLENO.Domain.ContentControl.Xml;
+using EVLENO.Utility;
 using EVLENO.XSD;
 using Microsoft.Office.Interop.Word;
 using Microsoft.Office.Model;
@@ -97,5 +99,18 @@ public class DataImportTests
         var toImport = import.GetUnMappedGroupElements(tasks, new TfsDataSource(data, _schema, _repository), _repository);
 
         Assert.Equal(new[] { tasks[1] }, toImport);
+    }
+
+    [Fact]
+    public void ADataUpdateRemovesEveryElementThatNoControlHoldsAnyMore()
+    {
+        var data = XDocument.Parse(Data);
+        var title = data.Root.Descendants().First(element => element.Name.LocalName == "Title");
+        var kept = new Hashtable { { "title", title.GetAbsoluteXPath() } };
+        var import = new DataImportBusinessLogic(_host, new List<DynamicTemplate>(), _document);
+
+        Assert.True(import.UpdateDataXml(new List<BaseContentControl>(), null, ref data, _repository, new Hashtable(), ref kept));
+
+        Assert.Equal(new[] { "Root", "TaskGroup", "Task", "Title" }, data.Root.DescendantsAndSelf().Select(element => element.Name.LocalName));
     }
 }
