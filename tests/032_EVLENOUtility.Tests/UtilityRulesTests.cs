@@ -59,6 +59,14 @@ namespace EVLENOUtility.Tests
             Assert.DoesNotContain("<", text);
         }
 
+        [Fact]
+        public void TabularValuesOfASingleColumnKeepEveryRow()
+        {
+            var rows = XmlUtility.GetTabularValues("<Step>a</Step><Step>b</Step><Step>c</Step>", new System.Collections.Generic.Dictionary<string, string> { { "Step", "Step" } }, true);
+
+            Assert.Equal(new[] { "a", "b", "c" }, rows.Values.Select(row => row.Single().Value));
+        }
+
         [Theory]
         [InlineData("Work Item Type", MyField.Type)]
         [InlineData("WorkItemType", MyField.WorkItemType)]
