@@ -62,6 +62,18 @@ public class SchemaRepositoryTests
     }
 
     [Fact]
+    public void ARequiredTextTypeWithAPatternIsNoEnumeration()
+    {
+        var set = new XmlSchemaSet();
+        set.Add(Uri, System.Xml.XmlReader.Create(new StringReader("<xs:schema xmlns:xs='http://www.w3.org/2001/XMLSchema' targetNamespace='urn:tasks'>" +
+            "<xs:simpleType name='Text'><xs:restriction base='xs:string'><xs:pattern value='.*[^\\s].*' /></xs:restriction></xs:simpleType></xs:schema>")));
+        var repository = new SchemaRepository();
+        repository.Load(set);
+
+        Assert.False(repository[Uri].SimpleTypes.Single().IsEnum);
+    }
+
+    [Fact]
     public void AnElementTheSchemaLacksIsNotFound()
     {
         var schema = Load(false);
