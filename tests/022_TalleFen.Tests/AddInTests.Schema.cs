@@ -16,6 +16,12 @@ public partial class AddInTests
     }
 
     [Fact]
+    public void DoubleClickOnAWorkItemTypeInTheSchemaTreeLeavesWordRedrawing()
+    {
+        Assert.True(_session.DoubleClickOnTaskNode());
+    }
+
+    [Fact]
     public void UpdateSchemaPutsTheStoresChangedWorkItemTypeIntoTheDocumentBehindTheRefusedLicence()
     {
         Assert.Equal(new[] { "", "False", "True", "True" }, _session.UpdateSchema());

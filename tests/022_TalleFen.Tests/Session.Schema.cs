@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using System.Xml.Linq;
 using EVLENO.Utility;
@@ -30,6 +31,23 @@ public sealed partial class Session
             string.Join(",", types.Select(type => type.Text)),
             string.Join(",", types.Single(type => type.Text == "Test Case").Nodes.Cast<TreeNode>().Select(field => field.Text))
         };
+    }
+
+    /// <summary>
+    /// Schema tree (after Connect): a double-click on the Task node, which has fields under it, inserts nothing;
+    /// returns whether Word still redraws after it.
+    /// </summary>
+    public bool DoubleClickOnTaskNode()
+    {
+        if (Panel.CurrentConnection == null)
+            Connect();
+        Click("btnShowAuthorProcessTemplate");
+        var tree = Panel.InformationStructure.TreeViewControl;
+        var task = tree.Nodes.Cast<TreeNode>().Single(node => node.Text == "Task");
+        typeof(InformationStructureUc).GetMethod("TreeControlNodeMouseDoubleClick", BindingFlags.NonPublic | BindingFlags.Instance)
+            .Invoke(Panel.InformationStructure, new object[] { tree, new TreeNodeMouseClickEventArgs(task, MouseButtons.Left, 2, 0, 0) });
+        Panel.SetCurrentConenction(null);
+        return _word.ScreenUpdating;
     }
 
     /// <summary>
