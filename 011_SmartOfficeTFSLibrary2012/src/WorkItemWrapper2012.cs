@@ -169,7 +169,7 @@ namespace SmartOffice.TFSLibrary2012
                 Field rateField = _workItem.Fields.Cast<Field>().ToList().Find(f => f.ReferenceName == "Microsoft.VSTS.Common.Rating");
                 if (rateField != null)
                 {
-                    return rateField.Value.ToString();
+                    return rateField.Value?.ToString() ?? string.Empty;
                 }
                 return string.Empty;
             }
@@ -816,7 +816,7 @@ namespace SmartOffice.TFSLibrary2012
             {
                 // Any failure to read the field, such as a type without Description, is logged and
                 // treated as not rich text.
-                return (_workItem.Fields[CoreField.Description].FieldDefinition.FieldType == FieldType.Double);
+                return (_workItem.Fields[CoreField.Description].FieldDefinition.FieldType == FieldType.Html);
             }
             catch
             {
@@ -1937,9 +1937,9 @@ namespace SmartOffice.TFSLibrary2012
         {
             try
             {
-                // Removing inside the foreach may break the enumeration after the first removal.
-                // The exception is logged, and links already removed stay saved.
-                foreach (WorkItemLink worItmLink in WorkItem.WorkItemLinks)
+                // The links are copied into a list first, so removing them does not change the
+                // collection being enumerated.
+                foreach (WorkItemLink worItmLink in WorkItem.WorkItemLinks.Cast<WorkItemLink>().ToList())
                 {
                     if (worItmLink.BaseType == BaseLinkType.RelatedLink && worItmLink.TargetId == linkId)
                     {
