@@ -97,7 +97,7 @@ namespace SmartOffice.Word.OpenXml.BusinessLogic
 
             // At most 5 hosts start here, matching the value that KillServices uses as its keep
             // limit. The cap comes before the conversion, which an infinite quotient would overflow.
-            nServices = nServices > 5 ? 5 : nServices;
+            nServices = nServices > _defaultServiceLimit ? _defaultServiceLimit : nServices;
 
             int numberofservices = Convert.ToInt32(nServices);
             #endregion
