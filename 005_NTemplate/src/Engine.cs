@@ -154,10 +154,10 @@ namespace NTemplate
         /// <returns>Returns a collection of <see cref="ITemplate"/> definitions.</returns>
         public static IEnumerable<ITemplate<T, TT>> LoadTemplates<T, TT>(Assembly assembly, string resourceFilePath)
         {
-            var hmm = assembly.GetManifestResourceStream(resourceFilePath);
+            var stream = assembly.GetManifestResourceStream(resourceFilePath);
             // A missing resource gives null instead of an exception. The resource stream is left
             // open after loading.
-            return hmm == null ? null : LoadTemplates<T, TT>(hmm);
+            return stream == null ? null : LoadTemplates<T, TT>(stream);
         }
 
         /// <summary>

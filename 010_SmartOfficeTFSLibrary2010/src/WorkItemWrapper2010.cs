@@ -1680,10 +1680,10 @@ namespace SmartOffice.TFSLibrary2010
         public override void CreateLink(WorkItemWrapper selectWi, WorkItemWrapper currentWi, string linkType)
         {
             var wi = selectWi as WorkItemWrapper2010;
-            WorkItemLinkTypeEnd wi2;
+            WorkItemLinkTypeEnd linkTypeEnd;
             // The end named by linkType is used for the new link and for the duplicate check.
-            wi.WorkItem.Store.WorkItemLinkTypes.LinkTypeEnds.TryGetByName(linkType, out wi2);
-            Microsoft.TeamFoundation.WorkItemTracking.Client.Link wiLink = new RelatedLink(wi2, currentWi.Id);
+            wi.WorkItem.Store.WorkItemLinkTypes.LinkTypeEnds.TryGetByName(linkType, out linkTypeEnd);
+            Microsoft.TeamFoundation.WorkItemTracking.Client.Link wiLink = new RelatedLink(linkTypeEnd, currentWi.Id);
             if (!wi.WorkItem.Links.Contains(wiLink) && !IsAlreadyLinked(selectWi.LinksCollection, currentWi.Id, linkType))
             {
                 wi.WorkItem.Links.Add(wiLink);
@@ -1725,11 +1725,11 @@ namespace SmartOffice.TFSLibrary2010
         public override void CreateWorkItemTestsLink(WorkItemWrapper workItem, int linkId)
         {
             var wi = workItem as WorkItemWrapper2010;
-            WorkItemLinkTypeEnd wi2;
+            WorkItemLinkTypeEnd linkTypeEnd;
             // A failed TryGetByName leaves the end null, and the link constructor is then given a
             // null end.
-            wi.WorkItem.Store.WorkItemLinkTypes.LinkTypeEnds.TryGetByName(SelectedTeamProject.GetWorkItemLinkTypeName(LinkType.Tested), out wi2);
-            Microsoft.TeamFoundation.WorkItemTracking.Client.Link wiLink = new RelatedLink(wi2, linkId);
+            wi.WorkItem.Store.WorkItemLinkTypes.LinkTypeEnds.TryGetByName(SelectedTeamProject.GetWorkItemLinkTypeName(LinkType.Tested), out linkTypeEnd);
+            Microsoft.TeamFoundation.WorkItemTracking.Client.Link wiLink = new RelatedLink(linkTypeEnd, linkId);
             if (!IsAlreadyLinked(wi.LinksCollection, linkId, SelectedTeamProject.GetWorkItemLinkTypeName(LinkType.Tested)))
             {
                 try
@@ -1751,10 +1751,10 @@ namespace SmartOffice.TFSLibrary2010
 
             if (wi != null)
             {
-                var wi2 = default(WorkItemLinkTypeEnd);
-                wi.WorkItem.Store.WorkItemLinkTypes.LinkTypeEnds.TryGetByName(SelectedTeamProject.GetWorkItemLinkTypeName(LinkType.Parent), out wi2);
+                var linkTypeEnd = default(WorkItemLinkTypeEnd);
+                wi.WorkItem.Store.WorkItemLinkTypes.LinkTypeEnds.TryGetByName(SelectedTeamProject.GetWorkItemLinkTypeName(LinkType.Parent), out linkTypeEnd);
 
-                Microsoft.TeamFoundation.WorkItemTracking.Client.Link wiLink = new RelatedLink(wi2, linkWorkItem.Id);
+                Microsoft.TeamFoundation.WorkItemTracking.Client.Link wiLink = new RelatedLink(linkTypeEnd, linkWorkItem.Id);
                 if (wi.WorkItem.Links.Contains(wiLink))
                 {
                     return;
@@ -1854,10 +1854,10 @@ namespace SmartOffice.TFSLibrary2010
             // A self-link is refused. Only 2010 wrappers are handled.
             if ((wi != null) && childWI.Id != parentWIId)
             {
-                WorkItemLinkTypeEnd wi2;
-                wi.WorkItem.Store.WorkItemLinkTypes.LinkTypeEnds.TryGetByName(SelectedTeamProject.GetWorkItemLinkTypeName(LinkType.Parent), out wi2);
+                WorkItemLinkTypeEnd linkTypeEnd;
+                wi.WorkItem.Store.WorkItemLinkTypes.LinkTypeEnds.TryGetByName(SelectedTeamProject.GetWorkItemLinkTypeName(LinkType.Parent), out linkTypeEnd);
 
-                Microsoft.TeamFoundation.WorkItemTracking.Client.Link wiLink = new RelatedLink(wi2, parentWIId);
+                Microsoft.TeamFoundation.WorkItemTracking.Client.Link wiLink = new RelatedLink(linkTypeEnd, parentWIId);
 
 
                 if (wi.WorkItem.Links.Contains(wiLink))

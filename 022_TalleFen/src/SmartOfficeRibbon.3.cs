@@ -490,7 +490,7 @@ namespace TalleFen
             range = aSel.Range;
             oMissing = Type.Missing;
 
-            string xx = sBktmrk.Range.Text;
+            string bookmarkText = sBktmrk.Range.Text;
             aDoc.Hyperlinks.Add(range, ref oMissing, ref linkAddress, ref oMissing, ref oMissing, ref oMissing);
         }
 

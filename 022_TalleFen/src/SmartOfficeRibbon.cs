@@ -428,15 +428,15 @@ namespace TalleFen
                         // KeepDefaultValues is on. In every other case the XPath binding is
                         // cleared and the value is reset. For example, "Alice" with a user list of
                         // {"Alice"} is kept only while KeepDefaultValues is true.
-                        bool value = allowedValues.Contains(baseContentControl.GetValue());
-                        bool flag = repository.KeepDefaultValues;
-                        if (value && flag)
+                        bool isAllowedValue = allowedValues.Contains(baseContentControl.GetValue());
+                        bool keepDefaultValues = repository.KeepDefaultValues;
+                        if (isAllowedValue && keepDefaultValues)
                             continue;
 
                         repository.KeepDefaultValues = false;
                         baseContentControl.XPath = string.Empty;
                         baseContentControl.ResetValue(true);
-                        repository.KeepDefaultValues = flag;
+                        repository.KeepDefaultValues = keepDefaultValues;
                     }
                     else
                     {
@@ -538,15 +538,15 @@ namespace TalleFen
 
                         // The rule is the same as in the override: a value survives only when it
                         // is allowed and KeepDefaultValues is true.
-                        bool value = allowedValues.Contains(baseContentControl.GetValue());
-                        bool flag = repository.KeepDefaultValues;
-                        if (value && flag)
+                        bool isAllowedValue = allowedValues.Contains(baseContentControl.GetValue());
+                        bool keepDefaultValues = repository.KeepDefaultValues;
+                        if (isAllowedValue && keepDefaultValues)
                             continue;
 
                         repository.KeepDefaultValues = false;
                         baseContentControl.XPath = string.Empty;
                         baseContentControl.ResetValue(true);
-                        repository.KeepDefaultValues = flag;
+                        repository.KeepDefaultValues = keepDefaultValues;
                     }
                     else
                     {

@@ -60,20 +60,20 @@ namespace TalleFen
 
                     // Only the third package part is inspected; content controls are collected
                     // both directly under the body and nested one level inside paragraphs.
-                    var w3N = xmlDoc.SelectNodes("/pkg:package/pkg:part[3]/pkg:xmlData/w:document/w:body/w:sdt", nm);
-                    var w4N = xmlDoc.SelectNodes("/pkg:package/pkg:part[3]/pkg:xmlData/w:document/w:body/w:p/w:sdt", nm);
+                    var bodySdtNodes = xmlDoc.SelectNodes("/pkg:package/pkg:part[3]/pkg:xmlData/w:document/w:body/w:sdt", nm);
+                    var paragraphSdtNodes = xmlDoc.SelectNodes("/pkg:package/pkg:part[3]/pkg:xmlData/w:document/w:body/w:p/w:sdt", nm);
 
                     // Skips parts whose body holds no content controls at either depth.
-                    if (w3N != null && w3N.Count <= 0 && w4N != null && w4N.Count <= 0)
+                    if (bodySdtNodes != null && bodySdtNodes.Count <= 0 && paragraphSdtNodes != null && paragraphSdtNodes.Count <= 0)
                     {
                         continue;
                     }
 
-                    if (w3N != null && w4N != null)
+                    if (bodySdtNodes != null && paragraphSdtNodes != null)
                     {
-                        var nodes = w3N.Cast<XmlNode>().ToList();
+                        var nodes = bodySdtNodes.Cast<XmlNode>().ToList();
 
-                        nodes.AddRange(w4N.Cast<XmlNode>().ToList());
+                        nodes.AddRange(paragraphSdtNodes.Cast<XmlNode>().ToList());
 
                         foreach (var node in nodes)
                         {
@@ -252,18 +252,18 @@ namespace TalleFen
                     nm.AddNamespace("pkg", "http://schemas.microsoft.com/office/2006/xmlPackage");
                     nm.AddNamespace("w", "http://schemas.openxmlformats.org/wordprocessingml/2006/main");
 
-                    var w3N = xmlDoc.SelectNodes("/pkg:package/pkg:part[3]/pkg:xmlData/w:document/w:body/w:sdt", nm);
-                    var w4N = xmlDoc.SelectNodes("/pkg:package/pkg:part[3]/pkg:xmlData/w:document/w:body/w:p/w:sdt", nm);
+                    var bodySdtNodes = xmlDoc.SelectNodes("/pkg:package/pkg:part[3]/pkg:xmlData/w:document/w:body/w:sdt", nm);
+                    var paragraphSdtNodes = xmlDoc.SelectNodes("/pkg:package/pkg:part[3]/pkg:xmlData/w:document/w:body/w:p/w:sdt", nm);
 
-                    if (w3N != null && w3N.Count <= 0 && w4N != null && w4N.Count <= 0)
+                    if (bodySdtNodes != null && bodySdtNodes.Count <= 0 && paragraphSdtNodes != null && paragraphSdtNodes.Count <= 0)
                     {
                         continue;
                     }
 
-                    if (w3N != null && w4N != null)
+                    if (bodySdtNodes != null && paragraphSdtNodes != null)
                     {
-                        var nodes = w3N.Cast<XmlNode>().ToList();
-                        nodes.AddRange(w4N.Cast<XmlNode>().ToList());
+                        var nodes = bodySdtNodes.Cast<XmlNode>().ToList();
+                        nodes.AddRange(paragraphSdtNodes.Cast<XmlNode>().ToList());
 
                         foreach (var node in nodes)
                         {

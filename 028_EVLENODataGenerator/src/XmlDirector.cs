@@ -229,8 +229,8 @@ namespace EVLENO.DataGenerator
                             if (node.Nillable)
                             {
                                 // xsi:nil is true only when the value is null or empty.
-                                var gg = string.IsNullOrEmpty(node.Value);
-                                var attach = new XAttribute(xsn + "nil", gg);
+                                var isNil = string.IsNullOrEmpty(node.Value);
+                                var attach = new XAttribute(xsn + "nil", isNil);
                                 element.Add(attach);
                             }
                             if (node.IsCustomXML)

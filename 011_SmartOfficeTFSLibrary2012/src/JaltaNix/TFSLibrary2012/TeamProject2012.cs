@@ -456,42 +456,42 @@ namespace SmartOffice.TFSLibrary2012
 		{
 			try
 			{
-				List<int> list = new List<int>();
+				List<int> relatedWorkItemIds = new List<int>();
 				if (!(workitem is WorkItemWrapper2012 workItemWrapper2012))
 				{
 					return null;
 				}
-				List<Microsoft.TeamFoundation.WorkItemTracking.Client.WorkItemLink> list2 = (from Microsoft.TeamFoundation.WorkItemTracking.Client.WorkItemLink wl in workItemWrapper2012.WorkItem.WorkItemLinks
+				List<Microsoft.TeamFoundation.WorkItemTracking.Client.WorkItemLink> linkedWorkItems = (from Microsoft.TeamFoundation.WorkItemTracking.Client.WorkItemLink wl in workItemWrapper2012.WorkItem.WorkItemLinks
 					select wl).ToList();
 				WorkItemLinkTypeEnd workItemLinkTypeEnd = TFSProject.Store.WorkItemLinkTypes.LinkTypeEnds.FirstOrDefault((WorkItemLinkTypeEnd le) => le.ImmutableName == "System.LinkTypes.Hierarchy-Forward");
 				if (hierarchy)
 				{
 					// In hierarchy mode only links with the forward hierarchy end, which point to
 					// children, are kept.
-					list2 = list2.FindAll((Microsoft.TeamFoundation.WorkItemTracking.Client.WorkItemLink wil) => workItemLinkTypeEnd != null && wil.LinkTypeEnd == workItemLinkTypeEnd.LinkType.ForwardEnd);
+					linkedWorkItems = linkedWorkItems.FindAll((Microsoft.TeamFoundation.WorkItemTracking.Client.WorkItemLink wil) => workItemLinkTypeEnd != null && wil.LinkTypeEnd == workItemLinkTypeEnd.LinkType.ForwardEnd);
 				}
-				IEnumerable<int> collection = from wil in list2
+				IEnumerable<int> sourceIds = from wil in linkedWorkItems
 					select wil.SourceId;
-				IEnumerable<int> collection2 = from wil in list2
+				IEnumerable<int> targetIds = from wil in linkedWorkItems
 					select wil.TargetId;
-				list.AddRange(collection);
-				list.AddRange(collection2);
-				List<int> list3 = list.Distinct().ToList();
+				relatedWorkItemIds.AddRange(sourceIds);
+				relatedWorkItemIds.AddRange(targetIds);
+				List<int> distinctWorkItemIds = relatedWorkItemIds.Distinct().ToList();
 				// Removes the item itself and any ids already collected, so a walk over cyclic
 				// links ends instead of looping.
-				list3.RemoveAll((int id) => id == workitem.Id);
-				list3.RemoveAll((int id) => commulitiveList.Exists((WorkItemWrapper wi) => wi.Id == id));
+				distinctWorkItemIds.RemoveAll((int id) => id == workitem.Id);
+				distinctWorkItemIds.RemoveAll((int id) => commulitiveList.Exists((WorkItemWrapper wi) => wi.Id == id));
 				// Returns null instead of an empty list when no new linked items are left.
-				if (list3.Count == 0)
+				if (distinctWorkItemIds.Count == 0)
 				{
 					return null;
 				}
-				List<WorkItemWrapper> list4 = (from Microsoft.TeamFoundation.WorkItemTracking.Client.WorkItem wi in workItemWrapper2012.WorkItem.Project.Store.Query(list3.ToArray(), Query)
+				List<WorkItemWrapper> listOfWorkItems = (from Microsoft.TeamFoundation.WorkItemTracking.Client.WorkItem wi in workItemWrapper2012.WorkItem.Project.Store.Query(distinctWorkItemIds.ToArray(), Query)
 					select new WorkItemWrapper2012(wi, ConnectionInfo.SelectedTeamProject)).Cast<WorkItemWrapper>().ToList();
 				// Adds the new items to the shared list so that later calls on other items skip
 				// them.
-				commulitiveList.AddRange(list4);
-				return list4;
+				commulitiveList.AddRange(listOfWorkItems);
+				return listOfWorkItems;
 			}
 			catch (Exception exp)
 			{
