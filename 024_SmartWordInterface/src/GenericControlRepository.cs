@@ -339,8 +339,7 @@ namespace SmartWordInterface
                 TextWriter tw = new StringWriter();
                 _evlenoSchema.XmlSchema.Write(tw);
 
-                var vv = tw.ToString();
-                _xmlSchema = vv;
+                _xmlSchema = tw.ToString();
             }
             catch
             {

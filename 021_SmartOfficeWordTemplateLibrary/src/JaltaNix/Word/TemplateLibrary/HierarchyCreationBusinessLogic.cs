@@ -822,10 +822,9 @@ namespace JaltaNix.Word.TemplateLibrary
                     {
                         if (IsBulletPara(para.Range) != null)
                         {
-                            var list2 = listFormat;
                             var para1 = ParagraphHeadingLevel(para);
 
-                            list2.ListOutdent();
+                            listFormat.ListOutdent();
                             para.Range.AutoFormat();
                             var para2 = para.LeftIndent;
 
