@@ -67,7 +67,7 @@ namespace SmartOffice.Word.TemplateLibrary
 
         private bool HeaderFooterValidation(Microsoft.Office.Interop.Word.Range range)
         {
-            //JIRA SMAR-60, Do not allow to add control in header and footer
+            //Do not allow to add control in header and footer
             if (range.StoryType == Microsoft.Office.Interop.Word.WdStoryType.wdPrimaryHeaderStory ||
                 range.StoryType == Microsoft.Office.Interop.Word.WdStoryType.wdPrimaryFooterStory)
                 return true;

@@ -37,7 +37,6 @@ namespace TalleFen
 
             try
             {
-                //Bug:- 65082
                 if (!string.IsNullOrEmpty(connectionStringBefore))
                 {
                     // Finds where the host starts, just after the "//" of the scheme. If there is
@@ -187,7 +186,7 @@ namespace TalleFen
                 if (!CompareSchema(targetSchema, smartPanelUc, sourceSchema, processTemplateName, isExplicitCall, out enableProcessTemplateButtons))
                     return;
 
-                //added for resetting the dynamic menus for defect 58541
+                //added for resetting the dynamic menus
                 var ribbon = _smartWordAddin.SmartRibbon as SmartOfficeRibbon;
                 if (ribbon != null)
                 {
@@ -206,13 +205,12 @@ namespace TalleFen
                 // The default team is stored as null, so a later open gets Guid.Empty and leaves
                 // the choice of team to Open.
                 smartPanelUc.Repository.EvlenoProperty.TeamGuid = selectedTeam.IsDefault ? null : selectedTeam.Id.ToString();
-                ////defect id : 64458
                 if (connection.State == ConnectionState.Open)
                 {
                     SetDefaultFields(smartPanelUc);
                 }
             }
-#region Defect_id:-46147
+#region Authoring and designing buttons
 
             // Authoring and designing buttons are shown only on an explicit connect. The other
             // overload always shows them.
@@ -269,7 +267,6 @@ namespace TalleFen
 
             try
             {
-                //Bug:- 65082
                 if (!string.IsNullOrEmpty(connectionStringBefore))
                 {
                     var tfsUrlStartIndex = smartPanelUc.Repository.EvlenoProperty.ConnectionString.IndexOf("//", StringComparison.Ordinal) + 2;
@@ -396,11 +393,11 @@ namespace TalleFen
                         return;
                     }
 
-                    // 'Process Template' buttons Check added for Defect id:-54072
+                    // 'Process Template' buttons Check
                     // To verify if the connected TP is CMMI , Scrum or Agile
                     if (enableProcessTemplateButtons)
                     {
-                        //Defect_id:-54487.If we have superset schema then no need to reset the schema.Otherwise reset it according to newly connected ProcessTemplate
+                        //If we have superset schema then no need to reset the schema.Otherwise reset it according to newly connected ProcessTemplate
                         connection.EvlenoSchema = smartPanelUc.Schema;
                         // The document's own schema replaces the server schema on the connection,
                         // so the document keeps its schema rather than the template's.
@@ -415,7 +412,6 @@ namespace TalleFen
             if (selectedTeam != null)
             {
                 smartPanelUc.Repository.EvlenoProperty.TeamGuid = selectedTeam.IsDefault ? null : selectedTeam.Id.ToString();
-                ////defect id : 64458
                 if (connection.State == ConnectionState.Open)
                 {
                     SetDefaultFields(smartPanelUc);
@@ -541,7 +537,6 @@ namespace TalleFen
             // fields. Each helper adds only elements not already in the list.
             contentControlRepository.GetDocumentControlsUniqueElements(allElements);
 
-            // changes by user for Defect Id :21899
             SmartPartHelper.GetSmartPartControlsUniqueElements(contentControlRepository, allElements);
 
             // Changes for wizard to check for unique artifacts and fields

@@ -489,7 +489,7 @@ namespace TalleFen
                 // docked after being added.
                 controlCollection.Add(controlPropUc);
 
-                // Refer Bug #1624: Task panel extender does not expand 
+                // Task panel extender does not expand
                 controlPropUc.Dock = DockStyle.Fill;
             }
         }
@@ -527,7 +527,7 @@ namespace TalleFen
 
                 controlCollection.Add(webBrowserUc);
 
-                // Refer Bug #1624: Task panel extender does not expand 
+                // Task panel extender does not expand
                 webBrowserUc.Dock = DockStyle.Fill;
             }
         }

@@ -352,7 +352,6 @@ namespace EVLENO.Domain.ContentControl.Word
             // Hence status - unmapped is saved in metainfo as XPath = None. 
             // And in case of downgrade scenario, if a template is saved with 2016 version 
             // and downgraded in 2010 version then these unmapped controls wouldn't be bound with xml.
-            // Bug 78232
             if ((this is RichTextContentControl) && (GetOfficeVersion() <= 14))
             {
                 return;
@@ -384,7 +383,6 @@ namespace EVLENO.Domain.ContentControl.Word
                 // Hence status - unmapped is saved in metainfo as XPath = None. 
                 // And in case of downgrade scenario, if a template is saved with 2016 version 
                 // and downgraded in 2010 version then these unmapped controls wouldn't be bound with xml.
-                // Bug 78232
                 if ((this is RichTextContentControl) && (repository.OfficeVersion <= 14))
                 {
                     MetaInfo.XPath = xPath;
@@ -422,7 +420,7 @@ namespace EVLENO.Domain.ContentControl.Word
             }
             catch (Exception ex)
             {
-                // Ticket 78821 : If there are more than one contentcontrol having same bindings, 
+                // If there are more than one contentcontrol having same bindings, 
                 // then this exception. Repros when we paste a rich text twice in the template and bind it two different 
                 // paragraphs.
                 LoggingHelper.LogException(GetType(), ex);
@@ -529,7 +527,7 @@ namespace EVLENO.Domain.ContentControl.Word
                 // then removed.
                 if (repository.CachedRichMl != null && repository.CachedRichMl.ContainsKey(baseContentControl.Id))
                 {
-                    // Ticket: 77562 If the control can't map xml part because it is a long text rich control in 2010 version of office
+                    // If the control can't map xml part because it is a long text rich control in 2010 version of office
                     var cachedRichMlText = repository.CachedRichMl[baseContentControl.Id];
                     if (cachedRichMlText.Count > 0)
                     {
@@ -573,7 +571,6 @@ namespace EVLENO.Domain.ContentControl.Word
 
                 }
 
-                // ticket #79489
                 // It was observed that if a document is opened and active XML data node gets reloaded/changed
                 // then control created using ContentControlFactory wasn't freed and consumes memory unnecessarily.
                 if (System.Runtime.InteropServices.Marshal.IsComObject(dataContextTag.Range)) System.Runtime.InteropServices.Marshal.ReleaseComObject(dataContextTag.Range);
@@ -992,7 +989,7 @@ namespace EVLENO.Domain.ContentControl.Word
                 }
 
 
-                // if for a control no default value is provided in a template then  - 79111
+                // if for a control no default value is provided in a template then
                 // Set <Select> as the default place holder and populate this control
                 // using Query Block, if query block is available.
                 try
@@ -1043,7 +1040,7 @@ namespace EVLENO.Domain.ContentControl.Word
                 {
                 }
 
-                // bug #75099 for more than 25 elements, dropdown wasn't expanded on clicking, hence added default count.
+                // for more than 25 elements, dropdown wasn't expanded on clicking, hence added default count.
 
                 if (string.IsNullOrEmpty(defaultValue))
                 {
@@ -2157,7 +2154,7 @@ namespace EVLENO.Domain.ContentControl.Word
                     {
                         LoggingHelper.LogDebug(GetType(), "!Repository.IsTabKeyPress && !Repository.Publishing");
 
-                        // bug #75061 - update xml during import
+                        // update xml during import
                         if (Repository.ImportProcessInProgress || Dirty)
                         {
                             UpdateControlXml = true;
@@ -2186,7 +2183,7 @@ namespace EVLENO.Domain.ContentControl.Word
                 // Screen updating has been switch on after dirty value is set.
                 try
                 {
-                    // Bug 176969 Made screen updating false only if office version is higher than 07
+                    // Made screen updating false only if office version is higher than 07
                     if (Repository.OfficeVersion > 12)
                     {
                         Control.Application.ScreenUpdating = false;
@@ -2199,7 +2196,7 @@ namespace EVLENO.Domain.ContentControl.Word
                         // writes the live text; rich text keeps its cached WordprocessingML, never its text.
                         if (!(this is RichTextContentControl)) CachedValue = null;
                     }
-                    // Bug 176969 Made screen updating true only if office version is higher than 07
+                    // Made screen updating true only if office version is higher than 07
                     if (Repository.OfficeVersion > 12)
                     {
                       Control.Application.ScreenUpdating = true;

@@ -203,7 +203,7 @@ namespace SmartOffice.Word.BusinessLogic
             repository.DataXml = xmlDocument;
             ContentControlEx.DataXml = null;
 
-            #region Bug 1907048: Rich Controls disappear if its row is above the row whose content is changed
+            #region Rich Controls disappear if its row is above the row whose content is changed
             // A dirty rich text control whose last paragraph contains a table is reset to its
             // placeholder and cleared before the XML is embedded. This applies only when bindings
             // are kept and the Office version number is greater than 14.
@@ -339,7 +339,7 @@ namespace SmartOffice.Word.BusinessLogic
                 DocumentUtility.DeleteXmlFromInteropDocument(wordApplication.ActiveDocument, repository.EvlenoSchema.SchemaUri);
             }
 
-            #region Bug 1907048: Rich Controls disappear if its row is above the row whose content is changed
+            #region Rich Controls disappear if its row is above the row whose content is changed
             if (!ignoreRichText && repository.OfficeVersion > 14)
             {
                 try
@@ -438,7 +438,7 @@ namespace SmartOffice.Word.BusinessLogic
                 DocumentUtility.DeleteXmlFromInteropDocument(wordApplication.ActiveDocument, repository.EvlenoSchema.SchemaUri);
             }
 
-            #region Bug 1907048: Rich Controls disappear if its row is above the row whose content is changed
+            #region Rich Controls disappear if its row is above the row whose content is changed
             if (repository.KeepControlsBinding && !ignoreRichText && repository.OfficeVersion > 14)
             {
                 try

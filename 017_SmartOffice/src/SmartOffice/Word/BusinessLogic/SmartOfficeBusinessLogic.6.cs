@@ -373,7 +373,7 @@ namespace SmartOffice.Word.BusinessLogic
                 if (string.IsNullOrEmpty(node.Value) && wdContentControl.Control.ShowingPlaceholderText)
                     continue;
 
-                //To resolve defect 40633, let the change text to be added the dictionary before condition or checking is carried out.
+                //Let the change text to be added the dictionary before condition or checking is carried out.
                 // 7.0.01 - Implemented as a fix for the in-corect publishing of Revision details and Outcome.
                 // 10.0.0.4 - implemented Language pack
                 if (!repository.Publishing)
@@ -499,7 +499,6 @@ namespace SmartOffice.Word.BusinessLogic
                 if (!dictionary.ContainsKey(wdContentControl))
                 {
                     //Added UpdateInXml to handle if the cached value is '0' and the value in Xml is '1'.
-                    //Defect # 40042
                     wdContentControl.UpdateControlXml = true;
                     dictionary.Add(wdContentControl, node.Value);
                 }
