@@ -853,7 +853,7 @@ namespace TalleFen
                     var contentControls =
                         sysRefContentControls.GroupBy(
                             obj => (from sysRef in obj.SysRef select sysRef.Id),
-                            new SysRefIdSequenceComparer()).Distinct();
+                            new SmartOfficeBusinessLogic.SequenceKeyComparer<string>()).Distinct();
 
                     smartOfficeBusinessLogic.CreateDataReferences(
                         contentControls, dataReferences, null);
@@ -914,26 +914,6 @@ namespace TalleFen
                     {
                     }
                 }
-            }
-        }
-
-        /// <summary>
-        /// Compares SysRef id sequences by their contents
-        /// </summary>
-        private sealed class SysRefIdSequenceComparer : IEqualityComparer<IEnumerable<string>>
-        {
-            public bool Equals(IEnumerable<string> x, IEnumerable<string> y)
-            {
-                if (x == null || y == null)
-                {
-                    return ReferenceEquals(x, y);
-                }
-                return x.SequenceEqual(y);
-            }
-
-            public int GetHashCode(IEnumerable<string> obj)
-            {
-                return obj == null ? 0 : string.Join(",", obj.ToArray()).GetHashCode();
             }
         }
     }

@@ -488,7 +488,10 @@ namespace SmartOffice.Word.BusinessLogic
             return source.GroupBy(keySelector, new SequenceKeyComparer<TKey>());
         }
 
-        private sealed class SequenceKeyComparer<T> : IEqualityComparer<IEnumerable<T>>
+        /// <summary>
+        /// Compares key sequences (such as SysRef id sequences) by their contents
+        /// </summary>
+        public sealed class SequenceKeyComparer<T> : IEqualityComparer<IEnumerable<T>>
         {
             public bool Equals(IEnumerable<T> x, IEnumerable<T> y)
             {
