@@ -51,11 +51,10 @@ namespace NTemplate
         /// <returns>A collection of <see cref="ITemplate"/> definitions that are applicable to the given datacontext.</returns>
         public static IEnumerable<ITemplate<T, TT>> GetApplicableTemplates<T, TT>(IEnumerable<ITemplate<T, TT>> templates, T datacontext)
         {
-            // The result keeps the input length and order: each non-applicable or null template
-            // becomes a null entry rather than being removed, so callers must skip nulls.
+            // Null and non-applicable templates are left out; the rest keep their order.
             // Evaluation is deferred until enumeration.
-            return templates.Select(
-                template => template == null || !template.IsApplicable(datacontext) ? null : template);
+            return templates.Where(
+                template => template != null && template.IsApplicable(datacontext));
         }
 
         /// <summary>
@@ -70,9 +69,9 @@ namespace NTemplate
                                                                                     T datacontext)
         {
             // Same shape as the method above, but it tests IsMatchApplicable; non-matching entries
-            // become nulls in place.
-            return templates.Select(
-                template => template == null || !template.IsMatchApplicable(datacontext) ? null : template);
+            // are left out.
+            return templates.Where(
+                template => template != null && template.IsMatchApplicable(datacontext));
         }
 
         /// <summary>
@@ -86,8 +85,8 @@ namespace NTemplate
         public static IEnumerable<ITemplate<T, TT>> GetApplicableTemplates<T, TT>(string path, T datacontext)
         {
             // Null entries from loading are guarded here. A null result from LoadTemplates (no
-            // "templates" root) throws when Select is called.
-            return LoadTemplates<T, TT>(path).Select(template => template == null || !template.IsApplicable(datacontext) ? null : template);
+            // "templates" root) throws when Where is called.
+            return LoadTemplates<T, TT>(path).Where(template => template != null && template.IsApplicable(datacontext));
         }
 
         /// <summary>
@@ -102,7 +101,7 @@ namespace NTemplate
         {
             // Unlike the path overload, there is no null check here, so a null template entry
             // would throw on enumeration.
-            return LoadTemplates<T, TT>(stream).Select(template => !template.IsApplicable(datacontext) ? null : template);
+            return LoadTemplates<T, TT>(stream).Where(template => template.IsApplicable(datacontext));
         }
 
         /// <summary>
@@ -115,7 +114,7 @@ namespace NTemplate
         /// <returns>A collection of <see cref="ITemplate"/> definitions that are applicable to the given datacontext.</returns>
         public static IEnumerable<ITemplate<T, TT>> GetApplicableTemplates<T, TT>(XmlNode xmlNode, T datacontext)
         {
-            return LoadTemplates<T, TT>(xmlNode).Select(template => !template.IsApplicable(datacontext) ? null : template);
+            return LoadTemplates<T, TT>(xmlNode).Where(template => template.IsApplicable(datacontext));
         }
 
         /// <summary>
@@ -128,7 +127,7 @@ namespace NTemplate
         /// <returns>A collection of <see cref="ITemplate"/> definitions that are applicable to the given datacontext.</returns>
         public static IEnumerable<ITemplate<T, TT>> GetApplicableTemplates<T, TT>(XContainer xmlNode, T datacontext)
         {
-            return LoadTemplates<T, TT>(xmlNode).Select(template => !template.IsApplicable(datacontext) ? null : template);
+            return LoadTemplates<T, TT>(xmlNode).Where(template => template.IsApplicable(datacontext));
         }
 
         /// <summary>

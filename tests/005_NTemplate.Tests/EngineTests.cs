@@ -50,13 +50,13 @@ public class EngineTests
     }
 
     [Fact]
-    public void ApplicableTemplatesKeepTheirPlaceWithNullsForTheOthers()
+    public void OnlyApplicableTemplatesAreReturnedAndCanBePickedByName()
     {
         var templates = Load("<templates><template objectName='greeting' name='X'/><template objectName='greeting' name='W'/></templates>");
 
-        var applicable = Engine.GetApplicableTemplates(templates, "World").ToArray();
+        var applicable = Engine.GetApplicableTemplates(templates, "World").ToList();
 
-        Assert.Null(applicable[0]);
-        Assert.Same(templates[1], applicable[1]);
+        Assert.Same(templates[1], Assert.Single(applicable));
+        Assert.Same(templates[1], applicable.Find(template => template.Name == "W"));
     }
 }
