@@ -93,10 +93,9 @@ namespace SmartOffice.TFSLibrary
                 return null;
             }
 
-            // The finished schema is cached on the process template, so every builder for the same
-            // template returns the first schema built, whatever its own hierarchy and workflow
-            // flags are.
-            if (_processTemplate.XmlSchema != null)
+            // The finished schema is cached on the process template only in its full form (hierarchy
+            // and workflow on); a builder with other flags builds its own.
+            if (_processTemplate.XmlSchema != null && this.EnableHierarchy && this.EnableWorkflow)
             {
                 return _processTemplate.XmlSchema;
             }
@@ -158,7 +157,8 @@ namespace SmartOffice.TFSLibrary
                 // Compile to resolve those names.
                 this.CreateCommonField(this.EnableHierarchy, this.EnableWorkflow, this._xmlSchema, complexTypes);
 
-                _processTemplate.XmlSchema = this._xmlSchema;
+                if (this.EnableHierarchy && this.EnableWorkflow)
+                    _processTemplate.XmlSchema = this._xmlSchema;
 
                 return this._xmlSchema;
             }

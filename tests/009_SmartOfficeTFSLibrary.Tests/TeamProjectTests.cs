@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Xml.Schema;
 using Microsoft.TeamFoundation.Local;
 using Microsoft.TeamFoundation.WorkItemTracking.Client;
 using SmartOffice.TFSLibrary;
@@ -100,6 +101,16 @@ public class TeamProjectTests : IDisposable
 
         Assert.Contains(Project.GetWorkItemById(4).LinksCollection, l => l.RelatedWorkItemId == 3 && l.LinkTypeEndName == "Related");
         Assert.Contains(Project.GetWorkItemById(3).LinksCollection, l => l.RelatedWorkItemId == 4);
+    }
+
+    [Fact]
+    public void SchemaWithoutHierarchyHasNoWorkItemGroupWhateverWasBuiltBefore()
+    {
+        Func<ProcessTemplateSchema, bool> hasGroup = builder => builder.GetSchema().XmlSchema.Items.OfType<XmlSchemaGroup>().Any(g => g.Name == "WorkItemGroup");
+
+        Assert.True(hasGroup(new ProcessTemplateSchema(Project.ProcessTemplate)));
+        Assert.False(hasGroup(new ProcessTemplateSchema(Project.ProcessTemplate, false, true)));
+        Assert.True(hasGroup(new ProcessTemplateSchema(Project.ProcessTemplate)));
     }
 
     [Theory]
