@@ -21,6 +21,20 @@ namespace SmartOffice.TFSLibrary2010
             _workItemWrapper = workItemWrapper;
             DummyFieldName = dummyFieldName;
         }
+        // Name, reference name and enum flag come from the dummy field itself, as there is no
+        // server field behind it.
+        public override string Name
+        {
+            get { return DummyFieldName; }
+        }
+        public override string ReferenceName
+        {
+            get { return "torraRix." + DummyFieldName; }
+        }
+        public override bool IsEnumTypeField
+        {
+            get { return false; }
+        }
         public override Object Value
         {
             // Only an Attachment-typed instance produces content; any other type yields an empty

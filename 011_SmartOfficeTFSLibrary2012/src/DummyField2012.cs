@@ -25,6 +25,23 @@ namespace SmartOffice.TFSLibrary2012
 
         public string DummyFieldName { get; private set; }
 
+        // Name, reference name and enum flag come from the dummy field itself, as there is no
+        // server field behind it.
+        public override string Name
+        {
+            get { return DummyFieldName; }
+        }
+
+        public override string ReferenceName
+        {
+            get { return "torraRix." + DummyFieldName; }
+        }
+
+        public override bool IsEnumTypeField
+        {
+            get { return false; }
+        }
+
         public override object Value
         {
             get

@@ -22,6 +22,23 @@ namespace SmartOffice.TFSLibrary2013
             DummyFieldName = dummyFieldName;
         }
 
+        // Name, reference name and enum flag come from the dummy field itself, as there is no
+        // server field behind it.
+        public override string Name
+        {
+            get { return DummyFieldName; }
+        }
+
+        public override string ReferenceName
+        {
+            get { return "torraRix." + DummyFieldName; }
+        }
+
+        public override bool IsEnumTypeField
+        {
+            get { return false; }
+        }
+
         /// <summary>
         /// Returns the StringBuilder itself, not a string, so callers must convert it; assignments
         /// are ignored.
