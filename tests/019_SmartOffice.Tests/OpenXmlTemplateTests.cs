@@ -33,7 +33,7 @@ public class OpenXmlTemplateTests
     /// Applies the template to the group the way the document generator does (the shared package
     /// set first) and hands back the saved .docx reopened.
     /// </summary>
-    private static WordprocessingDocument Build(ITemplate<DataContextTag, List<OpenXmlElement>> template, Element group)
+    private static WordprocessingDocument Build(ITemplate<DataContextTag, List<OpenXmlElement>> template, Element group, List<DataFilter> filter = null)
     {
         var stream = new MemoryStream();
         BaseTemplate.WordDocument = null;
@@ -43,7 +43,8 @@ public class OpenXmlTemplateTests
             {
                 Element = group,
                 Repository = new GenericControlRepository { TemplateGuid = DocumentGuid },
-                GroupLevel = 1
+                GroupLevel = 1,
+                Filter = filter
             });
             Assert.NotNull(result);
         }
@@ -104,6 +105,25 @@ public class OpenXmlTemplateTests
             Assert.Equal("Task", first.InnerText.TrimEnd());
             Assert.True(body.Elements<Table>().Any());
             Assert.Equal(new[] { "Title", "State", "Due" }, FieldsFoundAgain(document, schema));
+        }
+    }
+
+    [Fact]
+    public void HeadingTemplatesSetAsAListWriteTheHeadingOnADefinedList()
+    {
+        var schema = LoadSchema();
+        foreach (var heading in new[] { new HeadingTemplate(), new CustomHeadingTemplate() })
+        {
+            heading.Children = new ITemplate<DataContextTag, List<OpenXmlElement>>[0];
+            heading.SetParamValue(HeadingTemplate.IsBulletParam, "true");
+            using (var document = Build(heading, TaskGroup(schema), new List<DataFilter>()))
+            {
+                var first = document.MainDocumentPart.Document.Body.Elements<Paragraph>().First();
+                var lists = document.MainDocumentPart.NumberingDefinitionsPart.Numbering.Elements<NumberingInstance>();
+
+                Assert.Equal("Heading1", first.ParagraphProperties.ParagraphStyleId.Val.Value);
+                Assert.Contains(first.ParagraphProperties.NumberingProperties?.NumberingId.Val.Value, lists.Select(list => (int?)list.NumberID.Value));
+            }
         }
     }
 

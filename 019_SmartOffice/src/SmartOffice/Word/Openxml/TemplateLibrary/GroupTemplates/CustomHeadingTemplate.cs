@@ -130,6 +130,12 @@ namespace SmartOffice.Word.OpenXml.TemplateLibrary.GroupTemplates
             // follows it.
             paragraph = new Paragraph(new ParagraphProperties(new ParagraphStyleId { Val = styleId }),
                             new Run(new Text(headingText + "\r")));
+            // A list heading is an item of list 1, which the numbering part added with the styles
+            // holds.
+            if (isBullet)
+            {
+                paragraph.ParagraphProperties.NumberingProperties = new NumberingProperties(new NumberingLevelReference { Val = 0 }, new NumberingId { Val = 1 });
+            }
 
             if (BaseTemplate.TemplateAppender == null)
             {
@@ -147,7 +153,7 @@ namespace SmartOffice.Word.OpenXml.TemplateLibrary.GroupTemplates
                 this.InsertContentControl(document, headingElement, paragraph, dataContext);
             }
 
-            this.SetGroupLevelIndentation(dataContext, paragraph, false);
+            this.SetGroupLevelIndentation(dataContext, paragraph, isBullet);
 
             return paragraph;
         }

@@ -221,6 +221,12 @@ namespace SmartOffice.Word.OpenXml.TemplateLibrary.GroupTemplates
             CustomStylesPart.AddStyleToStylesPart(document, styleId, 1, false);
 
             var paragraph = new Paragraph(new ParagraphProperties(new ParagraphStyleId { Val = styleId }));
+            // A list heading is an item of list 1, which the numbering part added with the styles
+            // holds.
+            if (isBullet)
+            {
+                paragraph.ParagraphProperties.NumberingProperties = new NumberingProperties(new NumberingLevelReference { Val = 0 }, new NumberingId { Val = 1 });
+            }
 
             // When an appender is set it decides placement; otherwise the paragraph goes to the
             // end of the body.
@@ -237,7 +243,7 @@ namespace SmartOffice.Word.OpenXml.TemplateLibrary.GroupTemplates
             // already in the document.
             this.SetContent(dataContext, document, ref paragraph);
 
-            this.SetGroupLevelIndentation(dataContext, paragraph, false);
+            this.SetGroupLevelIndentation(dataContext, paragraph, isBullet);
 
             return paragraph;
         }
