@@ -11,10 +11,10 @@ namespace SmartOffice.Word.OpenXml.BusinessLogic
     public class DocumentBreakUp
     {
         /// <summary>
-        /// Static state shared by every call: results accumulate across GetDocuments calls and are
-        /// not safe for concurrent use.
+        /// Static state shared by every call: each GetDocuments call starts a new map, and the state
+        /// is not safe for concurrent use.
         /// </summary>
-        private static readonly Dictionary<XDocument, Dictionary<String, String>> BreakedDocXpath = new Dictionary<XDocument, Dictionary<string, string>>();
+        private static Dictionary<XDocument, Dictionary<String, String>> BreakedDocXpath = new Dictionary<XDocument, Dictionary<string, string>>();
         /// <summary>
         /// Tolerance fraction of the threshold; with the default 500, a source is broken only above
         /// 650 and a trailing group of at most 150 is merged back.
@@ -59,6 +59,7 @@ namespace SmartOffice.Word.OpenXml.BusinessLogic
         	// Must be set before CreateRoot and FillDocument, which both build elements in this
         	// namespace.
         	_ns = dataSource.Root.Name.Namespace;
+        	BreakedDocXpath = new Dictionary<XDocument, Dictionary<string, string>>();
         	//First create a Root basic skeleton to build xml on top of it
             CreateRoot(dataSource.Root);
             //Get the max weightage allowed for a single document fromt he settings
@@ -72,7 +73,7 @@ namespace SmartOffice.Word.OpenXml.BusinessLogic
 
         	CreateDocuments(childElements, thresholdValue, documentList , 0, documentWithWeightage);
 
-            // Returns the shared static map, so entries from earlier calls are included too.
+            // Returns this call's map; an earlier call's map is left as it was returned.
             return BreakedDocXpath;
         }
 
