@@ -1600,9 +1600,10 @@ namespace SmartOffice.Word.OpenXml.BusinessLogic
         #endregion
         #region rich_value_insertion_into_WORD - SetRichControlValue
         /// <summary>
-        /// Queues the HTML conversion of a rich value on a background task and returns true. An
-        /// empty value is cached as empty content and returns false. A whitespace-only value that
-        /// is not tabular or read-only is neither queued nor cached.
+        /// Runs the HTML conversion of a rich value as a task and returns true; the task runs on
+        /// this thread when it writes into the document. An empty value is cached as empty content
+        /// and returns false. A whitespace-only value that is not tabular or read-only is neither
+        /// queued nor cached.
         /// </summary>
         private bool SetRichControlValue(WordprocessingDocument document, SdtElement sdtElement, DataToTemplateMapping dataToTemplateMapping, XElement smartpartDataElement, float pageWidth, Paragraph firstParagraph, string controlValue, bool isTabularField, ElementType elementType, long logOperationStart, bool isReadOnly = false)
         {
@@ -1669,7 +1670,16 @@ namespace SmartOffice.Word.OpenXml.BusinessLogic
                     SetRichControlValueInParallelTask(sdtElement, dataToTemplateMapping, pageWidth, controlValue, isTabularField, elementType, isReadOnly, containerWidth, id, smartpartDataElement);
                 });
                 taskList.Add(task);
-                task.Start();
+                // Without kept bindings, with Office 14 or older, or when read-only, the task clears
+                // the control in the document that this thread goes on editing, so it runs here.
+                if (!this.GenericControlRepository.KeepControlsBinding || this.GenericControlRepository.OfficeVersion <= 14 || isReadOnly)
+                {
+                    task.RunSynchronously();
+                }
+                else
+                {
+                    task.Start();
+                }
                 LoggingHelper.LogOperationEnd(this.GetType(), logOperationStart, "SetControlValue");
                 return true;
             }
@@ -2050,8 +2060,7 @@ namespace SmartOffice.Word.OpenXml.BusinessLogic
 
                 var controlValueContexts = RichControlValuesCollection;
 
-                // Background tasks add to this dictionary at the same time, so the check and the
-                // insert happen under one lock.
+                // The check and the insert happen under one lock, as tasks add to this dictionary.
                 lock (controlValueContexts)
                 {
                     bool contains = controlValueContexts.ContainsKey(smartDataElement);
