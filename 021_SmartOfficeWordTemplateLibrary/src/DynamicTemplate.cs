@@ -1081,7 +1081,7 @@ namespace SmartOffice.Word.TemplateLibrary
                 if (_repeatableBuildingBlock != null)
                 {
                     Range range = selection.Range;
-                    BaseContentControl cc = Repository.BaseContentControls.Find(c => c.Control.Range.Start == selection.Range.Start && c.Control.Range.End == selection.Range.End);
+                    BaseContentControl cc = Repository.BaseContentControls.Find(c => c.Control != null && c.Control.Range.Start == selection.Range.Start && c.Control.Range.End == selection.Range.End);
                     int rangeStart = range.End;
                     // When the selection is a list control, the insert point moves to the end of
                     // the list. A new paragraph is added first if the last item holds controls.

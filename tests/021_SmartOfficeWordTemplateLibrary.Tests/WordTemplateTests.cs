@@ -111,6 +111,32 @@ public class WordTemplateTests
         Assert.Equal(new[] { "Title", "State", "Due", "Title", "State", "Due" }, FieldsInDocument());
     }
 
+    /// <summary>
+    /// A table smart part whose repeatable row is kept as a building block (no WordML stored) adds
+    /// a row on repeat, also while the repository holds a hidden field, which has no Word control.
+    /// </summary>
+    [Fact]
+    public void RepeatFromTheBuildingBlockAddsARowBesideAHiddenField()
+    {
+        TemplateUtility.ApplyTemplate(new TemplateContainer(Template("Table"), Context(Task)), _host);
+        new AddInPatternIdentifier(_repository, _schema, _document).GetIdentifiedTemplates(true);
+        var template = Assert.Single(new AddInPatternIdentifier(_repository, _schema, _document).GetIdentifiedTemplates());
+        var table = _document.Tables[1];
+        object description = Type.Missing;
+        var block = _word.NormalTemplate.BuildingBlockEntries.Add(template.GoupXsdTag + "Repeatable", WdBuildingBlockTypes.wdTypeQuickParts,
+            _repository.EvlenoProperty.DocumentGuid, table.Rows[table.Rows.Count].Range, ref description, WdDocPartInsertOptions.wdInsertContent);
+        template.RepeatableQp.WordMl = null;
+        template.RepeatableQp.Id = block.ID;
+        var hidden = ContentControlFactory.CreateHiddenControl(Task.SubElements.Single(element => element.Name == "State"));
+        hidden.MetaInfo.Id = Guid.NewGuid().ToString();
+        _repository.Add(hidden);
+        _word.Selection.SetRange(_document.Content.End - 1, _document.Content.End - 1);
+
+        template.Apply();
+
+        Assert.Equal(new[] { "Title", "State", "Due", "Title", "State", "Due" }, FieldsInDocument());
+    }
+
     [Fact]
     public void GroupTemplatesRefuseAGroupWithoutSimpleFields()
     {
