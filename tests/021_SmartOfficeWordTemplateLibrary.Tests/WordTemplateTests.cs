@@ -5,6 +5,7 @@ using System.Xml.Linq;
 using EVLENO.Adaptor;
 using EVLENO.Domain.ContentControl.Word;
 using EVLENO.XSD;
+using JaltaNix.Word.TemplateLibrary;
 using Microsoft.Office.Interop.Word;
 using Microsoft.Office.Model;
 using NTemplate;
@@ -135,6 +136,32 @@ public class WordTemplateTests
         template.Apply();
 
         Assert.Equal(new[] { "Title", "State", "Due", "Title", "State", "Due" }, FieldsInDocument());
+    }
+
+    /// <summary>
+    /// Two Task headings and a Task form under the second heading: the second Task is indented under the
+    /// first, the form one step, and the form is the second Task's child (as a document's saved hierarchy
+    /// may hold it). Outdenting both moves each one step (21.6 points) to the left.
+    /// </summary>
+    [Fact]
+    public void OutdentMovesAChildUnderItsParentsHeadingLeftWithTheParent()
+    {
+        foreach (var name in new[] { "Heading", "Heading", "Form" })
+        {
+            TemplateUtility.ApplyTemplate(new TemplateContainer(Template(name), Context(Task)), _host);
+            _document.Content.InsertParagraphAfter();
+        }
+        var logic = new HierarchyCreationBusinessLogic(_repository, _host);
+        Func<string, BaseContentControl> first = group => _repository.BaseContentControls.Where(control => control.GroupId == group).OrderBy(control => control.StartRange).First();
+        Func<string, double> textStart = group => Math.Round(first(group).Control.Range.Paragraphs.First.LeftIndent + Math.Min(first(group).Control.Range.Paragraphs.First.FirstLineIndent, 0f), 1);
+        logic.PerformIndent(first("2").Control.Range);
+        logic.PerformIndent(first("3").Control.Range);
+        _repository.BaseContentControls.FindAll(control => control.GroupId == "3").ForEach(control => control.ParentId = "2");
+        Assert.Equal(new[] { 43.2, 21.6 }, new[] { textStart("2"), textStart("3") });
+
+        logic.PerformOutdent(_document.Range(first("2").StartRange, _repository.BaseContentControls.Max(control => control.EndRange)));
+
+        Assert.Equal(new[] { 21.6, 0 }, new[] { textStart("2"), textStart("3") });
     }
 
     [Fact]

@@ -1536,7 +1536,7 @@ namespace JaltaNix.Word.TemplateLibrary
                                         }
                                         else
                                         {
-                                            this.IndentOutdentParagraph(groupedControls, currentControlRange, true, belongingParentControl);
+                                            this.IndentOutdentParagraph(groupedControls, currentControlRange, false, belongingParentControl);
 
                                             // Further children
                                             var childrens = this.FindChildren(groupedControls.FirstOrDefault());
