@@ -843,7 +843,7 @@ namespace SmartOffice.Word.TemplateLibrary
                         foreach (ContentControl contentControl in
                                         hiddenFields.HiddenFieldsCollection)
                         {
-                            //creating guid from the Guid , grouptag of smart part and the control id the 
+                            //creating guid from the Guid , the hidden field's xsd tag and the control id the
                             //hidden field is attached to.
                             string groupId = cacheContentControl.GroupId;
                             // If GroupId is empty, the group id is taken from index 2 of the
@@ -859,7 +859,7 @@ namespace SmartOffice.Word.TemplateLibrary
 
                             //lazy load logic starts
                             
-                            string controlTag = repository.TemplateGuid + "," + cacheContentControl.XsdTag + "," + groupId;
+                            string controlTag = repository.TemplateGuid + "," + contentControl.XsdTag + "," + groupId;
                             Element element = repository.EvlenoSchema.GetElementByXsdTag(contentControl.XsdTag);
                             if (element != null)
                             {
