@@ -1385,7 +1385,7 @@ namespace SmartOffice.Word.TemplateLibrary
             var range = _document.Range(intStart, intEnd);
             // Remove all mapping from the content controls, to just save the path of the controly
 
-
+            Dictionary<BaseContentControl, string> controlToTagMapping = null;
             try
             {
                 CustomXMLPart customXmlPart = null;
@@ -1405,7 +1405,7 @@ namespace SmartOffice.Word.TemplateLibrary
                 CheckExistanceInsideTable(range, true);
 
                 // STEP 1: Set the ID of the group and parent of each Content control
-                Dictionary<BaseContentControl, string> controlToTagMapping = SetGroupAndParentIdInControls(range);
+                controlToTagMapping = SetGroupAndParentIdInControls(range);
 
                 QuickPart = new QuickPart();
 
@@ -1434,9 +1434,15 @@ namespace SmartOffice.Word.TemplateLibrary
                 // repeatable part.
                 try
                 {
+                    // Tags the first attempt rewrote are put back first, so the mapping below
+                    // records the original tags.
+                    if (controlToTagMapping != null)
+                    {
+                        RestoreContentControls(controlToTagMapping);
+                    }
                     CustomXMLPart customXmlPart = CacheControlState(repository, range);
                     // STEP 1: Set the ID of the group and parent of each Content control
-                    Dictionary<BaseContentControl, string> controlToTagMapping = SetGroupAndParentIdInControls(range);
+                    controlToTagMapping = SetGroupAndParentIdInControls(range);
                     QuickPart = new QuickPart();
 
                     // Step 2: Get the word ml of this selection
