@@ -843,7 +843,7 @@ namespace SmartOffice.Word.TemplateLibrary
                         foreach (ContentControl contentControl in
                                         hiddenFields.HiddenFieldsCollection)
                         {
-                            //creating guid from the Guid , grouptag of smart part and the control id the 
+                            //creating guid from the Guid , the hidden field's xsd tag and the control id the
                             //hidden field is attached to.
                             string groupId = cacheContentControl.GroupId;
                             // If GroupId is empty, the group id is taken from index 2 of the
@@ -859,7 +859,7 @@ namespace SmartOffice.Word.TemplateLibrary
 
                             //lazy load logic starts
                             
-                            string controlTag = repository.TemplateGuid + "," + cacheContentControl.XsdTag + "," + groupId;
+                            string controlTag = repository.TemplateGuid + "," + contentControl.XsdTag + "," + groupId;
                             Element element = repository.EvlenoSchema.GetElementByXsdTag(contentControl.XsdTag);
                             if (element != null)
                             {
@@ -1081,7 +1081,7 @@ namespace SmartOffice.Word.TemplateLibrary
                 if (_repeatableBuildingBlock != null)
                 {
                     Range range = selection.Range;
-                    BaseContentControl cc = Repository.BaseContentControls.Find(c => c.Control.Range.Start == selection.Range.Start && c.Control.Range.End == selection.Range.End);
+                    BaseContentControl cc = Repository.BaseContentControls.Find(c => c.Control != null && c.Control.Range.Start == selection.Range.Start && c.Control.Range.End == selection.Range.End);
                     int rangeStart = range.End;
                     // When the selection is a list control, the insert point moves to the end of
                     // the list. A new paragraph is added first if the last item holds controls.
@@ -1385,7 +1385,7 @@ namespace SmartOffice.Word.TemplateLibrary
             var range = _document.Range(intStart, intEnd);
             // Remove all mapping from the content controls, to just save the path of the controly
 
-
+            Dictionary<BaseContentControl, string> controlToTagMapping = null;
             try
             {
                 CustomXMLPart customXmlPart = null;
@@ -1405,7 +1405,7 @@ namespace SmartOffice.Word.TemplateLibrary
                 CheckExistanceInsideTable(range, true);
 
                 // STEP 1: Set the ID of the group and parent of each Content control
-                Dictionary<BaseContentControl, string> controlToTagMapping = SetGroupAndParentIdInControls(range);
+                controlToTagMapping = SetGroupAndParentIdInControls(range);
 
                 QuickPart = new QuickPart();
 
@@ -1434,9 +1434,15 @@ namespace SmartOffice.Word.TemplateLibrary
                 // repeatable part.
                 try
                 {
+                    // Tags the first attempt rewrote are put back first, so the mapping below
+                    // records the original tags.
+                    if (controlToTagMapping != null)
+                    {
+                        RestoreContentControls(controlToTagMapping);
+                    }
                     CustomXMLPart customXmlPart = CacheControlState(repository, range);
                     // STEP 1: Set the ID of the group and parent of each Content control
-                    Dictionary<BaseContentControl, string> controlToTagMapping = SetGroupAndParentIdInControls(range);
+                    controlToTagMapping = SetGroupAndParentIdInControls(range);
                     QuickPart = new QuickPart();
 
                     // Step 2: Get the word ml of this selection
