@@ -145,12 +145,12 @@ namespace TalleFen.UC
 
         /// <summary>
         /// Writes the edited label to the document's content control first and to the XML second.
-        /// Only nodes whose Tag is a DataToTemplateMapping take part. Nodes without a mapping
-        /// return without cancelling.
+        /// Only nodes whose XElement in Tag has a DataToTemplateMapping take part. Nodes without a
+        /// mapping return without cancelling.
         /// </summary>
         private void PerformEditTreeNode(NodeLabelEditEventArgs e, TreeNode treeNode, string label)
         {
-            var dataToTemplateMapping = treeNode.Tag as DataToTemplateMapping;
+            var dataToTemplateMapping = GetDataToTemplateMapping(treeNode);
 
             if (dataToTemplateMapping == null)
             {

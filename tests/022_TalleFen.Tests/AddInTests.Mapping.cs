@@ -1,0 +1,10 @@
+using Xunit;
+
+public partial class AddInTests
+{
+    [Fact]
+    public void EditingAMappedTitleInTheDataTreeWritesTheControlAndTheXml()
+    {
+        Assert.Equal(new[] { "Log in", "Log in" }, _session.EditMappedTitle());
+    }
+}

@@ -1,0 +1,49 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Microsoft.Office.Core;
+using TalleFen.UC;
+
+/// <summary>
+/// The data tree of Document data over saved smart parts (two User Stories and a Task): a save binds the controls
+/// to the data XML, so their fields show mapped. Each job works on the tree's nodes as a user's edit or click does.
+/// </summary>
+public sealed partial class Session
+{
+    private const BindingFlags MappingMember = BindingFlags.NonPublic | BindingFlags.Instance;
+
+    private string[] OnMappingTree(Func<MappingUc, TreeView, IEnumerable<string>> job)
+    {
+        TagDocument(true);
+        var parts = _addIn.ActiveDocument.CustomXMLParts.Cast<CustomXMLPart>().ToList();
+        _addIn.SaveDocumentXml(_addIn.ActiveDocument, false);
+        _addIn.PatternPanelTaskPane.Visible = false;
+        Click("btnDocumentData");
+        var mapping = Panel.Controls.OfType<PropertyUc>().Single().MappingUc;
+        for (var wait = 0; wait < 50 && mapping.UseWaitCursor; wait++)
+        {
+            Application.DoEvents();
+            System.Threading.Thread.Sleep(100);
+        }
+        var result = job(mapping, mapping.Controls.Find("treeViewMapping", true).OfType<TreeView>().Single()).ToArray();
+        _addIn.ActiveDocument.CustomXMLParts.Cast<CustomXMLPart>().Except(parts).ToList().ForEach(part => part.Delete());
+        ClearSmartParts();
+        return result;
+    }
+
+    /// <summary>
+    /// Renames the first User Story's title in the tree ("Sign in" to "Log in"): the title control's text and the
+    /// tree's data XML after the edit.
+    /// </summary>
+    public string[] EditMappedTitle()
+    {
+        return OnMappingTree((mapping, tree) =>
+        {
+            var title = Flatten(tree.Nodes).First(node => node.Text == "Sign in");
+            typeof(MappingUc).GetMethod("TreeViewMappingAfterLabelEdit", MappingMember).Invoke(mapping, new object[] { tree, new NodeLabelEditEventArgs(title, "Log in") });
+            return new[] { ContentControls.First(control => control.Range.Text.EndsWith(" in")).Range.Text, mapping.DataXml.Root.Descendants("Title").First().Value };
+        });
+    }
+}
