@@ -7,4 +7,10 @@ public partial class AddInTests
     {
         Assert.Equal(new[] { "Log in", "Log in" }, _session.EditMappedTitle());
     }
+
+    [Fact]
+    public void ClearingSearchMarksKeepsAMappedTitleMapped()
+    {
+        Assert.Equal(new[] { "InactiveCaptionText" }, _session.RefreshSearchedTitle());
+    }
 }

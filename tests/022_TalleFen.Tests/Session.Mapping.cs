@@ -46,4 +46,18 @@ public sealed partial class Session
             return new[] { ContentControls.First(control => control.Range.Text.EndsWith(" in")).Range.Text, mapping.DataXml.Root.Descendants("Title").First().Value };
         });
     }
+
+    /// <summary>
+    /// Searches the tree for "Sign in" (the User Story and its mapped title) and clears the marks as the next search
+    /// does: the title's fore colour after.
+    /// </summary>
+    public string[] RefreshSearchedTitle()
+    {
+        return OnMappingTree((mapping, tree) =>
+        {
+            mapping.Search("Sign in");
+            mapping.RefreshControl();
+            return new[] { Flatten(tree.Nodes).First(node => node.Text == "Sign in").ForeColor.Name };
+        });
+    }
 }

@@ -805,7 +805,7 @@ namespace TalleFen.UC
 
             foreach (var node in _selectedNodes)
             {
-                var dataToTemplateMapping = node.Tag as DataToTemplateMapping;
+                var dataToTemplateMapping = GetDataToTemplateMapping(node);
 
                 if ((dataToTemplateMapping != null) && dataToTemplateMapping.IsMapped)
                 {
@@ -1380,7 +1380,7 @@ namespace TalleFen.UC
 
             foreach (var node in _selectedNodes)
             {
-                var dataToTemplateMapping = node.Tag as DataToTemplateMapping;
+                var dataToTemplateMapping = GetDataToTemplateMapping(node);
 
                 if ((dataToTemplateMapping != null) && dataToTemplateMapping.IsMapped)
                 {
