@@ -13,4 +13,10 @@ public partial class AddInTests
     {
         Assert.Equal(new[] { "InactiveCaptionText" }, _session.RefreshSearchedTitle());
     }
+
+    [Fact]
+    public void RightClickingAMappedTitleOffersTheInsertStylesWhateverIsSelected()
+    {
+        Assert.Equal(new[] { "Cross-reference", "Hyperlink", "Data only" }, _session.RightClickMappedTitle());
+    }
 }

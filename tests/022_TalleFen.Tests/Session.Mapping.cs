@@ -60,4 +60,19 @@ public sealed partial class Session
             return new[] { Flatten(tree.Nodes).First(node => node.Text == "Sign in").ForeColor.Name };
         });
     }
+
+    /// <summary>
+    /// With the first User Story selected, right-clicks the second one's mapped title: the context menu's items.
+    /// </summary>
+    public string[] RightClickMappedTitle()
+    {
+        return OnMappingTree((mapping, tree) =>
+        {
+            tree.SelectedNode = tree.Nodes[0];
+            var title = Flatten(tree.Nodes).First(node => node.Text == "Sign out");
+            typeof(MappingUc).GetMethod("TreeViewMappingNodeMouseClick", MappingMember).Invoke(mapping, new object[] { tree, new TreeNodeMouseClickEventArgs(title, MouseButtons.Right, 1, 0, 0) });
+            var menu = (ContextMenuStrip)typeof(MappingUc).GetField("contextMenuStrip1", MappingMember).GetValue(mapping);
+            return menu.Items.Cast<ToolStripItem>().Select(item => item.Text);
+        });
+    }
 }

@@ -1083,7 +1083,7 @@ namespace TalleFen.UC
 
                 if ((dataToTemplateMapping != null) && dataToTemplateMapping.IsMapped)
                 {
-                    if (IsLeafNode())
+                    if (e.Node.Nodes.Count == 0)
                     {
                         contextMenuStrip1.Items.Clear();
                         contextMenuStrip1.Items.Add(CrossReference);
