@@ -19,4 +19,10 @@ public partial class AddInTests
     {
         Assert.Equal(new[] { "Cross-reference", "Hyperlink", "Data only" }, _session.RightClickMappedTitle());
     }
+
+    [Fact]
+    public void AControlsTreeNodeIsFoundByLoadingItsGroup()
+    {
+        Assert.Equal(new[] { "3" }, _session.FindUnloadedField());
+    }
 }

@@ -75,4 +75,18 @@ public sealed partial class Session
             return menu.Items.Cast<ToolStripItem>().Select(item => item.Text);
         });
     }
+
+    /// <summary>
+    /// Looks up the tree node of the Task's Remaining Work control, a field the tree has not loaded yet: the node's
+    /// text, or "none".
+    /// </summary>
+    public string[] FindUnloadedField()
+    {
+        return OnMappingTree((mapping, tree) =>
+        {
+            var control = Panel.Repository.BaseContentControls.First(item => item.XPath.EndsWith("/RemainingWork[1]"));
+            var node = (TreeNode)typeof(MappingUc).GetMethod("GetContentControlTreeNode", MappingMember).Invoke(mapping, new object[] { control.XPath, control });
+            return new[] { node?.Text ?? "none" };
+        });
+    }
 }

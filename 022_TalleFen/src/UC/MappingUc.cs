@@ -982,7 +982,7 @@ namespace TalleFen.UC
                         if (contentControl != null)
                         {
                             // loading the group tree node
-                            var treeNodes = contentControl.XPath.Split('/').Where(s => !string.IsNullOrWhiteSpace(s) && !s.Contains("root")).Select(s1 => _treeXpath.ToList().Find(obj => obj.Key.Contains(s1))).Where(keyValuePair => keyValuePair.Value != null).ToDictionary(keyValuePair => keyValuePair.Key, keyValuePair => keyValuePair.Value);
+                            var treeNodes = contentControl.XPath.Split('/').Where(s => !string.IsNullOrWhiteSpace(s) && !s.Contains("root")).Select(s1 => _treeXpath.ToList().Find(obj => obj.Key.Contains(s1))).Where(keyValuePair => keyValuePair.Value != null).Distinct().ToDictionary(keyValuePair => keyValuePair.Key, keyValuePair => keyValuePair.Value);
 
                             foreach (var keyValuePair in treeNodes)
                             {
