@@ -354,11 +354,14 @@ namespace TalleFen.UC
             }
 
             // The first node registered for an XPath stays; later nodes with the same key are not
-            // added.
-            if (!_treeXpath.ContainsKey(xPath))
+            // added. Like the tree, the lookup is changed only on the UI thread.
+            Invoke(new MethodInvoker(() =>
             {
-                _treeXpath.Add(xPath, treeNode);
-            }
+                if (!_treeXpath.ContainsKey(xPath))
+                {
+                    _treeXpath.Add(xPath, treeNode);
+                }
+            }));
 
             if (rootNode != null)
             {
@@ -466,7 +469,7 @@ namespace TalleFen.UC
 
                     if (mapped)
                     {
-                        _treeNodesUnMappedData.Add(treeNode);
+                        Invoke(new MethodInvoker(() => _treeNodesUnMappedData.Add(treeNode)));
                     }
                 }
             }
@@ -475,11 +478,14 @@ namespace TalleFen.UC
             // not mapped.
             if (mapped)
             {
-                Invoke(new MethodInvoker(() => treeNode.ForeColor = SystemColors.InactiveCaptionText));
-                if (!_treeNodesUnMappedData.Contains(treeNode))
+                Invoke(new MethodInvoker(() =>
                 {
-                    _treeNodesUnMappedData.Add(treeNode);
-                }
+                    treeNode.ForeColor = SystemColors.InactiveCaptionText;
+                    if (!_treeNodesUnMappedData.Contains(treeNode))
+                    {
+                        _treeNodesUnMappedData.Add(treeNode);
+                    }
+                }));
             }
             else
             {
