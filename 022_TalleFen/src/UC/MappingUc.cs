@@ -145,12 +145,12 @@ namespace TalleFen.UC
 
         /// <summary>
         /// Writes the edited label to the document's content control first and to the XML second.
-        /// Only nodes whose Tag is a DataToTemplateMapping take part. Nodes without a mapping
-        /// return without cancelling.
+        /// Only nodes whose XElement in Tag has a DataToTemplateMapping take part. Nodes without a
+        /// mapping return without cancelling.
         /// </summary>
         private void PerformEditTreeNode(NodeLabelEditEventArgs e, TreeNode treeNode, string label)
         {
-            var dataToTemplateMapping = treeNode.Tag as DataToTemplateMapping;
+            var dataToTemplateMapping = GetDataToTemplateMapping(treeNode);
 
             if (dataToTemplateMapping == null)
             {
@@ -354,11 +354,14 @@ namespace TalleFen.UC
             }
 
             // The first node registered for an XPath stays; later nodes with the same key are not
-            // added.
-            if (!_treeXpath.ContainsKey(xPath))
+            // added. Like the tree, the lookup is changed only on the UI thread.
+            Invoke(new MethodInvoker(() =>
             {
-                _treeXpath.Add(xPath, treeNode);
-            }
+                if (!_treeXpath.ContainsKey(xPath))
+                {
+                    _treeXpath.Add(xPath, treeNode);
+                }
+            }));
 
             if (rootNode != null)
             {
@@ -466,7 +469,7 @@ namespace TalleFen.UC
 
                     if (mapped)
                     {
-                        _treeNodesUnMappedData.Add(treeNode);
+                        Invoke(new MethodInvoker(() => _treeNodesUnMappedData.Add(treeNode)));
                     }
                 }
             }
@@ -475,11 +478,14 @@ namespace TalleFen.UC
             // not mapped.
             if (mapped)
             {
-                Invoke(new MethodInvoker(() => treeNode.ForeColor = SystemColors.InactiveCaptionText));
-                if (!_treeNodesUnMappedData.Contains(treeNode))
+                Invoke(new MethodInvoker(() =>
                 {
-                    _treeNodesUnMappedData.Add(treeNode);
-                }
+                    treeNode.ForeColor = SystemColors.InactiveCaptionText;
+                    if (!_treeNodesUnMappedData.Contains(treeNode))
+                    {
+                        _treeNodesUnMappedData.Add(treeNode);
+                    }
+                }));
             }
             else
             {
@@ -805,7 +811,7 @@ namespace TalleFen.UC
 
             foreach (var node in _selectedNodes)
             {
-                var dataToTemplateMapping = node.Tag as DataToTemplateMapping;
+                var dataToTemplateMapping = GetDataToTemplateMapping(node);
 
                 if ((dataToTemplateMapping != null) && dataToTemplateMapping.IsMapped)
                 {
@@ -982,7 +988,7 @@ namespace TalleFen.UC
                         if (contentControl != null)
                         {
                             // loading the group tree node
-                            var treeNodes = contentControl.XPath.Split('/').Where(s => !string.IsNullOrWhiteSpace(s) && !s.Contains("root")).Select(s1 => _treeXpath.ToList().Find(obj => obj.Key.Contains(s1))).Where(keyValuePair => keyValuePair.Value != null).ToDictionary(keyValuePair => keyValuePair.Key, keyValuePair => keyValuePair.Value);
+                            var treeNodes = contentControl.XPath.Split('/').Where(s => !string.IsNullOrWhiteSpace(s) && !s.Contains("root")).Select(s1 => _treeXpath.ToList().Find(obj => obj.Key.Contains(s1))).Where(keyValuePair => keyValuePair.Value != null).Distinct().ToDictionary(keyValuePair => keyValuePair.Key, keyValuePair => keyValuePair.Value);
 
                             foreach (var keyValuePair in treeNodes)
                             {
@@ -1083,7 +1089,7 @@ namespace TalleFen.UC
 
                 if ((dataToTemplateMapping != null) && dataToTemplateMapping.IsMapped)
                 {
-                    if (IsLeafNode())
+                    if (e.Node.Nodes.Count == 0)
                     {
                         contextMenuStrip1.Items.Clear();
                         contextMenuStrip1.Items.Add(CrossReference);
@@ -1380,7 +1386,7 @@ namespace TalleFen.UC
 
             foreach (var node in _selectedNodes)
             {
-                var dataToTemplateMapping = node.Tag as DataToTemplateMapping;
+                var dataToTemplateMapping = GetDataToTemplateMapping(node);
 
                 if ((dataToTemplateMapping != null) && dataToTemplateMapping.IsMapped)
                 {
