@@ -660,7 +660,7 @@ namespace TalleFen
                 // Cuts the text after the last ':' so that only the collection URL is passed on.
                 // When the only colon is the scheme's, first equals last and the string is left
                 // whole. If there were no colon at all, last would be -1 and Substring would throw
-                // into the empty catch.
+                // into the catch below, which logs and shows the error.
                 string result = strConn.Substring(0, last);
                 if (last > first)
                     strConn = result;
@@ -693,8 +693,10 @@ namespace TalleFen
                     smartRibbon?.LoadAllDynamicTemplates(smartRibbon.FromReloadTemplate);
                 }
             }
-            catch (Exception)
+            catch (Exception exception)
             {
+                LoggingHelper.LogException(GetType(), exception);
+                MessageBox.Show(exception.Message, _smartWordAddin.MessageTitle, MessageBoxButtons.OK, MessageBoxIcon.Warning);
             }
         }
 
