@@ -749,8 +749,12 @@ namespace EVLENO.Utility
                         var href = containxml.InnerText;
                         var anchorAttribute = hyperLink.Attributes.GetNamedItem("w:anchor");
                         // Ids from different relationship parts can share digits. In that case the
-                        // later one fails on Add.
-                        var relationIdCount = int.Parse(new string(relationId.Where(t => char.IsDigit(t)).ToArray()));
+                        // later one fails on Add. An id whose digits are missing or too many for an
+                        // int, as generated ids have, is keyed in the order found, ahead of the others.
+                        if (!int.TryParse(new string(relationId.Where(t => char.IsDigit(t)).ToArray()), out var relationIdCount))
+                        {
+                            relationIdCount = int.MinValue + hrefList.Count;
+                        }
                         if (anchorAttribute == null)
                         {
                             hrefList.Add(relationIdCount, href);

@@ -67,6 +67,20 @@ namespace EVLENOUtility.Tests
             Assert.Equal(new[] { "a", "b", "c" }, rows.Values.Select(row => row.Single().Value));
         }
 
+        [Fact]
+        public void FindHyperlinksKeepsLinksWhoseIdsAreNotSmallNumbers()
+        {
+            var wordMl = "<pkg:package xmlns:pkg=\"http://schemas.microsoft.com/office/2006/xmlPackage\" xmlns:w=\"" + W.NamespaceName
+                + "\" xmlns:r=\"http://schemas.openxmlformats.org/officeDocument/2006/relationships\"><Relationships>"
+                + "<Relationship Id=\"rId5\" Target=\"http://a.example/\"/><Relationship Id=\"R8f3e0a47c52b4d19\" Target=\"http://b.example/\"/>"
+                + "<Relationship Id=\"rIdLink\" Target=\"http://c.example/\"/></Relationships><w:body><w:p>"
+                + "<w:hyperlink r:id=\"rId5\"/><w:hyperlink r:id=\"R8f3e0a47c52b4d19\"/><w:hyperlink r:id=\"rIdLink\"/></w:p></w:body></pkg:package>";
+
+            var links = XmlUtility.FindHyperlinksInWordMl(wordMl);
+
+            Assert.Equal(new[] { "http://a.example/", "http://b.example/", "http://c.example/" }, links.Values.OrderBy(v => v));
+        }
+
         [Theory]
         [InlineData("Work Item Type", MyField.Type)]
         [InlineData("WorkItemType", MyField.WorkItemType)]
