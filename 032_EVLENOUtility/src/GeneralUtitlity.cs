@@ -307,17 +307,14 @@ namespace EVLENO.Utility
                 string tempInstallerPartPath = Path.Combine(Path.GetTempPath(), tempInstallerFileName);
                 string tempUpdaterPartPath = Path.Combine(Path.GetTempPath(), tempUpdaterFileName);
                 if (string.IsNullOrEmpty(tempInstallerPartPath)) return;
-                // A stale temp copy is detected by comparing assembly versions, read without
-                // loading either file. Any failure, including a locked file, is swallowed, so the
-                // old copy is reused.
+                // A temp copy that differs from the add-in folder's installer, byte for byte, is
+                // replaced. Any failure, including a locked file, ends here, so a copy that is not
+                // known to be the add-in's own is never started.
                 if (File.Exists(tempInstallerPartPath))
                 {
                     try
                     {
-                        var tempInstallerAssembly = AssemblyName.GetAssemblyName(tempInstallerPartPath);
-                        var tempInstallerVersion = tempInstallerAssembly.Version;
-                        var installerAssembly = AssemblyName.GetAssemblyName(installerPartPath);
-                        if (installerAssembly.Version != tempInstallerVersion)
+                        if (!File.ReadAllBytes(installerPartPath).SequenceEqual(File.ReadAllBytes(tempInstallerPartPath)))
                         {
                             // GetProcessesByName expects a name without extension, so this lookup
                             // includes ".exe" as it stands.
@@ -336,10 +333,10 @@ namespace EVLENO.Utility
                     }
                     catch (Exception)
                     {
-
+                        return;
                     }
                 }
-                // The copy only runs when the temp file is missing, so the version check above is
+                // The copy only runs when the temp file is missing, so the comparison above is
                 // what refreshes an out-of-date copy.
                 if (!File.Exists(tempInstallerPartPath) && File.Exists(installerPartPath))
                 {

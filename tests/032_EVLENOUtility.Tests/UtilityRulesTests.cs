@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 using EVLENO.Utility;
@@ -79,6 +80,35 @@ namespace EVLENOUtility.Tests
             var links = XmlUtility.FindHyperlinksInWordMl(wordMl);
 
             Assert.Equal(new[] { "http://a.example/", "http://b.example/", "http://c.example/" }, links.Values.OrderBy(v => v));
+        }
+
+        [Theory]
+        [InlineData("Licensing.dll")]
+        [InlineData(null)]
+        public void InvokeAutoUpdateReplacesATempInstallerThatIsNotTheAddInsOwn(string plantedAssembly)
+        {
+            var folder = AppDomain.CurrentDomain.BaseDirectory;
+            var title = "Test" + Guid.NewGuid().ToString("N");
+            var argument = GeneralUtitlity.CreateArgumentDataXml("Product", "1.0", "", "", "", DateTime.Now, "", folder, title);
+            var installer = Path.Combine(folder, "installer.exe");
+            var temp = Path.Combine(Path.GetTempPath(), title + "installer.exe");
+            File.Copy(Path.Combine(folder, "Management.dll"), installer, true);
+            if (plantedAssembly == null)
+                File.WriteAllText(temp, "not an assembly");
+            else
+                File.Copy(Path.Combine(folder, plantedAssembly), temp);
+            try
+            {
+                GeneralUtitlity.InvokeAutoUpdate(argument);
+
+                Assert.Equal(File.ReadAllBytes(installer), File.ReadAllBytes(temp));
+            }
+            finally
+            {
+                File.Delete(temp);
+                File.Delete(installer);
+                File.Delete(argument.Split('"')[1]);
+            }
         }
 
         [Theory]
