@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 using EVLENO.Utility;
@@ -65,6 +66,49 @@ namespace EVLENOUtility.Tests
             var rows = XmlUtility.GetTabularValues("<Step>a</Step><Step>b</Step><Step>c</Step>", new System.Collections.Generic.Dictionary<string, string> { { "Step", "Step" } }, true);
 
             Assert.Equal(new[] { "a", "b", "c" }, rows.Values.Select(row => row.Single().Value));
+        }
+
+        [Fact]
+        public void FindHyperlinksKeepsLinksWhoseIdsAreNotSmallNumbers()
+        {
+            var wordMl = "<pkg:package xmlns:pkg=\"http://schemas.microsoft.com/office/2006/xmlPackage\" xmlns:w=\"" + W.NamespaceName
+                + "\" xmlns:r=\"http://schemas.openxmlformats.org/officeDocument/2006/relationships\"><Relationships>"
+                + "<Relationship Id=\"rId5\" Target=\"http://a.example/\"/><Relationship Id=\"R8f3e0a47c52b4d19\" Target=\"http://b.example/\"/>"
+                + "<Relationship Id=\"rIdLink\" Target=\"http://c.example/\"/></Relationships><w:body><w:p>"
+                + "<w:hyperlink r:id=\"rId5\"/><w:hyperlink r:id=\"R8f3e0a47c52b4d19\"/><w:hyperlink r:id=\"rIdLink\"/></w:p></w:body></pkg:package>";
+
+            var links = XmlUtility.FindHyperlinksInWordMl(wordMl);
+
+            Assert.Equal(new[] { "http://a.example/", "http://b.example/", "http://c.example/" }, links.Values.OrderBy(v => v));
+        }
+
+        [Theory]
+        [InlineData("Licensing.dll")]
+        [InlineData(null)]
+        public void InvokeAutoUpdateReplacesATempInstallerThatIsNotTheAddInsOwn(string plantedAssembly)
+        {
+            var folder = AppDomain.CurrentDomain.BaseDirectory;
+            var title = "Test" + Guid.NewGuid().ToString("N");
+            var argument = GeneralUtitlity.CreateArgumentDataXml("Product", "1.0", "", "", "", DateTime.Now, "", folder, title);
+            var installer = Path.Combine(folder, "installer.exe");
+            var temp = Path.Combine(Path.GetTempPath(), title + "installer.exe");
+            File.Copy(Path.Combine(folder, "Management.dll"), installer, true);
+            if (plantedAssembly == null)
+                File.WriteAllText(temp, "not an assembly");
+            else
+                File.Copy(Path.Combine(folder, plantedAssembly), temp);
+            try
+            {
+                GeneralUtitlity.InvokeAutoUpdate(argument);
+
+                Assert.Equal(File.ReadAllBytes(installer), File.ReadAllBytes(temp));
+            }
+            finally
+            {
+                File.Delete(temp);
+                File.Delete(installer);
+                File.Delete(argument.Split('"')[1]);
+            }
         }
 
         [Theory]
