@@ -58,4 +58,17 @@ public class DataSourceTests
         Assert.Same(source.GetDataToTemplateMapping(state), source.GetDataToTemplateMapping("/tns:Project/tns:Task[1]/tns:State[1]"));
         Assert.Null(source.GetDataToTemplateMapping("/tns:Project/tns:Task[2]/tns:State[1]"));
     }
+
+    [Fact]
+    public void TheNextElementIsTheFollowingSibling()
+    {
+        var source = Load();
+        var tasks = source.XDocument.Root.Elements().ToArray();
+        var title = source.GetDataToTemplateMapping(tasks[0].Elements().First());
+        var state = source.GetDataToTemplateMapping(tasks[0].Elements().Last());
+
+        Assert.Equal("/tns:Project/tns:Task[1]/tns:State[1]", title.NextElementXpath);
+        Assert.Same(tasks[1], source.GetDataToTemplateMapping(tasks[0]).NextElement);
+        Assert.Null(state.NextElement);
+    }
 }

@@ -171,11 +171,10 @@ namespace EVLENO.BaseWordAddIn
 
         private XElement GetNextEement()
         {
-            // Despite the name, this returns the first sibling before this element in document
-            // order, not a following one; null when there is none.
-            var preElements = _xElement.ElementsBeforeSelf();
-            if ((preElements.Count() > 0))
-                return preElements.FirstOrDefault();
+            // The nearest following sibling; null when the element is last among its siblings.
+            var nextElements = _xElement.ElementsAfterSelf();
+            if ((nextElements.Count() > 0))
+                return nextElements.FirstOrDefault();
             return null;
 
         }
