@@ -5,7 +5,7 @@ namespace EVLENO.XSD
 {
 	public class EnumValue : Element
 	{
-		private readonly string _value;
+		private string _value;
 	
 		public EnumValue(Schema schema, ComplexType complexType) : base(schema, complexType)
 		{
@@ -47,6 +47,7 @@ namespace EVLENO.XSD
 		{
 			return new EnumValue(_ownerSchema, _complexType)
 			{
+				_value = _value,
 				_xpathNavigator = _xpathNavigator,
 				_type = _type,
 				_defaultValue = _defaultValue,

@@ -61,6 +61,16 @@ public class SchemaRepositoryTests
         Assert.Equal("0-0-3", state.XsdTag.TagString);
     }
 
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void AnEnumeratedFieldsValuesAreNamedByTheirValue(bool compiled)
+    {
+        var state = Load(compiled).GetElementByXsdTag("0-0-3");
+
+        Assert.Equal(new[] { "New", "Done" }, Names(state.SubElements));
+    }
+
     [Fact]
     public void ARequiredTextTypeWithAPatternIsNoEnumeration()
     {
