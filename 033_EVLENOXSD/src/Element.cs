@@ -611,7 +611,9 @@ namespace EVLENO.XSD
         {
             if (this.Type != null)
             {
-                int count = 0;
+                // SubElements list a complex type's attributes first, so element positions start
+                // after them.
+                int count = this.Type is ComplexType ? ((ComplexType)this.Type).Attributes.Count : 0;
                 var xPathParts = xPath.Split('/');
                 if (xPathIndex >= xPathParts.Length)
                 {
@@ -625,7 +627,7 @@ namespace EVLENO.XSD
                 if (elementName.Contains("["))
                 {
                     // The bracket index is discarded; the tag records the child's position among
-                    // the type's elements, matched case-insensitively.
+                    // the SubElements, matched case-insensitively.
                     string elementName2 = elementName.Remove(elementName.IndexOf('['));
                     foreach (Element element in this.Type.Elements)
                     {
@@ -654,7 +656,7 @@ namespace EVLENO.XSD
             {
                 var items = xPath.Split('/')[xPathIndex].Split(':');
                 string elementName = items[items.Length - 1];
-                int count = 0;
+                int count = this.Type is ComplexType ? ((ComplexType)this.Type).Attributes.Count : 0;
                 foreach (Element element in this.Type.Elements)
                 {
                     if (element.Name == elementName)

@@ -64,6 +64,17 @@ public class SchemaRepositoryTests
     [Theory]
     [InlineData(false)]
     [InlineData(true)]
+    public void ATagFromAnXPathResolvesToItsElement(bool compiled)
+    {
+        var schema = Load(compiled);
+
+        Assert.Equal("0-0-3", schema.GetXsdTagByXpath("/tns:Project[1]/tns:Task[2]/tns:State[1]"));
+        Assert.Equal("Due", schema.GetElementByXsdTag(schema.GetXTagByXpath("/tns:Project/tns:Task/tns:Due")).Name);
+    }
+
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
     public void AnEnumeratedFieldsValuesAreNamedByTheirValue(bool compiled)
     {
         var state = Load(compiled).GetElementByXsdTag("0-0-3");
