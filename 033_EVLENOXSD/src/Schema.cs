@@ -105,14 +105,16 @@ namespace EVLENO.XSD
 
         /// <summary>
         /// If xmlSchema is null, nothing is set, and every lazy list is later built empty through
-        /// the navigator path, because _navigator is also null.
+        /// the navigator path, because _navigator is also null. Prefixed names resolve through
+        /// schemaRepository, as in the navigator constructor.
         /// </summary>
-        public Schema(XmlSchema xmlSchema)
+        public Schema(XmlSchema xmlSchema, SchemaRepository schemaRepository = null)
         {
             if (xmlSchema == null)
                 return;
 
             _xmlSchema = xmlSchema;
+            _schemaRepository = schemaRepository;
 
             // In this mode the target namespace is used as the schema URI.
             _schemaUri = xmlSchema.TargetNamespace;

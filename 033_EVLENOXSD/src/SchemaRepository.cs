@@ -81,7 +81,7 @@ namespace EVLENO.XSD
 
             foreach (XmlSchema xmlSchema in schemaSet.Schemas())
             {
-                var scheme = new Schema(xmlSchema);
+                var scheme = new Schema(xmlSchema, this);
                 _schemaCollection.Add(xmlSchema.TargetNamespace, scheme);
             }
         }

@@ -82,6 +82,17 @@ public class SchemaRepositoryTests
         Assert.Equal(new[] { "New", "Done" }, Names(state.SubElements));
     }
 
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void PrefixedNamesResolveThroughTheRepository(bool compiled)
+    {
+        var schema = Load(compiled);
+
+        Assert.Equal("Task", schema.GetElementType("tns:Task").Name);
+        Assert.Equal("Project", schema.GetElement("tns:Project").Name);
+    }
+
     [Fact]
     public void ARequiredTextTypeWithAPatternIsNoEnumeration()
     {
