@@ -61,6 +61,38 @@ public class SchemaRepositoryTests
         Assert.Equal("0-0-3", state.XsdTag.TagString);
     }
 
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void ATagFromAnXPathResolvesToItsElement(bool compiled)
+    {
+        var schema = Load(compiled);
+
+        Assert.Equal("0-0-3", schema.GetXsdTagByXpath("/tns:Project[1]/tns:Task[2]/tns:State[1]"));
+        Assert.Equal("Due", schema.GetElementByXsdTag(schema.GetXTagByXpath("/tns:Project/tns:Task/tns:Due")).Name);
+    }
+
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void AnEnumeratedFieldsValuesAreNamedByTheirValue(bool compiled)
+    {
+        var state = Load(compiled).GetElementByXsdTag("0-0-3");
+
+        Assert.Equal(new[] { "New", "Done" }, Names(state.SubElements));
+    }
+
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void PrefixedNamesResolveThroughTheRepository(bool compiled)
+    {
+        var schema = Load(compiled);
+
+        Assert.Equal("Task", schema.GetElementType("tns:Task").Name);
+        Assert.Equal("Project", schema.GetElement("tns:Project").Name);
+    }
+
     [Fact]
     public void ARequiredTextTypeWithAPatternIsNoEnumeration()
     {
