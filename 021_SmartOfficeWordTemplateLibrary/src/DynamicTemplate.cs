@@ -1386,9 +1386,9 @@ namespace SmartOffice.Word.TemplateLibrary
             // Remove all mapping from the content controls, to just save the path of the controly
 
             Dictionary<BaseContentControl, string> controlToTagMapping = null;
+            CustomXMLPart customXmlPart = null;
             try
             {
-                CustomXMLPart customXmlPart = null;
 
 
                 if (!repository.KeepDefaultValues)
@@ -1440,7 +1440,8 @@ namespace SmartOffice.Word.TemplateLibrary
                     {
                         RestoreContentControls(controlToTagMapping);
                     }
-                    CustomXMLPart customXmlPart = CacheControlState(repository, range);
+                    // Controls the first attempt cleared are skipped here, so its part is kept.
+                    customXmlPart = CacheControlState(repository, range) ?? customXmlPart;
                     // STEP 1: Set the ID of the group and parent of each Content control
                     controlToTagMapping = SetGroupAndParentIdInControls(range);
                     QuickPart = new QuickPart();
@@ -1453,10 +1454,20 @@ namespace SmartOffice.Word.TemplateLibrary
                 catch (Exception e)
                 {
                     LoggingHelper.LogException(GetType(), e);
+                    // Both attempts failed: the controls get their tags, values and mappings back,
+                    // and no quickpart is kept or stored.
+                    if (controlToTagMapping != null)
+                    {
+                        RestoreContentControls(controlToTagMapping);
+                    }
+                    RestoreControlState(customXmlPart);
+                    QuickPart = null;
+                    #region "Logging Code"
+                    LoggingHelper.LogOperationEnd(GetType(), operationGuid, "GetBuildingBlock");
+                    #endregion
+                    return null;
                 }
             }
-            // If both attempts failed before QuickPart was assigned, QuickPart is null here and
-            // this line throws.
             QuickPart.Name = _templateName;
             QuickPart.XsdTag = _groupTag;
             QuickPart.KeepDefaultValues = repository.KeepDefaultValues;
