@@ -1455,17 +1455,14 @@ namespace SmartOffice.Word.TemplateLibrary
                 {
                     LoggingHelper.LogException(GetType(), e);
                     // Both attempts failed: the controls get their tags, values and mappings back,
-                    // and no quickpart is kept or stored.
+                    // no quickpart is kept or stored, and the caller sees the failure.
                     if (controlToTagMapping != null)
                     {
                         RestoreContentControls(controlToTagMapping);
                     }
                     RestoreControlState(customXmlPart);
                     QuickPart = null;
-                    #region "Logging Code"
-                    LoggingHelper.LogOperationEnd(GetType(), operationGuid, "GetBuildingBlock");
-                    #endregion
-                    return null;
+                    throw;
                 }
             }
             QuickPart.Name = _templateName;
