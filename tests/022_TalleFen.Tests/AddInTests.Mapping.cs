@@ -15,6 +15,12 @@ public partial class AddInTests
     }
 
     [Fact]
+    public void RefreshingTheDataTreeBeforeAnySearchLeavesItAsLoaded()
+    {
+        Assert.Equal(new[] { "InactiveCaptionText" }, _session.RefreshUnsearchedTree());
+    }
+
+    [Fact]
     public void RightClickingAMappedTitleOffersTheInsertStylesWhateverIsSelected()
     {
         Assert.Equal(new[] { "Cross-reference", "Hyperlink", "Data only" }, _session.RightClickMappedTitle());

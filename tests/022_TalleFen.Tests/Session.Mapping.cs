@@ -62,6 +62,18 @@ public sealed partial class Session
     }
 
     /// <summary>
+    /// Refreshes the tree's search marks before any search: the mapped title's fore colour after.
+    /// </summary>
+    public string[] RefreshUnsearchedTree()
+    {
+        return OnMappingTree((mapping, tree) =>
+        {
+            typeof(MappingUc).GetMethod("RefreshDataTree", MappingMember).Invoke(mapping, null);
+            return new[] { Flatten(tree.Nodes).First(node => node.Text == "Sign in").ForeColor.Name };
+        });
+    }
+
+    /// <summary>
     /// With the first User Story selected, right-clicks the second one's mapped title: the context menu's items.
     /// </summary>
     public string[] RightClickMappedTitle()

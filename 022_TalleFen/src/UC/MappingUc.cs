@@ -804,7 +804,7 @@ namespace TalleFen.UC
 
         internal void RefreshDataTree()
         {
-            if (_selectedNodes.Count <= 0)
+            if (_selectedNodes == null || _selectedNodes.Count <= 0)
             {
                 return;
             }
