@@ -104,10 +104,10 @@ namespace EVLENO.Utility
             return resized;
         }
 
-        /// <summary>The leading number of a CSS length such as "20px" ("20").</summary>
+        /// <summary>The leading number of a CSS length such as "20px" ("20") or ".5in" (".5").</summary>
         public static string ExtractNumber(string value)
         {
-            return Regex.Match(value ?? string.Empty, "-?\\d+(\\.\\d+)?").Value;
+            return Regex.Match(value ?? string.Empty, "-?\\d*\\.?\\d+").Value;
         }
 
         public static bool InsideTable(Range range)

@@ -4065,9 +4065,13 @@ namespace EVLENO.Utility
                     var paddingValue = margin.Value.Split(' ').LastOrDefault();
                     if (paddingValue != null)
                     {
-                        // Convert.ToInt32 throws on a decimal string such as "1.5", and nothing
-                        // here catches it.
-                        var marginValue = Convert.ToInt32(DocumentUtility.ExtractNumber(paddingValue));
+                        // The value is read with the US culture and turned into pixels, as
+                        // ApplyLeftMargin writes px: ".5in" adds 48, "22.5pt" adds 30.
+                        double marginLength;
+                        double.TryParse(DocumentUtility.ExtractNumber(paddingValue), NumberStyles.Number, CultureUs, out marginLength);
+                        var marginValue = (int)Math.Round(paddingValue.EndsWith("in") ? ConvertInchesToPixels(marginLength)
+                            : paddingValue.EndsWith("pt") ? ConvertPointToPixels(marginLength)
+                            : paddingValue.EndsWith("cm") ? ConvertInchesToPixels(marginLength / 2.54) : marginLength);
                         modifiedLeftMargin = modifiedLeftMargin + marginValue;
                     }
                 }

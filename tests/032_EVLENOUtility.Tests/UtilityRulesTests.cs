@@ -49,6 +49,16 @@ namespace EVLENOUtility.Tests
             Assert.Equal(expected, HtmlUtility.GetStringAsXml(html).OperationStatus);
         }
 
+        [Theory]
+        [InlineData("margin:0in 0in 0in .5in", "48px")]
+        [InlineData("margin:0in 0in 0in 22.5pt", "30px")]
+        public void ProcessOnLeftMarginGivesAWordIndentInPixels(string margin, string expected)
+        {
+            var html = HtmlUtility.ProcessOnLeftMargin("<div style=\"" + margin + "\"><span>x</span></div>");
+
+            Assert.Contains("margin:0px 0px 0px " + expected + ";", html);
+        }
+
         [Fact]
         public void Html2TextGivesTheSpanTextOfEachParagraph()
         {
